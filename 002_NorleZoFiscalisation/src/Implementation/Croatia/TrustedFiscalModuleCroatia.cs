@@ -1,0 +1,255 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.ServiceModel;
+using System.Xml;
+using System.Xml.Serialization;
+using Microsoft.Extensions.Logging;
+using NorleZo.Cloud.Shared;
+using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Cloud;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Croatia.Service;
+using NorleZo.Fiscalisation.Implementation.Croatia.Service.Production;
+using NorleZo.Fiscalisation.Implementation.Shared.Adria;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.Document;
+using NorleZo.Fiscalisation.Signing.Xml;
+using NorleZo.Fiscalisation.SoapExtensions;
+using NorleZo.Fiscalisation.Storage;
+using CertificateStore = NorleZo.Fiscalisation.Configuration.CertificateStore;
+
+namespace NorleZo.Fiscalisation.Implementation.Croatia
+{
+    /// <summary>
+    /// Croatian fiscal module. It signs each invoice request as XML and sends that signed XML in
+    /// place of the body WCF would serialize itself.
+    /// </summary>
+    public sealed class TrustedFiscalModuleCroatia : TrustedFiscalModuleAdriaBase<ClientConfigurationCroatia, CroatianFiscalisationRequiredAttribute, CroatiaFiscalProperties>
+    {
+        private readonly string URL_WEBSERVICE_TEST = "https://cistest.apis-it.hr:8449/FiskalizacijaServiceTest";
+        private readonly string URL_WEBSERVICE_PROD = "https://cis.porezna-uprava.hr:8449/FiskalizacijaService";
+
+        public TrustedFiscalModuleCroatia(FiscalClient client,
+                                          ILogger logger,
+                                          Action<IFiscalImplementationConfiguration> storeConfiguration,
+                                          FiscalDataStorageProvider storageProvider,
+                                          CloudService cloudService = null,
+                                          string cloudApiKey = "",
+                                          string cloudApiSecret = "",
+                                          IotService iotService = null) : base(client,
+                                                                               logger,
+                                                                               "TrustedFiscalModuleCroatia",
+                                                                               storeConfiguration,
+                                                                               storageProvider,
+                                                                               cloudService,
+                                                                               cloudApiKey,
+                                                                               cloudApiSecret,
+                                                                               iotService)
+        {
+        }
+
+        /// <summary>
+        ///     Fiscal client status
+        /// </summary>
+        /// <returns>Fiscal client status</returns>
+        public override FiscalClientStatus FiscalClientStatus
+        {
+            get
+            {
+                var fiscalClientStatus = GetCountryUnspecificFiscalClientStatus();
+                // "test" selects the test certificate and null the production one. The same switch
+                // is used in InitializeClient, so status and initialization look at the same
+                // certificate.
+                if(CertificateStore.CertificateExists(FiscalClient.TestClient ? "test" : null))
+                {
+                    // Readiness depends only on the certificate being present. Its validity and
+                    // expiry are not checked here.
+                    fiscalClientStatus.State = FiscalClientState.INITIALIZED;
+                }
+                else
+                {
+                    fiscalClientStatus.State = FiscalClientState.UNINITIALIZED;
+                }
+
+                return fiscalClientStatus;
+            }
+        }
+
+        protected override string TestClientCompanyTaxNumber { get => "19147587778"; }
+
+        public override FiscalResponse InitializeClient(Document startDocument)
+        {
+            // Initialization only fetches the certificate for the current mode. The returned
+            // response carries no tax data.
+            DownloadExternalCertificate(FiscalClient.TestClient ? "test" : null, forceThumbprintCheck: true);
+            return GetEmptyFiscalResponse();
+        }
+
+        /// <summary>
+        /// Get empty response
+        /// </summary>
+        /// <returns>EmptyFiscalResponse</returns>
+        protected override FiscalResponse GetEmptyFiscalResponse()
+        {
+            return FiscalResponseCroatia.GetFiscalResponseCroatia(0, null, 0, ",", GetUniqueCashRegisterId(), string.Empty, string.Empty, string.Empty, string.Empty);
+        }
+
+        protected override FiscalResponse GetFiscalResponse(string signature,
+                                                            string protectiveMark,
+                                                            List<DocumentTaxPosition> taxPositions,
+                                                            string qrCode,
+                                                            Dictionary<string, string> printingFields)
+        {
+            // Only the signature, protective mark, QR code and tax positions come from the caller;
+            // printingFields is not used.
+            return FiscalResponseCroatia.GetFiscalResponseCroatia(0, taxPositions, 0, signature, GetUniqueCashRegisterId(), string.Empty, string.Empty, protectiveMark, qrCode);
+        }
+
+        private string _AddSignature(RacunZahtjev invoiceRequest, X509Certificate2 signatureCertificate, XmlRootAttribute xmlRootAttribute, XmlSerializerNamespaces xmlns)
+        {
+            // This Id must match the reference Uri "#RacunZahtjev" below. Changing one without the
+            // other makes the digest point at nothing and signing fails.
+            invoiceRequest.Id = "RacunZahtjev";
+            // The object is serialized once here. The string returned later is the exact signed
+            // form, so it must not be reserialized or reformatted before sending.
+            var xmlDoc = XmlDocumentHelper.GetXmlDocumentFromObject(invoiceRequest, false, xmlns, xmlRootAttribute);
+
+            var signedXml = new System.Security.Cryptography.Xml.SignedXml(xmlDoc);
+            signedXml.SigningKey = signatureCertificate.PrivateKey;
+            signedXml.SignedInfo.SignatureMethod = "http://www.w3.org/2001/04/xmldsig-more#rsa-sha256";
+            // Exclusive canonicalization keeps the digest stable when the element is later
+            // embedded in the SOAP envelope with different surrounding namespaces.
+            signedXml.SignedInfo.CanonicalizationMethod = System.Security.Cryptography.Xml.SignedXml.XmlDsigExcC14NTransformUrl;
+
+            var reference = new System.Security.Cryptography.Xml.Reference();
+            reference.Uri = "#RacunZahtjev";
+            reference.DigestMethod = "http://www.w3.org/2001/04/xmlenc#sha256";
+            reference.AddTransform(new System.Security.Cryptography.Xml.XmlDsigExcC14NTransform());
+            // The enveloped transform leaves the Signature element out of the digest. That is why
+            // it can be appended to the signed element after ComputeSignature without breaking it.
+            reference.AddTransform(new System.Security.Cryptography.Xml.XmlDsigEnvelopedSignatureTransform());
+
+            signedXml.AddReference(reference);
+            var keyInfoData = new System.Security.Cryptography.Xml.KeyInfoX509Data(signatureCertificate);
+            // KeyInfo carries both the certificate and its issuer name and serial number.
+            keyInfoData.AddIssuerSerial(signatureCertificate.IssuerName.Name, signatureCertificate.SerialNumber);
+
+            signedXml.KeyInfo.AddClause(keyInfoData);
+            signedXml.ComputeSignature();
+            XmlElement signature = signedXml.GetXml();
+
+            // With true, only the cryptographic signature is checked against the certificate's
+            // key. The certificate chain and expiry are not validated.
+            bool valid = signedXml.CheckSignature(signatureCertificate, true); // Verify signature is valid
+
+            if(!valid)
+            {
+                throw new InvalidOperationException("Signature was not created correctly.");
+            }
+
+            // The signature goes inside the RacunZahtjev element as its last child, matching the
+            // Order=2 position of Signature in the schema type.
+            xmlDoc.GetElementsByTagName(typeof(RacunZahtjev).Name)[0].AppendChild(xmlDoc.ImportNode(signature, true));
+
+            // The declaration is stripped because this string is written raw into the SOAP body. A
+            // declaration in the middle of a document makes the message malformed.
+            var outerXml = xmlDoc.OuterXml.Replace("<?xml version=\"1.0\" encoding=\"utf-8\"?>", "");
+
+            return outerXml;
+        }
+
+        private RacunOdgovor _SendData(RacunZahtjev invoiceRequest, string invoiceRequestXml, X509Certificate2 signatureCertificate, Document document)
+        {
+            if(invoiceRequest == null)
+            {
+                throw new ArgumentNullException("invoiceRequest");
+            }
+
+            // Test clients always go to the test endpoint; all others go to production.
+            var endpointAddress = new EndpointAddress(FiscalClient.TestClient ? URL_WEBSERVICE_TEST : URL_WEBSERVICE_PROD);
+
+            var wsBinding = new BasicHttpsBinding(BasicHttpsSecurityMode.Transport);
+            var fiscal = new FiskalizacijaPortTypeClient(wsBinding, endpointAddress);
+            // The signing certificate is also the TLS client certificate for the transport-secured
+            // connection.
+            fiscal.ClientCredentials.ClientCertificate.Certificate = signatureCertificate;
+
+            // The inspector swaps the serialized body for invoiceRequestXml. The invoiceRequest
+            // object passed to racuni only drives the operation and action, and its content is not
+            // what gets sent.
+            var soapMessageInspector = new CroatiaSoapMessageInspector(new CroatiaBodyWriter(() => invoiceRequestXml));
+            fiscal.Endpoint.EndpointBehaviors.Add(new SoapInspectorBehavior(soapMessageInspector));
+
+            RacunOdgovor invoiceResponse = null;
+            try
+            {
+                invoiceResponse = fiscal.racuni(invoiceRequest);
+
+                // An empty JIR means the authority did not accept the invoice. Any listed errors
+                // are logged one by one before the call fails.
+                if(string.IsNullOrEmpty(invoiceResponse.Jir))
+                {
+                    invoiceResponse.Greske?.ToList().ForEach((x) => _logger.LogError($"Error '{x.SifraGreske}:{x.PorukaGreske}' for document with guid '{document.DocumentGuid}'."));
+                    _logger.LogError($"Error getting JIR from authorities for document with guid '{document.DocumentGuid}'.");
+                    throw new InvalidOperationException($"Error getting JIR from authorities for document with guid '{document.DocumentGuid}'.");
+                }
+            }
+            catch(System.Exception ex)
+            {
+                // This catches the missing-JIR exception as well as transport faults, so those are
+                // logged twice before the rethrow.
+                _logger.LogError(ex, "Error communicating with web service");
+                throw;
+            }
+            finally
+            {
+                // This runs on success and on failure alike. If no response arrived, the response
+                // entry is written from whatever the inspector holds, possibly null.
+                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), soapMessageInspector.LastRequestXml, DebugInfoWriter.DebugInfoTypes.DataSentToCountryAuthority);
+                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), soapMessageInspector.LastResponseXml, DebugInfoWriter.DebugInfoTypes.DataReceivedFromCountryAuthority);
+                DebugInfoWriter.ClearDebugInfo(15);
+            }
+
+            return invoiceResponse;
+        }
+
+        private static List<DocumentTaxPosition> GetTaxPositions(Document document)
+        {
+            var toValidate = CroatiaValidation.GetAllVatPositions(document);
+
+            // Positions are concatenated in a fixed order: VAT, then additional taxes, then other
+            // additional taxes. A null VatIdentification becomes 0.
+            var taxPositions = CroatiaValidation.GetVATTaxes(toValidate).Select(t => new DocumentTaxPosition
+                                                                                     {
+                                                                                         GrossAmount = t.GrossAmount,
+                                                                                         NetAmount = t.NetAmount,
+                                                                                         VatAmount = t.VatAmount,
+                                                                                         VatIdentification = t.VatIdentification ?? 0,
+                                                                                         VatLabel = t.VatLabel,
+                                                                                         VatPercent1 = t.VatPercent
+                                                                                     }).ToList();
+            taxPositions.AddRange(CroatiaValidation.GetAdditionalTaxes(toValidate).Select(t => new DocumentTaxPosition
+                                                                                                {
+                                                                                                    GrossAmount = t.GrossAmount,
+                                                                                                    NetAmount = t.NetAmount,
+                                                                                                    VatAmount = t.VatAmount,
+                                                                                                    VatIdentification = t.VatIdentification ?? 0,
+                                                                                                    VatLabel = t.VatLabel,
+                                                                                                    VatPercent1 = t.VatPercent
+                                                                                                }));
+            taxPositions.AddRange(CroatiaValidation.GetOtherAdditionalTaxes(toValidate).Select(t => new DocumentTaxPosition
+                                                                                                    {
+                                                                                                        GrossAmount = t.GrossAmount,
+                                                                                                        NetAmount = t.NetAmount,
+                                                                                                        VatAmount = t.VatAmount,
+                                                                                                        VatIdentification = t.VatIdentification ?? 0,
+                                                                                                        VatLabel = t.VatLabel,
+                                                                                                        VatPercent1 = t.VatPercent
+                                                                                                    }));
+
+            return taxPositions;
+        }
+    }
+}

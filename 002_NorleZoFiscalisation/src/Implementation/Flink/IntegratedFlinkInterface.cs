@@ -1,0 +1,6 @@
+namespace NorleZo.Fiscalisation.Implementation.Flink
+{
+    public class IntegratedFlinkInterface
+    {
+    }
+}

@@ -1,0 +1,81 @@
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Impact.Model.Payment;
+
+/// <summary>
+/// This is serialised by member name, so every name is a wire value and must be kept exactly as
+/// spelled. Most providers come as Tcp, Web and A2A variants, while CommonWeb, PlanetWeb and
+/// Payment3CWeb stand alone. Add new members at the end.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+public enum NspCode
+{
+    CommonWeb,
+    IrisPayments,
+    EuronetTcp,
+    EuronetWeb,
+    EuronetA2A,
+    AtticaBankTcp,
+    AtticaBankWeb,
+    AtticaBankA2A,
+    JCCTcp,
+    JCCTWeb,
+    JCCTA2A,
+    PancretaTcp,
+    PancretaWeb,
+    PancretaA2A,
+    PtbTcp,
+    PtbWeb,
+    PtbA2A,
+    GAPVassilopoulosTcp,
+    GAPVassilopoulosWeb,
+    GAPVassilopoulosA2A,
+    MyPOSLimitedTcp,
+    MyPOSLimitedWeb,
+    MyPOSLimitedA2A,
+    TORADirectTcp,
+    TORADirectWeb,
+    TORADirectA2A,
+    NeosoftTcp,
+    NeosoftWeb,
+    NeosoftA2A,
+    PlanetWeb,
+    NexiTcp,
+    NexiWeb,
+    NexiA2A,
+    Payment3CWeb,
+    ProCreditBankTcp,
+    ProCreditBankWeb,
+    ProCreditBankA2A,
+    CrediaBankTcp,
+    CrediaBankWeb,
+    CrediaBankA2A,
+    SumUpTcp,
+    SumUpWeb,
+    SumUpA2A,
+    VivaTcp,
+    VivaWeb,
+    VivaA2A,
+    CardlinkTcp,
+    CardlinkWeb,
+    CardlinkA2A,
+    EdpsTcp,
+    EdpsWeb,
+    EdpsA2A,
+    MellonTcp,
+    MellonWeb,
+    MellonA2A,
+    AdyenTcp,
+    AdyenWeb,
+    AdyenA2A,
+    INSSTcp,
+    INSSWeb,
+    INSSA2A,
+    EverypayTcp,
+    EverypayWeb,
+    EverypayA2A,
+    WorldlineTcp,
+    WorldlineWeb,
+    WorldlineA2A
+}

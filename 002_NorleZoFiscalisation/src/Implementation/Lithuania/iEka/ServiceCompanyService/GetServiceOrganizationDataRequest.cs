@@ -1,0 +1,13 @@
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.Xml.Serialization;
+
+namespace NorleZo.Fiscalisation.Implementation.Lithuania.iEka.ServiceCompanyService
+{
+    [GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "8.0.0")]
+    [DebuggerStepThroughAttribute()]
+    [XmlTypeAttribute(Namespace = "http://service-company.ieka.vmi.lt")]
+    public partial class GetServiceOrganizationDataRequest
+    {
+    }
+}

@@ -1,0 +1,55 @@
+namespace NorleZo.Fiscalisation.Implementation.Norway.Saft.Model {
+    using System.Xml.Serialization;
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.8.3928.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true, Namespace="urn:StandardAuditFile-Taxation-CashRegister:NO")]
+    public partial class auditfileCompanyLocationCashregisterEventEventReportReportCreditSales {
+        
+        private string creditSalesNumField;
+        
+        private decimal creditSalesAmntField;
+        
+        private string accIDField;
+        
+        private string accDescField;
+        
+        [System.Xml.Serialization.XmlElementAttribute(DataType="nonNegativeInteger")]
+        public string creditSalesNum {
+            get {
+                return this.creditSalesNumField;
+            }
+            set {
+                this.creditSalesNumField = value;
+            }
+        }
+        
+        public decimal creditSalesAmnt {
+            get {
+                return this.creditSalesAmntField;
+            }
+            set {
+                this.creditSalesAmntField = value;
+            }
+        }
+        
+        public string accID {
+            get {
+                return this.accIDField;
+            }
+            set {
+                this.accIDField = value;
+            }
+        }
+        
+        public string accDesc {
+            get {
+                return this.accDescField;
+            }
+            set {
+                this.accDescField = value;
+            }
+        }
+    }
+}

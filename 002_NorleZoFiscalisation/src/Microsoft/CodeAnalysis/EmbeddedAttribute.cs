@@ -1,0 +1,10 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Marks types that are built into this assembly for local use.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute
+    {
+        public EmbeddedAttribute() { }
+    }
+}

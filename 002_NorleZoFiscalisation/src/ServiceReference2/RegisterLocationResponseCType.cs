@@ -1,0 +1,11 @@
+namespace ServiceReference2
+{
+    using System.Diagnostics;
+    using System.Xml.Serialization;
+    
+    [DebuggerStepThrough()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "8.0.0")]
+    [XmlType(Namespace="http://financnasprava.sk/ekasa/schema/v2")]
+    public class RegisterLocationResponseCType : ResponceCType {
+    }
+}

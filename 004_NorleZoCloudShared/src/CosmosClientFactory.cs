@@ -1,0 +1,58 @@
+using Microsoft.Extensions.Logging;
+using System;
+using System.Collections.Generic;
+
+namespace NorleZo.Cloud.Shared
+{
+    /// <summary>
+    /// Cosmos Client Factory.
+    /// </summary>
+    public class CosmosClientFactory
+    {
+        private readonly ILogger _logger;
+        private Dictionary<string, ICosmosDbClient> _cloudServers = new Dictionary<string, ICosmosDbClient>();
+
+        /// <summary>
+        /// Default constructor.
+        /// </summary>
+        public CosmosClientFactory(ILogger logger)
+        {
+            _logger = logger ?? throw new ArgumentNullException(nameof(logger));
+        }
+
+        public ICosmosDbClient CreateAndAddAzureCosmosClient(string name, string accountEndPoint, string accountKey, string databaseName)
+        {
+            var client = CreateAzureCosmosClient(accountEndPoint, accountKey, databaseName);
+            _cloudServers.Add(name, client);
+            return client;
+        }
+
+        public ICosmosDbClient CreateAzureCosmosClient(string accountEndPoint, string accountKey, string databaseName)
+        {
+            return new AzureCosmosClient(accountEndPoint, accountKey, databaseName);
+        }
+
+        public ICosmosDbClient this[string name]
+        {
+            get
+            {
+                if (string.IsNullOrEmpty(name))
+                {
+                    throw new ArgumentNullException(nameof(name));
+                }
+
+                if (!_cloudServers.ContainsKey(name))
+                {
+                    throw new ArgumentOutOfRangeException(nameof(name), $"The server with the given name ({name}) doesn't exists.");
+                }
+
+                return _cloudServers[name];
+            }
+        }
+
+        public bool ContainsKey(string name)
+        {
+            return _cloudServers.ContainsKey(name);
+        }
+    }
+}

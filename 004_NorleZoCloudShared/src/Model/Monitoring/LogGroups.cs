@@ -1,0 +1,12 @@
+namespace NorleZo.Cloud.Shared.Model.Monitoring
+{
+    /// <summary>
+    /// Groups related log events; Undefined is the zero default.
+    /// </summary>
+    public enum LogGroups
+    {
+        Undefined = 0,
+        TseReplacement = 1,
+        PushConfiguration = 2
+    }
+}

@@ -1,0 +1,17 @@
+namespace NorleZo.Cloud.Shared.Model.Monitoring
+{
+    /// <summary>
+    /// What a monitoring log entry reports; Undefined is the zero default.
+    /// </summary>
+    public enum LogTypes
+    {
+        Undefined = 0,
+        UsbStickStatus = 1,
+        BackupError = 2,
+        OpenTransactionStatus = 3,
+        Start = 4,
+        Finish = 5,
+        ConfigSuccessfullyUpdated = 6,
+        EoDIsNeeded = 7
+    }
+}

@@ -1,0 +1,12 @@
+using System.Linq;
+
+namespace NorleZo.Fiscalisation.Configuration
+{
+    public static class FiscalCountryExtension
+    {
+        public static bool In(this FiscalCountry fiscalCountry, params FiscalCountry[] parameters)
+        {
+            return parameters.Contains(fiscalCountry);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace NorleZo.Fiscalisation.Configuration;
+
+/// <summary>
+/// The values are implicit: Local is 0 and Cloud is 1. With no string converter this enum
+/// serializes as a number.
+/// </summary>
+public enum FiscalModuleEnvironment
+{
+    /// <summary>
+    /// Local
+    /// </summary>
+    Local,
+
+    /// <summary>
+    /// Cloud
+    /// </summary>
+    Cloud
+}

@@ -1,0 +1,13 @@
+namespace NorleZo.Fiscalisation.Implementation.Italy.Printer
+{
+    /// <summary>
+    /// The values are explicit, so stored numbers do not depend on the order of the members.
+    /// </summary>
+    public enum PrinterModel
+    {
+        Epson_FP81 = 0,
+        Epson_FP81II = 1,
+        Epson_FP90II = 2,
+        Epson_FP90III = 3
+    }
+}

@@ -1,0 +1,13 @@
+namespace NorleZo.Fiscalisation.Implementation
+{
+    /// <summary>
+    /// The values are implicit, so inserting a member renumbers any stored numbers.
+    /// </summary>
+    public enum ReturnAndSaleBehavior
+    {
+        OneReceiptAllowed,
+        OneReceiptAllowedPerVatRate,
+        MultiReceipt,
+        NoReturnAllowed
+    }
+}

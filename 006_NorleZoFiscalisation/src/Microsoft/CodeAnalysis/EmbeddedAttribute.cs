@@ -1,0 +1,7 @@
+namespace Microsoft.CodeAnalysis
+{
+    /// <summary>
+    /// Indicated that referenced PE is embedded in the current assembly.
+    /// </summary>
+    internal sealed class EmbeddedAttribute : System.Attribute { }
+}

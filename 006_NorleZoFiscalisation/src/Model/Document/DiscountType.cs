@@ -1,0 +1,20 @@
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using NorleZo.Fiscalisation.Entities;
+
+namespace NorleZo.Fiscalisation.Model.Document;
+
+/// <summary>
+/// Serialized by name; Allowance is value 0 and is the default.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+[TypeConverter(typeof(EnumMemberEnumConverter))]
+public enum DiscountType
+{
+    [EnumMember(Value = "[0] = Allowance")]
+    Allowance = 0,
+    [EnumMember(Value = "[1] = Discount")]
+    Discount = 1,
+}

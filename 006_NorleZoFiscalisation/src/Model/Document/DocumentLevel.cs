@@ -1,0 +1,17 @@
+namespace NorleZo.Fiscalisation.Model.Document;
+
+public enum DocumentLevel
+{
+    /// <summary>
+    /// Level at the document
+    /// </summary>
+    Header = 0,
+    /// <summary>
+    /// Level at the document positions (e.g. item, SubItem)
+    /// </summary>
+    Position = 1,
+    /// <summary>
+    /// Level at the payment level
+    /// </summary>
+    Payment = 2,
+}

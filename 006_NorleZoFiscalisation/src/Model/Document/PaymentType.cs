@@ -1,0 +1,53 @@
+namespace NorleZo.Fiscalisation.Model.Document;
+
+/// <summary>
+/// Values are persisted numerically, so extend the list by appending members at the end. Cash is
+/// value 0 and is the default.
+/// </summary>
+public enum PaymentType
+{
+    Cash = 0,
+
+    EcCard = 1,
+
+    CreditCard = 2,
+
+    SinglePurposeVoucher = 3,
+
+    // aka. Multi-Pupose-Vouchers
+    MultiPurposeVoucher = 4,
+
+    PaymentProvider = 5,
+
+    Deposit = 6,
+
+    NoCash = 7,
+
+    /// <summary>
+    /// None is value 8, not zero, so a default-initialized value means Cash, not "no payment".
+    /// </summary>
+    None = 8,
+
+    Crypto = 9,
+
+    /// <summary>
+    /// The price was integrated on the cellphone operator invoice, or the operator has redirected to mobile phone.
+    /// </summary>
+    MobilePhoneApps = 10,
+
+    /// <summary>
+    /// Advanced payment via bank transfer (pro forma)
+    /// </summary>
+    BankAccount = 11,
+
+    /// <summary>
+    /// Funds was transferred on a barcode-based customer card.
+    /// </summary>
+    CustomerCard = 12,
+    
+    Loyalty = 13,
+
+    Cheque = 14,
+
+    CreditNote = 15,
+}

@@ -1,0 +1,30 @@
+using System.ComponentModel;
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using NorleZo.Fiscalisation.Entities;
+
+namespace NorleZo.Fiscalisation.Model.Document;
+
+/// <summary>
+/// Serialized by name. Cancellation is value 0, so an unset reference type reads as a cancellation.
+/// </summary>
+[JsonConverter(typeof(StringEnumConverter))]
+[TypeConverter(typeof(EnumMemberEnumConverter))]
+public enum ReferenceType
+{
+    /// <summary>
+    /// Reference to the document which was cancelled
+    /// </summary>
+    [EnumMember(Value = "[0] = Cancellation")]
+    Cancellation = 0,
+
+    /// <summary>
+    /// Reference to the preceding document
+    /// </summary>
+    [EnumMember(Value = "[1] = Predecessor")]
+    Predecessor = 1,
+
+    [EnumMember(Value = "[2] = Reprint")]
+    Reprint = 2,
+}

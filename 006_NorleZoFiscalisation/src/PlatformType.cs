@@ -1,0 +1,13 @@
+namespace NorleZo.Fiscalisation
+{
+    /// <summary>
+    /// The values are implicit, starting at 0; inserting a member renumbers every member after it.
+    /// </summary>
+    public enum PlatformType
+    {
+        Windows,
+        Linux,
+        Android,
+        Ios,        
+    }
+}

@@ -1,0 +1,24 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+
+namespace NorleZo.Fiscalisation.Implementation.Croatia
+{
+    /// <summary>
+    /// Indicates if a specific attribute / property is required for Croatia fields.
+    /// The Attribute is applicable on properties.
+    /// </summary>
+    /// <remarks>
+    /// This attribute is intent to designate the fields used on the Croatia source.
+    /// </remarks>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class CroatianFiscalisationRequiredAttribute : RequiredAttribute
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="RequiredAttribute"/> attribute that validates that
+        /// the value of the component is not null.
+        /// </summary>
+        public CroatianFiscalisationRequiredAttribute() : base()
+        {
+        }
+    }
+}

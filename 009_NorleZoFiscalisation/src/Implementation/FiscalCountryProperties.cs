@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Newtonsoft.Json;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.Document;
+
+namespace NorleZo.Fiscalisation.Implementation
+{
+    /// <summary>
+    /// Describes the capabilities and rules of a country implementation.
+    /// </summary>
+    public class FiscalCountryProperties : IFiscalCountryProperties
+    {
+        /// <summary>
+        /// Private setters carry [JsonProperty] so Json.NET can still assign them when
+        /// deserializing. Outside code can only read these values.
+        /// </summary>
+        [JsonProperty]
+        public FiscalCountry FiscalCountry { get; private set; }
+
+        [JsonProperty]
+        public bool FiscalLineInterface { get; private set; }
+
+        [JsonProperty]
+        public CertificationType CertificationType { get; private set; }
+
+        [JsonProperty]
+        public string SupportedLegislation { get; private set; }
+
+        [JsonProperty]
+        public List<PlatformType> SupportedPlatformTypes { get; }
+
+        [JsonProperty]
+        public FiscalisationType FiscalisationType { get; private set; }
+
+        [JsonProperty]
+        public DocumentType StartDocumentType { get; private set; }
+
+        [JsonProperty]
+        public List<DocumentType> FiscalDocumentTypes { get; private set; }
+
+        [JsonProperty]
+        public List<DocumentType> SupportedDocumentTypes { get; private set; }
+
+        [JsonProperty]
+        public List<DocumentType> NotSupportedDocumentTypes { get; private set; }
+
+        [JsonProperty]
+        public List<PaymentType> SupportedPaymentTypes { get; private set; }
+
+        [JsonProperty]
+        public List<PaymentType> NotSupportedPaymentTypes { get; private set; }
+
+        [JsonProperty]
+        public List<PaymentType> OverpaymentNotAllowed { get; private set; }
+
+        [JsonProperty]
+        public List<BusinessTransactionType> SupportedBusinessTransactionTypes { get; private set; }
+
+        [JsonProperty]
+        public List<BusinessTransactionType> NotSupportedBusinessTransactionTypes { get; private set; }
+
+        [JsonProperty]
+        public List<PayOutType> SupportedPayOutTypes { get; private set; }
+
+        [JsonProperty]
+        public List<PayOutType> NotSupportedPayOutTypes { get; private set; }
+
+        [JsonProperty]
+        public Dictionary<DocumentType, Dictionary<BusinessTransactionType, bool>> DocumentTypeBusinessTransactionTypeSupport { get; }
+
+        [JsonProperty]
+        public Dictionary<CompanyIdentification.IdentificationType, CompanyIdentificationInformation> CompanyIdentification { get; }
+
+        [JsonProperty]
+        public ReadOnlyCollection<Vat> SupportedVatDefinitions { get; private set; }
+
+        [JsonProperty]
+        public bool CustomerDisplayMandatory { get; private set; }
+
+        [JsonProperty]
+        public bool TerminalSlaveSupported { get; private set; }
+
+        [JsonProperty]
+        public bool AuditLogMandatory { get; private set; }
+
+        [JsonProperty]
+        public bool MustRecordDocumentReprint { get; private set; }
+
+        [JsonProperty]
+        public ReceiptDomain ReprintAllowedDomain { get; private set; }
+
+        [JsonProperty]
+        public int MaximumHourIntervalForClosing { get; private set; }
+
+        [JsonProperty]
+        public bool MustSendClosingPerDay { get; private set; }
+
+        [JsonProperty]
+        public ReturnAndSaleBehavior ReturnAndSaleBehavior { get; private set; }
+
+        [JsonProperty]
+        public ReceiptDomain ReturnDomainAllowed { get; private set; }
+
+        [JsonProperty]
+        public ReturnReferenceBehavior ReturnReferenceBehavior { get; private set; }
+
+        [JsonProperty]
+        public bool PrintFiscalDocumentNumber { get; private set; }
+
+        [JsonProperty]
+        public string GetCloudArchiveAccessLicense { get; private set; }
+
+        [JsonProperty]
+        public Version CountryModuleVersion { get; private set; }
+
+        [JsonProperty]
+        public Vat TaxFreeVat { get; private set; }
+
+        [JsonProperty]
+        public string StoreNumberValidCharsRegex
+        {
+            // The pattern matches any character that is not a letter, digit or underscore. A match
+            // means the store number holds an invalid character: "01-A" matches on "-", while
+            // "01_A" has no match. The pattern is fixed and is the same for every country.
+            get { return "[^a-zA-Z0-9_]"; }
+        }
+
+        [JsonProperty]
+        public string TerminalNumberValidCharsRegex
+        {
+            // Same pattern and rule as StoreNumberValidCharsRegex, applied to terminal numbers.
+            get { return "[^a-zA-Z0-9_]"; }
+        }
+
+        [JsonProperty]
+        public List<string> FiscalRegions { get; private set; }
+
+        [JsonProperty]
+        public bool SurchargesPossible { get; private set; }
+
+        [JsonProperty]
+        public bool TrainingModeAllowed { get; private set; }
+
+        [JsonProperty]
+        public List<FiscalModuleEnvironment> SupportedEnvironments { get; }
+
+        [JsonProperty]
+        public List<EntityParameterInfo> EntityParameters { get; }
+
+        [JsonProperty]
+        public List<LegalForm> LegalForms { get; }
+
+        [JsonProperty]
+        public bool FiscalModuleCalculatesTaxRates { get; }
+
+        [JsonProperty]
+        public int AmountDecimalPlaces { get; }
+    }
+}

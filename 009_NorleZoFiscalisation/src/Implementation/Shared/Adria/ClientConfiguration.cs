@@ -1,0 +1,32 @@
+using NorleZo.Fiscalisation.Configuration;
+
+namespace NorleZo.Fiscalisation.Implementation.Shared.Adria
+{
+    public abstract class ClientConfiguration : ConfigurationValidationBase, IFiscalImplementationConfiguration
+    {
+        /// <summary>
+        /// Each derived country fixes its own value, which selects its implementation.
+        /// </summary>
+        public abstract FiscalCountry FiscalCountry { get; }
+
+        public bool CloudArchive { get; set; }
+
+        /// <summary>
+        /// Not virtual, so Slovenia and Croatia share this empty behaviour and cannot override it.
+        /// </summary>
+        public void Encrypt(System.Guid uniqueClientId)
+        {
+            // Intentionaly empty
+        }
+
+        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // Intentionaly empty
+        }
+
+        public void RemoveSensitiveData()
+        {
+            // Intentionaly empty
+        }
+    }
+}
