@@ -9,7 +9,11 @@ namespace NorleZo.Cloud.AzureBlob.Common
         DigitalReceiptCloudStorage = 1,
         DataCloudStorage = 2,
         DocumentCloudStorage = 3,
-        BackupStorage = 4
+        BackupStorage = 4,
+        NORLEZO = 5,
+        Permanent = 6,
+        TaxonomyStorage = 7,
+        CloudFiscalRS = 8
     }
 
     /// <summary>
@@ -19,5 +23,6 @@ namespace NorleZo.Cloud.AzureBlob.Common
     {
         DigitalReceiptCosmosDb = 0,
         DocumentStoreCosmosDb = 1,
+        FiscalClientCosmosDb = 2,
     }
 }

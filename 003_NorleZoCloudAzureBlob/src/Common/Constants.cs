@@ -25,6 +25,11 @@ namespace NorleZo.Cloud.AzureBlob.Common
         /// </summary>
         public static string DIGITALRECEIPT_PARTITIONKEY = "/partitionKey";
 
+        /// <summary>
+        /// Row key of a client's unique-receipt-id table row; the client id is its partition key.
+        /// </summary>
+        public const string UNIQUE_RECEIPT_ID_ROW_KEY_VALUE = "UniqueReceiptId";
+
         public const string TYPE_TRANSACTION = "transaction";
         public const string TYPE_FISCAL_CLIENT = "fiscal";
         public const string TYPE_DOC_TRANSACTION = "doctrans";

@@ -1,3 +1,4 @@
+using NorleZo.Cloud.AzureBlob;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;

@@ -19,6 +19,6 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
         /// <summary>
         /// Each item pairs an open stream with the file name to give it in the export.
         /// </summary>
-        IEnumerable<(Stream Stream, string Filename)> ExportDebugInfo(string identifier);
+        IEnumerable<(Stream stream, string name)> ExportDebugInfo(string identifier);
     }
 }

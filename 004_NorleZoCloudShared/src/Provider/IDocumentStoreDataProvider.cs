@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Logging;
 using NorleZo.Cloud.Shared.Model.DocumentStore;
-using NorleZo.Cloud.Shared.Model.Receipts;
+using NorleZo.Cloud.AzureBlob.Model.Receipts;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using Azure;
 using Azure.Data.Tables;
-using static NorleZo.Cloud.Shared.Common.Constants;
+using static NorleZo.Cloud.AzureBlob.Common.Constants;
 
 namespace NorleZo.Cloud.Shared.Server.Models
 {
