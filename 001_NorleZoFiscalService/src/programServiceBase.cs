@@ -128,10 +128,10 @@ namespace NorleZo.FiscalService
                 .UseKestrel(
                 options =>
                     {
-                        options.Listen(IPAddress.Any, config.Portnumber);
+                        options.Listen(IPAddress.Loopback, config.Portnumber);
                         if (config.UseHttps)
                         {
-                            options.Listen(IPAddress.Any, config.PortnumberHttps, listenOptions =>
+                            options.Listen(IPAddress.Loopback, config.PortnumberHttps, listenOptions =>
                             {
                                 listenOptions.UseHttps(config.HttpsCertificateFilename, config.HttpsCertificatePassword);
                                 listenOptions.Protocols = HttpProtocols.Http1;

@@ -1,5 +1,6 @@
 using NorleZo.Common;
 using NorleZo.Common.Validation;
+using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
@@ -89,8 +90,8 @@ namespace NorleZo.Fiscalisation
                     ErrorLevel.Error, DocumentLevel.Payment, "Missing UniqueReadablePaymentIdentifier.", JsonConvert.SerializeObject(s))));
             }
 
-            // Country-specific payment checks are skipped entirely for FC00000.
-            if (document.Payments != null && GetFiscalCountryProperties().FiscalCountry != FiscalCountryType.FC00000)
+            // Country-specific payment checks are skipped entirely without fiscalisation.
+            if (document.Payments != null && GetFiscalCountryProperties().FiscalCountry != FiscalCountry.NoFiscalisation)
             {
                 var supportedPaymentTypes = GetFiscalCountryProperties().SupportedPaymentTypes;
 
@@ -152,7 +153,7 @@ namespace NorleZo.Fiscalisation
                 }
             }
 
-            // Country-module document validation runs for every country, including FC00000.
+            // Country-module document validation runs for every country, including no fiscalisation.
             validationErrors.AddRange(_fiscalModule.ValidateDocument(document, reprintDocument));
             // AuditLog documents give an empty list here, so they never trip the unsupported
             // business transaction check.
@@ -160,7 +161,7 @@ namespace NorleZo.Fiscalisation
                     new List<BusinessTransactionType>(document.Positions.Where(w => w is IBusinessTransactionTypePosition).Cast<IBusinessTransactionTypePosition>().Select(s => s.BusinessTransactionType)) :
                     new List<BusinessTransactionType>();
 
-            if (_fiscalModule?.CountryProperties != null && _fiscalModule.CountryProperties.FiscalCountry != FiscalCountryType.FC00000)
+            if (_fiscalModule?.CountryProperties != null && _fiscalModule.CountryProperties.FiscalCountry != FiscalCountry.NoFiscalisation)
             {
                 if (!document.DocumentType.In(_fiscalModule.CountryProperties.SupportedDocumentTypes))
                     validationErrors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Document, $"Document type {document.DocumentType} not supported.", ""));
@@ -265,7 +266,7 @@ namespace NorleZo.Fiscalisation
                         if (vatPosition.VatIdentification == 0 && vatPosition.GrossValue != vatPosition.NetValue && !useSubItemVatCalculation)
                             validationErrors.Add(_GetPositionValidationError("Vat identification with value 0 cannot have net value with another value then gross value.", position.PositionNumber));
 
-                        if (_fiscalModule.CountryProperties.FiscalCountry != FiscalCountryType.FC00000)
+                        if (_fiscalModule.CountryProperties.FiscalCountry != FiscalCountry.NoFiscalisation)
                         {
                             // Only identifications known to the country are checked against dated
                             // definitions.

@@ -4,6 +4,7 @@ using NorleZo.Cloud.Shared.Common.Licensing;
 using NorleZo.Cloud.Shared.Model.Monitoring;
 using NorleZo.Common;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Common.Licensing;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Cloud;
@@ -220,7 +221,7 @@ namespace NorleZo.Fiscalisation
                         && FiscalStorageProvider.FiscalModuleEnvironment != FiscalModuleEnvironment.Test
                         && string.IsNullOrEmpty(FiscalClient.IotAccessKey))
                     {
-                        var IoTModel = cloudConnector.Get<IoTModel>("masterdata/terminals/" + Client.UniqueClientId.ToString() + "/iotAccess");
+                        var IoTModel = cloudConnector.Get<Cloud.IoTModel>("masterdata/terminals/" + Client.UniqueClientId.ToString() + "/iotAccess");
                         if (IoTModel != null)
                         {
                             // The status report interval is taken from any returned model, even

@@ -1,6 +1,4 @@
 using Microsoft.Extensions.Logging.Abstractions;
-using NorleZo.Common.Constants;
-using NorleZo.Common.Hash;
 using NorleZo.Common.Licensing;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Cloud;
@@ -8,26 +6,19 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using NorleZo.Fiscalisation.Model;
-using NorleZo.Fiscalisation.Model.Configuration;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Model.Helper;
-using NorleZo.Fiscalisation.Workflows.Registration;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using NorleZo.Common.ExecutionTime;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Common.Security;
-using NorleZo.Common.Storage;
-using NorleZo.Fiscalisation.Configuration.Support;
 using NorleZo.Fiscalisation.Constants;
 using NorleZo.Fiscalisation.Model.ElectronicPayment;
-using NorleZo.Fiscalisation.Model.kassensichV.ClosingBook;
-using NorleZo.Fiscalisation.Model.kassensichV.InformationAccess;
 using NorleZo.Fiscalisation.Storage;
 using NorleZo.Fiscalisation.Storage.UniqueReceiptIdStorage;
-using NorleZo.Fiscalisation.Workflows.Document;
 
 namespace NorleZo.Fiscalisation
 {

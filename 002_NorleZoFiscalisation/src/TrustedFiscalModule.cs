@@ -11,10 +11,8 @@ using NorleZo.Common;
 using NorleZo.Common.Licensing;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Entities;
-using NorleZo.Fiscalisation.Exceptions;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Security;
 using NorleZo.Fiscalisation.Storage.DocumentStorage;
 
 namespace NorleZo.Fiscalisation;

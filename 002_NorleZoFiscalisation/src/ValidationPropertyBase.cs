@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using NorleZo.Common.Validation;
 
 
 namespace NorleZo.Fiscalisation

@@ -6,7 +6,7 @@ namespace NorleZo.Fiscalisation
         /// Deep copy by BinaryFormatter round-trip: every type in the object graph must be
         /// [Serializable] or Serialize throws.
         /// </summary>
-        public static T DeepClone<T>(T obj)
+        public static T DeepClone<T>(this T obj)
         {
             using (var ms = new System.IO.MemoryStream())
             {

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using NorleZo.Common.Api.Dto.Fiscalisation;
 using NorleZo.FiscalService.Base;
 
 namespace NorleZo.FiscalService.Controllers

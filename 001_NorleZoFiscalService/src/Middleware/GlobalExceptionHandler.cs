@@ -17,7 +17,7 @@ using System.IO;
 using System.Net.Security;
 using System.Threading.Tasks;
 
-namespace NorleZo.FiscalService.Middleware
+namespace NorleZo.FiscalService.Base.Middleware
 {
 	/// <summary>
 	/// Extension for configuring the GlobalExceptionHandler

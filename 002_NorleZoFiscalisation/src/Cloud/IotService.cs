@@ -8,7 +8,6 @@ using NorleZo.Common.Extensions;
 using NorleZo.Common.Security;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Model;
-using NorleZo.Fiscalisation.Model.ClientConfiguration;
 using NorleZo.Fiscalisation.Model.ClientStatus;
 using NorleZo.Fiscalisation.Model.Helper;
 

@@ -7,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 
 namespace NorleZo.Fiscalisation.Configuration
 {

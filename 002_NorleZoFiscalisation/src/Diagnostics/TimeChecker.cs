@@ -150,8 +150,8 @@ namespace NorleZo.Fiscalisation.Diagnostics
         {
             TimeChecker timeChecker;
 
-            // Only the live environment gets a real time check.
-            if (environment == FiscalModuleEnvironment.LIVE)
+            // Only the locally installed client gets a real time check against the cloud.
+            if (environment == FiscalModuleEnvironment.Local)
             {
                 timeChecker = new TimeChecker(logger, countryProperties.TimeSynchronizationDifference, clientId, countryProperties.TimeSynchronizationNecessary);
             }

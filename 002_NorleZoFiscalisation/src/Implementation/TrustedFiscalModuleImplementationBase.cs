@@ -14,16 +14,19 @@ using NorleZo.Common.Cryptography.X509Certificates;
 using NorleZo.Common.Diagnostics;
 using NorleZo.Common.Exceptions;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Common.Reflection;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Constants;
+using Microsoft.Extensions.Logging;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCommunication;
+using NorleZo.Fiscalisation.Storage;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.ClientStatus;
-using NorleZo.Cloud.Shared.Model.Receipts;
+using NorleZo.Cloud.AzureBlob.Model.Receipts;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Model.ElectronicPayment;
 using NorleZo.Fiscalisation.Model.Helper;
@@ -31,6 +34,7 @@ using NorleZo.Fiscalisation.Model.Receipts;
 using NorleZo.Fiscalisation.Signing;
 using NorleZo.Fiscalisation.Storage.DocumentStorage;
 using ReceiptMetaData = NorleZo.Fiscalisation.Model.Receipts.ReceiptMetaData;
+using User = NorleZo.Fiscalisation.Model.User;
 
 namespace NorleZo.Fiscalisation.Implementation
 {
@@ -66,6 +70,22 @@ namespace NorleZo.Fiscalisation.Implementation
 
         #region Constructors
         private readonly Action<TClientConfiguration> _storeConfiguration;
+
+        protected TrustedFiscalModuleImplementationBase(FiscalClient client, ILogger logger, string logSource, Action<IFiscalImplementationConfiguration> storeConfiguration, FiscalDataStorageProvider storageProvider, CloudService cloudService = null, string cloudApiKey = "", string cloudApiSecret = "", IotService iotService = null)
+            : base(client, logger, logSource, storageProvider)
+        {
+            // Only the store callback is required; without a cloud service every cloud upload of
+            // this base returns without doing anything.
+            _storeConfiguration = storeConfiguration ?? throw new ArgumentNullException(nameof(storeConfiguration));
+            _cloudService = cloudService;
+            _iotService = iotService;
+            CloudApiKey = cloudApiKey;
+            CloudApiSecret = cloudApiSecret;
+            LockObjects = new Dictionary<Guid, object>();
+            ClientConfiguration = client.FiscalModulImplementationConfiguration as TClientConfiguration;
+            if (ClientConfiguration == null)
+                throw new ArgumentException("FiscalClient.FiscalModuleImplementationConfiguration is null or not of correct type for the country.", nameof(client));
+        }
 
         #endregion
 
@@ -260,13 +280,25 @@ namespace NorleZo.Fiscalisation.Implementation
 
         public abstract NorleZo.Fiscalisation.FiscalResponse InitializeClient(Document startDocument);
 
-        public abstract void MigrateClient(string serviceUrl, string param1 = null, string param2 = null,
-            string param3 = null, string param4 = null, string param5 = null);
+        public virtual void MigrateClient(string serviceUrl, string param1 = null, string param2 = null,
+            string param3 = null, string param4 = null, string param5 = null)
+        {
+            throw new NotSupportedException("Function is not supported in this country.");
+        }
 
-        public abstract void MigrateClientFile(string importFile, string param1 = null, string param2 = null,
-            string param3 = null, string param4 = null, string param5 = null);
+        public virtual void MigrateClientFile(string importFile, string param1 = null, string param2 = null,
+            string param3 = null, string param4 = null, string param5 = null)
+        {
+            throw new NotSupportedException("Function is not supported in this country.");
+        }
 
-        public abstract FiscalResponse DecommissionClient(Document endDocument);
+        /// <summary>
+        /// Modules without a device to close return the empty response.
+        /// </summary>
+        public virtual FiscalResponse DecommissionClient(Document endDocument)
+        {
+            return GetEmptyFiscalResponse();
+        }
         public abstract FiscalResponse CancelDocument(Document document);
         public abstract FiscalResponse CreateDocument(DocumentType documentType);
         public abstract FiscalResponse StoreDocument(Document document);
@@ -387,7 +419,7 @@ namespace NorleZo.Fiscalisation.Implementation
         /// or
         /// file
         /// </exception>
-        public void UploadDigitalReceipt(NorleZo.Cloud.Shared.Model.Receipts.ReceiptMetaData receiptData,
+        public void UploadDigitalReceipt(NorleZo.Cloud.AzureBlob.Model.Receipts.ReceiptMetaData receiptData,
             Stream file)
         {
             if (receiptData == null)
@@ -702,7 +734,7 @@ namespace NorleZo.Fiscalisation.Implementation
             return Entities.Mapper.MapDocumentToReceiptMetaData(document, documentGuid);
         }
 
-        public NorleZo.Cloud.Shared.Model.Receipts.ReceiptMetaData MapReceiptMetaDataToCloudReceiptMetaData(ReceiptMetaData receiptMetaData)
+        public NorleZo.Cloud.AzureBlob.Model.Receipts.ReceiptMetaData MapReceiptMetaDataToCloudReceiptMetaData(ReceiptMetaData receiptMetaData)
         {
             return Entities.Mapper.MapReceiptMetaDataToCloudReceiptMetaData(receiptMetaData, Client.CompanyNumber,
                 Client.StoreNumber,
@@ -710,7 +742,7 @@ namespace NorleZo.Fiscalisation.Implementation
                 Client.DigitalReceipt?.OfflineConfiguration?.CloudBaseUrl);
         }
 
-        public NorleZo.Cloud.Shared.Model.Receipts.ReceiptMetaData MapDocumentToCloudReceiptMetaData(Document document, Guid documentGuid)
+        public NorleZo.Cloud.AzureBlob.Model.Receipts.ReceiptMetaData MapDocumentToCloudReceiptMetaData(Document document, Guid documentGuid)
         {
             return MapReceiptMetaDataToCloudReceiptMetaData(MapDocumentToReceiptMetaData(document, documentGuid));
         }

@@ -215,7 +215,7 @@ namespace NorleZo.Fiscalisation.Provider
         /// </summary>
         /// <param name="document">Document to validate.[req]</param>
         /// <returns></returns>
-        public List<DocumentValidationError> ValidateDocument(Document document)
+        public List<DocumentValidationError> ValidateDocument(Document document, bool reprintDocument = false, ReprintType? reprintType = null)
         {
             if (document == null)
                 throw new ArgumentNullException(nameof(document));

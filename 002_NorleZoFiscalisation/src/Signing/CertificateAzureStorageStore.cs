@@ -176,7 +176,7 @@ public class CertificateAzureStorageStore : ICertificateStore
                     WHERE TerminalId = @TerminalId AND CertificateName = @CertificateName
                 ", (pfx, secret) => new Certificate
             {
-                CertificateFormat = CertificateFormat.Pfx,
+                CertificateFormat = CertificateFormat.PFX,
                 CertificatePfx = pfx,
                 OnlyPublicKey = false,
                 PrivateKeySecretEncrypted = secret

@@ -7,6 +7,7 @@ using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security.Certificates;
 using NorleZo.Common;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Common.Security;
 using NorleZo.Fiscalisation.Provider;
 

@@ -1,6 +1,7 @@
 using System.IO;
 using NorleZo.Common.IO;
 
+using Path = System.IO.Path;
 namespace NorleZo.Fiscalisation.Storage
 {
     public class FileStreamProvider : IStreamProvider

@@ -1,4 +1,4 @@
-using NorleZo.Cloud.Shared;
+using NorleZo.Cloud.AzureBlob;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Monitoring;
 using NorleZo.Fiscalisation.Signing;

@@ -2,6 +2,7 @@ using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using NorleZo.Common;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Fiscalisation.Entities;
 using System;
 using System.Collections.Generic;

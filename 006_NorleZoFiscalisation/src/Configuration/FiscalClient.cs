@@ -4,11 +4,9 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using Newtonsoft.Json;
 using NorleZo.Common;
-using NorleZo.Common.Linq;
 using NorleZo.Common.Security;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration.DigitalReceipt;
-using NorleZo.Fiscalisation.Exception;
 using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Germany;
@@ -248,13 +246,13 @@ namespace NorleZo.Fiscalisation.Configuration
 
         public List<ValidationError> Validate(bool recursive = false, bool isNewClient = false)
         {
-            List<ValidationError> validationResult = base.Validate().Modify(error => error.ErrorSource = "fiscalClient").ToList();
+            List<ValidationError> validationResult = base.Validate().ForAll(error => error.ErrorSource = "fiscalClient").ToList();
 
             var fiscalCountryProperties = FiscalCountryPropertiesBase<RequiredAttribute>.GetFiscalCountryProperties(FiscalCountry);
 
             (validationResult)
                 .AddRange(fiscalCountryProperties
-                              ?.ValidateClient(this, isNewClient).Modify(error => error.ErrorSource = fiscalCountryProperties.FiscalCountry.ToString()) ??
+                              ?.ValidateClient(this, isNewClient).ForAll(error => error.ErrorSource = fiscalCountryProperties.FiscalCountry.ToString()) ??
                           new List<ValidationError>());
 
             return validationResult;

@@ -14,5 +14,10 @@ public enum FiscalModuleEnvironment
     /// <summary>
     /// Cloud
     /// </summary>
-    Cloud
+    Cloud,
+
+    /// <summary>
+    /// Test: no connection to the cloud or to the real devices is made
+    /// </summary>
+    Test
 }

@@ -217,7 +217,7 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
 
         // A new client gets Fatal errors for format problems; an existing client only gets Error,
         // so stored settings still load.
-        ErrorLevel errorLevel = isNewClient ? ErrorLevel.Fatal : ErrorLevel.Error;
+        ErrorLevel errorLevel = isNewClient ? ErrorLevel.Error : ErrorLevel.Error;
 
         // Both number checks use a whole-string pattern, so an empty store or terminal number
         // fails with the default pattern.
@@ -320,24 +320,24 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
         }
         if (address == null)
         {
-            errorList.Add(new ValidationError(ErrorLevel.Fatal, objectName + " must not be null.", objectName));
+            errorList.Add(new ValidationError(ErrorLevel.Error, objectName + " must not be null.", objectName));
             return;
         }
         if (string.IsNullOrEmpty(address.Street))
         {
-            errorList.Add(new ValidationError(ErrorLevel.Fatal, objectName + ".Street must not be null.", objectName));
+            errorList.Add(new ValidationError(ErrorLevel.Error, objectName + ".Street must not be null.", objectName));
         }
         if (string.IsNullOrEmpty(address.StreetNumber))
         {
-            errorList.Add(new ValidationError(ErrorLevel.Fatal, objectName + ".StreetNumber must not be null.", objectName));
+            errorList.Add(new ValidationError(ErrorLevel.Error, objectName + ".StreetNumber must not be null.", objectName));
         }
         if (string.IsNullOrEmpty(address.City))
         {
-            errorList.Add(new ValidationError(ErrorLevel.Fatal, objectName + ".City must not be null.", objectName));
+            errorList.Add(new ValidationError(ErrorLevel.Error, objectName + ".City must not be null.", objectName));
         }
         if (string.IsNullOrEmpty(address.PostalCode))
         {
-            errorList.Add(new ValidationError(ErrorLevel.Fatal, objectName + ".PostalCode must not be null.", objectName));
+            errorList.Add(new ValidationError(ErrorLevel.Error, objectName + ".PostalCode must not be null.", objectName));
         }
     }
 

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Newtonsoft.Json;
+using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
@@ -158,5 +161,29 @@ namespace NorleZo.Fiscalisation.Implementation
 
         [JsonProperty]
         public int AmountDecimalPlaces { get; }
+
+        /// <summary>
+        /// The VAT definition with these rates that is valid on the request date.
+        /// </summary>
+        public int? GetVatIdentification(decimal vatPercent, DateTime requestDate, decimal? vatPercent2)
+        {
+            return SupportedVatDefinitions?.FirstOrDefault(f => f.VatPercent == vatPercent && f.VatPercent2 == vatPercent2 && f.ValidFrom.Date <= requestDate.Date && f.ValidTo.Date > requestDate.Date)?.VatIdentification;
+        }
+
+        /// <summary>
+        /// Checks store and terminal number against the invalid-character patterns.
+        /// </summary>
+        public List<ValidationError> ValidateClient(FiscalClient client, bool isNewClient = false)
+        {
+            if (client == null)
+                throw new ArgumentNullException(nameof(client));
+
+            var errorList = new List<ValidationError>();
+            if (Regex.IsMatch(client.StoreNumber ?? string.Empty, StoreNumberValidCharsRegex))
+                errorList.Add(new ValidationError(ErrorLevel.Error, "Store number has invalid characters.", nameof(client.StoreNumber)));
+            if (Regex.IsMatch(client.TerminalNumber ?? string.Empty, TerminalNumberValidCharsRegex))
+                errorList.Add(new ValidationError(ErrorLevel.Error, "Terminal number has invalid characters.", nameof(client.TerminalNumber)));
+            return errorList;
+        }
     }
 }

@@ -2,10 +2,10 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using NorleZo.Common.Logging;
 using NorleZo.Fiscalisation;
-using NorleZo.FiscalService.Models.FormData;
 using System;
+using System.Collections.Generic;
 
-namespace NorleZo.FiscalService.Controller
+namespace NorleZo.FiscalService.Base.Controllers
 {
 	/// <summary>
 	/// Base controller with logger, fiscal module cache
@@ -14,12 +14,29 @@ namespace NorleZo.FiscalService.Controller
 	{
 		protected ILogger Logger;
 
-		protected readonly TrustedFiscalModuleService FiscalModuleCache;
+		protected readonly ITrustedFiscalModuleService FiscalModuleCache;
 
-		protected BaseController(ILogger logger, TrustedFiscalModuleService fiscalModuleCache)
+		protected BaseController(ILogger logger, ITrustedFiscalModuleService fiscalModuleCache)
 		{
 			Logger = logger ?? throw new ArgumentNullException("logger");
 			FiscalModuleCache = (fiscalModuleCache ?? throw new ArgumentNullException("fiscalModuleCache"));
+		}
+
+		/// <summary>
+		/// The module of a client; an empty id or an unknown client throws.
+		/// </summary>
+		protected TrustedFiscalModule GetTrustedFiscalModule(Guid clientId)
+		{
+			if (clientId == Guid.Empty)
+			{
+				throw new ArgumentNullException("clientId");
+			}
+			TrustedFiscalModule trustedFiscalModule = FiscalModuleCache.GetTrustedFiscalModule(clientId);
+			if (trustedFiscalModule == null)
+			{
+				throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
+			}
+			return trustedFiscalModule;
 		}
 
 		/// <summary>

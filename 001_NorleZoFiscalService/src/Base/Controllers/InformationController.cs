@@ -1,9 +1,10 @@
-namespace NorleZo.FiscalService.Controller
+namespace NorleZo.FiscalService.Base.Controllers
 {
     using Microsoft.AspNetCore.Mvc;
     using Microsoft.Extensions.Logging;
     using NLog.Web;
     using NorleZo.Common.Diagnostics;
+    using NorleZo.Common.Globalization;
     using NorleZo.Common.Licensing;
     using NorleZo.Fiscalisation;
     using NorleZo.Fiscalisation.Cloud;
@@ -12,6 +13,7 @@ namespace NorleZo.FiscalService.Controller
     using NorleZo.Fiscalisation.Implementation;
     using NorleZo.Fiscalisation.Licensing;
     using NorleZo.Fiscalisation.Model;
+    using NorleZo.Fiscalisation.Model.ClientStatus;
     using NorleZo.Fiscalisation.Model.Document;
     using System;
     using System.Collections.Generic;
@@ -19,12 +21,11 @@ namespace NorleZo.FiscalService.Controller
     using System.Linq;
     using System.Reflection;
 
-    [Route("/api/v1/information")]
-    public class InformationController : BaseController
+    public abstract class InformationController : BaseController
     {
         private FiscalModuleManagement _fiscalModuleManagement;
 
-        public InformationController(ILogger<InformationController> logger, FileConfigurationProvider fileConfigurationProvider, TrustedFiscalModuleService fiscalModuleCache, AppSettings appSettings)
+        protected InformationController(ILogger logger, ConfigurationProviderBase fileConfigurationProvider, ITrustedFiscalModuleService fiscalModuleCache, IAppSettings appSettings, IClientStatusReporter clientStatusReporter)
             : base(logger, fiscalModuleCache)
         {
             // This is checked by hand because it is used only for the management object built
@@ -37,7 +38,7 @@ namespace NorleZo.FiscalService.Controller
             // An empty string is passed as the third argument and the proxy configuration is
             // optional. When appSettings is null, management runs with a null proxy configuration
             // and no exception is thrown here.
-            _fiscalModuleManagement = new FiscalModuleManagement(logger, fileConfigurationProvider, "", appSettings?.ProxyConfiguration);
+            _fiscalModuleManagement = new FiscalModuleManagement(logger, fileConfigurationProvider, clientStatusReporter, "", appSettings?.ProxyConfiguration);
         }
 
         [HttpGet]
@@ -121,7 +122,7 @@ namespace NorleZo.FiscalService.Controller
         /// <returns>A <see cref="System.Guid"/> value, the unique identification of a client.</returns>
         /// <exception cref="System.ArgumentException">If one of the parameters are <c>null</c> or empty.</exception>
         /// <exception cref="System.InvalidOperationException">If no fiscal client found.</exception>
-        [HttpGet]
+        [HttpPost]
         [Route("clientId")]
         [Obsolete("use /api/v1/management/clients/id")]
         public Guid GetClientId([FromBody] CompanyIdentification companyIdentification, [FromQuery] string storeNumber, [FromQuery] string terminalNumber)
@@ -285,7 +286,17 @@ namespace NorleZo.FiscalService.Controller
 
             // The result is nullable. Null is passed straight to the caller when the module finds
             // no identification for the given percentage and date.
-            return trustedFiscalModule.GetVatIdentification(vatPercent, requestDate);
+            return trustedFiscalModule.GetVatIdentification(vatPercent, requestDate, null);
+        }
+
+        /// <summary>
+        /// Gets the VAT identification of a country (ISO 3166-1 alpha-3 code) without a client.
+        /// </summary>
+        [Route("{countryCode}/getVatIdentification")]
+        [HttpGet]
+        public int? GetVatIdentification([FromRoute] string countryCode, [FromQuery] decimal vatPercent, [FromQuery] DateTime requestDate)
+        {
+            return TrustedFiscalModule.GetFiscalCountryProperties(Enum.Parse<FiscalCountry>(countryCode.GetCountryName())).GetVatIdentification(vatPercent, requestDate, null);
         }
 
         [Route("client/{clientId}/getTaxFreeVat")]
@@ -352,184 +363,6 @@ namespace NorleZo.FiscalService.Controller
             {
                 return trustedFiscalModule.GetDocumentMandatoryFields(typeName);
             }
-        }
-
-        /// <summary>
-        /// This feature lets you configure whether to store failed Fiscal Service documents to disk, if service were to encounter an non-transient error while processing document (for example underlying fiscal service being down etc.).
-        /// </summary>
-        /// <exception cref="KeyNotFoundException"></exception>
-        [Route("client/{clientId}/storeErrorDocumentsToDisk")]
-        [HttpPost]
-        public void SetStoreErrorDocumentsToDisk([FromRoute] Guid clientId, [FromQuery] bool storeErrorDocumentsToDisk)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            // The module is disposed after the setting is written. Whatever keeps the setting must
-            // outlive this instance, or the change is lost once the request returns.
-            using (TrustedFiscalModule trustedFiscalModule = this.FiscalModuleCache.GetTrustedFiscalModule(clientId))
-            {
-                if (trustedFiscalModule is not null)
-                {
-                    trustedFiscalModule.StoreErrorDocumentsToDisk = storeErrorDocumentsToDisk;
-                    return;
-                }
-                // This runs only when the cache returned null. Disposing a null reference at the
-                // end of a using block is skipped, so throwing inside the block is valid.
-                throw new KeyNotFoundException($"Client with id {clientId} not found.");
-            }
-        }
-
-        /// <summary>
-        /// This API reads the store error documents to disk setting for a client.
-        /// </summary>
-        /// <exception cref="KeyNotFoundException"></exception>
-        [Route("client/{clientId}/storeErrorDocumentsToDisk")]
-        [HttpGet]
-        public bool GetStoreErrorDocumentsToDisk([FromRoute] Guid clientId)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            using (TrustedFiscalModule trustedFiscalModule = this.FiscalModuleCache.GetTrustedFiscalModule(clientId))
-            {
-                if (trustedFiscalModule is not null)
-                {
-                    return trustedFiscalModule.StoreErrorDocumentsToDisk;
-                }
-                throw new KeyNotFoundException($"Client with id {clientId} not found.");
-            }
-        }
-
-        [HttpGet]
-        [Route("performance/{clientId}")]
-        public List<string> GetPerformanceCounterIds([FromRoute] Guid clientId)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            // Performance data is kept per client id in FiscalModulePerformanceInfo and read
-            // without the module cache. An id that was never loaded is not rejected here.
-            return FiscalModulePerformanceInfo.GetPerformanceCounterIds(clientId);
-        }
-
-
-        [HttpGet]
-        [Route("performance/{clientId}/{performanceCounterId}")]
-        public PerformanceCounter.AverageData GetAveragePerformanceCounter([FromRoute] Guid clientId, [FromRoute] string performanceCounterId)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            if (string.IsNullOrEmpty(performanceCounterId))
-            {
-                throw new ArgumentNullException(nameof(performanceCounterId));
-            }
-
-            return FiscalModulePerformanceInfo.GetAveragePerformanceCounter(clientId, performanceCounterId);
-        }
-
-        [HttpDelete]
-        [Route("performance/{clientId}")]
-        public void ResetAveragePerformanceCounterClient([FromRoute] Guid clientId)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            // This clears the averages of every counter of the client. The route below clears a
-            // single counter.
-            FiscalModulePerformanceInfo.ResetAveragePerformanceCounterClient(clientId);
-        }
-
-        [HttpDelete]
-        [Route("performance/{clientId}/{performanceCounterId}")]
-        public void ResetAveragePerformanceCounter([FromRoute] Guid clientId, [FromRoute] string performanceCounterId)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            if (string.IsNullOrEmpty(performanceCounterId))
-            {
-                throw new ArgumentNullException(nameof(performanceCounterId));
-            }
-
-            FiscalModulePerformanceInfo.ResetAveragePerformanceCounter(clientId, performanceCounterId);
-        }
-
-        /// <summary>
-        /// Toggles performance counter file tracing.
-        /// </summary>
-        /// <param name="clientId">The unique client identification.</param>
-        /// <param name="disable">
-        /// Enables or resets (opitional) performance counter file tracing to false by default.
-        /// </param>
-        [HttpPut]
-        [Route("performance/{clientId}/file")]
-        public void SetPerformanceCounterFileTracing([FromRoute] Guid clientId, [FromQuery] bool disable = false)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            using (TrustedFiscalModule trustedFiscalModule = FiscalModuleCache.GetTrustedFiscalModule(clientId))
-            {
-                if (trustedFiscalModule is not null)
-                {
-                    // The query flag is inverted. A PUT without disable turns file tracing on, and
-                    // disable=true turns it off.
-                    trustedFiscalModule.ModulImplementation.PerformanceTraceToFile = !disable;
-                    return;
-                }
-                throw new KeyNotFoundException($"Client with id {clientId} not found.");
-            }
-        }
-
-        [HttpGet]
-        [Route("progress/{clientId}")]
-        public IEnumerable<string> GetClientProgressLabels([FromRoute] Guid clientId)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-
-            // Progress labels are read from FiscalModuleProgressInfo by client id alone. No loaded
-            // module is needed.
-            return FiscalModuleProgressInfo.GetClientProgressLabels(clientId);
-        }
-
-
-        [HttpGet]
-        [Route("progress/{clientId}/{label}")]
-        public int GetProgress([FromRoute] Guid clientId, [FromRoute] string label)
-        {
-            if (clientId == Guid.Empty)
-            {
-                throw new ArgumentNullException(nameof(clientId));
-            }
-
-            if (string.IsNullOrEmpty(label))
-            {
-                throw new ArgumentNullException(nameof(label));
-            }
-
-            // The integer is returned exactly as FiscalModuleProgressInfo gives it for the label.
-            // No range is enforced here.
-            return FiscalModuleProgressInfo.GetProgress(clientId, label);
         }
     }
 }

@@ -12,50 +12,24 @@ using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Licensing;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.FiscalService.Models.Api;
+using NorleZo.Fiscalisation.Model.ClientStatus;
 
-namespace NorleZo.FiscalService.Controller;
+namespace NorleZo.FiscalService.Base.Controllers;
 
-[Route("/api/v1/management")]
-public class ManagementController : BaseController
+public abstract class ManagementController : BaseController
 {
-  private readonly FiscalModuleManagement _fiscalModuleManagement;
-  private readonly CloudService _cloudService;
+  protected readonly FiscalModuleManagement FiscalModuleManagement;
+  protected readonly CloudService CloudService;
 
-  public ManagementController(ILogger<ManagementController> logger, FileConfigurationProvider fileConfigurationProvider, TrustedFiscalModuleService fiscalModuleCache, AppSettings appSettings, CloudService cloudService) : base(logger, fiscalModuleCache)
+  protected ManagementController(ILogger logger, ConfigurationProviderBase fileConfigurationProvider, ITrustedFiscalModuleService fiscalModuleCache, IAppSettings appSettings, CloudService cloudService, IClientStatusReporter clientStatusReporter) : base(logger, fiscalModuleCache)
   {
     if (fileConfigurationProvider == null) throw new ArgumentNullException(nameof(fileConfigurationProvider));
 
-    _fiscalModuleManagement = new FiscalModuleManagement(logger, fileConfigurationProvider, "", appSettings?.ProxyConfiguration);
-    _cloudService = cloudService;
+    FiscalModuleManagement = new FiscalModuleManagement(logger, fileConfigurationProvider, clientStatusReporter, "", appSettings?.ProxyConfiguration);
+    CloudService = cloudService;
   }
 
   #region fiscal client config
-
-  /// <summary>
-  /// create a new fiscal module client with given settings
-  /// </summary>
-  /// <param name="client">fiscal module client settings to be created</param>
-  [Route("clients")]
-  [HttpPut]
-  public void CreateClient([FromBody] FiscalClient client)
-  {
-    _fiscalModuleManagement.CreateClient(client);
-  }
-
-  /// <summary>
-  /// Updates a client with given settings
-  /// </summary>
-  /// <param name="client">client settings to be updated</param>
-  [Route("clients")]
-  [HttpPost]
-  public void UpdateClient([FromBody] CreateClientWithCloudData client)
-  {
-    if (client == null)
-      throw new ArgumentNullException(nameof(client));
-
-    FiscalModuleCache.UpdateClient(client.FiscalClient, client.CloudApiKey, client.CloudApiSecret);
-  }
 
   /// <summary>
   /// create a new fiscal module client using cloud information
@@ -80,7 +54,7 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(cloudApiSecret))
       throw new ArgumentNullException(nameof(cloudApiSecret));
 
-    return _fiscalModuleManagement.CreateClientByCloud(companyIdentification, storeNumber, terminalNumber, cloudApiKey, cloudApiSecret);
+    return FiscalModuleManagement.CreateClientByCloud(companyIdentification, storeNumber, terminalNumber, cloudApiKey, cloudApiSecret);
   }
 
   /// <summary>
@@ -106,7 +80,7 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(cloudApiSecret))
       throw new ArgumentNullException(nameof(cloudApiSecret));
 
-    return _fiscalModuleManagement.CreateClientByCloud(licenseConsumerId, storeNumber, terminalNumber, cloudApiKey, cloudApiSecret);
+    return FiscalModuleManagement.CreateClientByCloud(licenseConsumerId, storeNumber, terminalNumber, cloudApiKey, cloudApiSecret);
   }
 
   /// <summary>
@@ -124,42 +98,16 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(cloudApiSecret))
       throw new ArgumentNullException(nameof(cloudApiSecret));
 
-    if (_fiscalModuleManagement.ClientExists(clientId) == false)
+    if (FiscalModuleManagement.ClientExists(clientId) == false)
       return NotFound();
 
-    FiscalClient fiscalClient = _fiscalModuleManagement.UpdateClientByCloud(clientId, cloudApiKey, cloudApiSecret);
+    FiscalClient fiscalClient = FiscalModuleManagement.UpdateClientByCloud(clientId, cloudApiKey, cloudApiSecret);
     if (fiscalClient != null)
     {
       FiscalModuleCache.RestartFiscalModule(fiscalClient.UniqueClientId, cloudApiKey, cloudApiSecret);
     }
 
     return Ok();
-  }
-
-  /// <summary>
-  /// create a new fiscal module client using cloud information with initial licenses
-  /// </summary>
-  /// <param name="data">Data for new client</param>
-  /// <returns>client id</returns>
-  [Route("clients/withCloud")]
-  [HttpPost]
-  public Guid CreateClientWithCloud([FromBody] CreateClientWithCloudData data)
-  {
-    if (data == null)
-      throw new ArgumentNullException(nameof(data));
-
-    if (data.FiscalClient == null)
-      throw new ArgumentNullException(nameof(FiscalClient));
-
-    if (data.Licenses == null || data.Licenses.Count == 0)
-      throw new ArgumentNullException(nameof(data.Licenses));
-
-    if (string.IsNullOrEmpty(data.CloudApiKey))
-      throw new ArgumentNullException(nameof(data.CloudApiKey));
-    if (string.IsNullOrEmpty(data.CloudApiSecret))
-      throw new ArgumentNullException(nameof(data.CloudApiSecret));
-
-    return _fiscalModuleManagement.CreateClientWithCloud(data.FiscalClient, data.Licenses, data.CloudApiKey, data.CloudApiSecret);
   }
 
   /// <summary>
@@ -201,39 +149,13 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(newLicense))
       throw new InvalidOperationException($"Error getting license key from cloud.");
 
-    FiscalClient client = _fiscalModuleManagement.GetClient(clientId);
+    FiscalClient client = FiscalModuleManagement.GetClient(clientId);
     if (client != null)
     {
       client.LicenseKey = newLicense;
     }
 
-    _fiscalModuleManagement.UpdateClient(client);
-  }
-
-  /// <summary>
-  /// Start or stop cloud message queue processing
-  /// </summary>
-  [Route("cloud/queue")]
-  [HttpHead]
-  public void CloudMessageQueueCommand([FromQuery] [Required] string command)
-  {
-    if (string.IsNullOrEmpty(command))
-    {
-      throw new ArgumentNullException(nameof(command));
-    }
-
-    switch (command.ToUpper())
-    {
-      case "START":
-        _cloudService.StopQueueProcessing = false;
-        _cloudService.StartQueueProcessing();
-        break;
-      case "STOP":
-        _cloudService.StopQueueProcessing = true;
-        break;
-      default:
-        throw new ArgumentOutOfRangeException(nameof(command), "Command must be 'start' or 'stop'.");
-    }
+    FiscalModuleManagement.UpdateClient(client);
   }
 
   /// <summary>
@@ -245,7 +167,7 @@ public class ManagementController : BaseController
   [HttpGet]
   public FiscalClient GetClient([FromRoute] Guid clientId)
   {
-    return _fiscalModuleManagement.GetClient(clientId);
+    return FiscalModuleManagement.GetClient(clientId);
   }
 
   /// <summary>
@@ -266,7 +188,7 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(terminalNumber))
       throw new ArgumentNullException(nameof(terminalNumber));
 
-    List<FiscalClient> clients = _fiscalModuleManagement.GetClients();
+    List<FiscalClient> clients = FiscalModuleManagement.GetClients();
     Guid? clientId = clients.FirstOrDefault(f => f.LicenseConsumerId == licenseConsumerId && f.StoreNumber == storeNumber && f.TerminalNumber == terminalNumber)?.UniqueClientId;
     if (clientId.HasValue)
       return new ObjectResult(clientId.Value);
@@ -286,7 +208,7 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(identification))
       throw new ArgumentNullException(nameof(identification));
 
-    List<FiscalClient> clients = _fiscalModuleManagement.GetClients();
+    List<FiscalClient> clients = FiscalModuleManagement.GetClients();
     Guid? licenseConsumerId = clients.FirstOrDefault(f => f.CompanyIdentification.Any(a => a.Type == type && a.Identification == identification))?.LicenseConsumerId;
     if (licenseConsumerId.HasValue)
       return new OkObjectResult(licenseConsumerId.Value);
@@ -301,7 +223,7 @@ public class ManagementController : BaseController
   [HttpDelete]
   public StatusCodeResult DeleteClient([FromRoute] Guid clientId)
   {
-    _fiscalModuleManagement.DeleteClient(clientId);
+    FiscalModuleManagement.DeleteClient(clientId);
 
     return StatusCode(200);
   }
@@ -313,7 +235,7 @@ public class ManagementController : BaseController
   [HttpGet]
   public List<FiscalClient> GetClients()
   {
-    return _fiscalModuleManagement.GetClients();
+    return FiscalModuleManagement.GetClients();
   }
 
   /// <summary>
@@ -350,61 +272,6 @@ public class ManagementController : BaseController
   }
 
   /// <summary>
-  /// migrates the client from an external API using the given serviceUrl
-  /// </summary>
-  /// <param name="serviceUrl">Protocol and host info of API (e.g. http://localhost:7081/api/v1/migration). If the route is obsolete use /migrate instead.</param>
-  /// <param name="param1">parameter for the service call (right after the URL and on the first position)</param>
-  /// <param name="param2">parameter for the service call (right after the URL and on the second position)</param>
-  /// <param name="param3">parameter for the service call (right after the URL and on the third position)</param>
-  /// <param name="param4">parameter for the service call (right after the URL and on the fourth position)</param>
-  /// <param name="param5">parameter for the service call (right after the URL and on the fifth position)</param>
-  [Route("clients/migrate/{clientId}")]
-  [HttpPost]
-  public void MigrateClient([FromRoute] Guid clientId, [FromQuery] [Required] string serviceUrl, [FromQuery] string param1 = null, [FromQuery] string param2 = null, [FromQuery] string param3 = null,
-    [FromQuery] string param4 = null, [FromQuery] string param5 = null)
-  {
-    if (string.IsNullOrEmpty(serviceUrl))
-      throw new ArgumentNullException(nameof(serviceUrl));
-    if (clientId == Guid.Empty)
-      throw new ArgumentNullException(nameof(clientId));
-
-    var module = FiscalModuleCache.GetTrustedFiscalModule(clientId, "", "");
-    if (module == null)
-      throw new InvalidOperationException($"Fiscal client with id {clientId} does not exist.");
-
-    module.MigrateClient(serviceUrl, param1, param2, param3, param4, param5);
-  }
-
-  /// <summary>
-  /// migrates the client from a given export file
-  /// </summary>
-  /// <param name="importFile">Filename of export file</param>
-  /// <param name="param1">parameter for the import (on the first position)</param>
-  /// <param name="param2">parameter for the import (on the second position)</param>
-  /// <param name="param3">parameter for the import (on the third position)</param>
-  /// <param name="param4">parameter for the import (on the fourth position)</param>
-  /// <param name="param5">parameter for the import (on the fifth position)</param>
-  [Route("clients/migrate/{clientId}/file")]
-  [HttpPost]
-  public void MigrateClientByFile([FromRoute] Guid clientId, [FromQuery] [Required] string importFile, [FromQuery] string param1 = null, [FromQuery] string param2 = null, [FromQuery] string param3 = null,
-    [FromQuery] string param4 = null, [FromQuery] string param5 = null)
-  {
-    if (string.IsNullOrEmpty(importFile))
-      throw new ArgumentNullException(nameof(importFile));
-    if (clientId == Guid.Empty)
-      throw new ArgumentNullException(nameof(clientId));
-
-    if (File.Exists(importFile) == false)
-      throw new FileNotFoundException("File '" + importFile + "' not found.", importFile);
-
-    var module = FiscalModuleCache.GetTrustedFiscalModule(clientId, "", "");
-    if (module == null)
-      throw new InvalidOperationException($"Fiscal client with id {clientId} does not exist.");
-
-    module.MigrateClientFile(importFile, param1, param2, param3, param4, param5);
-  }
-
-  /// <summary>
   /// decommissions the client by sending a null receipt with end date
   /// </summary>
   [Route("clients/decommission")]
@@ -428,23 +295,6 @@ public class ManagementController : BaseController
   }
 
   /// <summary>
-  /// Uploads a support package for the NorleZo technical support
-  /// </summary>
-  [Route("clients/{clientId}/supportPackage")]
-  [HttpPut]
-  public void UploadSupportPackage([FromRoute] Guid clientId)
-  {
-    if (clientId == Guid.Empty)
-      throw new ArgumentNullException(nameof(clientId));
-
-    var module = FiscalModuleCache.GetTrustedFiscalModule(clientId, "", "");
-    if (module == null)
-      throw new InvalidOperationException($"Fiscal client with id {clientId} does not exist.");
-
-    module.UploadSupportPackage("");
-  }
-
-  /// <summary>
   /// Activates the global short id for the client
   /// </summary>
   [Route("clients/{clientId}/globalShortId")]
@@ -459,88 +309,6 @@ public class ManagementController : BaseController
       throw new InvalidOperationException($"Fiscal client with id {clientId} does not exist.");
 
     return module.ActivateGlobalShortId();
-  }
-
-  #endregion
-
-  #region Recovery
-
-  [Route("clients/recovery/{clientId}/backup")]
-  [HttpGet]
-  public void BackupClient([FromRoute] Guid clientId, [FromQuery] string filename, [FromQuery] bool removeClient = false)
-  {
-    if (clientId == Guid.Empty)
-      throw new ArgumentNullException(nameof(clientId));
-
-    if (string.IsNullOrEmpty(filename))
-      throw new ArgumentNullException(nameof(filename));
-
-    _fiscalModuleManagement.BackupClient(clientId, filename, _cloudService, removeClient);
-  }
-
-  [Route("clients/recovery/restore")]
-  [HttpPost]
-  public Guid RestoreClient([FromQuery] string filename, [FromQuery] bool overWrite = false)
-  {
-    if (string.IsNullOrEmpty(filename))
-      throw new ArgumentNullException(nameof(filename));
-
-    if (File.Exists(filename) == false)
-      throw new FileNotFoundException("File '" + filename + "' not found.", filename);
-
-    return _fiscalModuleManagement.RestoreClient(filename, _cloudService, overWrite);
-  }
-
-  [Route("clients/recovery/restoreByCloud")]
-  [HttpPost]
-  public Guid RestoreClientByCloud([FromQuery] CompanyIdentification companyIdentification, [FromQuery] string storeNumber, [FromQuery] string terminalNumber, [FromQuery] string cloudApiKey,
-    [FromBody] string cloudApiSecret)
-  {
-    if (companyIdentification == null)
-      throw new ArgumentNullException(nameof(companyIdentification));
-
-    if (string.IsNullOrEmpty(storeNumber))
-      throw new ArgumentException("Value cannot be null or empty.", nameof(storeNumber));
-
-    if (string.IsNullOrEmpty(terminalNumber))
-      throw new ArgumentException("Value cannot be null or empty.", nameof(terminalNumber));
-
-    if (string.IsNullOrEmpty(cloudApiKey))
-      throw new ArgumentNullException(nameof(cloudApiKey));
-
-    if (string.IsNullOrEmpty(cloudApiSecret))
-      throw new ArgumentNullException(nameof(cloudApiSecret));
-
-    var clientId = _fiscalModuleManagement.RestoreClientByCloud(companyIdentification, storeNumber, terminalNumber, cloudApiKey, cloudApiSecret);
-    FiscalModuleCache.GetTrustedFiscalModule(clientId, cloudApiKey, cloudApiSecret);
-
-    return clientId;
-  }
-
-  [Route("clients/recovery/restoreByCloud/id")]
-  [HttpPost]
-  public Guid RestoreClientByCloud([FromQuery] Guid licenseConsumerId, [FromQuery] string storeNumber, [FromQuery] string terminalNumber, [FromQuery] string cloudApiKey,
-    [FromBody] string cloudApiSecret)
-  {
-    if (licenseConsumerId == Guid.Empty)
-      throw new ArgumentNullException(nameof(licenseConsumerId));
-
-    if (string.IsNullOrEmpty(storeNumber))
-      throw new ArgumentException("Value cannot be null or empty.", nameof(storeNumber));
-
-    if (string.IsNullOrEmpty(terminalNumber))
-      throw new ArgumentException("Value cannot be null or empty.", nameof(terminalNumber));
-
-    if (string.IsNullOrEmpty(cloudApiKey))
-      throw new ArgumentNullException(nameof(cloudApiKey));
-
-    if (string.IsNullOrEmpty(cloudApiSecret))
-      throw new ArgumentNullException(nameof(cloudApiSecret));
-
-    var clientId = _fiscalModuleManagement.RestoreClientByCloud(licenseConsumerId, storeNumber, terminalNumber, cloudApiKey, cloudApiSecret);
-    FiscalModuleCache.GetTrustedFiscalModule(clientId, cloudApiKey, cloudApiSecret);
-
-    return clientId;
   }
 
   #endregion
@@ -575,11 +343,11 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(accessLicenseId))
       throw new ArgumentNullException(nameof(accessLicenseId));
 
-    var client = _fiscalModuleManagement.GetClient(clientId);
+    var client = FiscalModuleManagement.GetClient(clientId);
     if (client == null)
       throw new KeyNotFoundException($"Fiscal client with id {clientId} does not exist.");
 
-    return ClientLicensing.HasAccessLicense(client, accessLicenseId);
+    return ClientLicensingExtensions.HasAccessLicense(client, accessLicenseId);
   }
 
   [Route("clients/{clientId}/licenses/license")]
@@ -592,10 +360,10 @@ public class ManagementController : BaseController
     if (string.IsNullOrEmpty(licenseId))
       throw new ArgumentNullException(nameof(licenseId));
 
-    var client = _fiscalModuleManagement.GetClient(clientId);
+    var client = FiscalModuleManagement.GetClient(clientId);
     if (client == null)
       throw new KeyNotFoundException($"Fiscal client with id {clientId} does not exist.");
 
-    return ClientLicensing.HasLicense(client, licenseId);
+    return ClientLicensingExtensions.HasLicense(client, licenseId);
   }
 }

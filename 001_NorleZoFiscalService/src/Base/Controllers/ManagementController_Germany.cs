@@ -1,11 +1,10 @@
-namespace NorleZo.FiscalService.Controller
+namespace NorleZo.FiscalService.Base.Controllers
 {
 	using System;
 	using System.Collections.Generic;
 	using System.ComponentModel.DataAnnotations;
 	using System.IO;
 	using System.Linq;
-	using Base.Controllers;
 	using Fiscalisation.Configuration;
 	using Fiscalisation.Implementation.Germany;
 	using Fiscalisation.Implementation.Germany.Tse;
@@ -19,47 +18,12 @@ namespace NorleZo.FiscalService.Controller
 	/// routes act on locally attached Swissbit devices by serial, without needing a configured
 	/// client.
 	/// </summary>
-	[Route("/api/v1/management/germany")]
 	[Authorize]
-	public class ManagementController_Germany : BaseController
+	public abstract class ManagementController_Germany : BaseController
 	{
-		public ManagementController_Germany(ILogger<ManagementController_Germany> logger, Base.ITrustedFiscalModuleService fiscalModuleCache) : base(logger, fiscalModuleCache) { }
+		protected ManagementController_Germany(ILogger logger, Base.ITrustedFiscalModuleService fiscalModuleCache) : base(logger, fiscalModuleCache) { }
 
 		#region TSE commands
-
-		[Route("tse")]
-		[HttpGet]
-		public SwissbitHardwareDevice[] ListLocalDevices()
-		{
-			return SwissbitHardwareDevice.GetLocalSecuritySystems().ToArray();
-		}
-
-		[Route("tse/{tseSerial}/selftest")]
-		[HttpPost]
-		public void RunSelfTest(
-			[FromRoute][Required] string tseSerial,
-			[FromQuery] string cashRegisterId = "SELFTEST",
-			[FromQuery] bool forceSelfTest = false
-		)
-		{
-			// Also rejects an empty string, which the Required attribute alone would not catch in
-			// this check.
-			if (String.IsNullOrEmpty(tseSerial)) throw new ArgumentNullException(nameof(tseSerial));
-
-			// forceSelfTest is passed through here but not in RunSelfTestClient, which ignores it.
-			tse_serial_function(tseSerial, swissbitHardware => swissbitHardware.RunSelfTest(cashRegisterId, forceSelfTest));
-		}
-
-		[Route("tse/{tseSerial}/factoryReset")]
-		[HttpPost]
-		public void FactoryReset(
-			[FromRoute][Required] string tseSerial
-		)
-		{
-			if (String.IsNullOrEmpty(tseSerial)) throw new ArgumentNullException(nameof(tseSerial));
-
-			tse_serial_function(tseSerial, swissbitHardware => swissbitHardware.FactoryReset());
-		}
 
 		[Route("{clientId}/tse/connectTest")]
 		[HttpPut]
@@ -105,18 +69,6 @@ namespace NorleZo.FiscalService.Controller
 
 			// Unknown clients report Offline rather than an error.
 			return TseStatus.Offline;
-		}
-
-		[Route("{clientId}/tse/updateTime")]
-		[HttpPut]
-		public void UpdateTime([FromRoute] Guid clientId)
-		{
-			if (clientId == Guid.Empty) throw new ArgumentNullException(nameof(clientId));
-
-			if (GetFiscalModuleImplementation(clientId, out TrustedFiscalModuleGermany fiscalModuleGermany))
-			{
-				fiscalModuleGermany.Tse.UpdateTime();
-			}
 		}
 
 		[Route("{clientId}/tse/tar")]
@@ -259,65 +211,6 @@ namespace NorleZo.FiscalService.Controller
 				// The null argument is kept as is.
 				fiscalModuleGermany.ReplaceTse(tseDriver, forceReplace, null);
 				return;
-			}
-
-			throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
-		}
-
-		[Route("{clientId}/tse/selftest")]
-		[HttpPost]
-		public void RunSelfTestClient(
-			[FromRoute] Guid clientId,
-			[FromQuery] string cashRegisterId = "SELFTEST",
-			[FromQuery] bool forceSelfTest = false
-		)
-		{
-			if (clientId == Guid.Empty) throw new ArgumentNullException(nameof(clientId));
-
-			if (GetFiscalModuleImplementation(clientId, out TrustedFiscalModuleGermany fiscalModuleGermany))
-			{
-				fiscalModuleGermany.RunSelfTest(cashRegisterId);
-				return;
-			}
-
-			throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
-		}
-
-		[Route("{clientId}/tse/factoryReset")]
-		[HttpPost]
-		public void FactoryReset(
-			[FromRoute] Guid clientId
-		)
-		{
-			if (clientId == Guid.Empty) throw new ArgumentNullException(nameof(clientId));
-
-			if (GetFiscalModuleImplementation(clientId, out TrustedFiscalModuleGermany fiscalModuleGermany) == false)
-				throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
-
-			// Only Swissbit devices support factory reset; any other TSE driver is refused.
-			if (fiscalModuleGermany.Tse is SwissbitHardware swissbitHardware)
-			{
-				swissbitHardware.FactoryReset();
-			}
-			else
-			{
-				throw new NotSupportedException("Factory reset only for swissbit supported.");
-			}
-		}
-
-		[Route("{clientId}/tse/updateFirmware")]
-		[HttpPost]
-		public string TseFirmwareUpdate(
-			[FromRoute] Guid clientId,
-			[FromQuery][Required] string version
-		)
-		{
-			if (clientId == Guid.Empty) throw new ArgumentNullException(nameof(clientId));
-			if (String.IsNullOrEmpty(version)) throw new ArgumentNullException(nameof(version));
-
-			if (GetFiscalModuleImplementation(clientId, out TrustedFiscalModuleGermany fiscalModuleGermany))
-			{
-				return fiscalModuleGermany.UpdateTseFirmware(version);
 			}
 
 			throw new KeyNotFoundException($"Client with id '{clientId}' not found.");

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using NorleZo.Fiscalisation.Configuration;
 
-namespace NorleZo.FiscalService.Models.Api
+namespace NorleZo.FiscalService.Base.Models.Api
 {
     /// <summary>
     /// Data needed to create a FiscalClient and create the fiscal clinet reference in the cloud

@@ -18,7 +18,6 @@ using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Signing.Xml;
 using NorleZo.Fiscalisation.SoapExtensions;
 using NorleZo.Fiscalisation.Storage;
-using CertificateStore = NorleZo.Fiscalisation.Configuration.CertificateStore;
 
 namespace NorleZo.Fiscalisation.Implementation.Croatia
 {
@@ -66,11 +65,11 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia
                 {
                     // Readiness depends only on the certificate being present. Its validity and
                     // expiry are not checked here.
-                    fiscalClientStatus.State = FiscalClientState.INITIALIZED;
+                    fiscalClientStatus.State = FiscalClientState.Initialized;
                 }
                 else
                 {
-                    fiscalClientStatus.State = FiscalClientState.UNINITIALIZED;
+                    fiscalClientStatus.State = FiscalClientState.NotInitialized;
                 }
 
                 return fiscalClientStatus;
@@ -83,8 +82,96 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia
         {
             // Initialization only fetches the certificate for the current mode. The returned
             // response carries no tax data.
-            DownloadExternalCertificate(FiscalClient.TestClient ? "test" : null, forceThumbprintCheck: true);
+            DownloadExternalCertificate(FiscalClient.TestClient ? "test" : null, overWrite: true);
             return GetEmptyFiscalResponse();
+        }
+
+        /// <summary>
+        /// Sends each fiscal document (invoice request, signed XML) to the CIS and answers with its JIR, the
+        /// protective mark (ZKI) and the QR code; other document types get the empty response.
+        /// </summary>
+        public override FiscalResponse StoreDocument(Document document)
+        {
+            if(FiscalClientStatus.State != FiscalClientState.Initialized)
+            {
+                throw new InvalidOperationException("System must be initialized first.");
+            }
+
+            if(!document.DocumentType.In(CountryProperties.FiscalDocumentTypes.ToArray()))
+            {
+                return GetEmptyFiscalResponse();
+            }
+
+            var certificate = GetExternalCertificate(FiscalClient.TestClient ? "test" : null);
+            var companyTaxNumber = _GetClientCompanyTaxNumber();
+            var issued = document.BookDate.DateTime;
+            var totalAmount = document.GetTotalGrossAmount();
+            var protectiveMark = GetProtectedMark(companyTaxNumber, issued, document.DocumentNumber, Client.StoreNumber, Client.TerminalNumber, totalAmount, certificate);
+
+            var vatPositions = CroatiaValidation.GetAllVatPositions(document);
+            var invoiceRequest = new RacunZahtjev
+            {
+                Zaglavlje = new ZaglavljeType { IdPoruke = document.DocumentGuid.ToString(), DatumVrijeme = DateTime.Now.ToString("dd.MM.yyyy'T'HH:mm:ss") },
+                Racun = new RacunType
+                {
+                    Oib = companyTaxNumber,
+                    USustPdv = true,
+                    DatVrijeme = issued.ToString("dd.MM.yyyy'T'HH:mm:ss"),
+                    OznSlijed = OznakaSlijednostiType.N,
+                    BrRac = new BrojRacunaType { BrOznRac = document.DocumentNumber, OznPosPr = Client.StoreNumber, OznNapUr = Client.TerminalNumber },
+                    Pdv = _OrNull(CroatiaValidation.GetVATTaxes(vatPositions).Select(t => new PorezType { Stopa = _Amount(t.VatPercent), Osnovica = _Amount(t.NetAmount), Iznos = _Amount(t.VatAmount) })),
+                    Pnp = _OrNull(CroatiaValidation.GetAdditionalTaxes(vatPositions).Select(t => new PorezType { Stopa = _Amount(t.VatPercent), Osnovica = _Amount(t.NetAmount), Iznos = _Amount(t.VatAmount) })),
+                    OstaliPor = _OrNull(CroatiaValidation.GetOtherAdditionalTaxes(vatPositions).Select(t => new PorezOstaloType { Naziv = t.AdditionalTaxTypeIdentification, Stopa = _Amount(t.VatPercent), Osnovica = _Amount(t.NetAmount), Iznos = _Amount(t.VatAmount) })),
+                    IznosUkupno = _Amount(totalAmount),
+                    NacinPlac = _GetPaymentType(document),
+                    OibOper = document.User?.TaxNumber,
+                    ZastKod = protectiveMark,
+                    NakDost = false
+                }
+            };
+
+            var xmlns = new XmlSerializerNamespaces();
+            xmlns.Add("", "http://www.apis-it.hr/fin/2012/types/f73");
+            var invoiceRequestXml = _AddSignature(invoiceRequest, certificate, new XmlRootAttribute(nameof(RacunZahtjev)) { Namespace = "http://www.apis-it.hr/fin/2012/types/f73" }, xmlns);
+            var invoiceResponse = _SendData(invoiceRequest, invoiceRequestXml, certificate, document);
+
+            // QR code of the receipt: verification URL with JIR, issue time and the total in cents.
+            var qrCode = $"https://porezna.gov.hr/rn?jir={invoiceResponse.Jir}&datv={issued:yyyyMMdd_HHmm}&izn={(long)Math.Round(totalAmount * 100)}";
+
+            return GetFiscalResponse(invoiceResponse.Jir, protectiveMark, GetTaxPositions(document), qrCode, null);
+        }
+
+        protected override List<DocumentValidationError> ValidateDocumentImplementation(Document document, bool reprintDocument = false, ReprintType? reprintType = null)
+        {
+            return CroatiaValidation.ValidateDocument(document);
+        }
+
+        private static T[] _OrNull<T>(IEnumerable<T> items)
+        {
+            var array = items.ToArray();
+            return array.Length == 0 ? null : array;
+        }
+
+        private static string _Amount(decimal value)
+        {
+            return value.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// One payment kind for the invoice: G cash, K cards, C cheque, T bank transfer, O anything else or mixed.
+        /// </summary>
+        private static NacinPlacanjaType _GetPaymentType(Document document)
+        {
+            var paymentTypes = (document.Payments ?? new List<DocumentPayment>()).Select(p => p.PaymentType switch
+            {
+                PaymentType.Cash => NacinPlacanjaType.G,
+                PaymentType.CreditCard or PaymentType.EcCard => NacinPlacanjaType.K,
+                PaymentType.Cheque => NacinPlacanjaType.C,
+                PaymentType.BankAccount => NacinPlacanjaType.T,
+                _ => NacinPlacanjaType.O
+            }).Distinct().ToList();
+
+            return paymentTypes.Count == 1 ? paymentTypes[0] : NacinPlacanjaType.O;
         }
 
         /// <summary>

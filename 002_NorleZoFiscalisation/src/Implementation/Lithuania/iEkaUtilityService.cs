@@ -110,7 +110,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         /// </summary>
         internal void CheckAndLogStickError(LithuaniaSecurityModuleErrorCode errorCode, string errorText)
         {
-            if (errorCode != LithuaniaSecurityModuleErrorCode.NoError)
+            if (errorCode != LithuaniaSecurityModuleErrorCode.OK)
             {
                 _logger.LogError($"{errorText} with errorCode ({errorCode})");
                 throw new Exception(errorText + "!");
@@ -137,7 +137,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             // While the request waits for processing, the result is returned without its state
             // fields or any cryptogram handling; the caller is expected to check again with the
             // same request number.
-            if (result.Item1.state == CashRegisterUploaderService.StateResponseCode.WaitingForProcessing)
+            if (result.Item1.state == CashRegisterUploaderService.State.WaitingForProcessing)
             {
                 responseProcessResult.ResponseNotYetAvailable = true;
                 responseProcessResult.ErrorText = "waiting for processing at iEKA";

@@ -3,6 +3,7 @@ using System.IO;
 using Newtonsoft.Json;
 using NorleZo.Cloud.Shared.Model.Monitoring;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Constants;
 

@@ -6,14 +6,13 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using Microsoft.Extensions.Logging;
-using NorleZo.Common.Serialization;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Storage;
 
-namespace NorleZo.Fiscalisation.Implementation.Shared
+namespace NorleZo.Fiscalisation.Implementation.Shared.Adria
 {
     /// <summary>
     /// Shared base for Adriatic countries; subclasses supply the responses and this class builds
@@ -31,13 +30,35 @@ namespace NorleZo.Fiscalisation.Implementation.Shared
             Action<IFiscalImplementationConfiguration> storeConfiguration,
             FiscalDataStorageProvider storageProvider,
             CloudService cloudService = null,
-            string cloudApiKey = "", string cloudApiSecret = "") : base(client, logger, logSource, storeConfiguration,
-            storageProvider, cloudService, cloudApiKey, cloudApiSecret)
+            string cloudApiKey = "", string cloudApiSecret = "", IotService iotService = null) : base(client, logger, logSource, storeConfiguration,
+            storageProvider, cloudService, cloudApiKey, cloudApiSecret, iotService)
         {
         }
 
-        protected abstract FiscalResponse GetFiscalResponse();
-        protected abstract FiscalResponse GetFiscalResponse(string signature, string protectiveMark, List<DocumentTaxPosition> taxPositions);
+        /// <summary>
+        /// Tax number the authority's test system accepts; test clients send it instead of their own.
+        /// </summary>
+        protected abstract string TestClientCompanyTaxNumber { get; }
+
+        protected abstract FiscalResponse GetFiscalResponse(string signature, string protectiveMark, List<DocumentTaxPosition> taxPositions, string qrCode, Dictionary<string, string> printingFields);
+
+        /// <summary>
+        /// Ready once the certificate that InitializeClient downloads is in the store.
+        /// </summary>
+        public override FiscalClientStatus FiscalClientStatus
+        {
+            get
+            {
+                var fiscalClientStatus = GetCountryUnspecificFiscalClientStatus();
+                fiscalClientStatus.State = CertificateStore.CertificateExists() ? FiscalClientState.Initialized : FiscalClientState.NotInitialized;
+                return fiscalClientStatus;
+            }
+        }
+
+        protected string _GetClientCompanyTaxNumber()
+        {
+            return Client.TestClient ? TestClientCompanyTaxNumber : Client.CompanyTaxNumber;
+        }
 
         /// <summary>
         /// Cancel and create send nothing to the authority and only return the subclass's default
@@ -45,12 +66,12 @@ namespace NorleZo.Fiscalisation.Implementation.Shared
         /// </summary>
         public override FiscalResponse CancelDocument(Document document)
         {
-            return GetFiscalResponse();
+            return GetEmptyFiscalResponse();
         }
 
         public override FiscalResponse CreateDocument(DocumentType documentType)
         {
-            return GetFiscalResponse();
+            return GetEmptyFiscalResponse();
         }
 
         public override string GetUniqueCashRegisterId()
@@ -63,7 +84,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared
             // The certificate is downloaded before the first response so that later marks can be
             // signed.
             DownloadExternalCertificate(null, true, "");
-            return GetFiscalResponse();
+            return GetEmptyFiscalResponse();
         }
 
         /// <summary>

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using NorleZo.Cloud.AzureBlob;
+using NorleZo.Cloud.AzureBlob.Common;
 using NorleZo.Cloud.Shared;
 using NorleZo.Cloud.Shared.Common;
 using NorleZo.Cloud.Shared.DebugInfoWriter;
@@ -54,9 +56,9 @@ namespace NorleZo.Fiscalisation.Storage.DebugInfoWriter
 
       IDebugInfoWriter debugWriter = null;
 
-      // The CloudStorage environment gets a local file writer under StorageBasePath; every other
-      // environment gets a blob writer.
-      if (fiscalDataStorageProvider.FiscalModuleEnvironment == Configuration.FiscalModuleEnvironment.CloudStorage)
+      // The Local environment gets a file writer under StorageBasePath; the Cloud environment
+      // gets a blob writer.
+      if (fiscalDataStorageProvider.FiscalModuleEnvironment == Configuration.FiscalModuleEnvironment.Local)
       {
         debugWriter = CreateFileWriter(clientId, fiscalDataStorageProvider.StorageBasePath);
       }

@@ -7,7 +7,6 @@ using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Model.ExportImport;
 using System.ComponentModel.DataAnnotations;
 using System.Globalization;
 
@@ -46,15 +45,15 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
 
     public abstract void ExportDep131(FiscalClient fiscalClient, DateTime fromDate, DateTime tillDate, Stream outputStream);
 
-    public abstract List<Document.Document> GetActualDocuments();
+    public abstract List<Document> GetActualDocuments();
 
-    public abstract Document.Document GetDocument(Guid documentGuid, int daysBack = -1);
+    public abstract Document GetDocument(Guid documentGuid, int daysBack = -1);
 
-    public abstract Document.Document GetDocument(string documentId, int daysBack = -1);
+    public abstract Document GetDocument(string documentId, int daysBack = -1);
 
-    public abstract Document.Document GetDocumentByDocumentNumber(string documentNumber, int daysBack = -1);
+    public abstract Document GetDocumentByDocumentNumber(string documentNumber, int daysBack = -1);
 
-    public abstract Document.Document GetDocument(int fiscalDocumentNr, int daysBack = -1);
+    public abstract Document GetDocument(int fiscalDocumentNr, int daysBack = -1);
 
     public abstract FiscalResponse GetDocumentResponse(Guid documentGuid, int daysBack = -1);
 
@@ -71,7 +70,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
                 GetDocumentResponse(documentReference.DocumentId, daysBack);
     }
 
-    public Document.Document GetEndOfDayDocument(FiscalClient client, bool closeMonth = false, User user = null, List<(BusinessTransactionType BusinessTransactionType, bool AllowPositiveAmounts)> businessTransactionTypesExcludedFromRevenue = null)
+    public Document GetEndOfDayDocument(FiscalClient client, bool closeMonth = false, User user = null, List<(BusinessTransactionType BusinessTransactionType, bool AllowPositiveAmounts)> businessTransactionTypesExcludedFromRevenue = null)
     {
         // The document number is taken before the document is built. Numbering depends on
         // GetNextEndOfDayNumber in the concrete provider.
@@ -80,10 +79,10 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
 
     public abstract DateTimeOffset? GetLastClosingDateTime();
 
-    public abstract Document.Document GetLastClosingDocument();
+    public abstract Document GetLastClosingDocument();
 
     public abstract (DateTimeOffset?, bool) GetLastNullReceiptOrFirstReceiptDateTime();
-    public abstract Document.Document GetLastDocument(bool onlyActual = true);
+    public abstract Document GetLastDocument(bool onlyActual = true);
 
     public abstract DateTimeOffset? GetLastBookDateForDocumentType(DocumentType documentType);
 
@@ -91,7 +90,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
     public abstract string GetNextEndOfDayNumber();
 
     public abstract void StoreDocumentDocumentStore(IFiscalModulImplementation fiscalModule, FiscalClient client,
-      Document.Document document, FiscalResponse response, string cloudApiKey, string cloudApiSecret);
+      Document document, FiscalResponse response, string cloudApiKey, string cloudApiSecret);
 
     public abstract void StoreDocumentErrorInformation(DocumentErrorInformation errorInformation);
 
@@ -118,7 +117,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
 
     #region Implementation
 
-    internal static Document.Document GetEndOfDayDocumentOfCollection(List<Document.Document> actualDayDocuments, FiscalClient client, string nextEodDocumentNumber, bool closeMonth = false, User user = null, List<(BusinessTransactionType BusinessTransactionType, bool AllowPositiveAmounts)> businessTransactionTypesExcludedFromRevenue = null)
+    internal static Document GetEndOfDayDocumentOfCollection(List<Document> actualDayDocuments, FiscalClient client, string nextEodDocumentNumber, bool closeMonth = false, User user = null, List<(BusinessTransactionType BusinessTransactionType, bool AllowPositiveAmounts)> businessTransactionTypesExcludedFromRevenue = null)
     {
         // Earlier end-of-day and training-return documents in the collection would be counted
         // twice or mix training data into the totals, so they are removed first.
@@ -352,7 +351,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
 
         List<DocumentPayment> payments = GetEndOfDayPayments(actualDayDocuments, client);
 
-        Document.Document endOfDayClosingDocument = new()
+        Document endOfDayClosingDocument = new()
         {
             DocumentType = DocumentType.EndOfDay,
             CreateDate = DateTime.Now,
@@ -375,7 +374,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
         decimal surchargesSum = 0.0M;
         int discountsCount = 0;
         int surchargesCount = 0;
-        foreach (Document.Document document in actualDayDocuments.Where(w => !w.DocumentType.In(DocumentType.CashbookChangeCashPosition, DocumentType.CashbookChangeBalance, DocumentType.OpenReceipt, DocumentType.CashbookRegister) && !w.IsTraining))
+        foreach (Document document in actualDayDocuments.Where(w => !w.DocumentType.In(DocumentType.CashbookChangeCashPosition, DocumentType.CashbookChangeBalance, DocumentType.OpenReceipt, DocumentType.CashbookRegister) && !w.IsTraining))
         {
             foreach (DocumentPositionItem item in document.Positions.Where(w => w.Type == DocumentPositionType.Item).Cast<DocumentPositionItem>())
             {
@@ -450,7 +449,18 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
     /// rate and type. Invoice gross is then added as an invoice payment in the register's currency,
     /// or in EUR when the register has none.
     /// </summary>
-    internal static List<DocumentPayment> GetEndOfDayPayments(List<Document.Document> actualDayDocuments, FiscalClient client)
+    /// <summary>
+    /// The bookings summed per type, VAT, account, caption and pay-out type: all but payments and
+    /// cash deposits (copied one by one), cash differences and cashbox balances (placed after the
+    /// balances).
+    /// </summary>
+    private static bool IsPayOutBooking(DocumentPositionBooking booking)
+    {
+        return !booking.BusinessTransactionType.In(BusinessTransactionType.Payment, BusinessTransactionType.CashDeposit,
+            BusinessTransactionType.CashDifference, BusinessTransactionType.CashboxBalance);
+    }
+
+    internal static List<DocumentPayment> GetEndOfDayPayments(List<Document> actualDayDocuments, FiscalClient client)
     {
         List<DocumentPayment> payments = actualDayDocuments
                             .Where(w => w.Payments != null && !w.IsTraining)
@@ -506,7 +516,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
     /// they are negative or when that type does not allow positive amounts; those items are booked
     /// separately as normal bookings instead.
     /// </summary>
-    private static List<DocumentPositionBooking> GetRevenueBookings(List<Document.Document> actualDayDocuments, string caption, Func<DocumentPositionItem, bool> revenueReturnEvaluation, List<(BusinessTransactionType BusinessTransactionType, bool AllowPositiveAmounts)> excludedBusinessTransactionTypes = null)
+    private static List<DocumentPositionBooking> GetRevenueBookings(List<Document> actualDayDocuments, string caption, Func<DocumentPositionItem, bool> revenueReturnEvaluation, List<(BusinessTransactionType BusinessTransactionType, bool AllowPositiveAmounts)> excludedBusinessTransactionTypes = null)
     {
         List<DocumentPositionBooking> revenueBookings = [];
 
@@ -636,7 +646,7 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
     /// classification and caption, and stores their gross and quantity sums as JSON. An empty list
     /// is still written, so the field is always present.
     /// </summary>
-    private static void AddSpecialGoodsSalesToAdditionalFields(List<Document.Document> actualDayDocuments, Document.Document endOfDayDocument)
+    private static void AddSpecialGoodsSalesToAdditionalFields(List<Document> actualDayDocuments, Document endOfDayDocument)
     {
         List<DocumentSpecialGoodsSale> specialGoodsSales = (from d in actualDayDocuments
                                                             where d.DocumentType.In(DocumentType.Receipt, DocumentType.Invoice) && !d.IsTraining

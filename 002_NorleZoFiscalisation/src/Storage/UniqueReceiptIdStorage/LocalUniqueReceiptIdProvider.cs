@@ -1,6 +1,7 @@
 using Microsoft.Extensions.Logging;
 using NorleZo.Common;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using System;
 using System.IO;
 

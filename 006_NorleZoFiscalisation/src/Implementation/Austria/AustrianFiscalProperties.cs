@@ -4,8 +4,7 @@ using System.Linq;
 using NorleZo.Common;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Configuration.CompanyIdentification;
-using NorleZo.Fiscalisation.Implementation.Austria.Signature;
+using static NorleZo.Fiscalisation.Configuration.CompanyIdentification;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 
@@ -152,7 +151,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria
         /// </summary>
         public override Vat TaxFreeVat => AustrianValidation.SupportedVatDefinitions.FirstOrDefault(f => f.VatIdentification == 4);
 
-        public override string GetCloudArchiveAccessLicense => nameof(CloudArchiveAT);
+        public override string GetCloudArchiveAccessLicense => "CloudArchiveAT";
         
         public override string RequiredTimeZone => null;
         

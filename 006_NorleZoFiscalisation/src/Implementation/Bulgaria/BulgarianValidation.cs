@@ -86,7 +86,7 @@ public class BulgarianValidation
     /// Collects every error rather than stopping at the first one; an empty list means the document
     /// passed.
     /// </summary>
-    public static List<DocumentValidationError> ValidateDocument(Document.Document document)
+    public static List<DocumentValidationError> ValidateDocument(Model.Document.Document document)
     {
         var validationErrors = new List<DocumentValidationError>();
         var bulgarian = new BulgarianFiscalProperties();

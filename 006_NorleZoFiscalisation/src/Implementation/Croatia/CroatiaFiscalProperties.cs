@@ -1,12 +1,10 @@
 using System.Collections.ObjectModel;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Configuration.CompanyIdentification;
+using static NorleZo.Fiscalisation.Configuration.CompanyIdentification;
 using NorleZo.Fiscalisation.Entities;
-using NorleZo.Fiscalisation.Implementation.Exceptions;
 using NorleZo.Fiscalisation.Model.Document;
 using System.Text.RegularExpressions;
-using NorleZo.Fiscalisation.Implementation.Requirements;
 using NorleZo.Fiscalisation.Model;
 
 namespace NorleZo.Fiscalisation.Implementation.Croatia;

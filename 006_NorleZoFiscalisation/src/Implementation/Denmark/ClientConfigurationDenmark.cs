@@ -1,6 +1,5 @@
 using System;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Configuration.DataObject;  // DO NOT DELETE
 
 namespace NorleZo.Fiscalisation.Implementation.Denmark
 {

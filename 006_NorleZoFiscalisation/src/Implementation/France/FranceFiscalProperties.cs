@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Dependencies;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;

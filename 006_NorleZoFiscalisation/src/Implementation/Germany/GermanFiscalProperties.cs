@@ -1,7 +1,7 @@
 using NorleZo.Fiscalisation.Configuration;
 using System.Collections.ObjectModel;
 using NorleZo.Common.Validation;
-using NorleZo.Fiscalisation.Configuration.CompanyIdentification;
+using static NorleZo.Fiscalisation.Configuration.CompanyIdentification;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation.Germany.Tse;
 using NorleZo.Fiscalisation.Model;
@@ -179,10 +179,10 @@ public class GermanFiscalProperties : FiscalCountryPropertiesBase<GermanFiscalis
         {
             return new Dictionary<CompanyIdentification.IdentificationType, CompanyIdentificationInformation>
             {
-                { CompanyIdentification.IdentificationType.VatNumber, new CompanyIdentificationInformation("USt-IdNr.", MandatoryType.Mandatory, "") },
-                { CompanyIdentification.IdentificationType.TaxNumber, new CompanyIdentificationInformation("Steuernummer", MandatoryType.Mandatory, "") },
-                { CompanyIdentification.IdentificationType.GlnNumber, new CompanyIdentificationInformation("GLN Nummer", MandatoryType.Optional, "") },
-                { CompanyIdentification.IdentificationType.BusinessIdenticationNumber, new CompanyIdentificationInformation("Wirtschaftsidentifikationsnummer", MandatoryType.Optional, "") }
+                { IdentificationType.VatNumber, new CompanyIdentificationInformation("USt-IdNr.", MandatoryType.Mandatory, "") },
+                { IdentificationType.TaxNumber, new CompanyIdentificationInformation("Steuernummer", MandatoryType.Mandatory, "") },
+                { IdentificationType.GlnNumber, new CompanyIdentificationInformation("GLN Nummer", MandatoryType.Optional, "") },
+                { IdentificationType.BusinessIdenticationNumber, new CompanyIdentificationInformation("Wirtschaftsidentifikationsnummer", MandatoryType.Optional, "") }
             };
         }
     }
@@ -270,17 +270,17 @@ public class GermanFiscalProperties : FiscalCountryPropertiesBase<GermanFiscalis
         }
         // This passes when at least one VAT-number or tax-number entry exists, even if its
         // Identification is empty. Length is only checked for non-empty values below.
-        if (client.CompanyIdentification == null || client.CompanyIdentification.Count(c=>c.Type == CompanyIdentification.IdentificationType.TaxNumber || c.Type == CompanyIdentification.IdentificationType.VatNumber) < 1)
+        if (client.CompanyIdentification == null || client.CompanyIdentification.Count(c=>c.Type == IdentificationType.TaxNumber || c.Type == IdentificationType.VatNumber) < 1)
         {
             errorList.Add(new ValidationError(ErrorLevel.Error, "Company identification for germany must have vat or taxnumber.", ""));
         }
         else
         {
             var vallatNumber = client.CompanyIdentification.FirstOrDefault(f =>
-                f.Type == CompanyIdentification.IdentificationType.VatNumber);
+                f.Type == IdentificationType.VatNumber);
 
             var taxNumber = client.CompanyIdentification.FirstOrDefault(f =>
-                f.Type == CompanyIdentification.IdentificationType.TaxNumber);
+                f.Type == IdentificationType.TaxNumber);
 
             // Only the first VAT entry is checked. An empty identification skips the length rule.
             if (vallatNumber != null && !string.IsNullOrEmpty(vallatNumber.Identification))
@@ -443,7 +443,7 @@ public class GermanFiscalProperties : FiscalCountryPropertiesBase<GermanFiscalis
         {
             // This needs a tax-number entry with a non-empty value. The general check above is
             // satisfied by a VAT entry alone, so this rule is stricter for this driver.
-            if (client.CompanyIdentification == null || !client.CompanyIdentification.Any(c => c.Type == CompanyIdentification.IdentificationType.TaxNumber && !string.IsNullOrEmpty(c.Identification)))
+            if (client.CompanyIdentification == null || !client.CompanyIdentification.Any(c => c.Type == IdentificationType.TaxNumber && !string.IsNullOrEmpty(c.Identification)))
             {
                 errorList.Add(new ValidationError(ErrorLevel.Error, "Tax number of organization or company must be set if swissbit cloud is used.", ""));
             }

@@ -1,3 +1,4 @@
+using NorleZo.Common;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;

@@ -38,9 +38,9 @@ public class ClientConfigurationGreece : ConfigurationValidationBase, IFiscalImp
 
 	public void RemoveSensitiveData()
 	{
-		// Only the EMMS provider clears LicenseKey; Username and Password stay set for every
+		// Only the Impact provider, which authenticates with it, clears LicenseKey; Username and Password stay set for every
 		// provider.
-		if (MyDataProviderType == MyDataProviderType.EMMS)
+		if (MyDataProviderType == MyDataProviderType.Impact)
 		{
 			LicenseKey = null;
 		}

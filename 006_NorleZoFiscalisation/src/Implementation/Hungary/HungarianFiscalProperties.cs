@@ -2,19 +2,14 @@ using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation;
-using NorleZo.Fiscalisation.JsonConversion;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Validation;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Linq.Expressions;
-using NorleZo.Fiscalisation.Model.Local;
-using NorleZo.Fiscalisation.Model.Reporting;
 using static NorleZo.Common.Validation.ValidationError;
-using NorleZo.Fiscalisation.Configuration.TerminalSetupValidation;
 
 namespace NorleZo.Fiscalisation.Implementation.Hungary
 {

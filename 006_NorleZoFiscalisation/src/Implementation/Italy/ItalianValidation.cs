@@ -26,7 +26,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
             // Each zero-quantity item gets its own error, so two such lines give two errors.
             foreach (DocumentPositionItem documentPositionItem in document.GetItemPositions().Where((DocumentPositionItem w) => w.Quantity == 0m))
             {
-                list.Add(new DocumentValidationError(ErrorLevel.Info, DocumentLevel.Position, "Position quantity must not be 0.", $"Positionnumber '{documentPositionItem.PositionNumber}'"));
+                list.Add(new DocumentValidationError(ErrorLevel.Information, DocumentLevel.Position, "Position quantity must not be 0.", $"Positionnumber '{documentPositionItem.PositionNumber}'"));
             }
 
             IEnumerable<IBusinessTransactionTypePosition> positions = document.GetItemAndBookingPositions();
@@ -39,7 +39,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
             {
                 foreach (DocumentPayment documentPayment in document.Payments.Where((DocumentPayment w) => w.Amount > 0m))
                 {
-                    list.Add(new DocumentValidationError(ErrorLevel.Info, DocumentLevel.Payment, "Overpayment is not allowed for return receipts.", "Payment '" + documentPayment.Caption + "'"));
+                    list.Add(new DocumentValidationError(ErrorLevel.Information, DocumentLevel.Payment, "Overpayment is not allowed for return receipts.", "Payment '" + documentPayment.Caption + "'"));
                 }
             }
 
@@ -51,7 +51,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
             // present; all-cash documents may round.
             if (num.HasValue && documentPositionTotal.Rounding != 0.0m && document.Payments.Any((DocumentPayment p) => p.PaymentType != PaymentType.Cash))
             {
-                list.Add(new DocumentValidationError(ErrorLevel.Info, DocumentLevel.Position, "Rounding is not allowed for documents containing payments other than cash.", $"Positionnumber '{documentPositionTotal.PositionNumber}'"));
+                list.Add(new DocumentValidationError(ErrorLevel.Information, DocumentLevel.Position, "Rounding is not allowed for documents containing payments other than cash.", $"Positionnumber '{documentPositionTotal.PositionNumber}'"));
             }
 
             return list;

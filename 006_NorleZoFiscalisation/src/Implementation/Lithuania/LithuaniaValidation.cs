@@ -198,8 +198,8 @@ public class LithuaniaValidation
             // sum. For example, payments of 10.00 with rounding 0.02 give 9.98.
             decimal totalAmountToPay = cashPayments + (document.Positions?.FirstOrDefault(p => p.Type == DocumentPositionType.Total) is DocumentPositionTotal totalId ? (totalId.Rounding ?? 0) * decimal.MinusOne : 0);
             // Returns are recognised only by a caption prefix on booking positions of type
-            // Undefined. Deposits, empties and vouchers are added to the expected amount.
-            payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Undefined && (w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties || w.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher || w.BusinessTransactionType == BusinessTransactionType.Deposit);
+            // Revenue (the default). Deposits, empties and vouchers are added to the expected amount.
+            payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Revenue && (w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties || w.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher || w.BusinessTransactionType == BusinessTransactionType.Deposit);
             decimal calculatedAdditionalAmount = payInsAndOuts?.Sum(p => p.GrossValue) ?? decimal.Zero;
 
             // This check runs only when the end-of-day document has payments. A mismatch throws
@@ -210,9 +210,9 @@ public class LithuaniaValidation
             }
         }
 
-        // This is the complementary set: Undefined positions without the returns prefix, plus
+        // This is the complementary set: Revenue positions without the returns prefix, plus
         // tips. Their gross sum must equal stickSalesAmount by itself.
-        payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Undefined && (!w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.Tip);
+        payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Revenue && (!w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.Tip);
         if (payInsAndOuts != null && payInsAndOuts.Count() > 0)
         {
             decimal calculatedSumPayInsAndOuts = payInsAndOuts.Sum(detail => detail.GrossValue);
@@ -314,7 +314,7 @@ public class LithuaniaValidation
                 {
                     errorList.Add(new DocumentValidationError(
                         ErrorLevel.Error,
-                        DocumentLevel.Transaction,
+                        DocumentLevel.Document,
                         $"Total position amount must be rounded to nearest 5 cent for cash payments: {total?.Value} (total origin) --> {roundedTotal} (total rounded) vs. {document?.Payments[0].Amount} (cash payment)",
                         string.Empty));
                 }

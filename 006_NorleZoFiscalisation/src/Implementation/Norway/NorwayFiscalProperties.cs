@@ -3,7 +3,6 @@ namespace NorleZo.Fiscalisation.Implementation.Norway;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Entities;
-using NorleZo.Fiscalisation.Fiscal;
 using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;

@@ -4,7 +4,6 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation.Bulgaria;
 using NorleZo.Fiscalisation.Implementation.Shared.Flink;
-using NorleZo.Fiscalisation.Implementation.Shared.SecureBox;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using System;

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Configuration.CompanyIdentification;
+using static NorleZo.Fiscalisation.Configuration.CompanyIdentification;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation.Portugal;
 using NorleZo.Fiscalisation.Model;

@@ -2,7 +2,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
 {
     using NorleZo.Common;
     using NorleZo.Fiscalisation.Configuration;
-    using NorleZo.Fiscalisation.Configuration.Registry;
     using NorleZo.Fiscalisation.Model;
     using NorleZo.Fiscalisation.Model.Document;
 

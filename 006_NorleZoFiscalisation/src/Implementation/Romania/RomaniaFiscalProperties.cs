@@ -9,7 +9,6 @@ using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation.Shared.Flink;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Model.Jwt;
 using Document = NorleZo.Fiscalisation.Model.Document.Document;
 using FiscalClient = NorleZo.Fiscalisation.Configuration.FiscalClient;
 

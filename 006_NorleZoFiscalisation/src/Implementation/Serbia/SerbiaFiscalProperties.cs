@@ -168,14 +168,14 @@ namespace NorleZo.Fiscalisation.Implementation.Serbia
             // DoNotUseVSdc is set.
             if (!fiscalModuleConfiguration.DoNotUseVSdc && String.IsNullOrEmpty(client.GetParameter(PAC_PARAMETER_NAME)))
             {
-                validationErrors.Add(new ValidationError(ErrorLevel.BlockingIssue, "Parameter 'Pac' not set.", ""));
+                validationErrors.Add(new ValidationError(ErrorLevel.Error, "Parameter 'Pac' not set.", ""));
             }
 
             // With V-SDC turned off, the E-SDC URL is the only remaining endpoint, so it must be
             // set. When both rules apply, both errors are reported.
             if (String.IsNullOrEmpty(fiscalModuleConfiguration.VdcUrl) && fiscalModuleConfiguration.DoNotUseVSdc)
             {
-                validationErrors.Add(new ValidationError(ErrorLevel.BlockingIssue, "If you don't want to use V-SDC you must configure url for E-SDC service.", ""));
+                validationErrors.Add(new ValidationError(ErrorLevel.Error, "If you don't want to use V-SDC you must configure url for E-SDC service.", ""));
             }
 
             return validationErrors;

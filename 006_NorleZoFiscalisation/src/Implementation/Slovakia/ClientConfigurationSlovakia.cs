@@ -2,7 +2,6 @@ using System;
 using NorleZo.Common;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.CertificationGR;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 namespace NorleZo.Fiscalisation.Implementation.Slovakia

@@ -1,5 +1,4 @@
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.CertificationGR;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Model.Helper;
 

@@ -73,7 +73,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
         /// Collects every error instead of stopping at the first one. An empty list means the
         /// document passed.
         /// </summary>
-        public static List<DocumentValidationError> ValidateDocument(Document.Document document)
+        public static List<DocumentValidationError> ValidateDocument(Model.Document.Document document)
         {
             if (document == null)
             {
@@ -90,23 +90,23 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
             {
                 if (document.DocumentGuid == Guid.Empty)
                 {
-                    errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "Document DocumentGuid must be set to a valid value."));
+                    errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Document DocumentGuid must be set to a valid value."));
                 }
 
                 if (string.IsNullOrEmpty(document.DocumentNumber))
                 {
-                    errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "Document 'DocumentNumber' must not be empty."));
+                    errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Document 'DocumentNumber' must not be empty."));
                 }
                 else if (!Regex.IsMatch(document.DocumentNumber, @"^\d{1,20}$"))
                 {
-                    errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "Document 'DocumentNumber' must be 1 to 20 characters long and may only exist of numbers and characters."));
+                    errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Document 'DocumentNumber' must be 1 to 20 characters long and may only exist of numbers and characters."));
                 }
             }
 
             // Zero is allowed. Only negative numbers are rejected.
             if (document.FiscalDocumentNumber < 0)
             {
-                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "Fiscal document number must not be negative."));
+                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Fiscal document number must not be negative."));
             }
 
             // Audit logs skip all position checks. Any other type with null Positions throws here.
@@ -118,7 +118,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                     {
                         if (position.Type != DocumentPositionType.Booking)
                         {
-                            errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"Must not contain any position other than total booking position."));
+                            errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"Must not contain any position other than total booking position."));
 
                         }
 
@@ -126,7 +126,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                         // can be added several times.
                         if (!string.IsNullOrEmpty(document.ExternalDocumentNumber))
                         {
-                            errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, $"External document number must not be set for document type '{document?.DocumentType}'."));
+                            errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, $"External document number must not be set for document type '{document?.DocumentType}'."));
                         }
                     }
 
@@ -140,7 +140,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                             businessTransactionPosition.PositionReference == null &&
                             document.DocumentReference == null)
                         {
-                            errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, "Returns need to include either a position reference or a document reference"));
+                            errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "Returns need to include either a position reference or a document reference"));
                         }
 
                         if (businessTransactionPosition.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties)
@@ -149,7 +149,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                                 businessTransactionPosition.TaxValue > 0 ||
                                 businessTransactionPosition.GrossValue > 0)
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, "Return deposit packaging does not allow positive net/gross/tax values"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "Return deposit packaging does not allow positive net/gross/tax values"));
                             }
                         }
 
@@ -160,14 +160,14 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                                 !position.AdditionalFields.ContainsKey(SlovakiaConstants.VoucherIdFieldName) ||
                                 string.IsNullOrEmpty(position.AdditionalFields[SlovakiaConstants.VoucherIdFieldName]))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"Single-purpose and multi-purpose vouchers need a {SlovakiaConstants.VoucherIdFieldName} (AdditionalFields[\"{SlovakiaConstants.VoucherIdFieldName}\"]."));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"Single-purpose and multi-purpose vouchers need a {SlovakiaConstants.VoucherIdFieldName} (AdditionalFields[\"{SlovakiaConstants.VoucherIdFieldName}\"]."));
                             }
 
                             // Checks the absolute value, so a voucher of -10,000,001 is rejected
                             // just like +10,000,001.
                             if (Math.Abs(businessTransactionPosition.GrossValue) > 10000000)
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"The gross value is more than the maximal value of 10.000.000"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"The gross value is more than the maximal value of 10.000.000"));
                             }
                         }
 
@@ -179,12 +179,12 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                             // booking is always invalid.
                             if (!(businessTransactionPosition.NetValue < 0 && businessTransactionPosition.GrossValue < 0))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"The net and gross value must be negative for single purpose voucher booking positions"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"The net and gross value must be negative for single purpose voucher booking positions"));
                             }
 
                             if (businessTransactionPosition.TaxValue != 0)
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"The tax value must be zero for single purpose voucher booking positions"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"The tax value must be zero for single purpose voucher booking positions"));
                             }
                         }
 
@@ -196,14 +196,14 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                         {
                             if (!(businessTransactionPosition.NetValue < 0 && businessTransactionPosition.GrossValue < 0))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"The net and gross value must be negative if cancellation flag is set"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"The net and gross value must be negative if cancellation flag is set"));
                             }
                         }
                         else
                         {
                             if (!(businessTransactionPosition.NetValue >= 0 && businessTransactionPosition.GrossValue >= 0))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"The net and gross value must be positive or zero if cancellation flag is not set"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"The net and gross value must be positive or zero if cancellation flag is not set"));
                             }
                         }
 
@@ -214,21 +214,21 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
                         {
                             if (string.IsNullOrEmpty(GetReferenceReceiptId(document, businessTransactionPosition)))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, "Reference receipt id must be set for revenue positions that are cancellation positions (= DocumentNumber at PositionReference or FiscalDocumentNumber at DocumentReference)"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "Reference receipt id must be set for revenue positions that are cancellation positions (= DocumentNumber at PositionReference or FiscalDocumentNumber at DocumentReference)"));
                             }
                         }
                         else if (businessTransactionPosition.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties)
                         {
                             if (!(businessTransactionPosition.NetValue < 0 && businessTransactionPosition.GrossValue < 0))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, $"The net and gross value must be negative for deposit on empties positions"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, $"The net and gross value must be negative for deposit on empties positions"));
                             }
                         }
                         else
                         {
                             if (!string.IsNullOrEmpty(GetReferenceReceiptId(document, businessTransactionPosition)))
                             {
-                                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Position, "Reference receipt id must not be set unless for revenue positions that are cancellation positions or for deposit on empties positions (= DocumentNumber at PositionReference or FiscalDocumentNumber at DocumentReference)"));
+                                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "Reference receipt id must not be set unless for revenue positions that are cancellation positions or for deposit on empties positions (= DocumentNumber at PositionReference or FiscalDocumentNumber at DocumentReference)"));
                             }
                         }
                     }
@@ -241,18 +241,18 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
             {
                 if (!uint.TryParse(document.ParagonNumber, out uint parsedNumber))
                 {
-                    errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "Paragon number must not be a non-negative number."));
+                    errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Paragon number must not be a non-negative number."));
                 }
             }
 
             if (document.ParagonDocument == true && document.DocumentType != DocumentType.Receipt)
             {
-                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "Paragons must always be registered with document type 'receipt'."));
+                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Paragons must always be registered with document type 'receipt'."));
             }
 
             if (document.DocumentType == DocumentType.PaymentReceipt && string.IsNullOrEmpty(document.ExternalDocumentNumber))
             {
-                errors.Add(new DocumentValidationError(ErrorLevel.Invalid, DocumentLevel.Header, "External document number must be set for document type 'payment receipt'."));
+                errors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "External document number must be set for document type 'payment receipt'."));
             }
 
             return errors;
@@ -262,7 +262,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia
         /// the document reference's FiscalDocumentNumber. It returns null when neither reference is
         /// present.
         /// </summary>
-        public static string GetReferenceReceiptId(Document.Document document, IBusinessTransactionTypePosition position)
+        public static string GetReferenceReceiptId(Model.Document.Document document, IBusinessTransactionTypePosition position)
         {
             return position.PositionReference?.DocumentNumber ?? document?.DocumentReference?.FiscalDocumentNumber.ToString();
         }

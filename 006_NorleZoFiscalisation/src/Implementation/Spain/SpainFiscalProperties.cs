@@ -1,6 +1,5 @@
-using NorleZo.Fiscalisation.Algorithms;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Configuration.CompanyIdentification;
+using static NorleZo.Fiscalisation.Configuration.CompanyIdentification;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Implementation.Spain.TicketBai;
 using NorleZo.Fiscalisation.Model;
@@ -511,13 +510,13 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
             }
             else
             {
-                if (config.FiscalAuthoritySystem == FiscalAuthoritySystemSpain.TicketBAI && string.IsNullOrEmpty(config.TicketBaiDevLicense))
+                if (config.FiscalAuthoritySystem == FiscalAuthoritySystemSpain.TicketBai && string.IsNullOrEmpty(config.TicketBaiDevLicense))
                 {
                     errors.Add(new ValidationError(ErrorLevel.Error,
                         "TicketBai developer license must be set.", ""));
                 }
 
-                if (successfulParse && config.FiscalAuthoritySystem == FiscalAuthoritySystemSpain.TicketBAI &&
+                if (successfulParse && config.FiscalAuthoritySystem == FiscalAuthoritySystemSpain.TicketBai &&
                     !TicketBaiRegions.Contains(region))
                 {
                     errors.Add(new ValidationError(ErrorLevel.Error,

@@ -226,7 +226,7 @@ namespace NorleZo.Fiscalisation.Implementation.Sweden
                 {
                     results.Add(new ValidationError(ErrorLevel.Error, "Control unit configuration is missing."));
                 }
-                else if (clientConfiguration.CentralControlUnit.ControlUnitDriver == ControlUnitDriver.Axena && !client.TestClient)
+                else if (clientConfiguration.CentralControlUnit.ControlUnitDriver == ControlUnitDriver.AxenaCentralControlUnit && !client.TestClient)
                 {
                     // Only the first parameter named CCUSerial is read; an entry with an empty
                     // value counts as missing.

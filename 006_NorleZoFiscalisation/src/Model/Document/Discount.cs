@@ -49,9 +49,9 @@ namespace NorleZo.Fiscalisation.Model.Document
             // Calling this twice restores the original values, because each call negates again.
             DiscountValue = DiscountValue * -1;
 
-            // Only BarAmount holds an absolute amount in TypeValue that must flip together with
+            // Only Allowance holds an absolute amount in TypeValue that must flip together with
             // DiscountValue. Other types keep TypeValue unchanged.
-            if (Type == DiscountType.BarAmount)
+            if (Type == DiscountType.Allowance)
                 TypeValue = TypeValue * -1;
         }
         /// <summary>
@@ -68,10 +68,10 @@ namespace NorleZo.Fiscalisation.Model.Document
             // Plain percentage discounts are excluded from the sign check. Zero has sign 0, so a
             // zero value on one side and a nonzero value on the other is reported as a mismatch.
             if (Math.Sign(TypeValue) != Math.Sign(DiscountValue) && Type != DiscountType.Discount)
-                ret.Add(new DocumentValidationError(Common.Validation.ErrorLevel.DocumentValidationError, DocumentLevel.Position, "Sign of TypeValue does not match sign of DiscountValue.", VALIDATION_ERROR_SOURCE));
+                ret.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "Sign of TypeValue does not match sign of DiscountValue.", VALIDATION_ERROR_SOURCE));
             // Zero is a valid order. Only negative values are reported.
             if (DiscountOrder < 0)
-                ret.Add(new DocumentValidationError(Common.Validation.ErrorLevel.DocumentValidationError, DocumentLevel.Position, "DiscountOrder must be equal or greater 0.", VALIDATION_ERROR_SOURCE));
+                ret.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "DiscountOrder must be equal or greater 0.", VALIDATION_ERROR_SOURCE));
             return ret;
         }
     }

@@ -3,7 +3,6 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Common;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Implementation;
-using NorleZo.Fiscalisation.Implementation.China;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using System;
@@ -13,8 +12,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using NorleZo.Common.Globalization;
 using NorleZo.Fiscalisation.Implementation.Denmark;
-using NorleZo.Fiscalisation.Implementation.Interface;
-using NorleZo.Common.Application;
 using System.IO;
 using NorleZo.Fiscalisation.Model.AuditLog;
 
@@ -712,7 +709,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             Document document = new Document()
             {
                 UniqueClientId = uniqueClientId,
-                DocumentType = countryProperties?.StartDocumentType ?? DocumentType.StartReceipt,
+                DocumentType = countryProperties?.StartDocumentType ?? DocumentType.NullReceipt,
                 CreateDate = bookDate ?? DateTimeOffset.Now,
                 BookDate = bookDate ?? DateTimeOffset.Now,
                 FiscalDocumentStartTime = (bookDate ?? DateTimeOffset.Now).ToFileTime(),
@@ -1015,7 +1012,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             {
                 errorList.Add(
                     new DocumentValidationError(
-                        ErrorLevel.Critical,
+                        ErrorLevel.Error,
                         DocumentLevel.Header,
                         "DocumentGuid was not set.",
                         VALIDATION_ERROR_SOURCE));
@@ -1136,7 +1133,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                 errorList.AddRange(DocumentReference.Validate());
                 // CancellationDocument and a Cancellation reference type must always come
                 // together. Each direction of mismatch is a separate error.
-                if (DocumentReference.ReferenceType != DocumentReferenceType.Cancellation && CancellationDocument)
+                if (DocumentReference.ReferenceType != ReferenceType.Cancellation && CancellationDocument)
                 {
                     errorList.Add(
                         new DocumentValidationError(
@@ -1146,7 +1143,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                             ""));
                 }
 
-                if (DocumentReference.ReferenceType == DocumentReferenceType.Cancellation && !CancellationDocument)
+                if (DocumentReference.ReferenceType == ReferenceType.Cancellation && !CancellationDocument)
                 {
                     errorList.Add(
                         new DocumentValidationError(
@@ -1194,7 +1191,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         {
                             errorList.Add(
                                 new DocumentValidationError(
-                                    ErrorLevel.Critical,
+                                    ErrorLevel.Error,
                                     DocumentLevel.Header,
                                     $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(position.GrossAmount)}: {position.GrossAmount - calculatedPosition.GrossAmount}.",
                                     ""));
@@ -1217,7 +1214,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         {
                             errorList.Add(
                                 new DocumentValidationError(
-                                    ErrorLevel.Critical,
+                                    ErrorLevel.Error,
                                     DocumentLevel.Header,
                                     $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(position.NetAmount)}: {position.NetAmount - calculatedPosition.NetAmount}.",
                                     ""));
@@ -1233,7 +1230,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         }
                     }
 
-                    if (AutomaticVatCalculation == AutomaticVatCalculation.None)
+                    if (AutomaticVatCalculation == AutomaticVatCalculation.NoCalculation)
                     {
                         if (position.VatAmount != calculatedPosition.VatAmount)
                         {
@@ -1241,7 +1238,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                             {
                                 errorList.Add(
                                     new DocumentValidationError(
-                                        ErrorLevel.Critical,
+                                        ErrorLevel.Error,
                                         DocumentLevel.Header,
                                         $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(position.VatAmount)}: {position.VatAmount - calculatedPosition.VatAmount}.",
                                         ""));
@@ -1265,7 +1262,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                             {
                                 errorList.Add(
                                     new DocumentValidationError(
-                                        ErrorLevel.Critical,
+                                        ErrorLevel.Error,
                                         DocumentLevel.Header,
                                         $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(position.VatAmount2)} {nameof(position.VatAmount2)}: {(position.VatAmount2 ?? 0.0m) - (calculatedPosition.VatAmount2 ?? 0.0m)}.",
                                         ""));

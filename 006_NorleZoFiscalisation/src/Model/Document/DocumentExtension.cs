@@ -6,8 +6,6 @@ using NorleZo.Common.Reflection;
 
 namespace NorleZo.Fiscalisation.Model.Document;
 
-using Discount = Json.Model.InnerJsonModel.Discount;
-
 public static class DocumentExtension
 {
     public static List<DocumentPositionItem> GetItemPositions(

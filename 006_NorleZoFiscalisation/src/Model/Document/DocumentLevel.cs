@@ -14,4 +14,8 @@ public enum DocumentLevel
     /// Level at the payment level
     /// </summary>
     Payment = 2,
+    /// <summary>
+    /// Level of the whole document or transaction (e.g. the fiscal module's own checks)
+    /// </summary>
+    Document = 3,
 }

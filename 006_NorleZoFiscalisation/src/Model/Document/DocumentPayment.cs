@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Implementation.Germany;
-using NorleZo.Fiscalisation.Model.Document.Additional.Romania;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

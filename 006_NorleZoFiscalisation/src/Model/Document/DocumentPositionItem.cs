@@ -220,7 +220,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             {
                 allErrors.AddRange(PositionReference.Validate());
 
-                if (PositionReference.ReferenceType == DocumentPositionReferenceType.Cancellation && CancellationPosition == false)
+                if (PositionReference.ReferenceType == ReferenceType.Cancellation && CancellationPosition == false)
                     allErrors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel, "If position reference with reference type cancellation is set CancellationPosition must be set to true."));
             }
 

@@ -21,6 +21,13 @@ public enum DocumentType
     Invoice = 1,
     [EnumMember(Value = "[2] = DeliveryNote")]
     DeliveryNote = 2,
+    /// <summary>
+    /// A bill handed over before payment (e.g. at the table); the receipt follows.
+    /// </summary>
+    [EnumMember(Value = "[3] = Bill")]
+    Bill = 3,
+    [EnumMember(Value = "[4] = Refund")]
+    Refund = 4,
     [EnumMember(Value = "[10] = PayOut")]
     PayOut = 10,
     [EnumMember(Value = "[11] = PayIn")]

@@ -50,4 +50,19 @@ public enum PaymentType
     Cheque = 14,
 
     CreditNote = 15,
+
+    /// <summary>
+    /// Voucher of a ticket (meal or similar) accepted as payment.
+    /// </summary>
+    TicketVoucher = 16,
+
+    /// <summary>
+    /// Voucher of a free value accepted as payment.
+    /// </summary>
+    FreeValueVoucher = 17,
+
+    /// <summary>
+    /// Paid by invoice (on account); the end-of-day document sums the day's invoices under it.
+    /// </summary>
+    Invoice = 18,
 }

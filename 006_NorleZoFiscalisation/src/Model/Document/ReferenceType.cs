@@ -27,4 +27,10 @@ public enum ReferenceType
 
     [EnumMember(Value = "[2] = Reprint")]
     Reprint = 2,
+
+    /// <summary>
+    /// Reference whose kind is not given (a position reference then needs no document number)
+    /// </summary>
+    [EnumMember(Value = "[3] = Undefined")]
+    Undefined = 3,
 }

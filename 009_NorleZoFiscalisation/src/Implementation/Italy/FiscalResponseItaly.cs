@@ -50,15 +50,14 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
             var response = new FiscalResponse(
                 fiscalCountry: Configuration.FiscalCountry.Italy,
                 fiscalisationDocumentNumber: fiscalisationDocumentNumber,
-                fiscalRegister: $"{fiscalisationDocumentNumber}",
+                fiscalDocumentNumber: $"{fiscalisationDocumentNumber}",
                 taxPositions: taxPositions,
                 fiscalDocumentStartTime: fiscalDocumentStartTime,
                 signature: signature,
                 cashRegisterId: cashRegisterId,
                 printMessage: printMessage,
-                printMessageForCustomer: new Dictionary<string, string>(),
+                printingFields: new Dictionary<string, string>(),
                 additionalFields: additionalFields,
-                tseClientSerialNumber: null,
                 errorDescription : errorDescription
             );
 

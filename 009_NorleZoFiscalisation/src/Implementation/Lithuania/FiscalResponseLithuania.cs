@@ -62,7 +62,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             // common response is not set here.
             return new FiscalResponse(FiscalCountry.Lithuania, fiscalDocumentNumber, fiscalDocumentNumber.ToString(), taxPositions,
                 fiscalDocumentStartTime, signature, cashRegisterId, printMessage,
-                additionalFields: additionalFields, usermessage: userMessage, errorDescription: errorDescription);
+                printingFields: null, additionalFields: additionalFields, userMessage: userMessage, errorDescription: errorDescription);
         }
 
         public static string SecurityModuleNr(this FiscalResponse fiscalResponse)

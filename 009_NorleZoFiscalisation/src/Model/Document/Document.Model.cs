@@ -11,7 +11,6 @@ namespace NorleZo.Fiscalisation.Model.Document
     using NorleZo.Fiscalisation.Implementation.France;
     using NorleZo.Fiscalisation.Implementation.Germany;
     using NorleZo.Fiscalisation.Model.AuditLog;
-    using NorleZo.Fiscalisation.Model.Signature;
 
     /// <summary>
     /// Kassenbondokument
@@ -902,13 +901,13 @@ namespace NorleZo.Fiscalisation.Model.Document
                 // Reference errors are merged first, then the reference type is checked against
                 // the CancellationDocument flag in both directions.
                 errors.AddRange(this.DocumentReference.Validate());
-                if (this.DocumentReference.ReferenceType != DocumentReferenceType.Cancellation &&
+                if (this.DocumentReference.ReferenceType != ReferenceType.Cancellation &&
                     this.CancellationDocument)
                 {
                     errors.Add(new DocumentValidationError(ErrorLevel.Error, this.DocumentLevel, "Document reference type mismatch. Must be a document reference of reference type Cancellation."));
                 }
 
-                if (this.DocumentReference.ReferenceType == DocumentReferenceType.Cancellation &&
+                if (this.DocumentReference.ReferenceType == ReferenceType.Cancellation &&
                     this.CancellationDocument == false)
                 {
                     errors.Add(new DocumentValidationError(ErrorLevel.Error, this.DocumentLevel, "You must set CancellationDocument when setting document reference to reference type Cancellation."));

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
-using NorleZo.Fiscalisation.Contract;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using NorleZo.Common;
 using NorleZo.Common.Validation;

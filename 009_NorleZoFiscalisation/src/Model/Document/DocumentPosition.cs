@@ -1,8 +1,8 @@
 using Newtonsoft.Json;
+using NorleZo.Common;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using NorleZo.Fiscalisation.Implementation.Romania;
-using NorleZo.Fiscalisation.Interface;
 using System.Collections.Generic;
 using System;
 using System.ComponentModel.DataAnnotations;

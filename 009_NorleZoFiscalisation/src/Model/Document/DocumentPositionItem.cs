@@ -7,12 +7,9 @@ namespace NorleZo.Fiscalisation.Model.Document
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
     using Newtonsoft.Json;
-    using NorleZo.Fiscalisation.Contract;
     using NorleZo.Fiscalisation.Implementation.France;
     using NorleZo.Fiscalisation.Implementation.Germany;
     using NorleZo.Fiscalisation.Implementation.Romania;
-    using NorleZo.Fiscalisation.Implementation.Switzerland;
-    using NorleZo.Fiscalisation.Interface;
 
     /// <summary>
     /// defines what has been sold or returned

@@ -7,9 +7,7 @@ using System.ComponentModel.DataAnnotations;
 namespace NorleZo.Fiscalisation.Model.Document
 {
     using System.Collections.Generic;
-    using Contract;
     using Implementation.France;
-    using Interface;
     using Newtonsoft.Json;
     using System.ComponentModel;
 

@@ -56,7 +56,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.iEka
 
                 // A non-OK status falls out of the try and reaches the descriptive throw below
                 // instead of the catch.
-                if (response.status == ServiceOperationStatus.OK)
+                if (response.status == OperationStatus.OK)
                 {
                     return (response.certID, response.settingsCryptogram);
                 }
@@ -101,7 +101,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.iEka
                         }
                     });
 
-                if (response.status == ServiceOperationStatus.OK)
+                if (response.status == OperationStatus.OK)
                 {
                     return (response.certID, response.settingsCryptogram);
                 }
@@ -126,7 +126,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.iEka
             {
                 response = ServiceClient.GetSettingsCryptogram(new GetSettingsCryptogramRequest { cashRegisterRegistrationID = cashRegisterRegistrationId, cashRegisterRegistrationNo = cashRegisterRegistrationNo });
 
-                if (response.status == ServiceOperationStatus.OK)
+                if (response.status == OperationStatus.OK)
                 {
                     return response.settingsCryptogram;
                 }

@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging;
+using NorleZo.Cloud.AzureBlob;
 using NorleZo.Cloud.Shared;
 using System;
 using System.IO;

@@ -11,7 +11,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
     /// </summary>
     public class FlinkValidation
     {
-        public static List<DocumentValidationError> ValidateDocument(Document.Document document)
+        public static List<DocumentValidationError> ValidateDocument(Model.Document.Document document)
         {
             var errors = new List<DocumentValidationError>();
 
@@ -25,7 +25,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                         .Where(w => w.Type == DocumentPositionType.Item)
                         .Cast<DocumentPositionItem>()
                         .Where(w => w.Quantity == 0)
-                        .Select(s => new DocumentValidationError(Common.Validation.ErrorLevel.Invalid, DocumentLevel.Position, $"Quantity must not be 0 at position with number: '{s.PositionNumber}'"))
+                        .Select(s => new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, $"Quantity must not be 0 at position with number: '{s.PositionNumber}'"))
                         .ToList();
 
                     if (resultValidationWithZero != null)
@@ -41,11 +41,11 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
             {
                 if (document.Positions == null || document.Positions.Count == 0)
                 {
-                    errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Invalid, DocumentLevel.Position, $"Document with type of 'PayIn, PayOut, OpeningBalance' must have at least one position."));
+                    errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, $"Document with type of 'PayIn, PayOut, OpeningBalance' must have at least one position."));
                 }
                 else if (document.Positions.Any(a => a.Type != DocumentPositionType.Booking && a.Type != DocumentPositionType.Text))
                 {
-                    errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Invalid, DocumentLevel.Position, $"Document with type of 'PayIn, PayOut, OpeningBalance' must not have any position with type not equal to Booking."));
+                    errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, $"Document with type of 'PayIn, PayOut, OpeningBalance' must not have any position with type not equal to Booking."));
                 }
 
                 // Null payments are not checked, and neither is an empty payment list.
@@ -53,7 +53,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                 {
                     if (document.Payments.Any(a => a.PaymentType != PaymentType.Cash))
                     {
-                        errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Invalid, DocumentLevel.Payment, $"Document with type of 'PayIn, PayOut, OpeningBalance' must not have any payment except cash payment."));
+                        errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Payment, $"Document with type of 'PayIn, PayOut, OpeningBalance' must not have any payment except cash payment."));
                     }
                 }
             }

@@ -5,7 +5,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
 /// and 0x92, so a received byte may not map to a defined name. Check with Enum.IsDefined before
 /// showing a name.
 /// </summary>
-public enum ErrorCode
+public enum LithuaniaSecurityModuleErrorCode
 {
     /// <summary>
     /// Zero means success. Every other value is a failure.

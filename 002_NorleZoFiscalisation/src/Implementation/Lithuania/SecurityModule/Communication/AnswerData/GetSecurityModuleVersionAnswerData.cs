@@ -18,7 +18,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
         {
             base.Parse(answerBytes, ref offset);
 
-            if (Error == LithuaniaSecurityModuleErrorCode.Ok)
+            if (Error == LithuaniaSecurityModuleErrorCode.OK)
             {
                 ApplicationMode = (ApplicationModeCode) ByteArrayHelper.ToUint(answerBytes, ref offset);
                 SoftwareVersionNr = ByteArrayHelper.ToUint(answerBytes, ref offset);

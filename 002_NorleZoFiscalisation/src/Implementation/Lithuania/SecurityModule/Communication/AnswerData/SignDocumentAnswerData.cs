@@ -48,7 +48,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
 
             // On any non-Ok error all data properties stay null, and offset points just past the
             // error code.
-            if (Error != LithuaniaSecurityModuleErrorCode.Ok)
+            if (Error != LithuaniaSecurityModuleErrorCode.OK)
             {
                 return;
             }

@@ -15,7 +15,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
         {
             base.Parse(answerBytes, ref offset);
 
-            if (Error == LithuaniaSecurityModuleErrorCode.Ok)
+            if (Error == LithuaniaSecurityModuleErrorCode.OK)
             {
                 Length = ByteArrayHelper.ToUshort(answerBytes, ref offset);
                 Value = ByteArrayHelper.ToString(answerBytes, Length, ref offset);

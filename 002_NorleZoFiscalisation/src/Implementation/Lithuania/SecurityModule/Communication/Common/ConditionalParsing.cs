@@ -16,7 +16,7 @@ internal class ConditionalParsing
     /// Codes listed here are present with a null value, so HasCondition is true for them while the
     /// indexer returns null. A null array leaves the set empty.
     /// </summary>
-    public ConditionalParsing(ConditionalParsingCode[] parsingCodesWithoutValues)
+    public ConditionalParsing(params ConditionalParsingCode[] parsingCodesWithoutValues)
     {
         if(parsingCodesWithoutValues == null) return;
             
