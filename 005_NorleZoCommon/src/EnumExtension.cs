@@ -36,7 +36,7 @@ namespace NorleZo.Common
             return false;
         }
 
-        public static bool In<TEnum>(this TEnum enumType, params TEnum[] enumList) where TEnum : struct
+        public static bool In<TEnum>(this TEnum enumType, params TEnum[] enumList)
         {
             // A null or empty list always gives false.
             if (enumList == null || enumList.Length == 0) return false;

@@ -13,5 +13,10 @@ namespace NorleZo.Common
         {
             return Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(obj)));
         }
+
+        public static bool IsInheritedFromInterface<TInterface>(this object obj)
+        {
+            return obj is TInterface;
+        }
     }
 }

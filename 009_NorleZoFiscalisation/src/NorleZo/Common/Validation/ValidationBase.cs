@@ -48,7 +48,7 @@ namespace NorleZo.Common.Validation
 
         public ErrorLevel ErrorLevel { get; protected set; }
         public string ErrorText { get; protected set; }
-        public string ErrorSource { get; protected set; }
+        public string ErrorSource { get; set; }
 
         public override string ToString()
         {
