@@ -50,7 +50,7 @@ namespace NorleZo.Fiscalisation
                     ProcessRequiredAttributes<RequiredAttributeType>(pInfo.GetValue(objectToCheck), pInfo.PropertyType, action, recursive);
                 }
 
-                var attribute = pInfo.GetCustomAttribute<RequiredAttributeType>();
+                var attribute = pInfo.GetCustomAttributes<RequiredAttributeType>().FirstOrDefault(a => a.GetType() == typeof(RequiredAttributeType));
 
                 // The exact type match means a subclass of RequiredAttributeType does not trigger
                 // the action.
@@ -83,7 +83,7 @@ namespace NorleZo.Fiscalisation
                     ProcessRequiredAttributes<RequiredAttributeType>(pInfo.PropertyType, action);
                 }
 
-                var attribute = pInfo.GetCustomAttribute<RequiredAttributeType>();
+                var attribute = pInfo.GetCustomAttributes<RequiredAttributeType>().FirstOrDefault(a => a.GetType() == typeof(RequiredAttributeType));
 
                 if (attribute != null && attribute.GetType() == typeof(RequiredAttributeType))
                 {

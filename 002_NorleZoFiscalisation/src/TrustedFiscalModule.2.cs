@@ -205,7 +205,7 @@ namespace NorleZo.Fiscalisation
 							// DocumentPositionItem, or it throws and triggers the rollback. A
 							// single line with negative quantity logs the whole receipt as a
 							// negative sale, e.g. quantities 2 and -1 give NegativeSale.
-							if (document.Positions.Where(w => w.Type == DocumentPositionType.Position).Cast<DocumentPositionItem>().Any(a => a.Quantity < 0))
+							if (document.Positions.Where(w => w.Type == DocumentPositionType.Item).Cast<DocumentPositionItem>().Any(a => a.Quantity < 0))
 								AddAuditLog(LogEntryType.NegativeSale, document.BookDate.LocalDateTime, true, out _, $"AUTO", document.DocumentGuid, document.User);
 							else
 								AddAuditLog(LogEntryType.PositiveSale, document.BookDate.LocalDateTime, true, out _, $"AUTO", document.DocumentGuid, document.User);

@@ -51,7 +51,7 @@ namespace NorleZo.Fiscalisation
             // Automatic VAT calculation runs before any check and changes the document, so the VAT
             // checks below see the computed values and not the caller's input. AuditLog documents
             // are skipped because they carry no positions.
-            if(document.AutomaticVatCalculation != AutomaticVatCalculation.None && document.DocumentType != DocumentType.AuditLog)
+            if(document.AutomaticVatCalculation != AutomaticVatCalculation.NoCalculation && document.DocumentType != DocumentType.AuditLog)
                 _AutomaticVatCalculation(document);
 
             var validationErrors = new List<DocumentValidationError>();
@@ -396,7 +396,7 @@ namespace NorleZo.Fiscalisation
             }
 
             // Check document BookDate sorting
-            if (GetFiscalCountryProperties().DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.SameDocumentType)
+            if (GetFiscalCountryProperties().DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.PerDocumentType)
             {
                 // The current document must be equal (no training document) or greater than the last stored document with the same document type.
                 var lastBookDate = FiscalStorageProvider.DocumentStorageProvider.GetLastBookDateForDocumentType(document.DocumentType);
@@ -421,7 +421,7 @@ namespace NorleZo.Fiscalisation
                         throw new InvalidOperationException($"Book date of current document is smaller than book date of previous document. ({document.BookDate.Date} < {lastDocument.BookDate.Date})");
                 }
             }
-            else if (GetFiscalCountryProperties().DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.AllFiscalDocumentTypes)
+            else if (GetFiscalCountryProperties().DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.AllFiscalDocuments)
             {
                 // This compares against the latest book date over all fiscal document types, not
                 // only the current one.

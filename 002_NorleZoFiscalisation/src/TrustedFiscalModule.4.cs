@@ -277,7 +277,9 @@ namespace NorleZo.Fiscalisation
                 };
                 _fiscalModule.IotService.AddPushConfigurationClientListener(Client.UniqueClientId, FiscalClient.IotAccessKey, cloudApiKey, cloudApiSecret, onReceived);
 
-                var trustedFiscalModuleItaly = _fiscalModule as TrustedFiscalModuleItaly;
+                // Only the Italian module prints the cloud's printer images (checked by country, so the
+                // core builds without the country modules).
+                var trustedFiscalModuleItaly = _fiscalModule.CountryProperties.FiscalCountry == FiscalCountry.Italy ? _fiscalModule : null;
                 if (trustedFiscalModuleItaly != null)
                 {
                     Action<string, int> action2 = null;
@@ -495,7 +497,7 @@ namespace NorleZo.Fiscalisation
 
             var cloudReceiptMetaData = _fiscalModule.MapReceiptMetaDataToCloudReceiptMetaData(receiptMetaData);
 
-            var urlFormat = NorleZo.Cloud.Shared.Common.Constants.DIGITALRECEIPT_DOWNLOADURLFORMAT;
+            var urlFormat = NorleZo.Cloud.AzureBlob.Common.Constants.DIGITALRECEIPT_DOWNLOADURLFORMAT;
             // A configured offline base URL replaces the default format. It must contain the {0}
             // placeholder used by string.Format below.
             if (!string.IsNullOrEmpty(Client.DigitalReceipt?.OfflineConfiguration?.CloudBaseUrl))

@@ -50,7 +50,7 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
             // Matching relies on Payment.Equals. A matched counted entry is removed at the end of
             // the loop, so it cannot be matched twice and is not treated as a leftover.
             var existingPayment = inStock.FirstOrDefault(f => debitStockpayment.Equals(f));
-            if (existingPayment == null)
+            if (existingPayment is null)
             {
                 // An expected payment with no counted entry is reported unchanged, as the same
                 // object taken from the stock.

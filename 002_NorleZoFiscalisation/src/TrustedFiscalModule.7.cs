@@ -193,7 +193,7 @@ namespace NorleZo.Fiscalisation
         #region Document computation helpers
         private void _AutomaticVatCalculation(Model.Document.Document document)
         {
-            if (document.AutomaticVatCalculation == AutomaticVatCalculation.None)
+            if (document.AutomaticVatCalculation == AutomaticVatCalculation.NoCalculation)
             {
                 return;
             }
@@ -207,7 +207,7 @@ namespace NorleZo.Fiscalisation
                 // are then skipped and only the position values are filled.
                 var positionItem = position as DocumentPositionItemBase;
 
-                if (document.AutomaticVatCalculation == AutomaticVatCalculation.IncludesTax)
+                if (document.AutomaticVatCalculation == AutomaticVatCalculation.GrossValueCalculation)
                 {
                     // A gross value is only derived when none was given, so values supplied by the
                     // caller are never overwritten. Each result is rounded to the country's amount
@@ -233,7 +233,7 @@ namespace NorleZo.Fiscalisation
                             ModulImplementation.CountryProperties.AmountDecimalPlaces);
                     }
                 }
-                else if (document.AutomaticVatCalculation == AutomaticVatCalculation.ExcludesTax)
+                else if (document.AutomaticVatCalculation == AutomaticVatCalculation.NetValueCalculation)
                 {
                     if (position.GrossValue != 0 &&
                         position.NetValue == 0)
@@ -289,9 +289,9 @@ namespace NorleZo.Fiscalisation
             int positionNumber)
         {
             return new DocumentValidationError(errorLevel: ErrorLevel.Error,
-                text: text,
-                value: "PositionNumber: " + positionNumber,
-                documentLevel: DocumentLevel.Position);
+                errorText: text,
+                errorSource: "PositionNumber: " + positionNumber,
+                level: DocumentLevel.Position);
         }
         #endregion
 

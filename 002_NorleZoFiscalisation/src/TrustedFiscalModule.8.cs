@@ -47,7 +47,7 @@ public abstract class TrustedFiscalModuleBase : LoggingBase
     /// "0042-07". The id stays unambiguous only while the separator does not occur in the store
     /// number.
     /// </summary>
-    public static string GetUniqueCashRegisterId(string storeNumber, string terminalNumber, char countrySeparator) => $"{storeNumber}{countrySeparator}{terminalNumber}";
+    public static string GetUniqueCashRegisterId(string storeNumber, string terminalNumber, char countrySeparator = '-') => $"{storeNumber}{countrySeparator}{terminalNumber}";
 
     /// <summary>
     /// The excluded items come from GetItemsExcludedFromRevenue, which derived modules may
@@ -512,32 +512,7 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
     /// </summary>
     public static IFiscalCountryProperties GetFiscalCountryProperties(FiscalCountry fiscalCountry)
     {
-        switch (fiscalCountry)
-        {
-            case FiscalCountry.Germany: return new Implementation.Germany.GermanFiscalProperties();
-            case FiscalCountry.Austria: return new Implementation.Austria.AustrianFiscalProperties();
-            case FiscalCountry.France: return new Implementation.France.FranceFiscalProperties();
-            case FiscalCountry.Bulgaria: return new Implementation.Bulgaria.BulgarianFiscalProperties();
-            case FiscalCountry.Denmark: return new Implementation.Denmark.DenmarkFiscalProperties();
-            case FiscalCountry.Sweden: return new Implementation.Sweden.SwedenFiscalProperties();
-            case FiscalCountry.Slovenia: return new Implementation.Slovenia.SlovenienFiscalProperties();
-            case FiscalCountry.Poland: return new Implementation.Poland.PolandFiscalProperties();
-            case FiscalCountry.Serbia: return new Implementation.Serbia.SerbiaFiscalProperties();
-            case FiscalCountry.Italy: return new Implementation.Italy.ItalianFiscalProperties();
-            case FiscalCountry.Croatia: return new Implementation.Croatia.CroatiaFiscalProperties();
-            case FiscalCountry.Romania: return new Implementation.Romania.RomaniaFiscalProperties();
-            case FiscalCountry.Slovakia: return new Implementation.Slovakia.SlovakiaFiscalProperties();
-            case FiscalCountry.Lithuania: return new Implementation.Lithuania.LithuaniaFiscalProperties();
-            case FiscalCountry.Hungary: return new Implementation.Hungary.HungarianFiscalProperties();
-            case FiscalCountry.Portugal: return new Implementation.Portugal.PortugalFiscalProperties();
-            case FiscalCountry.Spain: return new Implementation.Spain.SpainFiscalProperties();
-            case FiscalCountry.Norway: return new Implementation.Norway.NorwayFiscalProperties();
-            case FiscalCountry.Canada: return new Implementation.Canada.CanadianFiscalProperties();
-            case FiscalCountry.Greece: return new Implementation.Greece.GreeceFiscalProperties();
-            case FiscalCountry.NoFiscalisation: return new Implementation.NoFiscalisation.NoFiscalisationProperties();
-            default:
-                throw new NotImplementedException($"Country properties for '{fiscalCountry}' not implemented.");
-        }
+        return FiscalCountryPropertiesBase<RequiredAttribute>.GetFiscalCountryProperties(fiscalCountry);
     }
 
     // Secrets that protect a client's keys are derived from its id, one per purpose.

@@ -55,7 +55,7 @@ namespace NorleZo.Fiscalisation
         /// <returns>Returns the validation result containing a collection of validation messages.
         /// If there are missing properties its added an Error to the validation result.
         /// </returns>
-        protected List<ValidationErrorType> ValidatePropertiesAbstract<RequiredAttributeType>(bool recursive = false) where RequiredAttributeType : RequiredAttribute
+        public List<ValidationErrorType> ValidatePropertiesAbstract<RequiredAttributeType>(bool recursive = false) where RequiredAttributeType : RequiredAttribute
         {
             var errors = new List<ValidationErrorType>();
             var t = this.GetType();

@@ -22,63 +22,63 @@ namespace NorleZo.Fiscalisation.Cloud
 		/// The typed overloads restrict what ends up in Value, because its private setter can only
 		/// be reached from here or through the JSON converter.
 		/// </summary>
-		public CloudFunctionCallParameter(string name, ValueEntity value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, ValueEntity value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
-		public CloudFunctionCallParameter(string name, long value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, long value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
-		public CloudFunctionCallParameter(string name, int value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, int value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
-		public CloudFunctionCallParameter(string name, DateTime value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, DateTime value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
 
-		public CloudFunctionCallParameter(string name, DateTimeOffset value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, DateTimeOffset value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
-		public CloudFunctionCallParameter(string name, string value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, string value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
-		public CloudFunctionCallParameter(string name, Guid value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, Guid value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
 		/// <summary>
 		/// Any enum is accepted and stored boxed, so the converter sees the enum's own type.
 		/// </summary>
-		public CloudFunctionCallParameter(string name, Enum value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, Enum value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
-		public CloudFunctionCallParameter(string name, bool value, ParameterType parameterType)
+		public CloudFunctionCallParameter(string name, bool value, ParameterType type = ParameterType.QueryString)
 		{
 			Name = name;
 			Value = value;
-			ParameterType = parameterType;
+			ParameterType = type;
 		}
 
 		/// <summary>

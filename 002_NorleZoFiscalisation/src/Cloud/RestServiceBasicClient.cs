@@ -12,13 +12,17 @@ namespace NorleZo.Fiscalisation
     public class RestServiceBasicClient<TErrorModel> : LoggingBase where TErrorModel : ApiErrorModel
     {
         private readonly string _baseUrl;
-        private readonly int _commandTimeout;
         private readonly ProxyConfiguration _proxyConfiguration;
 
         /// <summary>
         /// Header name under which every request sends a new request id; none when empty.
         /// </summary>
-        protected string RequestIdParameter { get; set; }
+        public string RequestIdParameter { get; set; }
+
+        /// <summary>
+        /// Milliseconds; 0 keeps the library default.
+        /// </summary>
+        public int CommandTimeout { get; set; }
 
         /// <param name="commandTimeout">Milliseconds; 0 keeps the library default.</param>
         public RestServiceBasicClient(string baseUrl, ILogger logger, string logSource, int commandTimeout = 0, ProxyConfiguration proxyConfiguration = null)
@@ -30,7 +34,7 @@ namespace NorleZo.Fiscalisation
             }
 
             _baseUrl = baseUrl;
-            _commandTimeout = commandTimeout;
+            CommandTimeout = commandTimeout;
             _proxyConfiguration = proxyConfiguration;
         }
 
@@ -44,9 +48,49 @@ namespace NorleZo.Fiscalisation
             return Execute<TResult>(url, Method.POST, body, parameters);
         }
 
-        public TResult Put<TResult>(string url, object body, params Parameter[] parameters)
+        public void Post(string url, object body, params Parameter[] parameters)
+        {
+            Execute<object>(url, Method.POST, body, parameters);
+        }
+
+        public TResult Put<TResult>(string url, object body = null, params Parameter[] parameters)
         {
             return Execute<TResult>(url, Method.PUT, body, parameters);
+        }
+
+        public void Put(string url, object body, params Parameter[] parameters)
+        {
+            Execute<object>(url, Method.PUT, body, parameters);
+        }
+
+        public TResult Patch<TResult>(string url, object body, params Parameter[] parameters)
+        {
+            return Execute<TResult>(url, Method.PATCH, body, parameters);
+        }
+
+        public void Patch(string url, object body, params Parameter[] parameters)
+        {
+            Execute<object>(url, Method.PATCH, body, parameters);
+        }
+
+        public void Delete(string url, object body, params Parameter[] parameters)
+        {
+            Execute<object>(url, Method.DELETE, body, parameters);
+        }
+
+        /// <summary>
+        /// Writes the body of a GET response to the stream (the stream is left open).
+        /// </summary>
+        public void GetDownloadStream(string url, Stream outputStream, params Parameter[] parameters)
+        {
+            var client = CreateClient();
+            var request = CreateRequest(url, Method.GET, parameters);
+            request.ResponseWriter = responseStream => responseStream.CopyTo(outputStream);
+            var response = client.Execute(request);
+            if (!response.IsSuccessful)
+            {
+                ProcessResponseError((RestResponse<object>)(RestResponse)response);
+            }
         }
 
         public TResult Delete<TResult>(string url, params Parameter[] parameters)
@@ -57,9 +101,9 @@ namespace NorleZo.Fiscalisation
         protected virtual RestClient CreateClient()
         {
             var client = new RestClient(_baseUrl);
-            if (_commandTimeout > 0)
+            if (CommandTimeout > 0)
             {
-                client.Timeout = _commandTimeout;
+                client.Timeout = CommandTimeout;
             }
 
             if (_proxyConfiguration != null)
@@ -98,10 +142,18 @@ namespace NorleZo.Fiscalisation
             var response = client.Execute(request);
             if (!response.IsSuccessful)
             {
-                ProcessResponseError($"{method} '{url}' failed", response);
+                ProcessResponseError((RestResponse<TResult>)(RestResponse)response);
             }
 
             return string.IsNullOrEmpty(response.Content) ? default(TResult) : JsonConvert.DeserializeObject<TResult>(response.Content);
+        }
+
+        /// <summary>
+        /// Handles a failed response; by default as <see cref="ProcessResponseError(string, IRestResponse)"/>.
+        /// </summary>
+        protected virtual void ProcessResponseError<TReturnType>(IRestResponse<TReturnType> response)
+        {
+            ProcessResponseError($"{response.Request?.Method} '{response.Request?.Resource}' failed", response);
         }
 
         /// <summary>

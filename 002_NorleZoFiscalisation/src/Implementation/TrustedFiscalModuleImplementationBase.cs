@@ -35,6 +35,7 @@ using NorleZo.Fiscalisation.Signing;
 using NorleZo.Fiscalisation.Storage.DocumentStorage;
 using ReceiptMetaData = NorleZo.Fiscalisation.Model.Receipts.ReceiptMetaData;
 using User = NorleZo.Fiscalisation.Model.User;
+using Parameter = RestSharp.Parameter;
 
 namespace NorleZo.Fiscalisation.Implementation
 {
@@ -994,9 +995,9 @@ namespace NorleZo.Fiscalisation.Implementation
             // The first VATIN identification is used when there are several. With none, VatNumber
             // stays unset.
             if (Client.CompanyIdentification.ToList()
-                .Exists(g => g.Type == CompanyIdentification.IdentificationType.VATIN))
+                .Exists(g => g.Type == CompanyIdentification.IdentificationType.VatNumber))
                 status.VatNumber = Client.CompanyIdentification.First(f =>
-                    f.Type == CompanyIdentification.IdentificationType.VATIN).Identification;
+                    f.Type == CompanyIdentification.IdentificationType.VatNumber).Identification;
 
             status.FiscalCountry = Client.FiscalCountry;
 
@@ -1112,7 +1113,7 @@ namespace NorleZo.Fiscalisation.Implementation
                         "It is not allowed to mix up return and sale positions in one receipt.", ""));
                 }
             }
-            else if (CountryProperties.ReturnAndSaleBehavior == ReturnAndSaleBehavior.NotAllowed)
+            else if (CountryProperties.ReturnAndSaleBehavior == ReturnAndSaleBehavior.NoReturnAllowed)
             {
                 // Goods receipts are exempt. For all other documents, a negative tax gross or net
                 // amount, a negative item quantity or a negative item gross value is an error.
@@ -1135,7 +1136,7 @@ namespace NorleZo.Fiscalisation.Implementation
             // The document reference and every position reference must all be equal to the first
             // one. A single reference, or none at all, always passes. Only one error is added,
             // however many references differ.
-            if (CountryProperties.ReturnReferenceBehavior == ReturnReferenceBehavior.ForbiddenAllReferencesHaveToBeEqual)
+            if (CountryProperties.ReturnReferenceBehavior == ReturnReferenceBehavior.Single)
             {
                 var referenceList = new List<DocumentReference>();
                 if (document.DocumentReference != null)

@@ -183,7 +183,7 @@ namespace NorleZo.Fiscalisation.Provider
                 // Payments are matched only by their readable id; the currency must then agree,
                 // and amounts are summed, e.g. stored 10.00 plus 2.50 gives 12.50.
                 Payment existingPayment = paymentStock.Payments?.FirstOrDefault(f => f.UniqueReadablePaymentIdentifier == documentPayment.UniqueReadablePaymentIdentifier);
-                if (existingPayment == null)
+                if (existingPayment is null)
                 {
                     if (paymentStock.Payments == null)
                         paymentStock.Payments = new List<Payment>();

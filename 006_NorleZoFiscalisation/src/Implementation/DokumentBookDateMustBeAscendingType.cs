@@ -23,6 +23,9 @@ namespace NorleZo.Fiscalisation.Implementation
         /// <summary>
         /// Dokument book date must be ascending for all fiscal documents.
         /// </summary>
-        AllFiscalDocuments
+        AllFiscalDocuments,
+
+        // Named by the code but declared in no copy of this enum; numbered after the existing members.
+        IgnoreTime = 4,
     }
 }

@@ -8,6 +8,10 @@ namespace NorleZo.Fiscalisation.Implementation
         OneReceiptAllowed,
         OneReceiptAllowedPerVatRate,
         MultiReceipt,
-        NoReturnAllowed
+        NoReturnAllowed,
+
+        // Named by the code but declared in no copy of this enum; numbered after the existing members.
+        MixSalesAndReturnOnTaxPositions = 4,
+        MixSalesAndReturnPositions = 5,
     }
 }

@@ -52,4 +52,22 @@ public enum BusinessTransactionType
     GrantGenuine = 92,
     [EnumMember(Value = "[93] = GrantUnreal")]
     GrantUnreal = 93,
+
+    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    [EnumMember(Value = "[94] = CashDeposit")]
+    CashDeposit = 94,
+    [EnumMember(Value = "[95] = CashWithdrawal")]
+    CashWithdrawal = 95,
+    [EnumMember(Value = "[96] = CashboxBalance")]
+    CashboxBalance = 96,
+    [EnumMember(Value = "[97] = OpeningStock")]
+    OpeningStock = 97,
+    [EnumMember(Value = "[98] = Payment")]
+    Payment = 98,
+    [EnumMember(Value = "[99] = PositionBooking")]
+    PositionBooking = 99,
+    [EnumMember(Value = "[100] = StockDifference")]
+    StockDifference = 100,
+    [EnumMember(Value = "[101] = Undefined")]
+    Undefined = 101,
 }

@@ -95,40 +95,18 @@ namespace NorleZo.Fiscalisation.Model
     }
 
     /// <summary>
-    /// A null left operand always yields false, so null == null is false and null != null is true.
+    /// Two nulls are equal and a null never equals a payment, so `payment == null` tests for null; a
+    /// Payment is compared with a DocumentPayment through Equals(DocumentPayment) (an operator for that pair
+    /// made every `payment == null` ambiguous).
     /// </summary>
     public static bool operator ==(Payment payment1, Payment payment2)
     {
-      return (object) payment1 != null && payment1.Equals(payment2);
+      return (object) payment1 == null ? (object) payment2 == null : payment1.Equals(payment2);
     }
 
     public static bool operator !=(Payment payment1, Payment payment2)
     {
       return !(payment1 == payment2);
-    }
-
-    public static bool operator ==(Payment payment1, NorleZo.Fiscalisation.Model.Document.DocumentPayment payment)
-    {
-      return (object) payment1 != null && payment1.Equals(payment);
-    }
-
-    public static bool operator !=(Payment payment1, NorleZo.Fiscalisation.Model.Document.DocumentPayment payment)
-    {
-      return !(payment1 == payment);
-    }
-
-    /// <summary>
-    /// Mirrors the operator above so the comparison works with either operand order; a null Payment
-    /// yields false.
-    /// </summary>
-    public static bool operator ==(NorleZo.Fiscalisation.Model.Document.DocumentPayment payment, Payment payment1)
-    {
-      return (object) payment1 != null && payment1.Equals(payment);
-    }
-
-    public static bool operator !=(NorleZo.Fiscalisation.Model.Document.DocumentPayment payment, Payment payment1)
-    {
-      return !(payment1 == payment);
     }
   }
 }

@@ -7,6 +7,8 @@ using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.Extensions.Logging;
 using NorleZo.Cloud.Shared;
+using NorleZo.Cloud.Shared.DebugInfoWriter;
+using NorleZo.Common;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
@@ -294,8 +296,8 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia
             {
                 // This runs on success and on failure alike. If no response arrived, the response
                 // entry is written from whatever the inspector holds, possibly null.
-                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), soapMessageInspector.LastRequestXml, DebugInfoWriter.DebugInfoTypes.DataSentToCountryAuthority);
-                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), soapMessageInspector.LastResponseXml, DebugInfoWriter.DebugInfoTypes.DataReceivedFromCountryAuthority);
+                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), soapMessageInspector.LastRequestXml, DebugInfoTypes.DataSentToCountryAuthority);
+                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), soapMessageInspector.LastResponseXml, DebugInfoTypes.DataReceivedFromCountryAuthority);
                 DebugInfoWriter.ClearDebugInfo(15);
             }
 

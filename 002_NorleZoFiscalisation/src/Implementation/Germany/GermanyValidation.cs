@@ -7,6 +7,9 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Germany.Taxonomy;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
+using CashRegister = NorleZo.Fiscalisation.Configuration.CashRegister;
+using ReferenceType = NorleZo.Fiscalisation.Model.Document.ReferenceType;
+using User = NorleZo.Fiscalisation.Model.User;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany
 {
@@ -72,7 +75,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 1,
-                    VatPercents = new List<decimal> {19.0M},
+                    VatPercent = 19.0M,
                     Caption = "Regelsteuersatz",
                     ValidTo = new System.DateTime(2020, 06, 30)
                 },
@@ -80,7 +83,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 1,
-                    VatPercents = new List<decimal> {16.0M},
+                    VatPercent = 16.0M,
                     Caption = "Regelsteuersatz",
                     ValidFrom = new System.DateTime(2020, 07, 01),
                     ValidTo = new System.DateTime(2020, 12, 31)
@@ -90,7 +93,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 1,
-                    VatPercents = new List<decimal> {19.0M},
+                    VatPercent = 19.0M,
                     Caption = "Regelsteuersatz",
                     ValidFrom = new System.DateTime(2021, 01, 01)
                 },
@@ -99,7 +102,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 2,
-                    VatPercents = new List<decimal> {7.0M},
+                    VatPercent = 7.0M,
                     Caption = "Ermäßigter Steuersatz",
                     ValidTo = new System.DateTime(2020, 06, 30)
                 },
@@ -108,7 +111,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 2,
-                    VatPercents = new List<decimal> {5.0M},
+                    VatPercent = 5.0M,
                     Caption = "Ermäßigter Steuersatz",
                     ValidFrom = new System.DateTime(2020, 07, 01),
                     ValidTo = new System.DateTime(2020, 12, 31)
@@ -118,7 +121,15 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 2,
-                    VatPercents = new List<decimal> {5.0M, 7.0M},
+                    VatPercent = 5.0M,
+                    Caption = "Ermäßigter Steuersatz",
+                    ValidFrom = new System.DateTime(2021, 01, 01),
+                    ValidTo = new System.DateTime(2021, 06, 30)
+                },
+                new Vat
+                {
+                    VatIdentification = 2,
+                    VatPercent = 7.0M,
                     Caption = "Ermäßigter Steuersatz",
                     ValidFrom = new System.DateTime(2021, 01, 01),
                     ValidTo = new System.DateTime(2021, 06, 30)
@@ -128,38 +139,38 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 new Vat
                 {
                     VatIdentification = 2,
-                    VatPercents = new List<decimal> {7.0M},
+                    VatPercent = 7.0M,
                     Caption = "Ermäßigter Steuersatz",
                     ValidFrom = new System.DateTime(2021, 07, 01)
                 },
                 new Vat
                 {
                     VatIdentification = 3,
-                    VatPercents = new List<decimal> {10.7M},
+                    VatPercent = 10.7M,
                     Caption = "Durchschnittsatz (§ 24 Abs. 1 Nr. 3 UStG) übrige Fälle"
                 },
                 new Vat
                 {
                     VatIdentification = 4,
-                    VatPercents = new List<decimal> {5.5M},
+                    VatPercent = 5.5M,
                     Caption = "Durchschnittsatz (§ 24 Abs. 1 Nr. 1 UStG)"
                 },
                 new Vat
                 {
                     VatIdentification = 5,
-                    VatPercents = new List<decimal> {0M},
+                    VatPercent = 0M,
                     Caption = "Nicht Steuerbar"
                 },
                 new Vat
                 {
                     VatIdentification = 6,
-                    VatPercents = new List<decimal> {0M},
+                    VatPercent = 0M,
                     Caption = "Umsatzsteuerfrei"
                 },
                 new Vat
                 {
                     VatIdentification = 7,
-                    VatPercents = new List<decimal> {0M},
+                    VatPercent = 0M,
                     Caption = "UmsatzsteuerNichtErmittelbar"
                 }
             });
@@ -204,7 +215,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                         {PaymentType.NoCash, TypeEnum.Unbar},
                         {PaymentType.None, TypeEnum.Keine},
                         {PaymentType.BankAccount, TypeEnum.Unbar},
-                        {PaymentType.Check, TypeEnum.Unbar},
+                        {PaymentType.Cheque, TypeEnum.Unbar},
                         {PaymentType.MobilePhoneApps, TypeEnum.ElZahlungsdienstleister},
                         {PaymentType.CustomerCard, TypeEnum.GuthabenKarte},
                         {PaymentType.Loyalty, TypeEnum.Unbar},
@@ -483,7 +494,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
         /// Item positions get full checks. Every other position is only checked for business
         /// transaction types that are limited to certain position kinds.
         /// </summary>
-        private static void ValidatePosition(List<DocumentValidationError> errorList, DocumentPositionBase position)
+        internal static void ValidatePosition(List<DocumentValidationError> errorList, DocumentPositionBase position)
         {
             if (position.Type == DocumentPositionType.Item)
             {
@@ -595,7 +606,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
             }
         }
 
-        private static void ValidateUser(List<DocumentValidationError> errorList, User documentUser)
+        public static void ValidateUser(List<DocumentValidationError> errorList, User documentUser)
         {
             if (documentUser == null)
             {
@@ -638,24 +649,24 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 // value. This gives one error per field instead of throwing an exception.
                 if (string.IsNullOrEmpty(documentFiscalClient.CompanyAddress?.FullStreet))
                     errorList.Add(_GetHeaderError(
-                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(TaxAddress.FullStreet)} is not set"));
+                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(Address.FullStreet)} is not set"));
 
                 if (string.IsNullOrEmpty(documentFiscalClient.CompanyAddress?.City))
                     errorList.Add(_GetHeaderError(
-                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(TaxAddress.City)} is not set"));
+                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(Address.City)} is not set"));
 
                 if (string.IsNullOrEmpty(documentFiscalClient.CompanyAddress?.PostalCode))
                     errorList.Add(_GetHeaderError(
-                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(TaxAddress.PostalCode)} is not set"));
+                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(Address.PostalCode)} is not set"));
 
                 // The country code is looked up only once it is present, so a missing code never
                 // also appears as invalid.
                 if (string.IsNullOrEmpty(documentFiscalClient.CompanyAddress?.CountryCode))
                     errorList.Add(_GetHeaderError(
-                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(TaxAddress.CountryCode)} is not set"));
+                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(Address.CountryCode)} is not set"));
                 else if (ValidationHelper.GetCountryCode(documentFiscalClient.CompanyAddress.CountryCode) == null)
                     errorList.Add(_GetHeaderError(
-                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(TaxAddress.CountryCode)} is not valid"));
+                        $"{nameof(FiscalClient)}.{nameof(FiscalClient.CompanyAddress)}.{nameof(Address.CountryCode)} is not valid"));
 
                 if (documentFiscalClient.CashRegister == null)
                 {
@@ -691,7 +702,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
             {
                 // The fields read below are specific to Germany, so they are only read once the
                 // response says it is German.
-                if (fiscalResponse.FiscalCountry != FiscalResponse.FiscalCountries.Germany)
+                if (fiscalResponse.FiscalCountry != FiscalCountry.Germany)
                 {
                     errorList.Add(_GetHeaderError(nameof(FiscalResponse) + " must be an FiscalResponseGermany."));
                 }
@@ -749,7 +760,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
             }
         }
 
-        private static DocumentValidationError _GetHeaderError(string text)
+        internal static DocumentValidationError _GetHeaderError(string text)
         {
             return new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, text, ValidationErrorSource);
         }
@@ -758,7 +769,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
         /// The context string names the payment by caption and amount, because payment rows have no
         /// number. For example, an amount of 12.5 is shown as "12.5".
         /// </summary>
-        private static DocumentValidationError _GetPaymentError(string text, string caption, decimal amount)
+        internal static DocumentValidationError _GetPaymentError(string text, string caption, decimal amount)
         {
             return new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Payment, text,
                 $"Caption: {caption}, Amount: {amount:0.##}");

@@ -814,19 +814,19 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
             if (document.Payments is { Count: > 0 })
             {
-                paymentTypes = document.Payments.Where(p => GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(p.PaymentType.Value) == false).Select(s =>
+                paymentTypes = document.Payments.Where(p => GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(p.PaymentType.Value) == false).Select(s =>
                     new DataPaymentType
                     {
-                        Type = GermanyValidationAdditional.SupportedPaymentTypesMapping[s.PaymentType.Value],
+                        Type = GermanyValidation.SupportedPaymentTypesMapping[s.PaymentType.Value],
                         Name = s.Caption,
                         CurrencyCode = _GetCurrencyCode(s.CurrencyIsoCode),
                         Amount = s.Amount,
                         ForeignAmount = s.ForeignAmount
                     }).ToList();
 
-                if (document.Payments.Exists(p => GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(p.PaymentType.Value)) && paymentTypes.Count == 0)
+                if (document.Payments.Exists(p => GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(p.PaymentType.Value)) && paymentTypes.Count == 0)
                 {
-                    var businessCasePayment = document.Payments.First(p => GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(p.PaymentType.Value));
+                    var businessCasePayment = document.Payments.First(p => GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(p.PaymentType.Value));
                     paymentTypes.Add(new DataPaymentType { Amount = 0, Type = TypeEnum.Keine, CurrencyCode = _GetCurrencyCode(businessCasePayment.CurrencyIsoCode), Name = businessCasePayment.Caption, ForeignAmount = 0 });
                 }
             }
@@ -924,7 +924,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
                 // A line gets a business case only when its transaction type is mapped. Lines
                 // without one make the VAT total in _GetVatAmountsFromLines throw.
-                if (GermanyValidationAdditional.SupportedBusinessTypesMapping.ContainsKey(position.BusinessTransactionType))
+                if (GermanyValidation.SupportedBusinessTypesMapping.ContainsKey(position.BusinessTransactionType))
                 {
                     line.BusinessCase = new BusinessCaseLineClass
                     {
@@ -941,7 +941,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
             if (document.Payments != null && document.Payments.Any())
             {
                 foreach (var documentPayment in document.Payments.Where(w =>
-                             w.PaymentType.HasValue && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(w.PaymentType.Value)))
+                             w.PaymentType.HasValue && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(w.PaymentType.Value)))
                 {
                     var line = new Line
                     {
@@ -1116,9 +1116,9 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
         private static BuyerType _GetBuyerType(string partnerClassification)
         {
-            if (GermanyValidationAdditional.SupportedBuyerTypeMapping.ContainsKey(partnerClassification))
+            if (GermanyValidation.SupportedBuyerTypeMapping.ContainsKey(partnerClassification))
             {
-                return GermanyValidationAdditional.SupportedBuyerTypeMapping[partnerClassification];
+                return GermanyValidation.SupportedBuyerTypeMapping[partnerClassification];
             }
             throw new NotImplementedException("Requested buyer type not implemented.");
         }
@@ -1143,7 +1143,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
                 return BusinessCaseType.Pfand;
             }
-            if (businessTransactionType == Model.BusinessTransactionType.MultiPurposeVoucherSale)
+            if (businessTransactionType == Model.BusinessTransactionType.MultiPurposeVoucher)
             {
                 if (value < 0 && !cancelled)
                 {
@@ -1151,7 +1151,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 }
                 return BusinessCaseType.MehrzweckgutscheinKauf;
             }
-            if (businessTransactionType == Model.BusinessTransactionType.SingleUseVoucherSale)
+            if (businessTransactionType == Model.BusinessTransactionType.SinglePurposeVoucher)
             {
                 if (value < 0 && !cancelled)
                 {
@@ -1168,9 +1168,9 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
                 return BusinessCaseType.Anzahlungseinstellung;
             }
-            if (GermanyValidationAdditional.SupportedBusinessTypesMapping.ContainsKey(businessTransactionType))
+            if (GermanyValidation.SupportedBusinessTypesMapping.ContainsKey(businessTransactionType))
             {
-                return GermanyValidationAdditional.SupportedBusinessTypesMapping[businessTransactionType];
+                return GermanyValidation.SupportedBusinessTypesMapping[businessTransactionType];
             }
             throw new NotImplementedException("Requested business transaction type not implemented.");
         }
@@ -1190,7 +1190,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 return BusinessCaseType.MehrzweckgutscheinEinloesung;
             }
 
-            if (paymentType == PaymentType.SingleUseVoucher)
+            if (paymentType == PaymentType.SinglePurposeVoucher)
             {
                 if (value < 0 && !cancelled)
                 {
@@ -1211,9 +1211,9 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                 }
             }
 
-            if (GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(paymentType))
+            if (GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(paymentType))
             {
-                return GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes[paymentType];
+                return GermanyValidation.PaymentTypesConvertToBusinessCaseTypes[paymentType];
             }
             throw new NotImplementedException("Requested business transaction type not implemented.");
         }

@@ -1,7 +1,9 @@
+using ICSharpCode.SharpZipLib.Core;
 using ICSharpCode.SharpZipLib.Zip;
 using Newtonsoft.Json;
 using NorleZo.Cloud.Shared.Common;
-using NorleZo.Cloud.Shared.Model.Messages;
+using NorleZo.Cloud.AzureBlob.Common;
+using NorleZo.Cloud.AzureBlob.Model.Messages;
 using NorleZo.Cloud.Shared.Model.Monitoring;
 using NorleZo.Common;
 using NorleZo.Common.Diagnostics;
@@ -33,6 +35,9 @@ using System.Text.RegularExpressions;
 using RestSharp;
 using NorleZo.Fiscalisation.Implementation.Monitoring;
 using Path = System.IO.Path;
+using TransactionType = NorleZo.Fiscalisation.Implementation.Germany.Taxonomy.TransactionType;
+using ReferenceType = NorleZo.Fiscalisation.Model.Document.ReferenceType;
+using User = NorleZo.Fiscalisation.Model.User;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany;
 
@@ -131,7 +136,7 @@ public sealed class TrustedFiscalModuleGermany
 
         switch (storageProvider.FiscalModuleEnvironment)
         {
-            case FiscalModuleEnvironment.Test:
+            case FiscalModuleEnvironment.Local:
             {
                 if (CloudArchive)
                 {
@@ -838,7 +843,7 @@ public sealed class TrustedFiscalModuleGermany
                 CallBufferedCloudFunction(new CloudFunctionCall
                 {
                     FunctionRelativeUrl = $"configuration/de/clientConfiguration/{Client.UniqueClientId}/tseVersion",
-                    Method = Method.Post,
+                    Method = Method.POST,
                     Parameters = new List<CloudFunctionCallParameter> { new("tseVersionInformation", $"SWISSBIT:{sbc.TseStatus.TseFormFactor}:{sbc.TseStatus.TseSoftwareVersion}", ParameterType.QueryString) }
                 });
             }
@@ -975,9 +980,9 @@ public sealed class TrustedFiscalModuleGermany
             return TransactionType.AvTraining;
         }
 
-        if (GermanyValidationAdditional.SupportedDocumentTypesMapping.ContainsKey(type))
+        if (GermanyValidation.SupportedDocumentTypesMapping.ContainsKey(type))
         {
-            return GermanyValidationAdditional.SupportedDocumentTypesMapping[type];
+            return GermanyValidation.SupportedDocumentTypesMapping[type];
         }
 
         throw new NotImplementedException("Requested document type not implemented.");
@@ -1097,18 +1102,18 @@ public sealed class TrustedFiscalModuleGermany
 
         // Payments whose type maps to a business case are booked against the VAT buckets with the
         // sign flipped. A voucher of 10.00 at identification 1 lowers positionsPayment by 1000.
-        positionsPayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 1).Sum(s => -s.Amount) * 100, 0));
-        lowerRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 2).Sum(s => -s.Amount) * 100, 0));
-        averageRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 3).Sum(s => -s.Amount) * 100, 0));
-        zeroRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 4).Sum(s => -s.Amount) * 100, 0));
-        flatRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 5 || w.VatIdentification == 6 || w.VatIdentification == 7).Sum(s => -s.Amount) * 100, 0));
+        positionsPayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 1).Sum(s => -s.Amount) * 100, 0));
+        lowerRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 2).Sum(s => -s.Amount) * 100, 0));
+        averageRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 3).Sum(s => -s.Amount) * 100, 0));
+        zeroRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 4).Sum(s => -s.Amount) * 100, 0));
+        flatRatePayment += Convert.ToInt64(Math.Round((decimal)document.Payments.Where(w => w.PaymentType != null && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType)).Where(w => w.VatIdentification == 5 || w.VatIdentification == 6 || w.VatIdentification == 7).Sum(s => -s.Amount) * 100, 0));
 
         var receipt = new TseReceipt(document.FiscalDocumentNumber, document.FiscalDocumentRevision,
                                      _GetTseTransactionType(document.DocumentType, document.IsTraining, false), positionsPayment,
                                      lowerRatePayment, averageRatePayment, zeroRatePayment, flatRatePayment);
 
         using (var enumerator = document.Payments
-                                        .Where(w => !GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType))
+                                        .Where(w => !GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType))
                                         .Select(i => i.CurrencyIsoCode == "EUR" ? null : i.CurrencyIsoCode)
                                         .Distinct()
                                         .GetEnumerator())
@@ -1117,13 +1122,13 @@ public sealed class TrustedFiscalModuleGermany
             {
                 var isoCode = enumerator.Current;
                 var cashAmount = document.Payments
-                                         .Where(w => !GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType))
+                                         .Where(w => !GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType))
                                          .Where(w => (w.CurrencyIsoCode == "EUR" ? null : w.CurrencyIsoCode) == isoCode)
                                          .Where(_IsCashPayment)
                                          .Sum(i => i.Amount);
 
                 var nonCashAmount = document.Payments
-                                            .Where(w => !GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType))
+                                            .Where(w => !GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey((PaymentType)w.PaymentType))
                                             .Where(w => (w.CurrencyIsoCode == "EUR" ? null : w.CurrencyIsoCode) == isoCode)
                                             .Where(p => !_IsCashPayment(p))
                                             .Sum(i => i.Amount);
@@ -1157,7 +1162,7 @@ public sealed class TrustedFiscalModuleGermany
         CallBufferedCloudFunction(new CloudFunctionCall
         {
             FunctionRelativeUrl = $"configuration/de/clientConfiguration/{Client.UniqueClientId}",
-            Method = Method.Post,
+            Method = Method.POST,
             Body = JsonConvert.SerializeObject(configuration)
         });
     }
@@ -1169,26 +1174,26 @@ public sealed class TrustedFiscalModuleGermany
 
         if (!document.DocumentType.In(DocumentType.EndOfDay) && !string.IsNullOrEmpty(document.DocumentId) && document.DocumentId.Length > 40)
         {
-            validationResults.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Head, "Document id '" + document.DocumentId + "' must not be longer than 40 characters."));
+            validationResults.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Document id '" + document.DocumentId + "' must not be longer than 40 characters."));
         }
 
         // Ids are cut to 40 characters before the duplicate lookup, so two long ids sharing the
         // first 40 characters collide. Reprints skip the check.
         if (!document.DocumentType.In(DocumentType.EndOfDay) && !string.IsNullOrEmpty(document.DocumentId) && !reprintDocument && _taxonomyGenerator.DocumentReferences.ContainsKey(document.DocumentId.CheckedSubStringNullReturn(0, 40)))
         {
-            validationResults.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Head, "Duplicate document id: " + document.DocumentId));
+            validationResults.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "Duplicate document id: " + document.DocumentId));
         }
 
         // Reached only after the lines above have already dereferenced document, so a null
         // document throws before this branch.
         if (document == null)
         {
-            validationResults.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Head, "document must be set.", ValidationErrorSource));
+            validationResults.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Header, "document must be set.", ValidationErrorSource));
         }
         else
         {
             // Validate the user
-            GermanyValidationAdditional.ValidateUser(validationResults, document.User);
+            GermanyValidation.ValidateUser(validationResults, document.User);
 
             if (!document.DocumentType.In(DocumentType.EndOfDay))
             {
@@ -1218,14 +1223,14 @@ public sealed class TrustedFiscalModuleGermany
                 // during storing.
                 if (document.FiscalDocumentNumber < 0 && document.FiscalDocumentNumber != -99)
                 {
-                    validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Head,
+                    validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header,
                                                                       "FiscalDocumentNumber must be greater 0, you have to call CreateDocument before using StoreDocument.",
                                                                       ValidationErrorSource));
                 }
 
                 if (document.FiscalDocumentRevision < 0 && document.FiscalDocumentRevision != -99)
                 {
-                    validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Head,
+                    validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header,
                                                                       "FiscalDocumentRevision must be greater 0, you have to call CreateDocument before using StoreDocument.",
                                                                       ValidationErrorSource));
                 }
@@ -1246,7 +1251,7 @@ public sealed class TrustedFiscalModuleGermany
                     if (Math.Abs(document.Positions.Where(w => w.Type.In(DocumentPositionType.Item, DocumentPositionType.DiscountOrSurcharge)).Cast<DocumentPositionVatPosition>().Sum(s => s.GrossValue)) > 250 &&
                         document.DocumentType.In(DocumentType.Invoice, DocumentType.Receipt))
                     {
-                        validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Head, $"Partner should be set when total amount is greater than {250} EUR."));
+                        validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header, $"Partner should be set when total amount is greater than {250} EUR."));
                     }
                 }
 
@@ -1272,15 +1277,15 @@ public sealed class TrustedFiscalModuleGermany
                         validationResults.Add(GermanyValidation._GetHeaderError($"Partner.PostalCode must be set"));
                     }
 
-                    if (document.Partner.PartnerClassification == null || !GermanyValidationAdditional.SupportedBuyerTypeMapping.ContainsKey(document.Partner.PartnerClassification))
+                    if (document.Partner.PartnerClassification == null || !GermanyValidation.SupportedBuyerTypeMapping.ContainsKey(document.Partner.PartnerClassification))
                     {
-                        validationResults.Add(GermanyValidation._GetHeaderError($"{nameof(document.Partner)}.{nameof(document.Partner.PartnerClassification)} must be of type '{string.Join(", ", GermanyValidationAdditional.SupportedBuyerTypeMapping)}'."));
+                        validationResults.Add(GermanyValidation._GetHeaderError($"{nameof(document.Partner)}.{nameof(document.Partner.PartnerClassification)} must be of type '{string.Join(", ", GermanyValidation.SupportedBuyerTypeMapping)}'."));
                     }
                 }
 
                 if (document.Notes?.Length > 255)
                 {
-                    validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Head, "Notes will be shorten (maxlength = 255)"));
+                    validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header, "Notes will be shorten (maxlength = 255)"));
                 }
 
                 var dateToValidate = document.BookDate.DateTime;
@@ -1344,7 +1349,7 @@ public sealed class TrustedFiscalModuleGermany
                                 validationResults.Add(GermanyValidation._GetPaymentError($"Vat identification with number {payment.VatIdentification} is not supported.", payment.Caption, payment.Amount));
                             }
                         }
-                        else if (payment.PaymentType != null && GermanyValidationAdditional.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(payment.PaymentType.Value))
+                        else if (payment.PaymentType != null && GermanyValidation.PaymentTypesConvertToBusinessCaseTypes.ContainsKey(payment.PaymentType.Value))
                         {
                             validationResults.Add(GermanyValidation._GetPaymentError($"When using payment type {payment.PaymentType} you must set {nameof(payment.VatIdentification)}.", payment.Caption, payment.Amount));
                         }
@@ -1367,7 +1372,7 @@ public sealed class TrustedFiscalModuleGermany
                     }
                     else
                     {
-                        validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Head, $"{nameof(document.DocumentReference)} will be ignored because {ReferenceType.Delayed} is false.", ValidationErrorSource));
+                        validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header, $"{nameof(document.DocumentReference)} will be ignored because {ReferenceType.Delayed} is false.", ValidationErrorSource));
                     }
                 }
 
@@ -1511,7 +1516,7 @@ public sealed class TrustedFiscalModuleGermany
         {
             // Checks that signing filled all required security fields; closings carry no TSE
             // signature and are left out.
-            GermanyValidationAdditional.ValidateTseSecurity(errors, fiscalResponse);
+            GermanyValidation.ValidateTseSecurity(errors, fiscalResponse);
         }
 
         if (errors.Count > 0)
@@ -1609,7 +1614,7 @@ public sealed class TrustedFiscalModuleGermany
                             var callData = new CloudFunctionCall
                             {
                                 FunctionRelativeUrl = $"information/message/{Client.UniqueClientId}",
-                                Method = Method.Post,
+                                Method = Method.POST,
                                 Parameters = new List<CloudFunctionCallParameter> { new("contactType", "1", ParameterType.QueryString) }
                             };
 
@@ -1646,7 +1651,7 @@ public sealed class TrustedFiscalModuleGermany
                                 var callData = new CloudFunctionCall
                                 {
                                     FunctionRelativeUrl = $"information/message/{Client.UniqueClientId}",
-                                    Method = Method.Post,
+                                    Method = Method.POST,
                                     Parameters = new List<CloudFunctionCallParameter> { new("contactType", "1", ParameterType.QueryString) }
                                 };
 
@@ -1679,7 +1684,7 @@ public sealed class TrustedFiscalModuleGermany
                             var callData = new CloudFunctionCall
                             {
                                 FunctionRelativeUrl = $"information/message/{Client.UniqueClientId}",
-                                Method = Method.Post,
+                                Method = Method.POST,
                                 Parameters = new List<CloudFunctionCallParameter> { new("contactType", "1", ParameterType.QueryString) }
                             };
 
@@ -1956,7 +1961,7 @@ public sealed class TrustedFiscalModuleGermany
     /// <param name="deleteData">if set to <c>true</c> [delete data].</param>
     private void _ExportTarAndArchive(int cashPointClosingNumber, bool deleteData = false, bool archiveData = true)
     {
-        if (FiscalStorageProvider.FiscalModuleEnvironment == FiscalModuleEnvironment.Test)
+        if (FiscalStorageProvider.FiscalModuleEnvironment == FiscalModuleEnvironment.Local)
         {
             var clientStoragePath = GetClientStoragePath();
             var tempFileName = Path.Combine(clientStoragePath, $"{Guid.NewGuid()}_{DateTime.Now.ToString("yyyyMMddhhmmss")}.tartemp");
@@ -2261,7 +2266,7 @@ public sealed class TrustedFiscalModuleGermany
 
             _CheckSwissbitTseVersion((SwissbitHardware)_tse);
         }
-        else if (tseConfig.TseDriver == TseDriver.Test && this.Client.TestClient)
+        else if (tseConfig.TseDriver == TseDriver.TestTse && this.Client.TestClient)
         {
             _tse = new TestTse(GetClientStoragePath(), Client.UniqueClientId, GetUniqueCashRegisterId(), _logger);
         }
@@ -2402,7 +2407,7 @@ public sealed class TrustedFiscalModuleGermany
         var callData = new CloudFunctionCall
         {
             FunctionRelativeUrl = $"implementation/de/{distributorId}/tse/information2",
-            Method = Method.Post,
+            Method = Method.POST,
             Body = string.Empty,
             Parameters = new List<CloudFunctionCallParameter>()
         };
@@ -2575,10 +2580,10 @@ public sealed class TrustedFiscalModuleGermany
                 return SecurityDeviceState.Defective;
 
             case TseStatus.Decommissioned:
-                return SecurityDeviceState.Deactivated;
+                return SecurityDeviceState.Decommissioned;
 
             case TseStatus.Disconnected:
-                return SecurityDeviceState.Disconnected;
+                return SecurityDeviceState.NotConnected;
 
             case TseStatus.NotInitialized:
                 return SecurityDeviceState.NotInitialized;
@@ -2968,7 +2973,7 @@ public sealed class TrustedFiscalModuleGermany
             throw new InvalidOperationException("Tss in deleted state but client is no test client for automatic renew of tss.");
         }
 
-        if (CloudService == null && FiscalStorageProvider.FiscalModuleEnvironment == FiscalModuleEnvironment.Test)
+        if (CloudService == null && FiscalStorageProvider.FiscalModuleEnvironment == FiscalModuleEnvironment.Local)
         {
             throw new InvalidOperationException("Cannot renew tss because there's is no cloud service configured.");
         }
@@ -3077,7 +3082,7 @@ public sealed class TrustedFiscalModuleGermany
         CallBufferedCloudFunction(new CloudFunctionCall
         {
             FunctionRelativeUrl = $"configuration/de/clientConfiguration/{Client.UniqueClientId}/tseVersion",
-            Method = Method.Post,
+            Method = Method.POST,
             Parameters = new List<CloudFunctionCallParameter> { new("tseVersionInformation", payload, ParameterType.QueryString) }
         });
     }

@@ -6,10 +6,7 @@ using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary;
-using NorleZo.Fiscalisation.Implementation.HungarianTechnicalUser.TaxAuthority.NavEntities;
-using NorleZo.Fiscalisation.Implementation.HungarianTechnicalUser.TaxAuthority.Request;
 using NorleZo.Fiscalisation.Implementation.Shared.Printer;
-using NorleZo.Fiscalisation.Implementation.TestTool.Validation.Country.Hungary;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Signing.Xml;
@@ -19,7 +16,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.Xml.Serialization;
-using static NorleZo.Cloud.Shared.DebugInfoWriter;
+using NorleZo.Cloud.Shared.DebugInfoWriter;
 
 namespace NorleZo.Fiscalisation.Implementation.Hungary
 {
@@ -79,7 +76,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// <returns>
         /// The <see cref="FiscalResponse"/>.
         /// </returns>
-        public override FiscalResponse InitializeClient(Document.Document startDocument)
+        public override FiscalResponse InitializeClient(Document startDocument)
         {
             return GetEmptyFiscalResponse();
         }
@@ -174,7 +171,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// </param>
         /// <param name="reprintType"></param>
         /// <returns></returns>
-        public override FiscalResponse ReprintDocument(Document.Document document, string reason, ReprintType? reprintType = null)
+        public override FiscalResponse ReprintDocument(Document document, string reason, ReprintType? reprintType = null)
         {
             // The reprint type is not passed to the printer.
             _fiscalPrinter.ReprintDocument(document, reason);
@@ -190,7 +187,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// <returns>
         /// The <see cref="FiscalResponse"/>.
         /// </returns>
-        public override FiscalResponse DecommissionClient(Document.Document endDocument)
+        public override FiscalResponse DecommissionClient(Document endDocument)
         {
             return GetEmptyFiscalResponse();
         }
@@ -202,7 +199,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// The document Type.
         /// </param>
         /// <returns>
-        /// The <see cref="Document.Document"/>.
+        /// The <see cref="Document"/>.
         /// </returns>
         public override FiscalResponse CreateDocument(DocumentType documentType)
         {
@@ -218,7 +215,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// <returns>
         /// The <see cref="FiscalResponse"/>.
         /// </returns>
-        public override FiscalResponse StoreDocument(Document.Document document)
+        public override FiscalResponse StoreDocument(Document document)
         {
             if (document == null)
             {
@@ -260,9 +257,9 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
                 var hunDocument = _GetDocument(document);
                 var xmlDoc = XmlDocumentHelper.GetXmlDocumentFromObject(hunDocument);
 
-                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), xmlDoc.OuterXml, DebugInfoTypes.NullMiddlewareRequest);
+                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), xmlDoc.OuterXml, DebugInfoTypes.Request);
                 var printerResponse = _fiscalPrinter.BookSalesReceipt(document);
-                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), JsonConvert.SerializeObject(printerResponse), DebugInfoTypes.NullMiddlewareResponse);
+                DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), JsonConvert.SerializeObject(printerResponse), DebugInfoTypes.Response);
                 // The debug information is cleared only after a successful booking. An exception
                 // from the printer leaves the request entry in place.
                 DebugInfoWriter.ClearDebugInfo();
@@ -427,7 +424,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// </summary>
         /// <param name="document"></param>
         /// <returns></returns>
-        public override FiscalResponse CancelDocument(Document.Document document)
+        public override FiscalResponse CancelDocument(Document document)
         {
             return GetEmptyFiscalResponse();
         }
@@ -453,7 +450,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// </summary>
         public void DisableUsbMode()
         {
-            _fiscalPrinter.EnableUsbMode();
+            _fiscalPrinter.DisableUsbMode();
         }
 
         /// <summary>
@@ -481,7 +478,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// <returns>
         /// The <see cref="List{DocumentValidationError}"/>.
         /// </returns>
-        protected override List<DocumentValidationError> ValidateDocumentImplementation(Document.Document document, bool reprintDocument = false, ReprintType? reprintType = null)
+        protected override List<DocumentValidationError> ValidateDocumentImplementation(Document document, bool reprintDocument = false, ReprintType? reprintType = null)
         {
             var validationErrors = new List<DocumentValidationError>();
             if (document.DocumentType != DocumentType.Signing)
@@ -572,9 +569,9 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
 
                     // A multi-purpose voucher must stand alone among business-transaction
                     // positions on any document other than an end-of-day document.
-                    if (document.DocumentType != DocumentType.EndOfDay && document.GetBusinessTransactionTypePositions(BusinessTransactionType.Voucher).Any())
+                    if (document.DocumentType != DocumentType.EndOfDay && document.GetBusinessTransactionTypePositions(BusinessTransactionType.MultiPurposeVoucher).Any())
                     {
-                        if (document.GetBusinessTransactionTypePositions().Any(a => a.BusinessTransactionType != BusinessTransactionType.Voucher))
+                        if (document.GetBusinessTransactionTypePositions().Any(a => a.BusinessTransactionType != BusinessTransactionType.MultiPurposeVoucher))
                         {
                             validationErrors.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "It is not allowed to mix up other business transaction types with multi purpose voucher."));
                         }
@@ -689,7 +686,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         /// </summary>
         /// <param name="document"></param>
         /// <returns></returns>
-        private DocumentContainer _GetDocument(Document.Document document)
+        private DocumentContainer _GetDocument(Document document)
         {
             var hunDocument = new DocumentContainer();
             hunDocument.ReceiptType = HungarianValidationAdditional.DocumentTypeDictionary[document.DocumentType];
@@ -850,7 +847,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
                         {
                             items.AddRange(itemPosition.Discounts.Select(d => new Item
                             {
-                                ItemType = d.DiscountValue < 0 ? itemTypes.Charge : itemTypes.Discount,
+                                ItemType = d.DiscountValue < 0 ? itemTypes.Surcharge : itemTypes.Discount,
                                 Value = d.DiscountValue.GetMiddlewareAmount(false),
                                 Name = d.Caption,
                                 VatRate = _vatRateDictionary[itemPosition.VatPercent]
@@ -948,7 +945,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
             // sent as a Refund-type document with reason "05" and no item lines.
             bool _isMissingTokenTransaction()
             {
-                return document.DocumentType == DocumentType.Receipt && document.GetBusinessTransactionTypePositions(BusinessTransactionType.Voucher).Any() && document.GetTotalGrossAmount() > 0;
+                return document.DocumentType == DocumentType.Receipt && document.GetBusinessTransactionTypePositions(BusinessTransactionType.MultiPurposeVoucher).Any() && document.GetTotalGrossAmount() > 0;
             }
         }
         #endregion

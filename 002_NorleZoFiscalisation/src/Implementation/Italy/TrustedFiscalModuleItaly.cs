@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Extensions.Logging;
 using NorleZo.Common;
 using NorleZo.Common.Validation;
-using NorleZo.Fiscalisation.Attributes;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Italy.Printer;

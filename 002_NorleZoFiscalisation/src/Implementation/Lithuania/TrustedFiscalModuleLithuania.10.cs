@@ -136,7 +136,7 @@ namespace  NorleZo.Fiscalisation.Implementation.Lithuania
                                                     string.Empty,
                                                     becDocument.documentHeader.specificDocumentTypeNumber.fiscalDayNumber,
                                                     becDocument.documentHeader.documentHash,
-                                                    digitalStampNumber: "",
+                                                    userMessage: "",
                                                     signDocumentAnswerData.AnswerData.SlipSignature,
                                                     fiscalDocNr,
                                                     nonfiscalDocNr,

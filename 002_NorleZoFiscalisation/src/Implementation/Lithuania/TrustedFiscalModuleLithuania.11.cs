@@ -3,8 +3,6 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania {
 
     using Microsoft.Extensions.Logging;
     using RestSharp;
-    using NorleZo.Cloud.Shared.Helpers;
-    using NorleZo.Fiscalisation.Implementation.Lithuania.LithuaniaFiscalisationService;
     using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
     using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule;
     using NorleZo.Fiscalisation.Model;

@@ -14,30 +14,18 @@ using Newtonsoft.Json;
 using QRCoder;
 using NorleZo.Common;
 using NorleZo.Common.Licensing;
-using NorleZo.Encryption;
-using NorleZo.Fiscalisation.Communication;
 using NorleZo.Fiscalisation.Constants;
-using NorleZo.Fiscalisation.Constants.Arguments;
-using NorleZo.Fiscalisation.Helpers;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Communication;
 using NorleZo.Fiscalisation.Implementation.Lithuania.EcjStorage;
-using NorleZo.Fiscalisation.Implementation.Lithuania.ItemSales;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.AnswerData;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.Common;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.RequestParams;
-using NorleZo.Fiscalisation.Implementation.Lithuania.TaxFreeSales;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCommunication;
-using NorleZo.Fiscalisation.Implementation.Shared.Communication.Channel;
-using NorleZo.Fiscalisation.Implementation.Shared.DailyClosingReport;
-using NorleZo.Fiscalisation.Implementation.Shared.ItemSales;
-using NorleZo.Fiscalisation.Implementation.Shared.Validation.Common;
-using NorleZo.Fiscalisation.Implementation.TaxFreeSales;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
-using NorleZo.Fiscalisation.Model.CancellationReceipt;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Model.ReceiptEngine;
 using NorleZo.Fiscalisation.Signing;
@@ -63,9 +51,9 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                     "Reset stick only supported for test clients."
                 );
             }
-            // forceOtherStick requests a proxy even for a stick other than the one currently
+            // useNewAvailableStickIfNotFound requests a proxy even for a stick other than the one currently
             // bound, so a mismatched test stick can still be reset.
-            var smProxy = _iEkaUtilityService.GetSecurityModuleProxy(force: false, forceOtherStick: true);
+            var smProxy = _iEkaUtilityService.GetSecurityModuleProxy(useNewAvailableStickIfNotFound: true, returnExistingIfAlreadyInUse: false);
             var smResetResponse = smProxy.SetInitParam(
                 InitParamCode.DeleteAll
             );
@@ -163,7 +151,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             ltResponseParams.DayCashDrawerOpenings = GetAuditLogEntriesSinceLastEod(
                 document,
                 lastClosureTime,
-                LogEntryType.CashDrawerOpened
+                LogEntryType.DrawerOpen
             ).Count();
 
             var canceledReceipts = GetAuditLogEntriesSinceLastEod(
@@ -186,7 +174,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
 
         public Dictionary<string, object> GetParamStick()
         {
-            var smProxy = _iEkaUtilityService.GetSecurityModuleProxy(force: false);
+            var smProxy = _iEkaUtilityService.GetSecurityModuleProxy(returnExistingIfAlreadyInUse: false);
             if (smProxy == null)
             {
                 throw new InvalidOperationException(
@@ -237,7 +225,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         {
             // Reports need an initialized client; otherwise the report document could not be
             // stored and signed.
-            if (FiscalClientStatus.State != FiscalClientState.Ready)
+            if (FiscalClientStatus.State != FiscalClientState.Initialized)
             {
                 throw new InvalidOperationException(
                     "System must be initialized first."
@@ -259,7 +247,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             TrustedFiscalModule trustedFiscalModule = null
         )
         {
-            if (FiscalClientStatus.State != FiscalClientState.Ready)
+            if (FiscalClientStatus.State != FiscalClientState.Initialized)
             {
                 throw new InvalidOperationException(
                     "System must be initialized first."
@@ -285,7 +273,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             TrustedFiscalModule trustedFiscalModule = null
         )
         {
-            if (FiscalClientStatus.State != FiscalClientState.Ready)
+            if (FiscalClientStatus.State != FiscalClientState.Initialized)
             {
                 throw new InvalidOperationException(
                     "System must be initialized first."
@@ -305,7 +293,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             TrustedFiscalModule trustedFiscalModule = null
         )
         {
-            if (FiscalClientStatus.State != FiscalClientState.Ready)
+            if (FiscalClientStatus.State != FiscalClientState.Initialized)
             {
                 throw new InvalidOperationException(
                     "System must be initialized first."
@@ -384,7 +372,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             ReprintType? reprintType = null
         )
         {
-            var smProxy = _iEkaUtilityService.GetSecurityModuleProxy(force: false);
+            var smProxy = _iEkaUtilityService.GetSecurityModuleProxy(returnExistingIfAlreadyInUse: false);
             var currentGenCountersSalesAmount = smProxy.GetParamValue<decimal>(
                 ParamIdCode.CurrentGenCountersSalesAmount
             );
@@ -452,7 +440,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             bool cancelDocument = false
         )
         {
-            if (FiscalClientStatus.State != FiscalClientState.Ready)
+            if (FiscalClientStatus.State != FiscalClientState.Initialized)
             {
                 throw new InvalidOperationException(
                     "System must be initialized first."

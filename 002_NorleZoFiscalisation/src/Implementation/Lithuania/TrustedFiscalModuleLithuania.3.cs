@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using Microsoft.Extensions.Logging;
 using NorleZo.Fiscalisation.Model.Document;
+using Document = NorleZo.Fiscalisation.Model.Document.Document;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
 
 public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleImplementationBase<ClientConfigurationLithuania, LithuaniaFiscalisationRequiredAttribute, LithuaniaFiscalProperties>, IDisposable

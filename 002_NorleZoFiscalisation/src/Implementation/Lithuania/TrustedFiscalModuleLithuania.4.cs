@@ -3,6 +3,7 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
+using Document = NorleZo.Fiscalisation.Model.Document.Document;
 using NorleZo.Fiscalisation.Storage.DocumentStorage;
 using System;
 using System.Collections.Generic;
@@ -209,7 +210,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 // With no matching positions the whole element is null, not an empty array.
                 fiscalDay.fiscalDay.otherCashCollectionOperations = (otherCashCollectionOperations != null && otherCashCollectionOperations.Any() ? otherCashCollectionOperations.Select(p => new OtherCashCollectionOperation
                 {
-                    collectionDirection = p.GrossValue < 0 ? Direction.Output : Direction.Input,
+                    collectionDirection = p.GrossValue < 0 ? Direction.OUT : Direction.IN,
                     collectionType = p.BusinessTransactionType switch
                     {
                         var v when v == BusinessTransactionType.TippingRefund => "2",

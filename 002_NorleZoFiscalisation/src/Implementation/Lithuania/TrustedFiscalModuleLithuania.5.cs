@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.Logging;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using Document = NorleZo.Fiscalisation.Implementation.Lithuania.Model.Document;
@@ -39,7 +38,7 @@ public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleIm
                 .GroupBy(sgs => new
                 {
                     sgs.SpecialGoodsGroup,
-                    SpecialGood = sgs.SpecialGoodsGroup != ItemTypeClassification.Alcohol ? sgs.SpecialGood : "Alkoholiniai gėrimai"
+                    SpecialGood = sgs.SpecialGoodsGroup != ItemTypeClassification.AlcoholicBeverage ? sgs.SpecialGood : "Alkoholiniai gėrimai"
                 })
                 .Select(sgs =>
                     new SpecialGoodsSale

@@ -2,23 +2,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using RestSharp;
 using NorleZo.Common.Cryptography;
-using NorleZo.Common.Cryptography.X509;
-using NorleZo.Common.Extension;
-using NorleZo.Common.Extension.Collection;
-using NorleZo.Common.Helper;
-using NorleZo.Common.Serialization;
-using NorleZo.Common.Serialization.Document;
-using NorleZo.Common.Serialization.Xml;
-using NorleZo.Fiscalisation.Implementation.Lithuania.Exceptions;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
-using NorleZo.Fiscalisation.Implementation.Lithuania.MrWebService;
-using NorleZo.Fiscalisation.Implementation.Lithuania.NrrWebService;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SoapStuff.ExcutionIntegration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SoapStuff.PrintingIntegration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SoapStuff.ReceiptQueryIntegration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SoapStuff.RegistrationIntegration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SoapStuff.ReportPreparationIntegration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.WebClient;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using System;
@@ -34,15 +18,11 @@ using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
-using NorleZo.Common.Identifiers;
 using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Zip;
 using NorleZo.Fiscalisation.Implementation.Lithuania.iEka;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SoapStuff.TestingIntegration;
-using NorleZo.Fiscalisation.Implementation.Lithuania.JsonApi;
 using System.Net.Http.Json;
 using Newtonsoft.Json.Linq;
-using NorleZo.Common.Extension.Enumerations;
 
 // ReSharper disable InconsistentNaming
 
@@ -81,7 +61,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         // positions are left out here because they are reported below as other cash collections,
         // so none of them is counted twice.
         return p.BusinessTransactionType != BusinessTransactionType.BookV1 || !(p.GrossValue < decimal.Zero);
-      })?.GetTaxPositions(true);
+      })?.GetTaxPositions(true, document.AutomaticVatCalculation, true);
       receipt.documentFiscalAmounts.salesOperationData.salesOperationTaxDetails = (from p in taxPositions select new SalesOperationTaxLine
       {
         salesAmountAfterTax = _RoundIeka(p.GrossAmount),
@@ -112,8 +92,8 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                                                  // amount, while the reported amount is always the
                                                  // absolute gross amount.
                                                  collectionDirection = (p.VatAmount >= decimal.Zero)
-                        ? Direction.Increase
-                        : Direction.Decrease,
+                        ? Direction.IN
+                        : Direction.OUT,
                                                  collectionType = "1",
                                                  collectionAmount = _RoundIeka(Math.Abs(p.GrossAmount))
                                                }).ToArray();
@@ -130,7 +110,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         receipt.otherCashCollectionOperations =
           receipt.otherCashCollectionOperations.Append(new OtherCashCollectionOperation
           {
-            collectionDirection = ((num >= 0m) ? Direction.Increase : Direction.Decrease),
+            collectionDirection = ((num >= 0m) ? Direction.IN : Direction.OUT),
             collectionType = "1",
             collectionAmount = _RoundIeka(Math.Abs(num))
           }).ToArray();
@@ -149,7 +129,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         receipt.otherCashCollectionOperations =
           receipt.otherCashCollectionOperations.Append(new OtherCashCollectionOperation
           {
-            collectionDirection = ((num2 >= 0m) ? Direction.Decrease : Direction.Increase),
+            collectionDirection = ((num2 >= 0m) ? Direction.OUT : Direction.IN),
             collectionType = "1",
             collectionAmount = _RoundIeka(Math.Abs(num2))
           }).ToArray();
@@ -170,7 +150,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
           (receipt.otherCashCollectionOperations ?? Array.Empty<OtherCashCollectionOperation>())
             .Append(new OtherCashCollectionOperation
             {
-              collectionDirection = ((num3 >= 0m) ? Direction.Increase : Direction.Decrease),
+              collectionDirection = ((num3 >= 0m) ? Direction.IN : Direction.OUT),
               collectionType = 2.ToString(),
               collectionAmount = _RoundIeka(Math.Abs(num3))
             }).ToArray();

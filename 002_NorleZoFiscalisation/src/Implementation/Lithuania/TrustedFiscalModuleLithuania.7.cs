@@ -2,22 +2,11 @@ using System.Security.Cryptography;
 using System.ServiceModel;
 using Newtonsoft.Json;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
-using NorleZo.Fiscalisation.Implementation.Lithuania.Model.FrequentlyUsedBuyerList;
-using NorleZo.Fiscalisation.Implementation.LocalConfiguration;
-using NorleZo.Fiscalisation.Job;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Models;
-using NorleZo.Fiscalisation.ResultHandler;
-using NorleZo.Fiscalisation.Service;
-using NorleZo.Fiscalisation.Service.ServiceBinding;
+using Document = NorleZo.Fiscalisation.Model.Document.Document;
 using NorleZo.Fiscalisation.Signing.Jcs;
-using NorleZo.Fiscalisation.Signing.Resolver;
-using NorleZo.Fiscalisation.Signing.Server;
-using NorleZo.Fiscalisation.Signing.Server.Authentication;
-using NorleZo.Fiscalisation.Signing.Server.ServerResponse;
 using NorleZo.Fiscalisation.Storage.DocumentStorage;
-using NorleZo.Fiscalisation.Util;
 
 namespace NorleZo.Fiscalisation.Implementation.Lithuania
 {

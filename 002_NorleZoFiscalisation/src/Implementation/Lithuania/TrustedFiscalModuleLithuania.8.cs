@@ -5,7 +5,6 @@ using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
-using Communication = NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication;
 
 namespace NorleZo.Fiscalisation.Implementation.Lithuania;
 
@@ -286,7 +285,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             }
 
             var securityModuleRegistrationNo = securityModuleProxy.GetParamValue<int>(
-                Communication.RequestParams.ParamIdCode.SmRegistrationNr);
+                SecurityModule.Communication.RequestParams.ParamIdCode.SmRegistrationNr);
             // A missing "sm-" prefix or a value that does not parse as an unsigned number yields
             // 0, so the module is compared against and set to 0 rather than failing here. For
             // example "SM-1234" lowercases to "sm-1234" and strips to 1234.
@@ -302,7 +301,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             }
 
             var setOwnerIdentificationNr = securityModuleProxy.GetParamValue<long>(
-                Communication.RequestParams.ParamIdCode.OwnerCode);
+                SecurityModule.Communication.RequestParams.ParamIdCode.OwnerCode);
             // An unparseable business identification number becomes 0, and that 0 is then written
             // to the module as the owner code.
             var strippedOwnerIdentificationNr = long.TryParse(FiscalClient.CompanyBusinessIdenticationNumber, out var tmpOwnerId)
@@ -316,7 +315,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             }
 
             var taxPayerIdentificationNr = securityModuleProxy.GetParamValue<long>(
-                Communication.RequestParams.ParamIdCode.OwnerVatId);
+                SecurityModule.Communication.RequestParams.ParamIdCode.OwnerVatId);
             // The VAT number is lowercased and every "lt" is removed before parsing, so
             // "LT123456789" becomes 123456789; unparseable input falls back to 0.
             var strippedTaxPayerIdentificationNr = long.TryParse(FiscalClient.CompanyVatNumber.ToLowerInvariant().Replace("lt", ""), out var tmpTaxPayerId)
@@ -340,7 +339,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             }
 
             var cashRegisterRegNr = securityModuleProxy.GetParamValue<string>(
-                Communication.RequestParams.ParamIdCode.CashRegistrationNr);
+                SecurityModule.Communication.RequestParams.ParamIdCode.CashRegistrationNr);
             if (cashRegisterRegNr != ClientConfiguration.CashRegisterRegistrationNo)
             {
                 _logger.LogInformation($"Setting SetCashRegisterRegistrationNr to security module ({ClientConfiguration.CashRegisterRegistrationNo})");
@@ -350,7 +349,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             }
 
             var cashRegisterRegId = securityModuleProxy.GetParamValue<string>(
-                Communication.RequestParams.ParamIdCode.CashRegistrationId);
+                SecurityModule.Communication.RequestParams.ParamIdCode.CashRegistrationId);
             if (cashRegisterRegId != ClientConfiguration.CashRegisterRegistrationId)
             {
                 _logger.LogInformation($"Setting SetCashRegisterRegistrationId to security module ({ClientConfiguration.CashRegisterRegistrationId})");
@@ -360,7 +359,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             }
 
             var securityModuleSoftwareVersionId = securityModuleProxy.GetParamValue<int>(
-                Communication.RequestParams.ParamIdCode.IekaSoftVersion);
+                SecurityModule.Communication.RequestParams.ParamIdCode.IekaSoftVersion);
             if (securityModuleSoftwareVersionId != ClientConfiguration.LithuaniaTerminalParameter.SecurityModuleSoftwareVersionId)
             {
                 _logger.LogInformation($"Setting SetSecurityModuleIekaFirmwareVersionId to security module ({ClientConfiguration.LithuaniaTerminalParameter.SecurityModuleSoftwareVersionId})");
@@ -421,7 +420,7 @@ public sealed partial class TrustedFiscalModuleLithuania
                     publicCertificatesResponse = _DownloadPublicSecurityModuleCerificates(cloudConnector);
 
                 _logger.LogInformation("Setting IekaSmRootCertificate to security module");
-                var setIekaSmRootCertificateAns = securityModuleProxy.SetCertificate(Communication.RequestParams.CertificateTypeCode.IekaSecurityModuleRoot, publicCertificatesResponse.IekaSmRootCertificatePem);
+                var setIekaSmRootCertificateAns = securityModuleProxy.SetCertificate(SecurityModule.Communication.RequestParams.CertificateTypeCode.IekaSecurityModuleRoot, publicCertificatesResponse.IekaSmRootCertificatePem);
                 _iEkaUtilityService.CheckAndLogStickError(setIekaSmRootCertificateAns.AnswerData.Error, $"Set ieka root module certificate failed");
             }
 
@@ -431,7 +430,7 @@ public sealed partial class TrustedFiscalModuleLithuania
                     publicCertificatesResponse = _DownloadPublicSecurityModuleCerificates(cloudConnector);
 
                 _logger.LogInformation("Setting IekaDataRootCertificate to security module");
-                var setIekaDataRootCertificateAns = securityModuleProxy.SetCertificate(Communication.RequestParams.CertificateTypeCode.IekaDataRoot, publicCertificatesResponse.IekaDataRootCertificatePem);
+                var setIekaDataRootCertificateAns = securityModuleProxy.SetCertificate(SecurityModule.Communication.RequestParams.CertificateTypeCode.IekaDataRoot, publicCertificatesResponse.IekaDataRootCertificatePem);
                 _iEkaUtilityService.CheckAndLogStickError(setIekaDataRootCertificateAns.AnswerData.Error, $"Set ieka data root module certificate failed");
             }
 
@@ -441,7 +440,7 @@ public sealed partial class TrustedFiscalModuleLithuania
                     publicCertificatesResponse = _DownloadPublicSecurityModuleCerificates(cloudConnector);
 
                 _logger.LogInformation("Setting IekaDataSignCertificate to security module");
-                var setIekaDataSignCertificateAns = securityModuleProxy.SetCertificate(Communication.RequestParams.CertificateTypeCode.IekaDataSign, publicCertificatesResponse.IekaDataSignCertificatePem);
+                var setIekaDataSignCertificateAns = securityModuleProxy.SetCertificate(SecurityModule.Communication.RequestParams.CertificateTypeCode.IekaDataSign, publicCertificatesResponse.IekaDataSignCertificatePem);
                 _iEkaUtilityService.CheckAndLogStickError(setIekaDataSignCertificateAns.AnswerData.Error, $"Set ieka sign module certificate failed");
             }
 
@@ -451,7 +450,7 @@ public sealed partial class TrustedFiscalModuleLithuania
                     publicCertificatesResponse = _DownloadPublicSecurityModuleCerificates(cloudConnector);
 
                 _logger.LogInformation("Setting IntermediateCertificate to security module");
-                var setIntermediateCertificateAns = securityModuleProxy.SetCertificate(Communication.RequestParams.CertificateTypeCode.Partner, publicCertificatesResponse.IntermediateSmCertificatePem);
+                var setIntermediateCertificateAns = securityModuleProxy.SetCertificate(SecurityModule.Communication.RequestParams.CertificateTypeCode.Partner, publicCertificatesResponse.IntermediateSmCertificatePem);
                 _iEkaUtilityService.CheckAndLogStickError(setIntermediateCertificateAns.AnswerData.Error, $"Set partner module certificate failed");
             }
 
@@ -490,7 +489,7 @@ public sealed partial class TrustedFiscalModuleLithuania
                 var securityModuleCertificate = _RequestGenerateSmCertificate(cloudConnector, certificateRequestBytes);
 
                 _logger.LogInformation("Setting securityModuleCertificate to security module");
-                var setIntermediateCertificateAns = securityModuleProxy.SetCertificate(Communication.RequestParams.CertificateTypeCode.SecurityModule, securityModuleCertificate);
+                var setIntermediateCertificateAns = securityModuleProxy.SetCertificate(SecurityModule.Communication.RequestParams.CertificateTypeCode.SecurityModule, securityModuleCertificate);
                 _iEkaUtilityService.CheckAndLogStickError(setIntermediateCertificateAns.AnswerData.Error, $"Set security module certificate failed");
 
                 _logger.LogInformation("Activate securityModuleCertificate to security module");

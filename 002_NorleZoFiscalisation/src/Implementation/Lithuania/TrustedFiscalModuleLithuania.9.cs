@@ -1,39 +1,23 @@
 using System;
 using System.ServiceModel;
-using LiteDB;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
 using NorleZo.Common;
-using NorleZo.Fiscalisation.Exceptions;
-using NorleZo.Fiscalisation.Implementation.Exceptions;
 using NorleZo.Fiscalisation.Implementation.Lithuania.iEka;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
-using NorleZo.Fiscalisation.Implementation.Lithuania.Model.Operations;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.AnswerData;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.RequestParams;
-using NorleZo.Fiscalisation.Implementation.Lithuania.WebReferences.FDmLSTiP;
-using NorleZo.Fiscalisation.Implementation.Lithuania.WebReferences.iKLSPKService;
 using NorleZo.Fiscalisation.Model;
-using NorleZo.Fiscalisation.Model.Configuration.ApEx;
-using NorleZo.Fiscalisation.Model.Configuration.Bonus;
-using FDmLS = NorleZo.Fiscalisation.Implementation.Lithuania.WebReferences.FDmLS;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Model.LineItem;
-using NorleZo.Fiscalisation.Model.Voucher;
-using NorleZo.Fiscalisation.QueueClient;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using ValidationResult = NorleZo.Fiscalisation.Model.ValidationResult;
 using Document = NorleZo.Fiscalisation.Model.Document.Document;
 using System.Net.Http;
 using System.Text.Json;
-using NorleZo.Cloud.Shared.Model.Device;
-using NorleZo.Fiscalisation.Implementation.Lithuania.WebReferences.AtvkLSPKService;
-using ShiftResult = NorleZo.Fiscalisation.Implementation.Lithuania.Model.Operations.ShiftResult;
 
 namespace NorleZo.Fiscalisation.Implementation.Lithuania;
 
@@ -117,7 +101,7 @@ public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleIm
 
         try
         {
-            (string, CashRegisterDataManagementSMService.SettingsCryptogram) iekaRegisterFiscalResult;
+            (string, iEka.CashRegisterDataManagementSMService.SettingsCryptogram) iekaRegisterFiscalResult;
             // Both calls take the same nine arguments. They differ only in whether the certificate
             // is registered or renewed.
             if (update)

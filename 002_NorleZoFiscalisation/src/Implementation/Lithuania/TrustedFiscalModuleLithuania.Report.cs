@@ -32,13 +32,13 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
  
             // The stick is accepted only if one entry matches the exact version, is a security
             // module, and lists the current platform.
-            if (!CountryProperties.SupportedHardware.Any(h => h.Version == version && h.HardwareType == SupportedHardwareType.SecurityModule && h.Platform.Contains(platformType)))
+            if (!CountryProperties.SupportedHardware.Any(h => h.Version == version && h.HardwareType == SupportedHardwareType.SecurityUsbStick && h.Platform.Contains(platformType)))
             {
                 throw new NotImplementedException($"Firmware version {version} is not supported for OS: {platformType}");
             }
         }
 
-        private LithuaniaFiscalReportDetailed _GetFiscalReportDetail(int? reportIdFrom, int? reportIdTo, DateTime? fromDate, DateTime? tillDate)
+        private LithuaniaFiscalReportDetailed _GetFiscalReportDetail(int? reportIdFrom = null, int? reportIdTo = null, DateTime? fromDate = null, DateTime? tillDate = null)
         {
             LithuaniaFiscalReportDetailed report = new LithuaniaFiscalReportDetailed();
             var fiscalDayDocuments = _GetFiscalDayDocuments(reportIdFrom, reportIdTo, fromDate, tillDate);
@@ -72,7 +72,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             return report;
         }
 
-        private LithuaniaFiscalReportSummary _GetFiscalReportSummary(int? reportIdFrom, int? reportIdTo, DateTime? fromDate, DateTime? tillDate)
+        private LithuaniaFiscalReportSummary _GetFiscalReportSummary(int? reportIdFrom = null, int? reportIdTo = null, DateTime? fromDate = null, DateTime? tillDate = null)
         {
             LithuaniaFiscalReportSummary report = new LithuaniaFiscalReportSummary();
             var fiscalDayDocuments = _GetFiscalDayDocuments(reportIdFrom, reportIdTo, fromDate, tillDate);
@@ -137,11 +137,11 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
 
             List<FiscalDayDocument> fiscalDayDocuments = new List<FiscalDayDocument>();
             var authorityDocumentStatus = AuthorityDocumentStatus.Queued | AuthorityDocumentStatus.Sent | AuthorityDocumentStatus.Success | AuthorityDocumentStatus.Error;
-            var payloadIdAndDates = _authorityCommunication.GetDocumentIdentifierAndDates(authorityDocumentStatus, from: fromDate, till: tillDate);
+            var payloadIdAndDates = _authorityCommunication.GetDocumentIdentifierAndDates(authorityDocumentStatus, fromDate: fromDate, tillDate: tillDate);
             // Documents are walked newest first by creation time. The two breaks below depend on
             // this order: once one Z report falls below the lower number or date bound, every
             // later entry is taken to be older and is skipped.
-            foreach (var payloadIdAndDate in payloadIdAndDates.OrderByDescending(kvp => kvp.Value.createdAt))
+            foreach (var payloadIdAndDate in payloadIdAndDates.OrderByDescending(kvp => kvp.Value.Item2))
             {
                 AuthorityCommunicationTransferData AuthorityCommunicationTransferData = _authorityCommunication.GetAuthorityDocumentContent(payloadIdAndDate.Key);
                 // An unreadable or undeserialisable stored entry aborts the whole report instead

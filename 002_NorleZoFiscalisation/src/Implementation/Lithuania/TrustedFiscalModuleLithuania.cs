@@ -14,50 +14,26 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Shared;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCommunication;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Types;
-using NorleZo.Fiscalisation.Implementation.Shared.Model;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Communication;
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
-using NorleZo.Fiscalisation.Implementation.Lithuania.Properties;
-using NorleZo.Fiscalisation.Implementation.Lithuania.ReceiptClientService;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.AnswerParams;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.RequestParams;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.RequestParams.SignDataRequestParams;
 using NorleZo.Fiscalisation.Implementation.Lithuania.iEka.CashRegisterUploaderService;
 using NorleZo.Fiscalisation.Model;
-using NorleZo.Fiscalisation.Model.Configuration;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Model.ReceiptClientService;
-using NorleZo.Fiscalisation.License;
+using Document = NorleZo.Fiscalisation.Model.Document.Document;
 using NorleZo.Fiscalisation.Storage;
-using iEkaDocumentHeader = NorleZo.Fiscalisation.Implementation.Lithuania.iEka.CashRegisterUploaderService.DocumentHeader;
-using iEkaDocumentType = NorleZo.Fiscalisation.Implementation.Lithuania.iEka.CashRegisterUploaderService.DocumentType;
-using SecurityModuleDocumentType = NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.RequestParams.DocumentType;
 using DocumentType = NorleZo.Fiscalisation.Model.Document.DocumentType;
 using System.Collections.Concurrent;
 using System.Threading;
-using NorleZo.Fiscalisation.Implementation.Shared.Communication.ConfirmationChecking;
 using NorleZo.Fiscalisation.Model.AuditLog;
-using NorleZo.Fiscalisation.Implementation.Lithuania.EcjStorage.Models.AdditionalFields;
-using NorleZo.Fiscalisation.Implementation.Lithuania.VatPayerAdditionalInformationAdapter;
-using NorleZo.Fiscalisation.Implementation.Lithuania.VatPayerAdditionalInformationAdapter.Model;
 using NorleZo.Fiscalisation.Signing;
-using CollectionType = NorleZo.Fiscalisation.Implementation.Lithuania.iEka.CashRegisterUploaderService.CollectionType;
 using System.Security.Cryptography.X509Certificates;
-using NorleZo.Fiscalisation.Implementation.Lithuania.ReceiptClientService.InputModel.Models;
-using NorleZo.Fiscalisation.Implementation.Lithuania.ReceiptClientService.TransportModuleApi.Models;
-using CashRegisterStatus = NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.CashRegisterStatus;
-using NorleZo.Fiscalisation.Implementation.Lithuania.ReceiptClientService.TransportModuleApi.Models.Authentication;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.TransportModule;
-using NorleZo.Fiscalisation.Model.Exceptions;
 using System.Net.Http;
 using Microsoft.Extensions.Logging.Abstractions;
 using System.IO.Compression;
-using NorleZo.Fiscalisation.Implementation.Lithuania.Communication.Exceptions;
 using NorleZo.Fiscalisation.Implementation.Lithuania.EcjStorage;
-using NorleZo.Fiscalisation.Implementation.Shared.Model.Receipt;
-using NorleZo.Fiscalisation.PricePrompt;
 
 namespace NorleZo.Fiscalisation.Implementation.Lithuania
 {
@@ -164,7 +140,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 }
                 else
                 {
-                    status.State = FiscalClientState.Uninitialized;
+                    status.State = FiscalClientState.NotInitialized;
                 }
 
                 return status;
@@ -401,7 +377,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             }
         }
 
-        public Dictionary<string, string> PopulatePrintingFields(Document document, ReprintType? reprintType, LithuaniaSecurityModuleErrorCode? error, bool cancelDocument = false)
+        public Dictionary<string, string> PopulatePrintingFields(Document document, ReprintType? reprintType, LithuaniaSecurityModuleErrorCode? error = null, bool cancelDocument = false)
         {
             Dictionary<string, string> result = new Dictionary<string, string>();
 

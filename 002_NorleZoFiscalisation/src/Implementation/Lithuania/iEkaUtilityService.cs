@@ -137,7 +137,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             // While the request waits for processing, the result is returned without its state
             // fields or any cryptogram handling; the caller is expected to check again with the
             // same request number.
-            if (result.Item1.state == CashRegisterUploaderService.State.WaitingForProcessing)
+            if (result.Item1.state == iEka.CashRegisterUploaderService.State.WaitingForProcessing)
             {
                 responseProcessResult.ResponseNotYetAvailable = true;
                 responseProcessResult.ErrorText = "waiting for processing at iEKA";
@@ -216,7 +216,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 var iEkaConnector = GetIekaCashRegisterUploaderConnector();
                 string iekaRequestID;
                 string registrationNo;
-                CashRegisterUploaderService.SettingsCryptogram settingsCryptogram;
+                iEka.CashRegisterUploaderService.SettingsCryptogram settingsCryptogram;
                 if (firstZReport != null)
                 {
                     (iekaRequestID, registrationNo, settingsCryptogram) = iEkaConnector.SubmitFiscalDay(stringBytes, iekaRequestNr);

@@ -12,6 +12,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
     using System.IO.Compression;
 
     using NorleZo.Common;
+    using NorleZo.Cloud.AzureBlob;
     using NorleZo.Cloud.Shared;
     using Fiscalisation.Cloud;
     using Fiscalisation.Configuration;

@@ -1,6 +1,4 @@
 using System;
-using NorleZo.Fiscalisation.Mapper.Interface;
-using NorleZo.Fiscalisation.Mapper.Spain;
 using NorleZo.Fiscalisation.Model.Document;
 
 namespace NorleZo.Fiscalisation.Implementation.Spain

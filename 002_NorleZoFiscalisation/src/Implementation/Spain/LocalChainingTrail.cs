@@ -9,6 +9,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
 
     using NorleZo.Common;
     using NorleZo.Common.IO;
+    using Path = System.IO.Path;
     using NorleZo.Cloud.Shared;
     using Fiscalisation.Cloud;
     using Fiscalisation.Configuration;
@@ -83,7 +84,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
             // stays local only.
             if (_cloudService != null && !string.IsNullOrEmpty(_cloudApiKey) && !string.IsNullOrEmpty(_cloudApiSecret))
             {
-                var licenses = Common.Licensing.ClientLicensing.GetClientLicenseAccessLicenses(_uniqueClientId, _licenseConsumerId, _licenseKey);
+                var licenses = NorleZo.Common.Licensing.ClientLicensing.GetClientLicenseAccessLicenses(_uniqueClientId, _licenseConsumerId, _licenseKey);
                 // The first license whose name starts with "CloudArchive" is used; if there is
                 // none, or the list is null, nothing is uploaded.
                 var selectedLicense = licenses?.FirstOrDefault(w => w.StartsWith("CloudArchive"));

@@ -1,6 +1,6 @@
 namespace NorleZo.Fiscalisation.Implementation.Spain
 {
-    using Common.Globalization;
+    using NorleZo.Common.Globalization;
     using NorleZo.Fiscalisation.Implementation.Spain.TicketBai;
     using System;
     using System.Collections.Generic;

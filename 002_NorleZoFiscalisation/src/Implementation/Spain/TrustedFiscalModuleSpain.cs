@@ -65,9 +65,9 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
                 var certExists = CertificateStore.CertificateExists();
 
                 if (certExists)
-                    status.State = FiscalClientState.FiscalisationAllowed;
+                    status.State = FiscalClientState.Initialized;
                 else
-                    status.State = FiscalClientState.FiscalisationDeniedConfigurationError;
+                    status.State = FiscalClientState.NotInitialized;
 
                 return status;
             }

@@ -335,9 +335,9 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
 
                 // Book dates are recorded only when the country requires them to be ascending. The
                 // stored value then guards later calls through _StoreLastBookDateForDocumentType.
-                if (fiscalModule.CountryProperties.DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.SameDocumentType
+                if (fiscalModule.CountryProperties.DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.PerDocumentType
                     ||
-                    fiscalModule.CountryProperties.DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.AllDocumentTypes
+                    fiscalModule.CountryProperties.DokumentBookDateMustBeAscending == DokumentBookDateMustBeAscendingType.AllDocuments
                 )
                 {
                     _StoreLastBookDateForDocumentType(document.DocumentType, document.BookDate);
@@ -369,7 +369,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
 
                 // A closing moves every open document from the actual folder into a new numbered
                 // archive and then empties the actual store.
-                if (document.DocumentType == DocumentType.Closing)
+                if (document.DocumentType == DocumentType.EndOfDay)
                 {
                     var additionalJsonEntries = new Dictionary<String, String>();
                     // The first fiscal client file found in the actual folder is bundled into the
@@ -464,7 +464,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
             }
 
             var lastDocument = currentZipFile.GetJsonEntry<Document>(lastDocumentFullName);
-            if (lastDocument == null || lastDocument.DocumentType != DocumentType.Closing)
+            if (lastDocument == null || lastDocument.DocumentType != DocumentType.EndOfDay)
             {
                 return null;
             }
@@ -1526,7 +1526,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
                 foreach (var file in files.OrderByDescending(f => Convert.ToInt32(f.Name.Substring(0, f.Name.IndexOf(".", StringComparison.InvariantCulture)))))
                 {
                     var lastDocument = JsonConvert.DeserializeObject<Document>(File.ReadAllText(file.FullName));
-                    if (lastDocument.DocumentType == DocumentType.NullBeleg)
+                    if (lastDocument.DocumentType == DocumentType.NullReceipt)
                     {
                         return lastDocument.BookDate;
                     }
@@ -1546,7 +1546,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
                 foreach (var fileFullName in lastDocumentFullName)
                 {
                     var lastDocument = currentZipFile.GetJsonEntry<Document>(fileFullName);
-                    if (lastDocument.DocumentType == DocumentType.NullBeleg)
+                    if (lastDocument.DocumentType == DocumentType.NullReceipt)
                     {
                         return lastDocument.BookDate;
                     }

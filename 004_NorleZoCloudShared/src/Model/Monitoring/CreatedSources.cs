@@ -9,6 +9,7 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
         Portal = 1,
         Client = 2,
         CloudClient = 3,
+        DesktopClient = 4,
     }
 
 }

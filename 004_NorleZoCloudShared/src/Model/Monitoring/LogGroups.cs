@@ -7,6 +7,8 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
     {
         Undefined = 0,
         TseReplacement = 1,
-        PushConfiguration = 2
+        PushConfiguration = 2,
+        Configuration = 3,
+        Event = 4
     }
 }

@@ -8,6 +8,7 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
         Undefined = 0,
         Debug = 1,
         Information = 2,
-        Error = 3
+        Error = 3,
+        Warning = 4
     }
 }

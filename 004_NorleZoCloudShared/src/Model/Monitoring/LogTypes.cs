@@ -12,6 +12,8 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
         Start = 4,
         Finish = 5,
         ConfigSuccessfullyUpdated = 6,
-        EoDIsNeeded = 7
+        EoDIsNeeded = 7,
+        ConfigurationPush = 8,
+        ConfigurationUpdate = 9
     }
 }

@@ -7,6 +7,8 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
     {
         Undefined = 0,
         Automatic = 1,
-        Manual = 2
+        Manual = 2,
+        Backend = 3,
+        Client = 4
     }
 }

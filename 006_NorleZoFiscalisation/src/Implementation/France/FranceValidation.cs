@@ -119,11 +119,11 @@ namespace NorleZo.Fiscalisation.Implementation.France
             }
          }
 
-         if (document.DocumentType == DocumentType.Receipt)
+         if (document.DocumentType == DocumentType.Normal)
          {
             if (document.Partner != null)
             {
-               // On a receipt (normal ticket), the partner's address is checked only when the caption's
+               // On a normal ticket, the partner's address is checked only when the caption's
                // emptiness differs from the Xor result of the address fields. This keeps a fully
                // empty partner free of warnings.
                if (string.IsNullOrEmpty(document.Partner.Caption).Xor(string.IsNullOrEmpty(document.Partner.Street), string.IsNullOrEmpty(document.Partner.StreetNumber), string.IsNullOrEmpty(document.Partner.PostalCode), string.IsNullOrEmpty(document.Partner.City), string.IsNullOrEmpty(document.Partner.CountryCode)))

@@ -38,9 +38,9 @@ public class ClientConfigurationGreece : ConfigurationValidationBase, IFiscalImp
 
 	public void RemoveSensitiveData()
 	{
-		// Only the Impact provider, which authenticates with it, clears LicenseKey; Username and Password stay set for every
+		// Only the EMMS provider clears LicenseKey; Username and Password stay set for every
 		// provider.
-		if (MyDataProviderType == MyDataProviderType.Impact)
+		if (MyDataProviderType == MyDataProviderType.EMMS)
 		{
 			LicenseKey = null;
 		}

@@ -42,6 +42,10 @@ namespace NorleZo.Fiscalisation.Implementation.Greece
         /// <para><see href="https://mydataapi.aade.gr/TimologioMyData/"/></para>
         /// </summary>        
         [EnumMember(Value = "[1] = Impact")]
-        Impact = 1
+        Impact = 1,
+
+        // Named by the code but declared in no copy of this enum; numbered after the existing members.
+        [EnumMember(Value = "[2] = EMMS")]
+        EMMS = 2,
     }
 }

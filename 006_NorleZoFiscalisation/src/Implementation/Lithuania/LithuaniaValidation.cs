@@ -41,7 +41,7 @@ public class LithuaniaValidation
         }
     ]);
 
-    public static List<DocumentValidationError> ValidateDocument(Model.Document.Document document,
+    public static List<DocumentValidationError> ValidateDocument(Fiscalisation.Model.Document.Document document,
         LithuaniaFiscalProperties lithuaniaFiscalProperties, Fiscalisation.Configuration.FiscalClient fiscalClient, decimal stickSalesAmount, string endOfDayCaptionReturns)
     {
         if (document == null)
@@ -62,7 +62,7 @@ public class LithuaniaValidation
         return errorList;
     }
 
-    private static void _ValidateApplicationVersion(Model.Document.Document document, Fiscalisation.Configuration.FiscalClient fiscalClient, List<DocumentValidationError> errorList)
+    private static void _ValidateApplicationVersion(Fiscalisation.Model.Document.Document document, Fiscalisation.Configuration.FiscalClient fiscalClient, List<DocumentValidationError> errorList)
     {
         if (document == null || document.DocumentType == DocumentType.NullReceipt
             || document.DocumentType == DocumentType.CashCheck || document.DocumentType == DocumentType.EndOfDay)
@@ -105,7 +105,7 @@ public class LithuaniaValidation
         }
     }
 
-    private static void _ValidateDecimalPlaces(Model.Document.Document document, LithuaniaFiscalProperties lithuaniaFiscalProperties, List<DocumentValidationError> errorList)
+    private static void _ValidateDecimalPlaces(Fiscalisation.Model.Document.Document document, LithuaniaFiscalProperties lithuaniaFiscalProperties, List<DocumentValidationError> errorList)
     {
         if (document == null)
         {
@@ -146,7 +146,7 @@ public class LithuaniaValidation
         }
     }
 
-    private static void _ValidateCashMovementIdentifier(Model.Document.Document document, List<DocumentValidationError> errorList)
+    private static void _ValidateCashMovementIdentifier(Fiscalisation.Model.Document.Document document, List<DocumentValidationError> errorList)
     {
         if (document == null || document.Positions == null || document.Payments == null
             || document.DocumentType == DocumentType.EndOfDay || document.DocumentType == DocumentType.CashCheck)
@@ -177,7 +177,7 @@ public class LithuaniaValidation
         }
     }
 
-    private static void _ValidateEndOfDayAmounts(Model.Document.Document document, decimal stickSalesAmount, string endOfDayCaptionReturns)
+    private static void _ValidateEndOfDayAmounts(Fiscalisation.Model.Document.Document document, decimal stickSalesAmount, string endOfDayCaptionReturns)
     {
         if (document == null || document.DocumentType != DocumentType.EndOfDay)
         {
@@ -198,8 +198,8 @@ public class LithuaniaValidation
             // sum. For example, payments of 10.00 with rounding 0.02 give 9.98.
             decimal totalAmountToPay = cashPayments + (document.Positions?.FirstOrDefault(p => p.Type == DocumentPositionType.Total) is DocumentPositionTotal totalId ? (totalId.Rounding ?? 0) * decimal.MinusOne : 0);
             // Returns are recognised only by a caption prefix on booking positions of type
-            // Revenue (the default). Deposits, empties and vouchers are added to the expected amount.
-            payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Revenue && (w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties || w.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher || w.BusinessTransactionType == BusinessTransactionType.Deposit);
+            // Undefined. Deposits, empties and vouchers are added to the expected amount.
+            payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Undefined && (w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties || w.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher || w.BusinessTransactionType == BusinessTransactionType.Deposit);
             decimal calculatedAdditionalAmount = payInsAndOuts?.Sum(p => p.GrossValue) ?? decimal.Zero;
 
             // This check runs only when the end-of-day document has payments. A mismatch throws
@@ -210,9 +210,9 @@ public class LithuaniaValidation
             }
         }
 
-        // This is the complementary set: Revenue positions without the returns prefix, plus
+        // This is the complementary set: Undefined positions without the returns prefix, plus
         // tips. Their gross sum must equal stickSalesAmount by itself.
-        payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Revenue && (!w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.Tip);
+        payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Undefined && (!w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.Tip);
         if (payInsAndOuts != null && payInsAndOuts.Count() > 0)
         {
             decimal calculatedSumPayInsAndOuts = payInsAndOuts.Sum(detail => detail.GrossValue);
@@ -286,7 +286,7 @@ public class LithuaniaValidation
 
 
 
-    private static void _ValidateRounding(Model.Document.Document document, List<DocumentValidationError> errorList)
+    private static void _ValidateRounding(Fiscalisation.Model.Document.Document document, List<DocumentValidationError> errorList)
     {
         if (document == null)
         {
@@ -314,7 +314,7 @@ public class LithuaniaValidation
                 {
                     errorList.Add(new DocumentValidationError(
                         ErrorLevel.Error,
-                        DocumentLevel.Document,
+                        DocumentLevel.Transaction,
                         $"Total position amount must be rounded to nearest 5 cent for cash payments: {total?.Value} (total origin) --> {roundedTotal} (total rounded) vs. {document?.Payments[0].Amount} (cash payment)",
                         string.Empty));
                 }

@@ -204,4 +204,19 @@ public enum LogEntryType
     /// Catch-all that lies far outside every area range.
     /// </summary>
     Other = 10000,
+
+    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    DataIntegrityError = 10001,
+    DocumentCancelled = 10002,
+    EndOfDay = 10003,
+    HandlingAuditLog = 10004,
+    ModulMajorVersionUpdged = 10005,
+    ModulMinorVersionUpdged = 10006,
+    ModuleIsSuccessfullyUpgraded = 10007,
+    NegativeSale = 10008,
+    PositiveSale = 10009,
+    Reprint = 10010,
+    ReprintNonFiscalClosing = 10011,
+    ReprintOven = 10012,
+    TrainingSale = 10013,
 }

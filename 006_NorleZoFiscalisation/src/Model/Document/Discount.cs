@@ -49,9 +49,9 @@ namespace NorleZo.Fiscalisation.Model.Document
             // Calling this twice restores the original values, because each call negates again.
             DiscountValue = DiscountValue * -1;
 
-            // Only Allowance holds an absolute amount in TypeValue that must flip together with
+            // Only BarAmount holds an absolute amount in TypeValue that must flip together with
             // DiscountValue. Other types keep TypeValue unchanged.
-            if (Type == DiscountType.Allowance)
+            if (Type == DiscountType.BarAmount)
                 TypeValue = TypeValue * -1;
         }
         /// <summary>

@@ -17,4 +17,8 @@ public enum DiscountType
     Allowance = 0,
     [EnumMember(Value = "[1] = Discount")]
     Discount = 1,
+
+    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    [EnumMember(Value = "[2] = BarAmount")]
+    BarAmount = 2,
 }

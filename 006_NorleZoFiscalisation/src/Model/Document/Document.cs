@@ -709,7 +709,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             Document document = new Document()
             {
                 UniqueClientId = uniqueClientId,
-                DocumentType = countryProperties?.StartDocumentType ?? DocumentType.NullReceipt,
+                DocumentType = countryProperties?.StartDocumentType ?? DocumentType.StartReceipt,
                 CreateDate = bookDate ?? DateTimeOffset.Now,
                 BookDate = bookDate ?? DateTimeOffset.Now,
                 FiscalDocumentStartTime = (bookDate ?? DateTimeOffset.Now).ToFileTime(),
@@ -911,7 +911,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             Dictionary<DocumentType, Dictionary<BusinessTransactionType, bool>> mappingDictionary,
             DocumentType documentType,
             BusinessTransactionType businessTransactionType,
-            List<DocumentValidationError> errorList,
+            List<DocumentValidationError> errorList = null,
             bool useErrorList = true
         )
         {

@@ -18,4 +18,7 @@ public enum DocumentLevel
     /// Level of the whole document or transaction (e.g. the fiscal module's own checks)
     /// </summary>
     Document = 3,
+
+    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    Transaction = 4,
 }

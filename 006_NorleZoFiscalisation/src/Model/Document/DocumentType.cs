@@ -71,4 +71,78 @@ public enum DocumentType
     /// </summary>
     [EnumMember(Value = "[1100] = MiscellaneousNonFiscal")]
     MiscellaneousNonFiscal = 1100,
+
+    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    [EnumMember(Value = "[1101] = ActivationReceipt")]
+    ActivationReceipt = 1101,
+    [EnumMember(Value = "[1102] = BankingCancellationReceipt")]
+    BankingCancellationReceipt = 1102,
+    [EnumMember(Value = "[1103] = BankingReceipt")]
+    BankingReceipt = 1103,
+    [EnumMember(Value = "[1104] = BankingWithdrawalReceipt")]
+    BankingWithdrawalReceipt = 1104,
+    [EnumMember(Value = "[1105] = BookingReceipt")]
+    BookingReceipt = 1105,
+    [EnumMember(Value = "[1106] = CashbookChangeBalance")]
+    CashbookChangeBalance = 1106,
+    [EnumMember(Value = "[1107] = CashbookChangeCashPosition")]
+    CashbookChangeCashPosition = 1107,
+    [EnumMember(Value = "[1108] = CashbookRegister")]
+    CashbookRegister = 1108,
+    [EnumMember(Value = "[1109] = Closing")]
+    Closing = 1109,
+    [EnumMember(Value = "[1110] = ClosingBook")]
+    ClosingBook = 1110,
+    [EnumMember(Value = "[1111] = EndCash")]
+    EndCash = 1111,
+    [EnumMember(Value = "[1112] = Entry")]
+    Entry = 1112,
+    [EnumMember(Value = "[1113] = ExchangeReceipt")]
+    ExchangeReceipt = 1113,
+    [EnumMember(Value = "[1114] = Exit")]
+    Exit = 1114,
+    [EnumMember(Value = "[1115] = ExportVoucher")]
+    ExportVoucher = 1115,
+    [EnumMember(Value = "[1116] = ExternalVoucherReceipt")]
+    ExternalVoucherReceipt = 1116,
+    [EnumMember(Value = "[1117] = FailedBankingTransferReceipt")]
+    FailedBankingTransferReceipt = 1117,
+    [EnumMember(Value = "[1118] = Final")]
+    Final = 1118,
+    [EnumMember(Value = "[1119] = GiftCardReceipt")]
+    GiftCardReceipt = 1119,
+    [EnumMember(Value = "[1120] = GoodReceipt")]
+    GoodReceipt = 1120,
+    [EnumMember(Value = "[1121] = Normal")]
+    Normal = 1121,
+    [EnumMember(Value = "[1122] = OpenReceipt")]
+    OpenReceipt = 1122,
+    [EnumMember(Value = "[1123] = OpeningStock")]
+    OpeningStock = 1123,
+    [EnumMember(Value = "[1124] = OrderCashOut")]
+    OrderCashOut = 1124,
+    [EnumMember(Value = "[1125] = Paragon")]
+    Paragon = 1125,
+    [EnumMember(Value = "[1126] = RechargeReceipt")]
+    RechargeReceipt = 1126,
+    [EnumMember(Value = "[1127] = RefundReceipt")]
+    RefundReceipt = 1127,
+    [EnumMember(Value = "[1128] = StartCash")]
+    StartCash = 1128,
+    [EnumMember(Value = "[1129] = StartReceipt")]
+    StartReceipt = 1129,
+    [EnumMember(Value = "[1130] = Storno")]
+    Storno = 1130,
+    [EnumMember(Value = "[1131] = Storno1")]
+    Storno1 = 1131,
+    [EnumMember(Value = "[1132] = String")]
+    String = 1132,
+    [EnumMember(Value = "[1133] = StringCancelling")]
+    StringCancelling = 1133,
+    [EnumMember(Value = "[1134] = Training")]
+    Training = 1134,
+    [EnumMember(Value = "[1135] = TrainingReturn")]
+    TrainingReturn = 1135,
+    [EnumMember(Value = "[1136] = VoucherReceipt")]
+    VoucherReceipt = 1136,
 }

@@ -6,5 +6,8 @@ namespace NorleZo.Fiscalisation.Model.Helper;
 public enum RfFileType
 {
     Document = 0,
-    DeTarFile
+    DeTarFile,
+
+    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    EndOfDayDocument = 2,
 }

@@ -11,7 +11,9 @@ namespace NorleZo.Fiscalisation.Model.Document
         [EnumMember(Value = "[0] = " + nameof(Allowance))]
         Allowance = 0,
         [EnumMember(Value = "[1] = " + nameof(Discount))]
-        Discount = 1
+        Discount = 1,
+        [EnumMember(Value = "[2] = " + nameof(BarAmount))]
+        BarAmount = 2
     }
 
 }

@@ -50,7 +50,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Taxonomy
         /// <summary>
         /// Value needs to be a three character uppercase letter string that is listed in ISO 4217.
         /// </summary>
-        public static bool IsValidCurrencyCode(string currencyIsoCode)
+        public static bool IsValidCurrencyCode(this string currencyIsoCode)
         {
             // Validity here means only that the currency converter accepts the string.
             var result = GetCurrency(currencyIsoCode);

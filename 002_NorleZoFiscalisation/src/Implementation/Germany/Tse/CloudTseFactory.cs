@@ -13,21 +13,21 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
 
 			switch (tseConfig.TseDriver)
 			{
-				case TseDriver.FiskalyCloud:
+				case TseDriver.Fiskaly:
 					// An explicit TseId takes precedence; if it is null or empty the TseGuid is
 					// used as a string, and if neither is set the id is an empty string rather
 					// than null.
 					var fiskalyTseId = !string.IsNullOrEmpty(tseConfig.TseId) ? tseConfig.TseId: ((tseConfig.TseGuid!= null && tseConfig.TseGuid.HasValue) ? tseConfig.TseGuid.Value.ToString() : String.Empty);
 					return new FiskalyCloud(
-						apiKey: tseConfig.GetTseParameter(clientId, "apiKey", false),
-						apiSecret: tseConfig.GetTseParameter(clientId, "apiSecret", false),
-						tseId:fiskalyTseId ,
+						fiskalyApiKey: tseConfig.GetTseParameter(clientId, "apiKey", false),
+						fiskalyApiSecret: tseConfig.GetTseParameter(clientId, "apiSecret", false),
+						tssId:fiskalyTseId ,
 						clientId: clientId,
 						logger: logger,
 						uniqueCashRegisterId: uniqueCashRegisterId,
-						tseAdminPin: tseConfig.GetTseParameter(clientId, "tseAdminPin", false),
+						fiskalyAdminPin: tseConfig.GetTseParameter(clientId, "tseAdminPin", false),
 						proxyConfiguration: proxyConfiguration,
-						tseConnectionTimeOut:tseConfig.GetTseParameter(clientId, "tseConnectionTimeout", true));
+						connectionTimeout:tseConfig.GetTseParameter(clientId, "tseConnectionTimeout", true));
 				
 				// Unlike the other drivers, this reads TseParameter directly with First, so a
 				// missing TseConfiguredSerial, ErsCode or connectorUrl entry throws
@@ -35,10 +35,10 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
 				case TseDriver.SwissbitCloud:
 					return new SwissbitCloudTse(
 						clientId:clientId, 
-						tseSerialNumber:tseConfig.TseParameter.First(f => f.ParameterName == "TseConfiguredSerial").ParameterValue, 
+						tseSerial:tseConfig.TseParameter.First(f => f.ParameterName == "TseConfiguredSerial").ParameterValue, 
 						logger:logger,
 						ersCode:tseConfig.TseParameter.First(f => f.ParameterName == "ErsCode").ParameterValue,
-						uniqueCashRegisterId:uniqueCashRegisterId,URI :tseConfig.TseParameter.First(f => f.ParameterName == "connectorUrl").ParameterValue);
+						uniqueCashRegisterId:uniqueCashRegisterId,connectorUrl :tseConfig.TseParameter.First(f => f.ParameterName == "connectorUrl").ParameterValue);
 				
 				// The HTTP timeout is fixed at 30000 and not read from the configuration, unlike
 				// the Fiskaly connection timeout.
@@ -50,7 +50,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
 						logger: logger,
 						uniqueCashRegisterId: uniqueCashRegisterId,
 						isTest:isTest,
-						httpTimeout: 30000,
+						commandTimeout: 30000,
 						proxyConfiguration: proxyConfiguration);
 				
 				default:

@@ -6,6 +6,6 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
     public class OfflineTseDocumentStorage
     {
         public string CommandType { get; set; }
-        public Model.Document.Document Document { get; set; }
+        public NorleZo.Fiscalisation.Model.Document.Document Document { get; set; }
     }
 }

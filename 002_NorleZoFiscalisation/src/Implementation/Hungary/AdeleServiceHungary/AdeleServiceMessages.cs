@@ -7,10 +7,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="WriteCustomerDisplay", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class WriteCustomerDisplayRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
@@ -21,27 +21,27 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetMiddlewareParameter", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetMiddlewareParameterRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
 
     [MessageContract(WrapperName="GetMiddlewareParameterResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetMiddlewareParameterResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string @return;
     }
 
     [MessageContract(WrapperName="PrintFiscalMemoryListbyZ", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PrintFiscalMemoryListbyZRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg1;
     }
@@ -52,10 +52,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="PrintFiscalMemoryList", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PrintFiscalMemoryListRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public DateTime arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public DateTime arg1;
     }
@@ -74,7 +74,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetDailyDocuments", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetDailyDocumentsRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg0;
     }
@@ -85,10 +85,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="SetUUC", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class SetUUCRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
@@ -99,14 +99,14 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="Document", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class DocumentRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public DocumentContainer arg0;
     }
 
     [MessageContract(WrapperName="DocumentResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class DocumentResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public documentResult @return;
     }
@@ -117,7 +117,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetAdeleInfoResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetAdeleInfoResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleInfo @return;
     }
@@ -128,31 +128,31 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="CloseFiscalDayResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class CloseFiscalDayResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleError @return;
     }
 
     [MessageContract(WrapperName="GetClosureData", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetClosureDataRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg0;
     }
 
     [MessageContract(WrapperName="GetClosureDataResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetClosureDataResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public closureData @return;
     }
 
     [MessageContract(WrapperName="LoginCashier", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class LoginCashierRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
@@ -171,10 +171,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="StartComlog", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class StartComlogRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
@@ -185,7 +185,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="RequestFirmware", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class RequestFirmwareRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -200,7 +200,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="EnableUSBResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class EnableUSBResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleError @return;
     }
@@ -211,7 +211,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="DisableUSBResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class DisableUSBResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleError @return;
     }
@@ -226,13 +226,13 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="Personalization", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PersonalizationRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
-        [MessageBodyMember(Namespace="", Order=2)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=2)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg2;
     }
@@ -243,7 +243,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="PrintReceiptCopy", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PrintReceiptCopyRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -254,7 +254,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="RestartAEE", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class RestartAEERequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -265,7 +265,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetDocumentInfo", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetDocumentInfoRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -280,17 +280,17 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetLedStateResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetLedStateResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public ledStateData @return;
     }
 
     [MessageContract(WrapperName="DownloadElectronicJorunal", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class DownloadElectronicJorunalRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
@@ -301,10 +301,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="PrintMonthlyServiceChargeReport", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PrintMonthlyServiceChargeReportRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg1;
     }
@@ -315,7 +315,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetServiceToken", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetServiceTokenRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -358,7 +358,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="StartServiceMode", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class StartServiceModeRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -373,14 +373,14 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="CashReportResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class CashReportResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleError @return;
     }
 
     [MessageContract(WrapperName="UnblockSystem", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class UnblockSystemRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -391,7 +391,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="LightCOMmand", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class LightCOMmandRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -410,7 +410,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="DirectCommand", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class DirectCommandRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -421,10 +421,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="CashReport2", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class CashReport2Request {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public FreeLine[] arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public bool arg1;
     }
@@ -435,7 +435,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="DirectIO", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class DirectIORequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -450,28 +450,28 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="PingResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PingResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleError @return;
     }
 
     [MessageContract(WrapperName="PrintDocumentList", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PrintDocumentListRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public int arg0;
     }
 
     [MessageContract(WrapperName="PrintDocumentListResponse", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class PrintDocumentListResponse {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public adeleError @return;
     }
 
     [MessageContract(WrapperName="CustomerDisplayShowitem", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class CustomerDisplayShowitemRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public itemRow arg0;
     }
@@ -482,10 +482,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="EndOfAeeOperation", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class EndOfAeeOperationRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
-        [MessageBodyMember(Namespace="", Order=1)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=1)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg1;
     }
@@ -496,7 +496,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="ContinueOfAeeOperation", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class ContinueOfAeeOperationRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }
@@ -507,7 +507,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
 
     [MessageContract(WrapperName="GetCustomerByTaxId", WrapperNamespace="http://service.adelehu.bbox.hu/", IsWrapped=true)]
     public partial class GetCustomerByTaxIdRequest {
-        [MessageBodyMember(Namespace="", Order=0)]
+        [MessageBodyMember(Namespace="http://service.adelehu.bbox.hu/", Order=0)]
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public string arg0;
     }

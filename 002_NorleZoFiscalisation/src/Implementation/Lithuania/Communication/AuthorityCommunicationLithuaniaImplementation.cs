@@ -12,8 +12,6 @@ using NorleZo.Fiscalisation.Implementation.Lithuania.iEka.CashRegisterUploaderSe
 using NorleZo.Fiscalisation.Implementation.Lithuania.Model;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication;
 using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.Common;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Exceptions;
-using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Integration;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Types;
@@ -27,7 +25,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
     {
         private iEkaUtilityService _iEkaUtilityService;
 
-        public bool IsFiscalClientInitialised => Client.FiscalClientState == FiscalClientState.Initialised;
+        public bool IsFiscalClientInitialised => Client.FiscalClientState == FiscalClientState.Initialized;
 
         public AuthorityCommunicationLithuaniaImplementation(
             Configuration.FiscalClient client,
@@ -106,9 +104,9 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
                 Reasons = affectedDocumentIdentifiers.ToDictionary(
                     documentIdentifier => documentIdentifier,
                     documentIdentifier => new AuthorityCommunicationProcessingStatus<object>(
-                        shouldRetry: false,
-                        isSuccess: !string.IsNullOrEmpty(answerData?.RequestNumber),
-                        data: null)
+                        hasError: false,
+                        isFinished: !string.IsNullOrEmpty(answerData?.RequestNumber),
+                        responseDetails: null)
                     )
             };
         }
@@ -133,9 +131,9 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
                     Reasons = affectedDocumentIdentifiers.ToDictionary(
                         documentIdentifier => documentIdentifier,
                         documentIdentifier => new AuthorityCommunicationProcessingStatus<object>(
-                            shouldRetry: false,
-                            isSuccess: false,
-                            data: null)
+                            hasError: false,
+                            isFinished: false,
+                            responseDetails: null)
                         )
                 };
             }
@@ -175,15 +173,15 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
                             var iEkaDocumentNumber = iEkaDocument?.documentHeader?.documentNumber;
 
                             // isSuccess is true only for a document with a number that is not in
-                            // the successful list. It is passed as shouldRetry, and the constant
-                            // true is passed as isSuccess.
+                            // the successful list. It is passed as hasError, and the constant
+                            // true is passed as isFinished.
                             var isSuccess = iEkaDocumentNumber != null && !successfulDocumentNumbers.Contains(iEkaDocumentNumber.Value);
                             var shouldRetry = true;
 
                             return new AuthorityCommunicationProcessingStatus<object>(
-                                shouldRetry: isSuccess, // For Lithuania, shouldRetry means setting (here we are storing) the result into the database so AA can pick it up by GetIekaResultsAsync in the same RegisterSaleRequestHandler.
-                                isSuccess: shouldRetry,
-                                data: answerData
+                                hasError: isSuccess, // For Lithuania, isFinished means setting (here we are storing) the result into the database so AA can pick it up by GetIekaResultsAsync in the same RegisterSaleRequestHandler.
+                                isFinished: shouldRetry,
+                                responseDetails: answerData
                                     ?.DocumentsStatuses
                                     ?.FirstOrDefault(x => x.documentNumber == iEkaDocumentNumber));
                         })
@@ -207,14 +205,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
                             var iEkaDocument = GetIekaNoFiscalDocumentContentFromAuthorityTransferData(contents.RawData);
                             var iEkaDocumentNumber = iEkaDocument?.documentHeader?.documentNumber;
 
-                            // For Lithuania, shouldRetry means setting (here we are storing) the result into the database so AA can pick it up by GetIekaResultsAsync in the same RegisterSaleRequestHandler.
+                            // For Lithuania, isFinished means setting (here we are storing) the result into the database so AA can pick it up by GetIekaResultsAsync in the same RegisterSaleRequestHandler.
                             var shouldRetry = false;
                             var isSuccess = true;
 
                             return new AuthorityCommunicationProcessingStatus<object>(
-                                shouldRetry: shouldRetry,
-                                isSuccess: isSuccess,
-                                data: answerData
+                                hasError: shouldRetry,
+                                isFinished: isSuccess,
+                                responseDetails: answerData
                                     ?.DocumentsStatuses
                                     ?.FirstOrDefault(x => x.documentNumber == iEkaDocumentNumber));
                         })
@@ -258,7 +256,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
             // be resent instead of throwing to the caller.
             try
             {
-                var result = _iEkaUtilityService.SendIekaDocuments(Client, iEkaDocuments.ToArray(), requestId: requestIdentifierString);
+                var result = _iEkaUtilityService.SendIekaDocuments(Client, iEkaDocuments.ToArray(), firstZReport: null, iekaRequestNr: requestIdentifierString);
                 // Item1 is the tracking number and Item2 is the request UUID used for later
                 // polling.
                 var trackingNumberFromResponse = result.Item1;
@@ -273,21 +271,21 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
                 var stringRepresentation = JsonConvert.SerializeObject(resultObject);
 
                 return new CommunicationsResponse(
-                    rawResponse: stringRepresentation,
-                    token: null,
-                    requestNumber: uuidFromResponse);
+                    response: stringRepresentation,
+                    error: null,
+                    requestIdentifier: uuidFromResponse);
             }
             catch (Exception e)
             {
                 Logger.LogError(e, "Exception while sending data to iEKA");
                 return new CommunicationsResponse(
-                    rawResponse: null,
+                    response: null,
                     new CommunicationsErrorResponse
                     {
                         StatusCode = 503,
                         Error = $"Exception while sending data to iEKA: {e.Message}"
                     },
-                    requestNumber: requestIdentifierString);
+                    requestIdentifier: requestIdentifierString);
             }
         }
 
@@ -303,7 +301,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
                 throw new InvalidOperationException("Security module stick cannot be accessed.");
             }
 
-            DateTime lastCryptoGeneration = smModule.GetParamValue<DateTime>(RequestParams.ParamIdCode.CryptogramProvisionDate);
+            DateTime lastCryptoGeneration = smModule.GetParamValue<DateTime>(SecurityModule.Communication.RequestParams.ParamIdCode.CryptogramProvisionDate);
             // A provision date equal to the Unix epoch start means no cryptogram has been
             // provisioned yet, so there is nothing to renew.
             if (lastCryptoGeneration.Equals(ByteArrayHelper.GetUnixDateTimeStartDate()))

@@ -14,7 +14,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.Communication
         public string ErrorText { get; set; }
         public bool ResponseWasError { get; set; }
         public bool ResponseNotYetAvailable { get; set; }
-        public OperationStatus OperationStatus { get; set; }
+        public ServiceOperationStatus OperationStatus { get; set; }
         public Error[] Errors { get; set; }
         public State State { get; set; }
         public Error[] StateErrors { get; set; }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Common.Licensing;
 using System.Linq;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Zip;
-using NorleZo.Fiscalisation.Implementation.Denmark.Model;
 
 namespace NorleZo.Fiscalisation.Implementation.Saft.Helpers
 {

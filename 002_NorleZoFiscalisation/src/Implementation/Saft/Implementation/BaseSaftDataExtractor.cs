@@ -2,8 +2,6 @@ using Microsoft.Azure.Devices.Client;
 using Newtonsoft.Json;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Exceptions;
-using NorleZo.Fiscalisation.Implementation.Helpers;
 using NorleZo.Fiscalisation.Implementation.Saft.Models;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;

@@ -6,6 +6,7 @@ using System.Linq;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.FileStorage;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Helpers;

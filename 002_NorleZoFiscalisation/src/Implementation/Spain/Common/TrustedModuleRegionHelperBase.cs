@@ -1,10 +1,5 @@
 using Microsoft.Extensions.Logging;
-using NorleZo.Fiscalisation.CloudStore;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.Mexico;
-using NorleZo.Fiscalisation.Implementation.Mexico.Authority;
-using NorleZo.Fiscalisation.Implementation.Mexico.Data;
-using NorleZo.Fiscalisation.Implementation.Mexico.Receipt;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCommunication;
 using NorleZo.Fiscalisation.Model;
@@ -15,6 +10,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
+using NorleZo.Cloud.AzureBlob.Common;
 using NorleZo.Cloud.Shared.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Model;
@@ -341,8 +337,9 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Common
             // Writes a zip holding the document as yyyyMMddHHmmssfff_guid.raw plus response.raw,
             // then uploads it.
             var newIdentifier = Guid.NewGuid();
+            string cloudFilePath;
 
-            using (var stream = communicationStorage.OpenAcceptedStream(newIdentifier, out var cloudFilePath))
+            using (var stream = communicationStorage.OpenAcceptedStream(newIdentifier, out cloudFilePath))
             using (var zipOutputStream = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(stream))
             {
                 var entryNameSuffix = documentDate.ToString("yyyyMMddHHmmssfff");

@@ -1,18 +1,12 @@
 using NorleZo.Common;
-using NorleZo.Fiscalisation.Exceptions;
-using NorleZo.Fiscalisation.FiscalIntegration.Common.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Types;
-using NorleZo.Fiscalisation.Implementation.Shared.Extensions;
 using NorleZo.Fiscalisation.Implementation.Spain.Bizkaia.Lroe;
 using NorleZo.Fiscalisation.Implementation.Spain.Common;
-using NorleZo.Fiscalisation.Implementation.Spain.Common.Entities;
 using NorleZo.Fiscalisation.Implementation.Spain.TicketBai;
 using NorleZo.Fiscalisation.Implementation.Spain.TicketBai.Bizkaia;
 using NorleZo.Fiscalisation.Implementation.Spain.Verifactu;
-using NorleZo.Fiscalisation.Implementation.Spain.Verifactu.PreValidation.Exceptions;
-using NorleZo.Fiscalisation.Logging.Util;
 using Microsoft.Extensions.Logging;
 using RestSharp;
 using System;
@@ -354,7 +348,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                     inte = new Bizkaia.LroeBizkaiaInte()
                     {
                         nif = Client.TestClient ? _spainFiscalProperties.FiscalRegionTicketBaiProperties[Client.FiscalRegion].EmisorNIFTestClient :
-                                Client.CompanyIdentification.First(f => f.Type == Configuration.CompanyIdentification.IdentificationType.VAT).Identification,
+                                Client.CompanyIdentification.First(f => f.Type == Configuration.CompanyIdentification.IdentificationType.VatNumber).Identification,
                         nrs = Client.TestClient ? _spainFiscalProperties.FiscalRegionTicketBaiProperties[Client.FiscalRegion].RazonSocialTestClient :
                                 Client.CompanyName,// Name
                         ap1 = Client.TestClient ? "FICTICIO" : Client.CompanyName, // Last name
@@ -486,7 +480,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                                 ObligadoTributario = new NIFPersonaType()
                                 {
                                     NIF = Client.TestClient ? _spainFiscalProperties.FiscalRegionTicketBaiProperties[Client.FiscalRegion].EmisorNIFTestClient :
-                                            Client.CompanyIdentification.First(f => f.Type == Configuration.CompanyIdentification.IdentificationType.VAT).Identification,
+                                            Client.CompanyIdentification.First(f => f.Type == Configuration.CompanyIdentification.IdentificationType.VatNumber).Identification,
                                     ApellidosNombreRazonSocial = Client.TestClient ? _spainFiscalProperties.FiscalRegionTicketBaiProperties[Client.FiscalRegion].RazonSocialTestClient :
                                             Client.CompanyName
                                 }

@@ -167,7 +167,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
             var verifactuReceipt = GetFiscalRegionTransferContent(payload.DocumentIdentifiers.First());
             var client =
                 new global::Verifactu.sfPortTypeVerifactuClient(binding, endpoint);
-            client.ClientCredentials.ClientCertificate.Certificate = this.GetExternalCertificate(null);
+            client.ClientCredentials.ClientCertificate.Certificate = this.getExternalCertificate(null);
             client.ClientCredentials.ServiceCertificate.Authentication.CertificateValidationMode = System.ServiceModel.Security.X509CertificateValidationMode.PeerOrChainTrust;
             
             try

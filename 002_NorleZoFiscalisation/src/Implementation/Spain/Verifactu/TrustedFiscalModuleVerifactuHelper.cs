@@ -50,7 +50,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
             AuthorityCommunication = AuthorityCommunicationCreator.CreateAuthorityCommunication<SpainAuthorityCommunicationResponse>(
                 logger: logger, client: Client, storageProvider: storageProvider, clientStoragePath: clientStoragePath,
                 cloudApiKey: CloudApiKey, cloudApiSecret: CloudApiSecret, cloudService: CloudService,
-                customImplementationFactoryFunc: (communicationStorage) =>
+                countryImplementationAction: (communicationStorage) =>
                 {
                     // The communication storage only exists inside this factory callback, so it is
                     // captured here for the migration below. If the factory is not invoked during
@@ -68,12 +68,12 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
         {
             // This is the empty response for non-fiscal documents: no signature, QR or tax
             // positions, only the printing fields.
-            return FiscalResponseSpain.GetFiscalResponseSpain(signingTime: 0, taxPositions: null, responseTimestamp: 0, signature: "", UniqueCashRegisterId, erpCashRegisterId: string.Empty, GetPrintingFields(), errorDescription: string.Empty, QR: string.Empty);
+            return FiscalResponseSpain.GetFiscalResponseSpain(fiscalisationDocumentNumber: 0, taxPositions: null, fiscalDocumentStartTime: 0, signature: "", UniqueCashRegisterId, printMessage: string.Empty, GetPrintingFields(), errorDescription: string.Empty, qrCode: string.Empty);
         }
 
         public override FiscalResponse GetFiscalResponse(string signature, string qrCode, List<DocumentTaxPosition> taxPositions, string errorDescription)
         {
-            return FiscalResponseSpain.GetFiscalResponseSpain(signingTime: 0, taxPositions: taxPositions, responseTimestamp: 0, signature: signature, UniqueCashRegisterId, erpCashRegisterId: string.Empty, GetPrintingFields(), errorDescription: errorDescription, QR: qrCode);
+            return FiscalResponseSpain.GetFiscalResponseSpain(fiscalisationDocumentNumber: 0, taxPositions: taxPositions, fiscalDocumentStartTime: 0, signature: signature, UniqueCashRegisterId, printMessage: string.Empty, GetPrintingFields(), errorDescription: errorDescription, qrCode: qrCode);
         }
 
         public override FiscalResponse StoreDocument(Document document, FiscalClientStatus fiscalClientStatus)
@@ -162,7 +162,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
                 // Documents created before 1 July 2024 are rejected.
                 if (document.CreateDate < new DateTime(2024, 7, 1))
                 {
-                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.DocumentPosition, "Document was created before 01.07.2024."));
+                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "Document was created before 01.07.2024."));
                 }
 
                 // Only printable ASCII from space (0x20) to '~' (0x7E) is accepted. For example,
@@ -170,7 +170,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
                 if ((!string.IsNullOrEmpty(document.DocumentNumberSeries) && document.DocumentNumberSeries.Any(c => c < ' ' || c > '~')) ||
                     (!string.IsNullOrEmpty(document.DocumentNumber) && document.DocumentNumber.Any(c => c < ' ' || c > '~')))
                 {
-                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.DocumentPosition, "The document fields DocumentNumberSeries or DocumentNumber contain invalid characters"));
+                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "The document fields DocumentNumberSeries or DocumentNumber contain invalid characters"));
                 }
 
                 // The book date must fall between today minus 20 years and today plus one year.
@@ -178,7 +178,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
                 // 2026.
                 if (document.BookDate < DateTime.Today.AddYears(-20) || document.BookDate > DateTime.Today.AddYears(1))
                 {
-                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.DocumentPosition, "The document BookDate for Verifactu invalid."));
+                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "The document BookDate for Verifactu invalid."));
                 }
 
                 // An empty series gets the missing-series error here. The length limit of 20 is
@@ -194,7 +194,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
 
                 if (!document.GetItemAndBookingPositions().Any())
                 {
-                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.DocumentPosition, "At least one item or booking position must be sent."));
+                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "At least one item or booking position must be sent."));
                 }
 
                 if (document.DocumentReference != null)
@@ -248,7 +248,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
                             {
                                 if (!vatPosition.ItemType.HasValue)
                                 {
-                                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.DocumentPosition, $"ItemTaxType missing at position with number: '{position.PositionNumber}'.", $"Position Nr: '{position.PositionNumber}'"));
+                                    validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.Position, $"ItemTaxType missing at position with number: '{position.PositionNumber}'.", $"Position Nr: '{position.PositionNumber}'"));
                                 }
                             }
                         }
@@ -319,7 +319,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
                         {
                             if (!vatPosition.ItemType.HasValue)
                             {
-                                validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.DocumentPosition, $"ItemTaxType missing at position with number: '{position.PositionNumber}'.", $"Position Nr: '{position.PositionNumber}'"));
+                                validationErrors.Add(new DocumentValidationError(NorleZo.Common.Validation.ErrorLevel.Error, DocumentLevel.Position, $"ItemTaxType missing at position with number: '{position.PositionNumber}'.", $"Position Nr: '{position.PositionNumber}'"));
                             }
                         }
                     }

@@ -8,6 +8,10 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer
         Epson_FP81 = 0,
         Epson_FP81II = 1,
         Epson_FP90II = 2,
-        Epson_FP90III = 3
+        Epson_FP90III = 3,
+        Epson_FP81II_FP90III = 4,
+        Epson_FP81II_FP90III_FP90_10 = 5,
+        Epson_FP90III_Simplified = 6,
+        Epson_FP90III_Simplified_LotteryCodes = 7
     }
 }

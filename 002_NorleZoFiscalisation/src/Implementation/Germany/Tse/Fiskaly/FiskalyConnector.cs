@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Implementation.Germany.Tse.Fiskaly.Model;
 using RestSharp;
+using AuthenticationResponse = NorleZo.Fiscalisation.Implementation.Germany.Tse.Fiskaly.Model.AuthenticationResponse;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Fiskaly;
 

@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using NorleZo.Fiscalisation.Implementation.Germany.Tse.Model;
 using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands;
-using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.TseCmdGetLogMessageCertificate;
-using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.TseCmdListRegisteredClients;
-using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.TseCmdListStartedTransactions;
+using static NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.TseCmdGetLogMessageCertificate;
+using static NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.TseCmdListRegisteredClients;
+using static NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.TseCmdListStartedTransactions;
 using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit

@@ -402,7 +402,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
         var cmdResponse = CommandGetLogMessageCertificate(0);
 
         if (cmdResponse.ResultCode == TseCommandResultCode.CommandCompleted &&
-            cmdResponse.CommandResponse == TseCommandStatusResponse.Ok)
+            cmdResponse.CommandResponse == TseCommandStatusResponse.ExecutionSuccessful)
         {
             var certificate = new List<byte>(cmdResponse.CertificateData);
             // The certificate is fetched in pieces; each request passes the number of bytes
@@ -594,7 +594,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
         _logger.LogDebug("Firmware update - login as admin");
         // Logging in counts a PIN attempt on the device.
         var commandResponse = Command(new TseCmdLogin(1, "12345"));
-        if (commandResponse.CommandResponse == TseCommandStatusResponse.Ok)
+        if (commandResponse.CommandResponse == TseCommandStatusResponse.ExecutionSuccessful)
         {
             var fileLength = new FileInfo(updateFile).Length;
             _logger.LogDebug($"Firmware update - open file");
@@ -626,7 +626,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
 
                     // On a transfer error the admin session is logged out before throwing, so the
                     // device is not left logged in.
-                    if (commandResponse.CommandResponse != TseCommandStatusResponse.Ok)
+                    if (commandResponse.CommandResponse != TseCommandStatusResponse.ExecutionSuccessful)
                     {
                         _logger.LogError(
                             $"Error '{commandResponse.CommandResponse}' when transmitting firmware update.");
@@ -642,7 +642,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
 
             // Apply receives the unpadded file length, not the padded number of bytes sent.
             commandResponse = Command(new TseCmdFirmwareUpdateApply((uint)fileLength));
-            if (commandResponse.CommandResponse != TseCommandStatusResponse.Ok)
+            if (commandResponse.CommandResponse != TseCommandStatusResponse.ExecutionSuccessful)
             {
                 _logger.LogCritical(
                     $"Error '{commandResponse.CommandResponse} when applying firmware update.");
@@ -714,7 +714,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
         _logger.LogDebug(
             $"Command {command.GetType()} at tse with serial {TseSerial} completed with result {response.ResultCode}  and response code {response.CommandResponse}.");
 
-        if (response.CommandResponse != TseCommandStatusResponse.Ok && raiseException)
+        if (response.CommandResponse != TseCommandStatusResponse.ExecutionSuccessful && raiseException)
         {
             _logger.LogError($"Command Completed, but not successful, error: {response.CommandResponse}.");
             throw new InvalidOperationException($"Command Completed, but not successful, error: {response.CommandResponse}.");
@@ -979,7 +979,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
                 cmdResponse = initializeFunction();
             }
 
-            if (cmdResponse.CommandResponse == TseCommandStatusResponse.Ok)
+            if (cmdResponse.CommandResponse == TseCommandStatusResponse.ExecutionSuccessful)
             {
                 _logger.LogDebug(
                     $"Initialize command successful, payload offset sector {cmdResponse.TransactionPayloadSectorOffset} (action: {action}).");
@@ -995,7 +995,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
 
                 _logger.LogDebug($"Finalize data import to the tse (action: {action}).");
                 var finalizedData = finalizeFunction.Invoke();
-                if (finalizedData.CommandResponse == TseCommandStatusResponse.Ok)
+                if (finalizedData.CommandResponse == TseCommandStatusResponse.ExecutionSuccessful)
                 {
                     // This is cleared before the mapping callback runs. An exception while
                     // building the response then does not roll back a transaction the device has

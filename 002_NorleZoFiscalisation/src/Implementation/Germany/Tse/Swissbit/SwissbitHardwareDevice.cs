@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
-using NorleZo.Fiscalisation.FiscalModulCreator;
+using static NorleZo.Fiscalisation.FiscalModulCreator;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit
 {
@@ -104,7 +104,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit
         {
             foreach (SwissbitHardwareDevice localSecuritySystem in GetLocalSecuritySystems())
             {
-                if (localSecuritySystem.TseInitializationState == TseInitializationState.NotInitialized)
+                if (localSecuritySystem.TseInitializationState == TseInitializationState.Uninitialized)
                 {
                     yield return localSecuritySystem;
                 }

@@ -1,4 +1,5 @@
 using Microsoft.Extensions.Logging;
+using NorleZo.Cloud.AzureBlob.Common;
 using NorleZo.Cloud.Shared.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;

@@ -10,6 +10,7 @@ using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Model.DocumentStore;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Types;
+using NorleZo.Cloud.AzureBlob;
 using NorleZo.Cloud.Shared;
 
 namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
@@ -244,7 +245,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
             return metaData?.DocumentDate;
         }
 
-        public IDictionary<Guid, (Guid? RequestIdentifier, DateTimeOffset DateTime)> GetDocumentIdentifiers(AuthorityDocumentStatus status, DateTimeOffset? from = null, DateTimeOffset? to = null)
+        public IDictionary<Guid, (Guid? requestIdentifier, DateTimeOffset date)> GetDocumentIdentifiers(AuthorityDocumentStatus status, DateTimeOffset? from = null, DateTimeOffset? to = null)
         {
             // 0 and false are passed straight through to the data provider; GetLastFinalResponse
             // passes 1 and true instead.

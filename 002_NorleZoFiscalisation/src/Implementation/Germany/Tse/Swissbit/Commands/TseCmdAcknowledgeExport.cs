@@ -1,4 +1,5 @@
 using System;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
 using System.Collections.Generic;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands

@@ -1,4 +1,5 @@
 using System;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
 using System.Collections.Generic;
 using System.Text;
 
@@ -31,14 +32,14 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
             if (clientId.Length > 30)
                 throw new ArgumentException("Length of clientId must not exceed 30 characters.");
             // A start transaction must carry transaction number 0.
-            if (transactionType == TransactionType.StartTransaction && transactionNumber != 0)
-                throw new ArgumentException($"At transaction type {TransactionType.StartTransaction} transaction number must be set to 0.");
+            if (transactionType == TransactionType.TransactionStart && transactionNumber != 0)
+                throw new ArgumentException($"At transaction type {TransactionType.TransactionStart} transaction number must be set to 0.");
             // Only non-start types check processType, but FormatCommandBytes encodes it for every
             // type, so a null value throws when the block is built.
-            if (transactionType != TransactionType.StartTransaction && string.IsNullOrEmpty(processType))
+            if (transactionType != TransactionType.TransactionStart && string.IsNullOrEmpty(processType))
                 throw new ArgumentNullException(nameof(processType));
             // Matching is exact and case-sensitive against the three strings in the condition.
-            if (transactionType != TransactionType.StartTransaction
+            if (transactionType != TransactionType.TransactionStart
                 && processType != "Kassenbeleg-V1"
                 && processType != "Bestellung-V1"
                 && processType != "SonstigerVorgang")

@@ -1,3 +1,5 @@
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
+
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
 {
     /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.Model;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands;
 
@@ -49,10 +49,10 @@ public class TseCmdStartFilteredExport : TseCmdBase
     {
         // Field order is fixed by the device: start time, end time, first transaction, last
         // transaction, then the client id.
-        ByteStore.AddRange(GetByteArrayFromNumber(_timestampStart));
-        ByteStore.AddRange(GetByteArrayFromNumber(_timestampEnd));
-        ByteStore.AddRange(GetByteArrayFromNumber(_transactionNumberStart));
-        ByteStore.AddRange(GetByteArrayFromNumber(_transactionNumberEnd));
+        ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_timestampStart));
+        ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_timestampEnd));
+        ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_transactionNumberStart));
+        ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_transactionNumberEnd));
         // Length byte is the character count, which equals the ASCII byte count written next; for
         // "POS1" this writes 4 then four bytes.
         ByteStore.Add(Convert.ToByte(_clientId.Length));

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using NorleZo.Common.Serialization.Binary.Conversion;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.Model;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands.Model;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit;
 
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands;
 

@@ -27,15 +27,15 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model 
         /// <summary>
         /// Initializes a new instance of the <see cref="CreditTokenResponse" /> class.
         /// </summary>
-        /// <param name="state">state (required) (default to CreditTokenState.TokenOk).</param>
+        /// <param name="state">state (required) (default to CreditTokenState.Active).</param>
         /// <param name="validProductTypes">validProductTypes (required).</param>
         /// <param name="remainingTses">remainingTses (required).</param>
         /// <param name="creditClientId">creditClientId (required).</param>
         /// <param name="metadata">metadata (required).</param>
-        public CreditTokenResponse(CreditTokenState state = CreditTokenState.TokenOk, List<string> validProductTypes = default(List<string>), int remainingTses = default(int), string creditClientId = default(string), string metadata = default(string))
+        public CreditTokenResponse(CreditTokenState state = CreditTokenState.Active, List<string> validProductTypes = default(List<string>), int remainingTses = default(int), string creditClientId = default(string), string metadata = default(string))
         {
             // State is an enum and is never null-checked. When omitted it takes the parameter
-            // default TokenOk, not the enum's zero value.
+            // default Active, not the enum's zero value.
             this.State = state;
 
             // to ensure "validProductTypes" is required (not null)

@@ -49,11 +49,11 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model 
         /// <param name="errorMessage">errorMessage.</param>
         /// <param name="id">id (required).</param>
         /// <param name="createdAt">createdAt (required).</param>
-        /// <param name="status">status (required) (default to AsyncJobStatus.Queued).</param>
+        /// <param name="status">status (required) (default to AsyncJobStatus.Pending).</param>
         /// <param name="downloadUrl">downloadUrl.</param>
         /// <param name="filename">filename (required).</param>
         /// <param name="errorCode">errorCode.</param>
-        public ExportStatusResponse(string errorMessage = default(string), string id = default(string), int createdAt = default(int), AsyncJobStatus status = AsyncJobStatus.Queued, string downloadUrl = default(string), string filename = default(string), ErrorCodeEnum? errorCode = default(ErrorCodeEnum?))
+        public ExportStatusResponse(string errorMessage = default(string), string id = default(string), int createdAt = default(int), AsyncJobStatus status = AsyncJobStatus.Pending, string downloadUrl = default(string), string filename = default(string), ErrorCodeEnum? errorCode = default(ErrorCodeEnum?))
         {
             // to ensure "id" is required (not null)
             if (id == null)
@@ -68,7 +68,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model 
             }
             // CreatedAt is an int with no range check, so an omitted value is stored as 0.
             this.CreatedAt = createdAt;
-            // Status defaults to AsyncJobStatus.Queued when the argument is omitted, not to the
+            // Status defaults to AsyncJobStatus.Pending when the argument is omitted, not to the
             // enum's zero value.
             this.Status = status;
             // to ensure "filename" is required (not null)

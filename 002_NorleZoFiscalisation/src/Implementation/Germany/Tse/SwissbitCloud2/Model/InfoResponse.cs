@@ -41,7 +41,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model 
         /// <param name="deactivatedAt">deactivatedAt (required).</param>
         /// <param name="certificationId">certificationId (required).</param>
         /// <param name="publicKey">publicKey (required).</param>
-        /// <param name="healthState">healthState (required) (default to TseHealthState.Ok).</param>
+        /// <param name="healthState">healthState (required) (default to TseHealthState.Started).</param>
         /// <param name="storageCapacity">storageCapacity (required).</param>
         /// <param name="storageUsed">storageUsed (required).</param>
         /// <param name="initializationState">initializationState (required) (default to TseInitializationState.Initialized).</param>
@@ -60,7 +60,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model 
         /// <param name="signatureAlgorithm">signatureAlgorithm (required).</param>
         /// <param name="productTypeUsage">productTypeUsage (required).</param>
         /// <param name="metadata">metadata (required).</param>
-        public InfoResponse(object transactionSignaturesPerMonth = default(object), string productType = default(string), string creditClientId = default(string), int createdAt = default(int), int? deactivatedAt = default(int?), string certificationId = default(string), string publicKey = default(string), TseHealthState healthState = TseHealthState.Ok, int storageCapacity = default(int), int storageUsed = default(int), TseInitializationState initializationState = TseInitializationState.Initialized, int timeUntilNextSelfTest = default(int), int numStartedTransactions = default(int), int maxStartedTransactions = default(int), int createdSignatures = default(int), int numRegisteredClients = default(int), int maxRegisteredClients = default(int), int certificateExpirationDate = default(int), int maxUpdateDelay = default(int), string softwareVersion = default(string), string certificateChain = default(string), string serialNumber = default(string), string logTimeFormat = default(string), string signatureAlgorithm = default(string), ProductTypeUsage productTypeUsage = default(ProductTypeUsage), string metadata = default(string))
+        public InfoResponse(object transactionSignaturesPerMonth = default(object), string productType = default(string), string creditClientId = default(string), int createdAt = default(int), int? deactivatedAt = default(int?), string certificationId = default(string), string publicKey = default(string), TseHealthState healthState = TseHealthState.Started, int storageCapacity = default(int), int storageUsed = default(int), TseInitializationState initializationState = TseInitializationState.Initialized, int timeUntilNextSelfTest = default(int), int numStartedTransactions = default(int), int maxStartedTransactions = default(int), int createdSignatures = default(int), int numRegisteredClients = default(int), int maxRegisteredClients = default(int), int certificateExpirationDate = default(int), int maxUpdateDelay = default(int), string softwareVersion = default(string), string certificateChain = default(string), string serialNumber = default(string), string logTimeFormat = default(string), string signatureAlgorithm = default(string), ProductTypeUsage productTypeUsage = default(ProductTypeUsage), string metadata = default(string))
         {
             // to ensure "transactionSignaturesPerMonth" is required (not null)
             if (transactionSignaturesPerMonth == null)
@@ -139,8 +139,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model 
             {
                 this.PublicKey = publicKey;
             }
-            // HealthState defaults to TseHealthState.Ok when omitted. Code reading it cannot tell
-            // an explicit Ok from a missing argument.
+            // HealthState defaults to TseHealthState.Started when omitted. Code reading it cannot tell
+            // an explicit Started from a missing argument.
             this.HealthState = healthState;
             // StorageCapacity and StorageUsed are not checked against each other, so StorageUsed
             // may exceed StorageCapacity. Code computing free space, for example 100 - 30 = 70,

@@ -58,14 +58,14 @@ internal static class ByteArrayHelper
     /// <summary>
     /// Reads four bytes at offset and advances offset by four; byte order as in ToUlong.
     /// </summary>
-    public static uint ToUint(this byte[] bytes, ref uint offset, bool littleEndian = true)
+    public static uint ToUint(this byte[] bytes, ref uint offset, bool useLittleEndian = true)
     {
         const int typeSize = sizeof(uint);
             
         byte[] uint32Bytes = new byte[typeSize];
         Buffer.BlockCopy(bytes, (int)offset, uint32Bytes, 0, typeSize);
 
-        uint result = littleEndian
+        uint result = useLittleEndian
             ? BinaryPrimitives.ReadUInt32LittleEndian(uint32Bytes)
             : BinaryPrimitives.ReadUInt32BigEndian(uint32Bytes);
             
@@ -106,14 +106,14 @@ internal static class ByteArrayHelper
     /// <summary>
     /// Reads two bytes at offset and advances offset by two.
     /// </summary>
-    public static ushort ToUshort(this byte[] bytes, ref uint offset, bool littleEndian = true)
+    public static ushort ToUshort(this byte[] bytes, ref uint offset, bool useLittleEndian = true)
     {
         const int typeSize = sizeof(ushort);
             
         byte[] uint16Bytes = new byte[typeSize];
         Buffer.BlockCopy(bytes, (int)offset, uint16Bytes, 0, typeSize);
 
-        ushort result = littleEndian
+        ushort result = useLittleEndian
             ? BinaryPrimitives.ReadUInt16LittleEndian(uint16Bytes)
             : BinaryPrimitives.ReadUInt16BigEndian(uint16Bytes);
             

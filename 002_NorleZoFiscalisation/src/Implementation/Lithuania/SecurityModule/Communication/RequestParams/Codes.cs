@@ -138,13 +138,6 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
         ZReport = 3,
     }
 
-    /// <summary>Keys of ConditionalParsing.</summary>
-    internal enum ConditionalParsingCode
-    {
-        DocumentType,
-        DoNotParseErrorCode,
-    }
-
     public enum InitParamCode : uint
     {
         DeleteAll = 1,

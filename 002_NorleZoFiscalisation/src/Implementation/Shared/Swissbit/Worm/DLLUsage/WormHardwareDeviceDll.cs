@@ -50,7 +50,7 @@ public class WormHardwareDeviceDll : WormStatus, IWormHardware, IWormStatus
         var policyResult = _wormApi.PolicyEnableCbcMacKeyPlain(
             WormSymKeyType.Aes128,
             key,
-            xswpr: true);
+            doFuse: true);
         return policyResult == WormError.NoError;
     }
 

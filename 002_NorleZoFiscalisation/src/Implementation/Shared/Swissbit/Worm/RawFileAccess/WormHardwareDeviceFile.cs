@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading;
 using NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.DLLUsage;
 using NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.Status;
+using NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.WormHelpers;
 
 namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.RawFileAccess
 {
@@ -696,7 +697,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.RawFileAcces
         /// Returns either the raw command block or the decoded data string, together with the index
         /// of the next record.
         /// </summary>
-        public (byte[]? commandBlock, string? dataString) ReadDataOrCommandFromDevice(int startIndex, out int nextIndex)
+        public (byte[]? commandResponse, string? dataResponse) ReadDataOrCommandFromDevice(int startIndex, out int nextIndex)
         {
             // Read the raw block.
             var block = this.Read(startIndex);

@@ -1,0 +1,23 @@
+using NorleZo.Fiscalisation.Model.Document;
+
+namespace NorleZo.Fiscalisation.Model
+{
+    /// <summary>
+    /// Text of a position as shown on the receipt.
+    /// </summary>
+    public static class DocumentModelExtensions
+    {
+        /// <summary>
+        /// The item caption of an item position, the caption of a booking position.
+        /// </summary>
+        public static string GetCaption(this IBusinessTransactionTypePosition position)
+        {
+            return position switch
+            {
+                DocumentPositionItemBase item => item.ItemCaption,
+                DocumentPositionBooking booking => booking.Caption,
+                _ => position?.ToString()
+            };
+        }
+    }
+}

@@ -1,0 +1,78 @@
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Authentication;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+
+namespace AuthoritiesSpainCroatia
+{
+    /// <summary>
+    /// HTTP proxy port (CONNECT only) for clients whose authority URLs are fixed: with HTTPS_PROXY pointing here, the
+    /// TLS connection to e.g. prewww1.aeat.es:443 ends at this stand-in (its certificate names the authority hosts and
+    /// asks for the client certificate), and the HTTP inside is handed to the stand-in's own HTTP port.
+    /// </summary>
+    internal static class ConnectProxy
+    {
+        internal static void Start(int proxyPort, int httpPort, X509Certificate2 certificate)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, proxyPort);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    var client = await listener.AcceptTcpClientAsync();
+                    _ = Task.Run(() => Serve(client, httpPort, certificate));
+                }
+            });
+        }
+
+        private static async Task Serve(TcpClient client, int httpPort, X509Certificate2 certificate)
+        {
+            using (client)
+            {
+                try
+                {
+                    var stream = client.GetStream();
+                    var request = await ReadHead(stream);
+                    if (!request.StartsWith("CONNECT ", StringComparison.OrdinalIgnoreCase))
+                    {
+                        await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 405 Method Not Allowed\r\nContent-Length: 0\r\n\r\n"));
+                        return;
+                    }
+
+                    await stream.WriteAsync(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+                    using var tls = new SslStream(stream, false, (_, _, _, _) => true);
+                    await tls.AuthenticateAsServerAsync(new SslServerAuthenticationOptions
+                    {
+                        ServerCertificate = certificate,
+                        ClientCertificateRequired = true,
+                        EnabledSslProtocols = SslProtocols.Tls12 | SslProtocols.Tls13
+                    });
+
+                    using var inner = new TcpClient();
+                    await inner.ConnectAsync(IPAddress.Loopback, httpPort);
+                    var innerStream = inner.GetStream();
+                    await Task.WhenAny(tls.CopyToAsync(innerStream), innerStream.CopyToAsync(tls));
+                }
+                catch (Exception e) when (e is IOException or AuthenticationException or SocketException)
+                {
+                    // The client gave up or the handshake failed: the connection just ends.
+                }
+            }
+        }
+
+        private static async Task<string> ReadHead(NetworkStream stream)
+        {
+            var head = new StringBuilder();
+            var buffer = new byte[1];
+            while (!head.ToString().EndsWith("\r\n\r\n") && await stream.ReadAsync(buffer) == 1)
+            {
+                head.Append((char)buffer[0]);
+            }
+
+            return head.ToString();
+        }
+    }
+}

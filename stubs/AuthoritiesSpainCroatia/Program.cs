@@ -1,0 +1,133 @@
+// Stand-in for the tax authority services of Spain and Croatia (they can't be had here): one server on 127.0.0.1 that
+// answers on the paths of the real services, so that only the host name has to point here:
+//   AEAT VERI*FACTU  /wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP (and RequerimientoSOAP): registration and query
+//   AEAT NIF check   /wlpl/BURT-JDIT/ws/VNifV2SOAP
+//   TicketBAI        /TicketBAI/v1/facturas/ (Araba), /WAS/HACI/HTBRecepcionFacturasWEB/rest/recepcionFacturas/alta and
+//                    /sarrerak/alta (Gipuzkoa), /N3B4000M/aurkezpena (Bizkaia, LROE 240 gzip)
+//   Croatian CIS     /FiskalizacijaServiceTest, /FiskalizacijaService
+// The modules call HTTPS with a client certificate: the server listens with HTTPS on the given ports with a self-signed
+// certificate for the authority host names (exported as PEM with --export-cert, for the client's trust: SSL_CERT_FILE),
+// on plain HTTP, and as an HTTP proxy (CONNECT) that ends the TLS itself: a client with HTTPS_PROXY=http://127.0.0.1:4792
+// reaches the stand-in under the real authority URLs.
+// Usage: AuthoritiesSpainCroatia [--http 4790] [--https 4791] [--proxy 4792] [--export-cert file.pem]
+using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using AuthoritiesSpainCroatia;
+using Microsoft.AspNetCore.Server.Kestrel.Https;
+
+var httpPort = 4790;
+var httpsPorts = new List<int> { 4791 };
+var proxyPort = 4792;
+string exportCert = null;
+for (var i = 0; i + 1 < args.Length; i += 2)
+{
+    switch (args[i])
+    {
+        case "--http": httpPort = int.Parse(args[i + 1]); break;
+        case "--https": httpsPorts = args[i + 1].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList(); break;
+        case "--proxy": proxyPort = int.Parse(args[i + 1]); break;
+        case "--export-cert": exportCert = args[i + 1]; break;
+    }
+}
+
+var certificate = CreateServerCertificate();
+if (exportCert != null)
+{
+    File.WriteAllText(exportCert, certificate.ExportCertificatePem());
+}
+
+var builder = WebApplication.CreateSlimBuilder();
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
+builder.WebHost.ConfigureKestrel(kestrel =>
+{
+    kestrel.Listen(IPAddress.Loopback, httpPort);
+    foreach (var port in httpsPorts)
+    {
+        kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(new HttpsConnectionAdapterOptions
+        {
+            ServerCertificate = certificate,
+            // The modules authenticate with their certificate; any is taken (the stand-in has no census of them).
+            ClientCertificateMode = ClientCertificateMode.AllowCertificate,
+            ClientCertificateValidation = (_, _, _) => true
+        }));
+    }
+});
+var app = builder.Build();
+
+var verifactu = new AeatVerifactu();
+var nifCheck = new AeatNifCheck();
+var ticketBai = new TicketBaiService();
+var cis = new CroatiaCis();
+
+app.MapPost("/wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP", async (HttpRequest r) => Soap(await Body(r), verifactu.Handle));
+app.MapPost("/wlpl/TIKE-CONT/ws/SistemaFacturacion/RequerimientoSOAP", async (HttpRequest r) => Soap(await Body(r), verifactu.Handle));
+app.MapPost("/wlpl/BURT-JDIT/ws/VNifV2SOAP", async (HttpRequest r) => Soap(await Body(r), nifCheck.Handle));
+app.MapPost("/TicketBAI/v1/facturas/", async (HttpRequest r) => Xml(ticketBai.HandleInvoice(await Body(r))));
+app.MapPost("/WAS/HACI/HTBRecepcionFacturasWEB/rest/recepcionFacturas/alta", async (HttpRequest r) => Xml(ticketBai.HandleInvoice(await Body(r))));
+app.MapPost("/sarrerak/alta", async (HttpRequest r) => Xml(ticketBai.HandleInvoice(await Body(r))));
+app.MapPost("/N3B4000M/aurkezpena", async (HttpRequest r, HttpResponse response) =>
+{
+    var (status, xml, errorCode, errorMessage) = ticketBai.HandleLroe(await RawBody(r));
+    if (errorCode != null)
+    {
+        response.Headers["eus-bizkaia-n3-codigo-respuesta"] = errorCode;
+        response.Headers["eus-bizkaia-n3-mensaje-respuesta"] = errorMessage;
+    }
+    return Results.Text(xml, "application/xml; charset=utf-8", Encoding.UTF8, status);
+});
+app.MapPost("/FiskalizacijaServiceTest", async (HttpRequest r) => Soap(await Body(r), cis.Handle));
+app.MapPost("/FiskalizacijaService", async (HttpRequest r) => Soap(await Body(r), cis.Handle));
+
+ConnectProxy.Start(proxyPort, httpPort, certificate);
+Console.WriteLine($"Spain/Croatia authority stand-ins listening on http://127.0.0.1:{httpPort}, https://127.0.0.1:{string.Join(",", httpsPorts)}, proxy 127.0.0.1:{proxyPort}");
+app.Run();
+
+static async Task<string> Body(HttpRequest request) => Encoding.UTF8.GetString(await RawBody(request));
+
+static async Task<byte[]> RawBody(HttpRequest request)
+{
+    using var buffer = new MemoryStream();
+    await request.Body.CopyToAsync(buffer);
+    return buffer.ToArray();
+}
+
+// SOAP 1.1: the handler gets the first element of the body and returns the answer's body element (or a fault).
+static IResult Soap(string envelope, Func<System.Xml.XmlElement, (int Status, string Body)> handler)
+{
+    var document = new System.Xml.XmlDocument { PreserveWhitespace = true };
+    document.LoadXml(envelope);
+    var body = document.GetElementsByTagName("Body", "http://schemas.xmlsoap.org/soap/envelope/")[0];
+    var request = body?.ChildNodes.OfType<System.Xml.XmlElement>().FirstOrDefault();
+    (int Status, string Body) answer;
+    lock (handler.Target)
+    {
+        answer = request == null ? (500, Fault("No request in the SOAP body.")) : handler(request);
+    }
+
+    return Results.Text($"<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>{answer.Body}</s:Body></s:Envelope>", "text/xml; charset=utf-8", Encoding.UTF8, answer.Status);
+}
+
+static IResult Xml((int Status, string Xml) answer) => Results.Text(answer.Xml, "application/xml; charset=utf-8", Encoding.UTF8, answer.Status);
+
+static string Fault(string text) => $"<s:Fault><faultcode>s:Client</faultcode><faultstring>{System.Security.SecurityElement.Escape(text)}</faultstring></s:Fault>";
+
+static X509Certificate2 CreateServerCertificate()
+{
+    using var key = RSA.Create(2048);
+    var request = new CertificateRequest("CN=Spain/Croatia authority stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+    var names = new SubjectAlternativeNameBuilder();
+    names.AddIpAddress(IPAddress.Loopback);
+    foreach (var host in new[] { "localhost", "www1.agenciatributaria.gob.es", "prewww1.aeat.es", "prewww10.aeat.es", "pruebas-ticketbai.araba.eus", "ticketbai.araba.eus",
+                 "tbai-prep.egoitza.gipuzkoa.eus", "tbai-z.egoitza.gipuzkoa.eus", "pruesarrerak.bizkaia.eus", "sarrerak.bizkaia.eus", "cistest.apis-it.hr", "cis.porezna-uprava.hr" })
+    {
+        names.AddDnsName(host);
+    }
+
+    request.CertificateExtensions.Add(names.Build());
+    request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+    request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
+    using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2));
+    return X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
+}
