@@ -928,7 +928,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
                 PaymentType = HungarianValidationAdditional.PaymentTypeDictionary[payment.PaymentType.Value],
                 Amount = payment.Amount.GetMiddlewareAmount(useAbsValue) * voidMultiplier,
                 PaymentRate = payment.ForeignAmountExchangeRate.GetMiddlewareAmount(false) * voidMultiplier,
-                PaymentName = payment.Caption.CheckedSubString(0, 20),
+                PaymentName = payment.Caption.SubstringChecked(0, 20),
                 ConvertedAmount = payment.ForeignAmount.GetMiddlewareAmount(useAbsValue) * voidMultiplier,
                 OtherName = !payment.PaymentType.Value.In(HungarianValidation.PaymentOtherNameDictionary.Keys.ToArray()) ? null : HungarianValidation.PaymentOtherNameDictionary[payment.PaymentType.Value]
             }));

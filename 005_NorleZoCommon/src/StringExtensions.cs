@@ -5,12 +5,17 @@ using System.Linq;
 
 namespace NorleZo.Common
 {
-    public static class StringExtension
+    public static class StringExtensions
     {
         // the digits of NorleZo receipt ids (NorleZoReceiptId)
         private const string BASE62_DIGITS = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz";
 
         public static string IsNull(this string value, string replacement) => value ?? replacement;
+
+        /// <summary>
+        /// The value, or the replacement where the value is null or empty.
+        /// </summary>
+        public static string IsNullOrEmpty(string value, string replacement) => string.IsNullOrEmpty(value) ? replacement : value;
 
         public static MemoryStream GetMemoryStreamFromBase64(this string base64) => new MemoryStream(Convert.FromBase64String(base64));
 
@@ -46,6 +51,14 @@ namespace NorleZo.Common
             if (value == null || startIndex >= value.Length)
                 return string.Empty;
             return value.Substring(startIndex, Math.Min(length, value.Length - startIndex));
+        }
+
+        /// <summary>
+        /// As SubstringChecked, but null stays null.
+        /// </summary>
+        public static string CheckedSubStringNullReturn(this string value, int startIndex, int length)
+        {
+            return value == null ? null : value.SubstringChecked(startIndex, length);
         }
 
         /// <summary>
