@@ -14,6 +14,7 @@ using NorleZo.Fiscalisation.Model.Receipts;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Path = System.IO.Path;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -176,7 +177,7 @@ namespace NorleZo.FiscalService
                                                 auditLogEntry.Message += $" (original record time: {auditLogEntry.RecordDateTime:O})";
                                                 auditLogEntry.RecordDateTime = last.RecordDateTime.AddSeconds(1);
                                             }
-                                            return tfm.AddAuditLog(auditLogEntry, false, ref ignoreAsOldRecordIsPresent);
+                                            return tfm.AddAuditLog(auditLogEntry, false, out ignoreAsOldRecordIsPresent);
                                         },
                                         auditLog => auditLog.UniqueClientId);
                                         break;

@@ -27,7 +27,6 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Monitoring;
 using NorleZo.Fiscalisation.Model.ClientStatus;
 using NorleZo.Fiscalisation.Signing;
-using NorleZo.Services.Shared;
 
 using Swashbuckle.AspNetCore.SwaggerUI;
 
@@ -80,7 +79,7 @@ namespace NorleZo.FiscalService
             services.Configure<AppSettings>(appSettingsConfiguration);
 
             //create the configuration provider with the default app settings location
-            var configurationProvider = new FileConfigurationProvider(Path.Combine("Config", "fiscalService.config.json"), _logger);
+            var configurationProvider = new NorleZo.Fiscalisation.Configuration.FileConfigurationProvider(Path.Combine("Config", "fiscalService.config.json"), _logger);
             services.AddSingleton<ConfigurationProviderBase>(configurationProvider);
 
             //read the app settings
@@ -108,15 +107,15 @@ namespace NorleZo.FiscalService
             {
                 // Dodavanje Protected AES Certificate Store-a u dependency injection (Linux/macOS)
                 services.AddProtectedCertificateStore(
-                    certificateStorePath: "/app/Config/certificates",
-                    password: "FiscalService",
-                    encryptionKeyPath: "/app/Config/keys");
+                    certificateStorageDirectory: "/app/Config/certificates",
+                    applicationName: "FiscalService",
+                    keyDirectory: "/app/Config/keys");
             }
 
             var statusReporter = new IoTClientStatusReporter(iotService, _logger);
             services.AddSingleton<IClientStatusReporter>(statusReporter);
 
-            var cacheWithStatusReport = new DictionaryWithStatusReportInvoke(_logger);
+            var cacheWithStatusReport = new DictionaryWithStatusReportInvoke(_logger, Constants.STATUS_REPORT_INTERVAL_IN_MIN);
             services.AddSingleton<ICacheWithStatusReportInvoke>(cacheWithStatusReport);
 
             //add the trusted fiscal module service

@@ -9,11 +9,8 @@ using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Diagnostics;
-using NorleZo.Fiscalisation.Helper;
-using NorleZo.Fiscalisation.Message;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.ClientStatus;
-using NorleZo.Fiscalisation.Service;
 using NorleZo.FiscalService.Base;
 using NorleZo.FiscalService.Base.Controllers;
 

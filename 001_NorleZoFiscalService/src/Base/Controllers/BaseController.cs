@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using NorleZo.Common.Logging;
 using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Implementation;
 using System;
 using System.Collections.Generic;
 

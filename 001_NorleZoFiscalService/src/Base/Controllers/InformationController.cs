@@ -147,7 +147,7 @@ namespace NorleZo.FiscalService.Base.Controllers
             // if no module for it is loaded. First throws InvalidOperationException when nothing
             // matches, which is the failure described in the summary.
             return _fiscalModuleManagement.GetClients()
-                .Where(f => f.CompanyIdentification.Contains(companyIdentification) && f.StoreNumber == storeNumber && f.TerminalNumber == terminalNumber)
+                .Where(f => f.CompanyIdentification.Any(a => a.Type == companyIdentification.Type && a.Identification == companyIdentification.Identification) && f.StoreNumber == storeNumber && f.TerminalNumber == terminalNumber)
                 .Select(s => s.UniqueClientId)
                 .First();
         }

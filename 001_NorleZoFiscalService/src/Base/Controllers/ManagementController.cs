@@ -245,7 +245,7 @@ public abstract class ManagementController : BaseController
   [HttpPost]
   public List<ValidationError> ValidateClient([FromBody] FiscalClient client)
   {
-    return client.Validate(includeDebugMessages: false);
+    return client.Validate();
   }
 
   /// <summary>
@@ -261,7 +261,7 @@ public abstract class ManagementController : BaseController
     if (startDocument.UniqueClientId == Guid.Empty)
       throw new ArgumentException("UniqueClientId must not be empty");
 
-    if (startDocument.DocumentType != Document.DocumentTypeEnum.NullReceipt)
+    if (startDocument.DocumentType != DocumentType.NullReceipt)
       throw new ArgumentOutOfRangeException(nameof(startDocument), "Document type of startDocument must be NullReceipt.");
 
     var module = FiscalModuleCache.GetTrustedFiscalModule(startDocument.UniqueClientId, "", "");
@@ -284,7 +284,7 @@ public abstract class ManagementController : BaseController
     if (endDocument.UniqueClientId == Guid.Empty)
       throw new ArgumentException("UniqueClientId must not be empty");
 
-    if (endDocument.DocumentType != Document.DocumentTypeEnum.NullReceipt)
+    if (endDocument.DocumentType != DocumentType.NullReceipt)
       throw new ArgumentOutOfRangeException(nameof(endDocument), "Document type of startDocument must be NullReceipt.");
     
     var module = FiscalModuleCache.GetTrustedFiscalModule(endDocument.UniqueClientId, "", "");

@@ -186,8 +186,7 @@ namespace NorleZo.FiscalService.Base.Controllers
             if (auditLogEntry == null)
                 throw new ArgumentNullException(nameof(auditLogEntry));
 
-            bool ignoreAsOldRecordIsPresent = default;
-            return GetTrustedFiscalModule(auditLogEntry.UniqueClientId).AddAuditLog(auditLogEntry, true, ref ignoreAsOldRecordIsPresent);
+            return GetTrustedFiscalModule(auditLogEntry.UniqueClientId).AddAuditLog(auditLogEntry, true, out _);
         }
 
         [Route("auditlog/{clientId}")]
