@@ -3,7 +3,13 @@ using NorleZo.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation;
+using NorleZo.Fiscalisation.Implementation.Croatia;
+using NorleZo.Fiscalisation.Implementation.Germany;
+using NorleZo.Fiscalisation.Implementation.Hungary;
+using NorleZo.Fiscalisation.Implementation.Italy;
+using NorleZo.Fiscalisation.Implementation.Lithuania;
 using NorleZo.Fiscalisation.Implementation.NoFiscalisation;
+using NorleZo.Fiscalisation.Implementation.Spain;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.ClientStatus;
 using NorleZo.Fiscalisation.Storage;
@@ -96,6 +102,18 @@ namespace NorleZo.Fiscalisation
             {
                 case FiscalCountry.NoFiscalisation:
                     return new TrustedFiscalModuleNoFiscalisation(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Germany:
+                    return new TrustedFiscalModuleGermany(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Hungary:
+                    return new TrustedFiscalModuleHungary(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Italy:
+                    return new TrustedFiscalModuleItaly(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Lithuania:
+                    return new TrustedFiscalModuleLithuania(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Spain:
+                    return new TrustedFiscalModuleSpain(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Croatia:
+                    return new TrustedFiscalModuleCroatia(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 default:
                     throw new NotSupportedException($"Fiscal country '{client.FiscalCountry}' is not supported.");
             }

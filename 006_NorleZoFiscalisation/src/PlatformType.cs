@@ -9,5 +9,8 @@ namespace NorleZo.Fiscalisation
         Linux,
         Android,
         Ios,        
+        Undefined, // used by Lithuania
+        OfflineQuaviza, // used by Sweden
+        DotNET, // used by Norway
     }
 }

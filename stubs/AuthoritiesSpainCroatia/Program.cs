@@ -7,9 +7,9 @@
 //   Croatian CIS     /FiskalizacijaServiceTest, /FiskalizacijaService
 // The modules call HTTPS with a client certificate: the server listens with HTTPS on the given ports with a self-signed
 // certificate for the authority host names (exported as PEM with --export-cert, for the client's trust: SSL_CERT_FILE),
-// on plain HTTP, and as an HTTP proxy (CONNECT) that ends the TLS itself: a client with HTTPS_PROXY=http://127.0.0.1:4792
+// on plain HTTP, and as an HTTP proxy (CONNECT) that ends the TLS itself: a client with HTTPS_PROXY=http://127.0.0.1:4795
 // reaches the stand-in under the real authority URLs.
-// Usage: AuthoritiesSpainCroatia [--http 4790] [--https 4791] [--proxy 4792] [--export-cert file.pem]
+// Usage: AuthoritiesSpainCroatia [--http 4793] [--https 4794] [--proxy 4795] [--export-cert file.pem]
 using System.Net;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
@@ -17,9 +17,9 @@ using System.Text;
 using AuthoritiesSpainCroatia;
 using Microsoft.AspNetCore.Server.Kestrel.Https;
 
-var httpPort = 4790;
-var httpsPorts = new List<int> { 4791 };
-var proxyPort = 4792;
+var httpPort = 4793;
+var httpsPorts = new List<int> { 4794 };
+var proxyPort = 4795;
 string exportCert = null;
 for (var i = 0; i + 1 < args.Length; i += 2)
 {
@@ -64,9 +64,9 @@ var cis = new CroatiaCis();
 app.MapPost("/wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP", async (HttpRequest r) => Soap(await Body(r), verifactu.Handle));
 app.MapPost("/wlpl/TIKE-CONT/ws/SistemaFacturacion/RequerimientoSOAP", async (HttpRequest r) => Soap(await Body(r), verifactu.Handle));
 app.MapPost("/wlpl/BURT-JDIT/ws/VNifV2SOAP", async (HttpRequest r) => Soap(await Body(r), nifCheck.Handle));
-app.MapPost("/TicketBAI/v1/facturas/", async (HttpRequest r) => Xml(ticketBai.HandleInvoice(await Body(r))));
-app.MapPost("/WAS/HACI/HTBRecepcionFacturasWEB/rest/recepcionFacturas/alta", async (HttpRequest r) => Xml(ticketBai.HandleInvoice(await Body(r))));
-app.MapPost("/sarrerak/alta", async (HttpRequest r) => Xml(ticketBai.HandleInvoice(await Body(r))));
+app.MapPost("/TicketBAI/v1/facturas/", async (HttpRequest r) => Xml(ticketBai.HandleInvoice("Araba", await Body(r))));
+app.MapPost("/WAS/HACI/HTBRecepcionFacturasWEB/rest/recepcionFacturas/alta", async (HttpRequest r) => Xml(ticketBai.HandleInvoice("Gipuzkoa", await Body(r))));
+app.MapPost("/sarrerak/alta", async (HttpRequest r) => Xml(ticketBai.HandleInvoice("Gipuzkoa", await Body(r))));
 app.MapPost("/N3B4000M/aurkezpena", async (HttpRequest r, HttpResponse response) =>
 {
     var (status, xml, errorCode, errorMessage) = ticketBai.HandleLroe(await RawBody(r));

@@ -15,9 +15,9 @@ namespace AuthoritiesSpainCroatia
     {
         private readonly Dictionary<string, (string Serie, string Number, string Date, string SignatureValue)> _lastInvoice = new();
 
-        internal (int Status, string Xml) HandleInvoice(string body)
+        internal (int Status, string Xml) HandleInvoice(string region, string body)
         {
-            var (identifier, code, text) = Check(body);
+            var (identifier, code, text) = Check(region, body);
             var results = code == null ? "" : $"<ResultadosValidacion><ResultadoValidacion><Codigo>{code}</Codigo><Descripcion>{Escape(text)}</Descripcion></ResultadoValidacion></ResultadosValidacion>";
             return (200, $"<T:TicketBaiResponse xmlns:T=\"urn:ticketbai:emision\"><Salida><IdentificadorTBAI>{Escape(identifier)}</IdentificadorTBAI>" +
                          $"<FechaRecepcion>{DateTime.Now:dd-MM-yyyy HH:mm:ss}</FechaRecepcion><Estado>{(code == null ? "00" : "01")}</Estado>{results}</Salida></T:TicketBaiResponse>");
@@ -41,7 +41,7 @@ namespace AuthoritiesSpainCroatia
             var records = new StringBuilder();
             foreach (var file in document.GetElementsByTagName("TicketBai").OfType<XmlElement>())
             {
-                var (_, code, text) = Check(Encoding.UTF8.GetString(Convert.FromBase64String(file.InnerText)));
+                var (_, code, text) = Check("Bizkaia", Encoding.UTF8.GetString(Convert.FromBase64String(file.InnerText)));
                 records.Append($"<Registro><SituacionRegistro><EstadoRegistro>{(code == null ? "Correcto" : "Incorrecto")}</EstadoRegistro>" +
                                (code == null ? "" : $"<CodigoErrorRegistro>{code}</CodigoErrorRegistro><DescripcionErrorRegistroES>{Escape(text)}</DescripcionErrorRegistroES>") +
                                "</SituacionRegistro></Registro>");
@@ -55,7 +55,7 @@ namespace AuthoritiesSpainCroatia
         /// Checks one TicketBAI file; returns its identifier TBAI-{NIF}-{ddMMyy}-{13 characters of the signature}-{CRC-8}
         /// and, when it is refused, the error code and text.
         /// </summary>
-        private (string Identifier, string Code, string Text) Check(string ticketBaiXml)
+        private (string Identifier, string Code, string Text) Check(string region, string ticketBaiXml)
         {
             var document = new XmlDocument { PreserveWhitespace = true };
             try
@@ -89,15 +89,16 @@ namespace AuthoritiesSpainCroatia
             }
 
             var chain = Child(Child(root, "HuellaTBAI"), "EncadenamientoFacturaAnterior");
-            // Once an issuer has sent here, each invoice must chain to its last one (an issuer not seen yet may continue an older chain).
-            if (_lastInvoice.TryGetValue(nif, out var last)
+            // Once an issuer has sent to this region, each invoice must chain to its last one there (an issuer not seen yet
+            // may continue an older chain).
+            if (_lastInvoice.TryGetValue(region + "|" + nif, out var last)
                 && (chain == null || (Text(chain, "SerieFacturaAnterior") ?? "") != last.Serie || Text(chain, "NumFacturaAnterior") != last.Number
                     || Text(chain, "FechaExpedicionFacturaAnterior") != last.Date || !last.SignatureValue.StartsWith(Text(chain, "SignatureValueFirmaFacturaAnterior") ?? "\0")))
             {
                 return (null, "010", "The chaining to the previous invoice does not match the last invoice received.");
             }
 
-            _lastInvoice[nif] = (serie, number, date, signatureValue);
+            _lastInvoice[region + "|" + nif] = (serie, number, date, signatureValue);
             var identifier = $"TBAI-{nif}-{issued:ddMMyy}-{signatureValue.Substring(0, Math.Min(13, signatureValue.Length))}-";
             return (identifier + Crc8(identifier), null, null);
         }

@@ -13,6 +13,8 @@ namespace ServiceReference2
         
         private string dicField;
         
+        private string icoField;
+        
         private string cashRegisterCodeField;
         
         private System.DateTime createDateField;
@@ -34,6 +36,16 @@ namespace ServiceReference2
             }
             set {
                 this.dicField = value;
+            }
+        }
+        
+        [XmlAttribute()]
+        public string Ico {
+            get {
+                return this.icoField;
+            }
+            set {
+                this.icoField = value;
             }
         }
         

@@ -32,7 +32,11 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
             { DebugInfoTypes.Response, "response" },
             { DebugInfoTypes.ByteDebug, "bytedebug" },
             { DebugInfoTypes.Encoding, "encoding" },
-            {DebugInfoTypes.ResponseDebug, "responseDebug"}
+            {DebugInfoTypes.ResponseDebug, "responseDebug"},
+            { DebugInfoTypes.FlinkCommand, "flinkcommand" },
+            { DebugInfoTypes.RawOutputBytes, "rawoutputbytes" },
+            { DebugInfoTypes.RawOutputTransmissionEncoding, "rawoutputencoding" },
+            { DebugInfoTypes.RawResponse, "rawresponse" }
         };
 
         /// <summary>

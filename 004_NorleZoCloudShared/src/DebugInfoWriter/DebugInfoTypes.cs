@@ -11,6 +11,12 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
         Response,
         ByteDebug,
         Encoding,
-        ResponseDebug
+        ResponseDebug,
+        FlinkCommand, // used by Shared/Flink (FlinkHttpClient)
+        RawOutputBytes, // used by Shared/Flink
+        RawOutputTransmissionEncoding, // used by Shared/Flink
+        RawResponse, // used by Shared/Flink
+        DataSentToCountryAuthority, // used by Croatia
+        DataReceivedFromCountryAuthority // used by Croatia
     }
 }

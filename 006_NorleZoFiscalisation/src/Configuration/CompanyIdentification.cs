@@ -38,6 +38,14 @@ namespace NorleZo.Fiscalisation.Configuration
             ERoutingCode,
             [System.Runtime.Serialization.EnumMember(Value = "[12] = LocationIdentification")]
             LocationIdentification,
+            [System.Runtime.Serialization.EnumMember(Value = "[13] = Reseller")]
+            Reseller, // used by Sweden
+            [System.Runtime.Serialization.EnumMember(Value = "[14] = ID")]
+            ID, // used by Norway
+            [System.Runtime.Serialization.EnumMember(Value = "[15] = NL_OIN")]
+            NL_OIN, // used by Norway
+            [System.Runtime.Serialization.EnumMember(Value = "[16] = FID")]
+            FID, // used by SAF-T (Saft)
         }
 
         public virtual IdentificationType Type { get; set; }

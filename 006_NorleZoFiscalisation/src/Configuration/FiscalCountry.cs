@@ -150,6 +150,15 @@ public enum FiscalCountry
     [EnumMember(Value = "[30] = Greece")]
     Greece = 30,
 
+    [EnumMember(Value = "[31] = Latvia")]
+    Latvia = 31, // used by Shared/Flink (HttpFlinkInterface)
+
+    [EnumMember(Value = "[32] = Kazakhstan")]
+    Kazakhstan = 32, // used by Shared/Flink (HttpFlinkInterface)
+
+    [EnumMember(Value = "[33] = Russia")]
+    Russia = 33, // used by Shared/Flink (FlinkPrinterAdapter)
+
     /// <summary>
     /// No fiscalisation (e.g. dummy only)
     /// </summary>

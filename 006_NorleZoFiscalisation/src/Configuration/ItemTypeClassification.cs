@@ -44,7 +44,23 @@ namespace NorleZo.Fiscalisation.Configuration
         LiquefiedPetroleumGasForTransport = 16,
 
         [EnumMember(Value = "[17] = FuelForTransportNotElsewhereClassified")]
-        FuelForTransportNotElsewhereClassified = 17
+        FuelForTransportNotElsewhereClassified = 17,
+        [EnumMember(Value = "[18] = AgriculturalDieselFuel")]
+        AgriculturalDieselFuel = 18, // used by Lithuania
+        [EnumMember(Value = "[19] = AviationGasoline")]
+        AviationGasoline = 19, // used by Lithuania
+        [EnumMember(Value = "[20] = CigarettesAndTabacComposition")]
+        CigarettesAndTabacComposition = 20, // used by Lithuania
+        [EnumMember(Value = "[21] = CivilAviationFuel")]
+        CivilAviationFuel = 21, // used by Lithuania
+        [EnumMember(Value = "[22] = CivilAviationMilitaryFuel")]
+        CivilAviationMilitaryFuel = 22, // used by Lithuania
+        [EnumMember(Value = "[23] = HeatingFuel")]
+        HeatingFuel = 23, // used by Lithuania
+        [EnumMember(Value = "[24] = LPG")]
+        LPG = 24, // used by Lithuania
+        [EnumMember(Value = "[25] = Lottery")]
+        Lottery = 25, // used by Lithuania
     }
 }
 #nullable restore

@@ -70,4 +70,75 @@ public enum BusinessTransactionType
     StockDifference = 100,
     [EnumMember(Value = "[101] = Undefined")]
     Undefined = 101,
+    [EnumMember(Value = "[102] = ChipPurchase")]
+    ChipPurchase = 102, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[103] = ChipRefund")]
+    ChipRefund = 103, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[104] = Item")]
+    Item = 104, // used by Germany
+    [EnumMember(Value = "[105] = RevenueOrExpense")]
+    RevenueOrExpense = 105, // used by Germany
+    [EnumMember(Value = "[106] = PaymentOnAccountSettingOff")]
+    PaymentOnAccountSettingOff = 106, // used by Germany
+    [EnumMember(Value = "[107] = AccomodationPayment")]
+    AccomodationPayment = 107, // used by Hungary
+    [EnumMember(Value = "[108] = AccountPayment")]
+    AccountPayment = 108, // used by Hungary
+    [EnumMember(Value = "[109] = Bo")]
+    Bo = 109, // used by Lithuania
+    [EnumMember(Value = "[110] = BookV1")]
+    BookV1 = 110, // used by Lithuania
+    [EnumMember(Value = "[111] = BookV2")]
+    BookV2 = 111, // used by Lithuania
+    [EnumMember(Value = "[112] = Booking")]
+    Booking = 112, // used by Lithuania
+    [EnumMember(Value = "[113] = CashInput")]
+    CashInput = 113, // used by Lithuania
+    [EnumMember(Value = "[114] = DiplomaticRule")]
+    DiplomaticRule = 114, // used by Hungary
+    [EnumMember(Value = "[115] = DownPayment")]
+    DownPayment = 115, // used by Lithuania
+    [EnumMember(Value = "[116] = Expenses")]
+    Expenses = 116, // used by Hungary
+    [EnumMember(Value = "[117] = Insert")]
+    Insert = 117, // used by Lithuania
+    [EnumMember(Value = "[118] = LoanRepayment")]
+    LoanRepayment = 118, // used by Lithuania
+    [EnumMember(Value = "[119] = Others")]
+    Others = 119, // used by Lithuania
+    [EnumMember(Value = "[120] = OthersInternBooking")]
+    OthersInternBooking = 120, // used by Lithuania
+    [EnumMember(Value = "[121] = Overpayment")]
+    Overpayment = 121, // used by Lithuania
+    [EnumMember(Value = "[122] = ReceiptGift")]
+    ReceiptGift = 122, // used by Lithuania
+    [EnumMember(Value = "[123] = Sales")]
+    Sales = 123, // used by Lithuania
+    [EnumMember(Value = "[124] = SalesPromoted")]
+    SalesPromoted = 124, // used by Lithuania
+    [EnumMember(Value = "[125] = Service")]
+    Service = 125, // used by Lithuania
+    [EnumMember(Value = "[126] = ServiceProvidedForClearing")]
+    ServiceProvidedForClearing = 126, // used by Lithuania
+    [EnumMember(Value = "[127] = TippingRefund")]
+    TippingRefund = 127, // used by Lithuania
+    [EnumMember(Value = "[128] = TippingSales")]
+    TippingSales = 128, // used by Lithuania
+    [EnumMember(Value = "[129] = VATRefund")]
+    VATRefund = 129, // used by Hungary
+    [EnumMember(Value = "[130] = Withdrawal")]
+    Withdrawal = 130, // used by Lithuania
+    [EnumMember(Value = "[131] = WithdrawalForDirectConsumption")]
+    WithdrawalForDirectConsumption = 131, // used by Lithuania
+    [EnumMember(Value = "[132] = GeneralExpense")]
+    GeneralExpense = 132, // used by Greece
+    [EnumMember(Value = "[133] = Start")]
+    Start = 133, // used by Greece
+    [EnumMember(Value = "[134] = PaymentOnAccount")]
+    PaymentOnAccount = 134, // used by Greece
+    [EnumMember(Value = "[135] = StornoPayment")]
+    StornoPayment = 135, // used by Greece
+    [EnumMember(Value = "[136] = Rounding")]
+    Rounding = 136, // used by Greece, Portugal
+    TipToWaiter = 137, // used by SAF-T (Saft)
 }

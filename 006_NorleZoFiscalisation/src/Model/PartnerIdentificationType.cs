@@ -9,4 +9,5 @@ public enum PartnerIdentificationType
     OfficialIdDocument = 1,
     ResidenceCertificate = 2,
     Other = 3,
+    BusinessIdentificationNumber = 4, // used by Slovakia
 }

@@ -17,4 +17,10 @@ public enum PartnerType
     Customer = 0,
     [EnumMember(Value = "[1] = Supplier")]
     Supplier = 1,
+    [EnumMember(Value = "[2] = Private")]
+    Private = 2, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[3] = Regular")]
+    Regular = 3, // used by Germany
+    [EnumMember(Value = "[4] = BusinessPartner")]
+    BusinessPartner = 4, // used by Greece
 }

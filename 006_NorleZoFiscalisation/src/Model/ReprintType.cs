@@ -6,5 +6,8 @@ namespace NorleZo.Fiscalisation.Model;
 public enum ReprintType
 {
     Reproduction = 0,
-    Duplicate = 1
+    Duplicate = 1,
+    Copy = 2, // used by Lithuania
+    None = 3, // used by Lithuania
+    TestDocument = 4, // used by Slovakia
 }

@@ -28,4 +28,12 @@ public enum SecurityDeviceState
     NotInitialized = 10,
     [EnumMember(Value = "[11] = Decommissioned")]
     Decommissioned = 11,
+    [EnumMember(Value = "[12] = DocumentsProcessed")]
+    DocumentsProcessed = 12, // used by Germany
+    [EnumMember(Value = "[13] = Defective")]
+    Defective = 13, // used by Germany
+    [EnumMember(Value = "[14] = Online")]
+    Online = 14, // used by Sweden
+    [EnumMember(Value = "[15] = Offline")]
+    Offline = 15, // used by Sweden
 }

@@ -10,7 +10,6 @@ using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Implementation.Shared.Flink;
-using NorleZo.Fiscalisation.Model.Extensions;
 using NorleZo.Fiscalisation.Storage;
 
 namespace NorleZo.Fiscalisation.Implementation.Bulgaria;
@@ -44,11 +43,11 @@ public sealed class TrustedFiscalModuleBulgaria :
     {
         get
         {
-            // Bulgaria has no country-specific state check, so the status is always reported as Ok
+            // Bulgaria has no country-specific state check, so the status is always reported as Initialized
             // on top of the generic status.
             var fiscalClientStatus = GetCountryUnspecificFiscalClientStatus();
             // Indicator for fiscalization
-            fiscalClientStatus.State = FiscalClientState.Ok;
+            fiscalClientStatus.State = FiscalClientState.Initialized;
 
             return fiscalClientStatus;
         }

@@ -1,10 +1,7 @@
 using System.Security.Cryptography;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.ExtensionMethods;
-using NorleZo.Fiscalisation.Function;
 using NorleZo.Fiscalisation.Implementation.Denmark.Model;
-using NorleZo.Fiscalisation.Implementation.Denmark.TrustedApi;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.Document;

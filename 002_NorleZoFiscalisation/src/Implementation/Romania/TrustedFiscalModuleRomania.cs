@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Microsoft.Azure.Devices;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.Shared.Flink.Entities;
 using NorleZo.Fiscalisation.Cloud;
-using NorleZo.Fiscalisation.Cloud.Model;
-using NorleZo.Fiscalisation.Configuration.Models;
 using NorleZo.Fiscalisation.Entities;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Flink;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Storage;
 using Microsoft.Extensions.Logging;
-using NorleZo.Fiscalisation.Implementation.Shared.Flink.Entities.Messages.OutMessage;
-using NorleZo.Fiscalisation.Implementation.Shared.Flink.Entities.Messages.IncomingMessage;
 
 namespace NorleZo.Fiscalisation.Implementation.Romania
 {
@@ -51,8 +45,8 @@ namespace NorleZo.Fiscalisation.Implementation.Romania
             get
             {
                 var response = GetCountryUnspecificFiscalClientStatus();
-                // The state is always reported as Operational, whatever the base status returns.
-                response.State = NorleZo.Fiscalisation.Model.FiscalClientState.Operational;
+                // The state is always reported as Initialized, whatever the base status returns.
+                response.State = NorleZo.Fiscalisation.Model.FiscalClientState.Initialized;
                 return response;
             }
 

@@ -1,4 +1,4 @@
-namespace NorleZo.Fiscalisation.Implementation.Saft
+namespace NorleZo.Fiscalisation.Implementation.Saft.Models
 {
     /// <summary>
     /// Whether data is extracted per day or per month.

@@ -67,7 +67,7 @@ public sealed class TrustedFiscalModuleSerbia
             if (CertificateStore.CertificateExists("PosSupplierSerbia"))
                 cStatus.State = FiscalClientState.Initialized;
             else
-                cStatus.State = FiscalClientState.Deinitialized;
+                cStatus.State = FiscalClientState.NotInitialized;
 
             return cStatus;
         }
@@ -355,7 +355,7 @@ public sealed class TrustedFiscalModuleSerbia
                 new InvoicePayment
                 {
                     Amount = document.GetTotalGrossAmount(),
-                    PaymentType = SerbiaValidation.PaymentTypeDictionary[PaymentType.Other]
+                    PaymentType = SerbiaValidation.PaymentTypeDictionary[PaymentType.OtherPayments]
                 }
             ];
         else

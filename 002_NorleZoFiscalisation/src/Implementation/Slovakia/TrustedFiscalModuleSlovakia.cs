@@ -22,13 +22,13 @@ using System.IO.Compression;
 using System.Linq;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Cloud;
-using NorleZo.Fiscalisation.Implementation.Slovakia.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.SoapHelpers;
 using System.Threading.Tasks;
 using NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.DLLUsage;
 using NorleZo.Common.IO;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using ServiceReference2;
 
 #pragma warning disable 108, 114
 
@@ -105,7 +105,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
 
         // The external certificate is fetched with force before the location request, which signs
         // with it.
-        DownloadExternalCertificate(null, force:true);
+        DownloadExternalCertificate(null, overWrite: true);
 
         // Registration failures do not stop initialization. The error and the process result only
         // feed the printing fields, and the maintenance date is still set and stored.
@@ -188,7 +188,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
     /// </summary>
     public (SlovakiaResponseProcessResult, CommunicationsErrorResponse) RegisterLocation()
     {
-        RegisterLocationRequest1 eKasaLocation = Mapping.Location.GenerateEKasaLocationXML(FiscalClient, 1);
+        RegisterLocationRequest1 eKasaLocation = eKasa.Mapping.Location.GenerateEKasaLocationXML(FiscalClient, 1);
         X509Certificate2 certificate = GetExternalCertificate(null);
         try
         {
@@ -807,7 +807,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
         printingFields.Add("IČ_DPH", FiscalClient.CompanyVatNumber);
         // SPOLU is the eKasa-rounded difference between the document gross total and the sum of
         // item gross values. For example, 10.02 - 10.00 gives the rounding of 0.02.
-        printingFields.Add("SPOLU", Mapping.Receipt.EKasaRounding(document.GetTotalGrossAmount() - document.GetItemPositions().Sum(p => p.GrossValue)).ToString(culture));
+        printingFields.Add("SPOLU", eKasa.Mapping.Receipt.EKasaRounding(document.GetTotalGrossAmount() - document.GetItemPositions().Sum(p => p.GrossValue)).ToString(culture));
         printingFields.Add("Dátum", document.BookDate.DateTime.ToString(culture));
 
         if (IsCopy(reprintType))
@@ -905,7 +905,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
                     TrustedFiscalModule.AddAuditLog(
                         new AuditLogEntry(Client.UniqueClientId, DateTime.Now, LogEntryType.ServerNotAvailable, "AUTO", document?.DocumentGuid,
                             document?.User),
-                        doSave: true,
+                        true,
                         out _
                     );
                 }
@@ -918,7 +918,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
                 TrustedFiscalModule.AddAuditLog(
                     new AuditLogEntry(Client.UniqueClientId, DateTime.Now, LogEntryType.ServerNowOnline, "AUTO", document?.DocumentGuid,
                         document?.User),
-                    doSave: true,
+                    true,
                     out _
                 );
             }

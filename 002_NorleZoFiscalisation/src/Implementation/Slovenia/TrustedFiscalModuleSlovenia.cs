@@ -6,6 +6,7 @@ using System.Security.Cryptography.Xml;
 using Microsoft.Extensions.Logging;
 using RestSharp;
 using NorleZo.Cloud.Shared;
+using NorleZo.Cloud.Shared.DebugInfoWriter;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
@@ -17,6 +18,7 @@ using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Signing;
 using NorleZo.Fiscalisation.Storage;
+using Address = NorleZo.Fiscalisation.Implementation.Slovenia.Model.BusinessPremise.Address;
 
 namespace NorleZo.Fiscalisation.Implementation.Slovenia;
 
@@ -51,7 +53,7 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
     public override FiscalResponse StoreDocument(NorleZo.Fiscalisation.Model.Document.Document document)
     {
         // Check if system is initialized
-        if (FiscalClientStatus.State != FiscalClientState.Initalized)
+        if (FiscalClientStatus.State != FiscalClientState.Initialized)
             throw new InvalidOperationException("System must be initialized first.");
 
         // Check document type
@@ -88,11 +90,11 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
             request.Invoice.CustomerVATNumber = document.Partner?.VatNumber;
         // Full deposits were already fiscalised when they were taken, so their sum is subtracted
         // from the gross total; a 100 total with a 30 deposit reports an invoice amount of 70.
-        var depositAmount = document.Payments?.Where(w => w.PaymentType == PaymentType.FullDeposit).Sum(s => s.Amount) ?? 0m;
+        var depositAmount = document.Payments?.Where(w => w.PaymentType == PaymentType.Deposit).Sum(s => s.Amount) ?? 0m;
         request.Invoice.InvoiceAmount = document.GetTotalGrossAmount() - depositAmount;
         // Only non-deposit payments count as the amount paid now; with no payments list both sums
         // fall back to 0.
-        request.Invoice.PaymentAmount = document.Payments?.Where(w => w.PaymentType != PaymentType.FullDeposit).Sum(s => s.Amount) ?? 0m;
+        request.Invoice.PaymentAmount = document.Payments?.Where(w => w.PaymentType != PaymentType.Deposit).Sum(s => s.Amount) ?? 0m;
         request.Invoice.TaxesPerSeller = new List<InvoiceVat>
         {
             new InvoiceVat
@@ -100,8 +102,8 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
                 // Rates are merged per percentage and sorted highest first; the deposit lines
                 // appended below are not re-sorted into this order.
                 VAT = document.GetTaxPositions(
-                    mergeAccordingToPercentage: true, 
-                    netValuePositionCalculation: CountryProperties.NetValuePositionCalculation)
+                    true, 
+                    valuePositionCalculation: CountryProperties.NetValuePositionCalculation)
                     .OrderByDescending(o => o.VatPercent1)
                     .Select(s=> new TaxPosition
                     {
@@ -113,7 +115,7 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
         };
 
         // Tax hack for payments with different VAT than currently used
-        foreach (var taxPosition in document.Payments.Where(w => w.PaymentType == PaymentType.FullDeposit)
+        foreach (var taxPosition in document.Payments.Where(w => w.PaymentType == PaymentType.Deposit)
                      .OrderByDescending(o => o.VatPercent)
                      .Select(s => new TaxPosition
                      {
@@ -185,13 +187,13 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
         // Post request
         _logger.LogDebug($"Sending invoice request for document with guid '{document.DocumentGuid}' to invoice service for client with id '{Client.UniqueClientId}'.");
         var rawRequest = requestMessage.ToJson();
-        DebugInfoWriter.WriteDebugInfo(request.Header.MessageID, rawRequest, DebugInfoWriter.DebugInfoTypes.RequestToFiscalization);
+        DebugInfoWriter.WriteDebugInfo(request.Header.MessageID, rawRequest, DebugInfoTypes.Request);
 
         // Send request and receive response
         var response = _sendRequest<InvoiceRequestContainer, InvoiceResponseContainer>("v1/cash_registers/invoices", requestMessage);
 
         // Write debug info
-        DebugInfoWriter.WriteDebugInfo(request.Header.MessageID, response.MessageSerialized, DebugInfoWriter.DebugInfoTypes.ResponseFromFiscalization);
+        DebugInfoWriter.WriteDebugInfo(request.Header.MessageID, response.MessageSerialized, DebugInfoTypes.Response);
         // Debug info is cleared only after a successful round trip; when sending throws, the
         // request written above stays available.
         DebugInfoWriter.ClearDebugInfo();
@@ -222,7 +224,7 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
         _logger.LogDebug($"Invoice successfully sent to service for document with guid '{document.DocumentGuid}' and returned unique invoice id (signature) '{response.Message?.InvoiceResponse?.UniqueInvoiceId}' for client with id '{Client.UniqueClientId}'.");
         
         // QRCode
-        var qrCode = request.Invoice.ProtectedID.DecimalFromHex().PadLeft(39, '0') + _GetClientCompanyTaxNumber() + document.BookDate.DateTime.ToString("yyMMddHHmmss");
+        var qrCode = Conversion.DecimalFromHex(request.Invoice.ProtectedID).PadLeft(39, '0') + _GetClientCompanyTaxNumber() + document.BookDate.DateTime.ToString("yyMMddHHmmss");
         qrCode += _modulo10(qrCode);
 
         var printingFields = new Dictionary<string, string>()
@@ -254,7 +256,7 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
     
     protected override FiscalResponse GetEmptyFiscalResponse()
     {
-        return FiscalResponseSlovenia.GetFiscalResponseSlovenia(0, null, 0, ",", GetUniqueCashRegisterId(), string.Empty, string.Empty, string.Empty, string.Empty);
+        return FiscalResponseSlovenia.GetFiscalResponseSlovenia(0, null, 0, ",", GetUniqueCashRegisterId(), string.Empty, string.Empty, string.Empty, string.Empty, null);
     }
 
     protected override FiscalResponse GetFiscalResponse(string signature, string protectiveMark, List<DocumentTaxPosition> taxPositions, string qrCode, Dictionary<string, string> printingFields)
@@ -411,13 +413,13 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
 
         // Post request
         var rawRequest = requestMessage.ToJson();
-        DebugInfoWriter.WriteDebugInfo(requestContainer.Header.MessageID, rawRequest, DebugInfoWriter.DebugInfoTypes.RequestToFiscalization);
+        DebugInfoWriter.WriteDebugInfo(requestContainer.Header.MessageID, rawRequest, DebugInfoTypes.Request);
 
         // Send request and receive response
         var response = _sendRequest<BusinessPremiseRequestContainer, BusinessPremiseResponseContainer>("v1/cash_registers/invoices/register", requestMessage);
         
         // Write debug info
-        DebugInfoWriter.WriteDebugInfo(requestContainer.Header.MessageID, response.MessageSerialized, DebugInfoWriter.DebugInfoTypes.ResponseFromFiscalization);
+        DebugInfoWriter.WriteDebugInfo(requestContainer.Header.MessageID, response.MessageSerialized, DebugInfoTypes.Response);
         DebugInfoWriter.ClearDebugInfo();
         
         // A premise registration error aborts with the code and message from the service;

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using NorleZo.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Generic;
 using NorleZo.Fiscalisation.Implementation.Sweden.CentralControlUnit;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
@@ -31,7 +30,7 @@ public sealed class TrustedFiscalModuleSweden : TrustedFiscalModuleImplementatio
 
         switch (ClientConfiguration.CentralControlUnit.ControlUnitDriver)
         {
-            case Implementation.ControlUnitDriver.Axena:
+            case ControlUnitDriver.AxenaCentralControlUnit:
                 _centralControlUnit = _LoadAxenaCentralControlUnit();
                 break;
             default:
@@ -220,7 +219,7 @@ public sealed class TrustedFiscalModuleSweden : TrustedFiscalModuleImplementatio
                     BookDate = convertedDate,
                     GrossAmount = document.GetTotalGrossAmount(),
                     DocumentType = document.DocumentType,
-                    TaxPositions = document.GetTaxPositions(true, netValuePositionCalculation: CountryProperties.NetValuePositionCalculation)?.ToList(),
+                    TaxPositions = document.GetTaxPositions(true, valuePositionCalculation: CountryProperties.NetValuePositionCalculation)?.ToList(),
                     Refund = document.GetTotalGrossAmount() < 0M,
                     UniqueCashRegisterId = GetUniqueCashRegisterId(),
                     DocumentNumber = nextFiscalisationDocumentNumber,

@@ -9,6 +9,7 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
         TseReplacement = 1,
         PushConfiguration = 2,
         Configuration = 3,
-        Event = 4
+        Event = 4,
+        TSE = 5, // used by Germany
     }
 }

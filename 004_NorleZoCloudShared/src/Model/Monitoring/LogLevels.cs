@@ -9,6 +9,7 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
         Debug = 1,
         Information = 2,
         Error = 3,
-        Warning = 4
+        Warning = 4,
+        Success = 5, // used by Germany
     }
 }

@@ -14,6 +14,12 @@ namespace NorleZo.Cloud.Shared.Model.Monitoring
         ConfigSuccessfullyUpdated = 6,
         EoDIsNeeded = 7,
         ConfigurationPush = 8,
-        ConfigurationUpdate = 9
+        ConfigurationUpdate = 9,
+        TseReplacementPostponed = 10, // used by Germany
+        TseReplacementStarted = 11, // used by Germany
+        TseReplaced = 12, // used by Germany
+        WarningMessage = 13, // used by Germany
+        TseHardwareCheck = 14, // used by Germany
+        ClientConfiguration = 15, // used by Germany
     }
 }

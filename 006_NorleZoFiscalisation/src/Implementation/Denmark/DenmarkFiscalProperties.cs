@@ -178,7 +178,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
         public override string GetCloudArchiveAccessLicense => "CloudArchiveDK";
 
-        public override ReadOnlyCollection<Model.Vat> SupportedVatDefinitions => DenmarkValidation.SupportedVatDefinitions;
+        public override ReadOnlyCollection<Fiscalisation.Model.Vat> SupportedVatDefinitions => DenmarkValidation.SupportedVatDefinitions;
 
         /// <summary>
         /// No specific timezone requirement for Denmark
@@ -375,7 +375,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
         /// First throws if no supported VAT definition has identification 2, so that definition
         /// must stay in DenmarkValidation.SupportedVatDefinitions.
         /// </summary>
-        public override Model.Vat TaxFreeVat =>
+        public override Fiscalisation.Model.Vat TaxFreeVat =>
             DenmarkValidation.SupportedVatDefinitions.First(f => f.VatIdentification == 2);
 
         /// <summary>
@@ -451,24 +451,24 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
         /// <summary>
         /// Both sectors cite the same legislation entry. They differ only in their remarks.
         /// </summary>
-        public override List<Model.BusinessSectorData> FiscalBusinessSectors => new()
+        public override List<Fiscalisation.Model.BusinessSectorData> FiscalBusinessSectors => new()
         {
-            new Model.BusinessSectorData()
+            new Fiscalisation.Model.BusinessSectorData()
             {
                 BusinessSector = BusinessSector.Retail,
                 Remarks = "Covered for the named retail/convenience activities where the digital sales-registration requirement applies and POS-based sales registration is used.",
-                Legislations = new List<Model.BusinessSectorLegislations>
+                Legislations = new List<Fiscalisation.Model.BusinessSectorLegislations>
                 {
-                    new Model.BusinessSectorLegislations() {Id = 1, Description = "Momsbekendtgørelsen, bekendtgørelse nr. 1435"}
+                    new Fiscalisation.Model.BusinessSectorLegislations() {Id = 1, Description = "Momsbekendtgørelsen, bekendtgørelse nr. 1435"}
                 }
             },
-            new Model.BusinessSectorData()
+            new Fiscalisation.Model.BusinessSectorData()
             {
                 BusinessSector = BusinessSector.Hospitality,
                 Remarks = "Covered for the named hospitality activities where the digital sales-registration requirement applies and POS-based sales registration is used.",
-                Legislations = new List<Model.BusinessSectorLegislations>
+                Legislations = new List<Fiscalisation.Model.BusinessSectorLegislations>
                 {
-                    new Model.BusinessSectorLegislations() {Id = 1, Description = "Momsbekendtgørelsen, bekendtgørelse nr. 1435"}
+                    new Fiscalisation.Model.BusinessSectorLegislations() {Id = 1, Description = "Momsbekendtgørelsen, bekendtgørelse nr. 1435"}
                 }
             }
         };

@@ -49,7 +49,7 @@ namespace NorleZo.Fiscalisation.Implementation.Norway
         /// <param name="cashRegisterId">Customer's designated cash register ID.</param>
         /// <param name="printMessage">A message to be printed out to the customer describing the fiscal transaction.</param>
         /// <param name="errorDescription">A human readable description of an error.</param>
-        public static FiscalResponse GetFiscalResponseNorway(int fiscalisationDocumentNumber, List<DocumentTaxPosition> taxPositions, long fiscalDocumentStartTime, string signature, string cashRegisterId, string printMessage, string errorDescription, string? qrCode)
+        public static FiscalResponse GetFiscalResponseNorway(int fiscalisationDocumentNumber, List<DocumentTaxPosition> taxPositions, long fiscalDocumentStartTime, string signature, string cashRegisterId, string printMessage = "", string errorDescription = null, string? qrCode = null)
         {
             // The QR code goes in as the signature image, and the trailing arguments are named so
             // they land in the right parameters. The number is sent both as a number and as text,

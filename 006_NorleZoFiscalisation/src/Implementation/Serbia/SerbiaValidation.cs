@@ -20,7 +20,7 @@ namespace NorleZo.Fiscalisation.Implementation.Serbia
                 // VatIdentification is the key other code selects by. TaxFreeVat depends on the
                 // entry with identification 5.
                 VatIdentification = 1,
-                VatPercent = 19,
+                VatPercent = 20,
                 Caption = "општа 20%",
                 Caption_EN = "20% Standard"
             },
@@ -60,7 +60,8 @@ namespace NorleZo.Fiscalisation.Implementation.Serbia
             { MultiPurposeVoucher, 5 },
             { NoCash, 0 },
             { Deposit, 0 },
-            { PaymentProvider, 0 }
+            { PaymentProvider, 0 },
+            { OtherPayments, 0 }
         };
     }
 }

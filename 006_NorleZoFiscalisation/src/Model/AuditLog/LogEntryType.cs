@@ -219,4 +219,17 @@ public enum LogEntryType
     ReprintNonFiscalClosing = 10011,
     ReprintOven = 10012,
     TrainingSale = 10013,
+    CancellationReceiptNotInCloud = 10014, // used by Lithuania
+    DocumentCancellationRequested = 10015, // used by Lithuania
+    ServerNotAvailable = 10016, // used by Slovakia
+    ServerNowOnline = 10017, // used by Slovakia
+    EmptyRun = 10018, // used by Norway
+    DuplicatePrinting = 10019, // used by Norway
+    GrandZTotal = 10020, // used by Norway
+    Z = 10021, // used by Norway
+    Z_MEMID_IN = 10022, // used by Norway
+    Z_MEMID_OUT = 10023, // used by Norway
+    PriceCheck = 10024, // used by Denmark
+    CloseSystem = 10025, // used by Denmark
+    DocumentCopy = 10026, // used by Denmark
 }

@@ -21,4 +21,5 @@ public enum DocumentLevel
 
     // Named by the code but declared in no copy of this enum; numbered after the existing members.
     Transaction = 4,
+    BusinessValidation = 5, // used by Norway
 }

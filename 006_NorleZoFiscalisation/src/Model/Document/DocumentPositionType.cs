@@ -24,5 +24,22 @@ public enum DocumentPositionType
     [EnumMember(Value = "[9] = SubTotal")]
     SubTotal = 9,
     [EnumMember(Value = "[10] = Total")]
-    Total = 10
+    Total = 10,
+    [EnumMember(Value = "[11] = DiscountOrSurcharge")]
+    DiscountOrSurcharge = 11, // used by Germany
+    [EnumMember(Value = "[12] = BookingVat")]
+    BookingVat = 12, // used by Germany
+    [EnumMember(Value = "[13] = PayInPayOutInformationLine")]
+    PayInPayOutInformationLine = 13, // used by Hungary
+    [EnumMember(Value = "[14] = Rounding")]
+    Rounding = 14, // used by Lithuania
+    [EnumMember(Value = "[15] = TipsOtherPayments")]
+    TipsOtherPayments = 15, // used by Slovakia
+    [EnumMember(Value = "[16] = Undefined")]
+    Undefined = 16, // used by Greece
+    ReversedTotal = 17, // used by SAF-T (Saft)
+    ItemCatalog = 18, // used by SAF-T (Saft)
+    EndOfDay = 19, // used by SAF-T (Saft)
+    CompensationItem = 20, // used by SAF-T (Saft)
+    ItemByDateAndWeek = 21, // used by Denmark
 }

@@ -145,4 +145,144 @@ public enum DocumentType
     TrainingReturn = 1135,
     [EnumMember(Value = "[1136] = VoucherReceipt")]
     VoucherReceipt = 1136,
+    [EnumMember(Value = "[1137] = CasinoInvoice")]
+    CasinoInvoice = 1137, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[1138] = CashReferenceDocument")]
+    CashReferenceDocument = 1138, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[1139] = CashDepositReferenceDocument")]
+    CashDepositReferenceDocument = 1139, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[1140] = CashWithdrawalReferenceDocument")]
+    CashWithdrawalReferenceDocument = 1140, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[1141] = CurrencyMovement")]
+    CurrencyMovement = 1141, // used by Bulgaria, Romania, Poland (Flink)
+    [EnumMember(Value = "[1142] = BillFiscal")]
+    BillFiscal = 1142, // used by Spain (Verifactu)
+    [EnumMember(Value = "[1143] = BillFiscalClosing")]
+    BillFiscalClosing = 1143, // used by Spain (Verifactu)
+    [EnumMember(Value = "[1144] = InternalTransaction")]
+    InternalTransaction = 1144, // used by Germany
+    [EnumMember(Value = "[1145] = StartOfDay")]
+    StartOfDay = 1145, // used by Germany
+    [EnumMember(Value = "[1146] = MoneyTransfer")]
+    MoneyTransfer = 1146, // used by Germany
+    [EnumMember(Value = "[1147] = AccountingVoucher")]
+    AccountingVoucher = 1147, // used by Germany
+    [EnumMember(Value = "[1148] = BuildingOrder")]
+    BuildingOrder = 1148, // used by Lithuania
+    [EnumMember(Value = "[1149] = CashBalance")]
+    CashBalance = 1149, // used by Hungary
+    [EnumMember(Value = "[1150] = CashCollection")]
+    CashCollection = 1150, // used by Lithuania
+    [EnumMember(Value = "[1151] = CashDeposit")]
+    CashDeposit = 1151, // used by Lithuania
+    [EnumMember(Value = "[1152] = CashInternBooking")]
+    CashInternBooking = 1152, // used by Lithuania
+    [EnumMember(Value = "[1153] = CashWithdrawal")]
+    CashWithdrawal = 1153, // used by Lithuania
+    [EnumMember(Value = "[1154] = CreditNote")]
+    CreditNote = 1154, // used by Lithuania
+    [EnumMember(Value = "[1155] = FinalInvoice")]
+    FinalInvoice = 1155, // used by Lithuania
+    [EnumMember(Value = "[1156] = FiscalDayClosing")]
+    FiscalDayClosing = 1156, // used by Lithuania
+    [EnumMember(Value = "[1157] = FiscalRecordReprint")]
+    FiscalRecordReprint = 1157, // used by Lithuania
+    [EnumMember(Value = "[1158] = InvoiceReceipt")]
+    InvoiceReceipt = 1158, // used by Lithuania
+    [EnumMember(Value = "[1159] = Iveza")]
+    Iveza = 1159, // used by Lithuania
+    [EnumMember(Value = "[1160] = NonCashPosting")]
+    NonCashPosting = 1160, // used by Lithuania
+    [EnumMember(Value = "[1161] = NonFiscal")]
+    NonFiscal = 1161, // used by Italy
+    [EnumMember(Value = "[1162] = NonFiscalDocument")]
+    NonFiscalDocument = 1162, // used by Lithuania
+    [EnumMember(Value = "[1163] = NonFiscalFinancialDocument")]
+    NonFiscalFinancialDocument = 1163, // used by Lithuania
+    [EnumMember(Value = "[1164] = Open")]
+    Open = 1164, // used by Italy
+    [EnumMember(Value = "[1165] = PartialInvoice")]
+    PartialInvoice = 1165, // used by Lithuania
+    [EnumMember(Value = "[1166] = Payment")]
+    Payment = 1166, // used by Lithuania
+    [EnumMember(Value = "[1167] = ProformaInvoiceBeforeSale")]
+    ProformaInvoiceBeforeSale = 1167, // used by Lithuania
+    [EnumMember(Value = "[1168] = RemovalToSafe")]
+    RemovalToSafe = 1168, // used by Italy
+    [EnumMember(Value = "[1169] = Report")]
+    Report = 1169, // used by Lithuania
+    [EnumMember(Value = "[1170] = ReverseOrderCreation")]
+    ReverseOrderCreation = 1170, // used by Italy
+    [EnumMember(Value = "[1171] = Sale")]
+    Sale = 1171, // used by Lithuania
+    [EnumMember(Value = "[1172] = Signing")]
+    Signing = 1172, // used by Hungary
+    [EnumMember(Value = "[1173] = SubsequentBill")]
+    SubsequentBill = 1173, // used by Lithuania
+    [EnumMember(Value = "[1174] = TrainingReceipt")]
+    TrainingReceipt = 1174, // used by Lithuania
+    [EnumMember(Value = "[1175] = Void")]
+    Void = 1175, // used by Hungary
+    [EnumMember(Value = "[1176] = BuyVoid")]
+    BuyVoid = 1176, // used by Slovakia
+    [EnumMember(Value = "[1177] = SaleVoid")]
+    SaleVoid = 1177, // used by Slovakia
+    [EnumMember(Value = "[1178] = RefundVoid")]
+    RefundVoid = 1178, // used by Slovakia
+    [EnumMember(Value = "[1179] = RefundReturnVoid")]
+    RefundReturnVoid = 1179, // used by Slovakia
+    [EnumMember(Value = "[1180] = BankTransaction")]
+    BankTransaction = 1180, // used by Slovakia
+    [EnumMember(Value = "[1181] = Order")]
+    Order = 1181, // used by Slovakia
+    [EnumMember(Value = "[1182] = Quotation")]
+    Quotation = 1182, // used by Slovakia
+    [EnumMember(Value = "[1183] = ChangeCertificate")]
+    ChangeCertificate = 1183, // used by Slovakia
+    [EnumMember(Value = "[1184] = PartialInvoiceCreditNote")]
+    PartialInvoiceCreditNote = 1184, // used by Slovakia
+    [EnumMember(Value = "[1185] = CorrectedPartialSaleInvoice")]
+    CorrectedPartialSaleInvoice = 1185, // used by Slovakia
+    [EnumMember(Value = "[1186] = OrderCancellation")]
+    OrderCancellation = 1186, // used by Slovakia
+    [EnumMember(Value = "[1187] = RoundingDifference")]
+    RoundingDifference = 1187, // used by Slovakia
+    [EnumMember(Value = "[1188] = FormNFRF")]
+    FormNFRF = 1188, // used by Slovakia
+    [EnumMember(Value = "[1189] = FormOR")]
+    FormOR = 1189, // used by Slovakia
+    [EnumMember(Value = "[1190] = FormOF")]
+    FormOF = 1190, // used by Slovakia
+    [EnumMember(Value = "[1191] = OnAccountReceipt")]
+    OnAccountReceipt = 1191, // used by Slovakia
+    [EnumMember(Value = "[1192] = SalesSettlementZero")]
+    SalesSettlementZero = 1192, // used by Slovakia
+    [EnumMember(Value = "[1193] = PaymentDepositSettlement")]
+    PaymentDepositSettlement = 1193, // used by Slovakia
+    [EnumMember(Value = "[1194] = PaymentDepositSettlementCancellation")]
+    PaymentDepositSettlementCancellation = 1194, // used by Slovakia
+    [EnumMember(Value = "[1195] = FiscalDay")]
+    FiscalDay = 1195, // used by Slovakia
+    [EnumMember(Value = "[1196] = OwnConsumption")]
+    OwnConsumption = 1196, // used by Slovakia
+    [EnumMember(Value = "[1197] = Undefined")]
+    Undefined = 1197, // used by Greece
+    [EnumMember(Value = "[1198] = PrePayment")]
+    PrePayment = 1198, // used by Greece
+    [EnumMember(Value = "[1199] = ProForma")]
+    ProForma = 1199, // used by Sweden
+    [EnumMember(Value = "[1200] = SaleReceipt")]
+    SaleReceipt = 1200, // used by Sweden
+    XReport = 1201, // used by Norway
+    ZReport = 1202, // used by Norway
+    NormalSale = 1203, // used by Norway
+    CashAmount = 1204, // used by SAF-T (Saft)
+    Revenue = 1205, // used by SAF-T (Saft)
+    ReceiptPayment = 1206, // used by Denmark
+    NonRefundableChit = 1207, // used by Denmark
+    BillPayment = 1208, // used by Denmark
+    CashReceipt = 1209, // used by Denmark
+    MasterProforma = 1210, // used by Denmark
+    CashRegisterMessage = 1211, // used by Denmark
+    ControlClosing = 1212, // used by Denmark
 }

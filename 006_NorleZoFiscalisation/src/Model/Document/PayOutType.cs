@@ -26,5 +26,19 @@ public enum PayOutType
     [EnumMember(Value = "[5] = BuyGoods")]
     BuyGoods = 5,
     [EnumMember(Value = "[6] = OtherCosts")]
-    OtherCosts = 6
+    OtherCosts = 6,
+    [EnumMember(Value = "[7] = AccomodationBilling")]
+    AccomodationBilling = 7, // used by Hungary
+    [EnumMember(Value = "[8] = AdvancePayment")]
+    AdvancePayment = 8, // used by Hungary
+    [EnumMember(Value = "[9] = EntertainmentAllowance")]
+    EntertainmentAllowance = 9, // used by Hungary
+    [EnumMember(Value = "[10] = InsertCashInTray")]
+    InsertCashInTray = 10, // used by Hungary
+    [EnumMember(Value = "[11] = OpenInvoiceCancellation")]
+    OpenInvoiceCancellation = 11, // used by Hungary
+    [EnumMember(Value = "[12] = PayOut")]
+    PayOut = 12, // used by Hungary
+    [EnumMember(Value = "[13] = VoidPayment")]
+    VoidPayment = 13, // used by Hungary
 }

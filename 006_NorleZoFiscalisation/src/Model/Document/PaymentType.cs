@@ -65,4 +65,17 @@ public enum PaymentType
     /// Paid by invoice (on account); the end-of-day document sums the day's invoices under it.
     /// </summary>
     Invoice = 18,
+
+    FundOnAccountAdjustment = 19, // used by Germany
+    CashCard = 20, // used by Lithuania
+    EFT = 21, // used by Lithuania
+    MobilePayment = 22, // used by Lithuania
+    NonCommercialCredit = 23, // used by Lithuania
+    OnTheHookCard = 24, // used by Lithuania
+    PaymentAccount6 = 25, // used by Lithuania
+    TicketRestaurant = 26, // used by Lithuania
+    TipsGratuity = 27, // used by Slovakia
+    OtherPayments = 28, // used by Slovakia
+    DeductionForConversion = 29, // used by Serbia
+    CreditSale = 30, // used by SAF-T (Saft)
 }

@@ -33,4 +33,12 @@ public enum ReferenceType
     /// </summary>
     [EnumMember(Value = "[3] = Undefined")]
     Undefined = 3,
+    [EnumMember(Value = "[4] = Document")]
+    Document = 4, // used by Germany
+    [EnumMember(Value = "[5] = Delayed")]
+    Delayed = 5, // used by Germany
+    [EnumMember(Value = "[6] = Mark")]
+    Mark = 6, // used by Greece
+    [EnumMember(Value = "[7] = Fiscalisation")]
+    Fiscalisation = 7, // used by Greece
 }

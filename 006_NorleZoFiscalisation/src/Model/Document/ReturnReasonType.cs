@@ -15,5 +15,13 @@ public enum ReturnReasonType
     CustomerDiscount = 12,
     CustomerDataWrong = 13,
 
-    TechnicalMysteryShopping = 20
+    TechnicalMysteryShopping = 20,
+    ItemDamagedWhilstTransfer = 21, // used by Hungary
+    ItemIncompatible = 22, // used by Hungary
+    ItemIsWrong = 23, // used by Hungary
+    ItemReceivedDamaged = 24, // used by Hungary
+    ItemReceivedFaulty = 25, // used by Hungary
+    ItemRejected = 26, // used by Hungary
+    ItemWithParameterSetNotAvailable = 27, // used by Hungary
+    PriceDispute = 28, // used by Hungary
 }

@@ -10,4 +10,5 @@ public enum RfFileType
 
     // Named by the code but declared in no copy of this enum; numbered after the existing members.
     EndOfDayDocument = 2,
+    CashpointClosing = 3, // used by Germany
 }

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Microsoft.Extensions.Logging;
-using NorleZo.Cloud.Shared;
+using NorleZo.Cloud.AzureBlob;
 
 namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
 {

@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Threading.Tasks;
 using NorleZo.Common.IO;
+using Path = System.IO.Path;
 using NorleZo.Common.Logging;
 using NorleZo.Fiscalisation.Constants;
 using NorleZo.Fiscalisation.Cloud;

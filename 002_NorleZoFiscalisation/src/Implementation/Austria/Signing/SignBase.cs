@@ -225,7 +225,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Signing
                 },
                 new SignDeviceDriverInfo
                 {
-                    SignDeviceDriver = SignDeviceDriver.PrimeSign,
+                    SignDeviceDriver = SignDeviceDriver.PrimeSignHsm,
                     Parameters = new List<ParameterInfo>
                     {
                         new ParameterInfo
@@ -290,7 +290,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Signing
             {
                 return SecurityCertificateType.Hsm;
             }
-            if (driver == SignDeviceDriver.PrimeSign)
+            if (driver == SignDeviceDriver.PrimeSignHsm)
             {
                 return SecurityCertificateType.Hsm;
             }

@@ -1,7 +1,5 @@
 using System.Collections.Concurrent;
 
-using NorleZo.Common.AppContext;
-using NorleZo.Fiscalisation.Implementation.Common.Exceptions;
 using NorleZo.Cloud.AzureBlob;
 
 namespace NorleZo.Fiscalisation.Implementation.Austria.Smartcard

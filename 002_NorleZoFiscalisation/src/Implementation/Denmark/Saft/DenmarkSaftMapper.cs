@@ -576,7 +576,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
         {
             // Close events are left out here because closings come only from MapClosingEvents. Log
             // types with no event code mapping are also dropped.
-            return auditLogEntries.Where(ale => ale.LogEntryType != LogEntryType.CloseDrawer && ale.LogEntryType != LogEntryType.CloseSystem && DenmarkValidation.EventCodeMapping.ContainsKey(ale.LogEntryType)).Select(ale => new auditfileCompanyLocationCashregisterEvent
+            return auditLogEntries.Where(ale => ale.LogEntryType != LogEntryType.DrawerClose && ale.LogEntryType != LogEntryType.CloseSystem && DenmarkValidation.EventCodeMapping.ContainsKey(ale.LogEntryType)).Select(ale => new auditfileCompanyLocationCashregisterEvent
             {
                 eventID = ale.RecordId.ToString(),
                 eventType = ale.LogEntryType.ToString(),
@@ -744,7 +744,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
                 auditfileCompanyLocationCashregisterEvent ev = new auditfileCompanyLocationCashregisterEvent
                 {
                     eventID = doc.DocumentGuid.ToString(),
-                    eventType = LogEntryType.CloseDrawer.ToString(),
+                    eventType = LogEntryType.DrawerClose.ToString(),
                     transID = doc.DocumentGuid.ToString(),
                     empID = doc.UserId,
                     eventDate = TimeZoneInfo.ConvertTimeBySystemTimeZoneId(doc.BookDate, timeZoneInfo.Id).DateTime,
@@ -821,7 +821,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
             eventReport.reportVoidTransAmnt = GetReportElementAmount(saftDocument, closingIdentifier, SaftReportElementTypesEnum.Cancellation);
             // The counts of cash drawer openings and receipt copies, and the price inquiries, use
             // every audit log entry in the document, not just those of this closing.
-            eventReport.reportOpenCashBoxNum = GetAuditLogCount(saftDocument, LogEntryType.CashDrawerOpen).ToString(CultureInfo.InvariantCulture);
+            eventReport.reportOpenCashBoxNum = GetAuditLogCount(saftDocument, LogEntryType.DrawerOpen).ToString(CultureInfo.InvariantCulture);
             eventReport.reportPriceInquiries = MapReportPriceInquiries(saftDocument);
             eventReport.reportReceiptCopyNum = GetAuditLogCount(saftDocument, LogEntryType.DocumentCopy).ToString(CultureInfo.InvariantCulture);
             eventReport.reportReceiptCopyAmnt = GetAuditLogAmount(saftDocument, LogEntryType.DocumentCopy);
@@ -1333,7 +1333,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
                         }
                     }
 
-                case DocumentType.Proforma:
+                case DocumentType.ProForma:
                 case DocumentType.MasterProforma:
                     return DenmarkSaftCashTransactionTypesEnum.Other;
             }
@@ -1479,7 +1479,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
                 case DocumentType.CashReceipt:
                 case DocumentType.ReceiptPayment:
                 case DocumentType.NonRefundableChit:
-                case DocumentType.Proforma:
+                case DocumentType.ProForma:
                 case DocumentType.MasterProforma:
                 case DocumentType.Order:
                 case DocumentType.CashRegisterMessage:
@@ -1530,7 +1530,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
             DocumentType.CashReceipt,
             DocumentType.NonRefundableChit,
             DocumentType.Receipt,
-            DocumentType.Proforma,
+            DocumentType.ProForma,
             DocumentType.MasterProforma
         };
         #endregion helpers

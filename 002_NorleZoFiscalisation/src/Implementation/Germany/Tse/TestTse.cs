@@ -123,7 +123,7 @@ public sealed class TestTse : TseBase
         lock (_lock)
         {
             var files = Directory.GetFiles(Path.Combine(_directory, LOG_FOLDER)).OrderBy(f => f, StringComparer.Ordinal).ToList();
-            using (var writer = new TarWriter(outputStream, TarEntryFormat.Ustar, leaveOpen: true))
+            using (var writer = new TarWriter(outputStream, TarEntryFormat.Pax, leaveOpen: true))
             {
                 foreach (var file in files)
                 {
@@ -289,7 +289,7 @@ public sealed class TestTse : TseBase
 
     private static void _WriteTarEntry(TarWriter writer, string name, byte[] content)
     {
-        writer.WriteEntry(new UstarTarEntry(TarEntryType.RegularFile, name) { DataStream = new MemoryStream(content) });
+        writer.WriteEntry(new PaxTarEntry(TarEntryType.RegularFile, name) { DataStream = new MemoryStream(content) });
     }
 
     private sealed class State

@@ -177,7 +177,7 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider
                             return new List<IncomeClassification> {
                                 new IncomeClassification { ClassificationCategory = "category1_2", ClassificationType = "E3_561_003", Amount = Math.Round(positionItem.NetValue, 2) * valueMultiplier }
                             };
-                        case ItemType.Goods:
+                        case ItemType.Article:
                             return new List<IncomeClassification> {
                                 new IncomeClassification { ClassificationCategory = "category1_3", ClassificationType = "E3_561_003", Amount = Math.Round(positionItem.NetValue, 2) * valueMultiplier }
                             };

@@ -6,6 +6,9 @@ using System.Globalization;
 
 namespace NorleZo.Fiscalisation.Implementation.Norway.GrandTotal
 {
+    // inside this namespace the plain name GrandTotal means the namespace itself
+    using GrandTotal = NorleZo.Fiscalisation.Implementation.Shared.GrandTotalStorage.Model.GrandTotal;
+
     /// <summary>
     /// Tamper-evident grand-total storage: wraps the generic
     /// <see cref="FileGrandTotalStorage"/> with a signature. Every

@@ -488,7 +488,7 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
                 transType = TransactionTypeBasicId(transactionTypeCode),
                 transAmntIn = Amnt(t.TotalGrossAmount),
                 transAmntEx = Amnt(t.TotalNetAmount),
-                amntTp = t.TotalGrossAmount < 0 ? Debitcredittype.Item1 : Debitcredittype.Item0,
+                amntTp = t.TotalGrossAmount < 0 ? Debitcredittype.D : Debitcredittype.C,
                 transDate = transactionLocal.Date,
                 transTime = SaftTime(transactionLocal),
                 ctLine = MapCtLines(doc, t),
@@ -501,7 +501,7 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
 
         private static string GetTransactionTypeCode(SaftDocument doc, SaftCashTransaction t)
         {
-            if (t.DocumentType == SaftDocumentType.CashTransaction)
+            if (t.DocumentType == NorleZo.Fiscalisation.Model.Document.DocumentType.Receipt)
             {
                 List<SaftCashTransactionLine> lines = doc.CashTransactionLines.TryGetValue(t.DocumentGuid, out List<SaftCashTransactionLine> ctLines)
                     ? ctLines
@@ -583,7 +583,7 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
                 vatAmnt = Amnt(v.TaxValue),
                 vatBasAmnt = Amnt(v.NetValue),
                 vatBasAmntSpecified = true,
-                vatAmntTp = v.TaxValue < 0 ? Debitcredittype.Item1 : Debitcredittype.Item0,
+                vatAmntTp = v.TaxValue < 0 ? Debitcredittype.D : Debitcredittype.C,
             }).ToArray();
         }
 
@@ -615,7 +615,7 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
                 qntSpecified = true,
                 lineAmntIn = Amnt(l.GrossValue),
                 lineAmntEx = Amnt(l.NetValue),
-                amntTp = l.GrossValue < 0 ? Debitcredittype.Item1 : Debitcredittype.Item0,
+                amntTp = l.GrossValue < 0 ? Debitcredittype.D : Debitcredittype.C,
                 empID = Truncate(l.UserId, IdentificationStringLength),
             };
 

@@ -407,8 +407,8 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
             Signature = fiscalResponse?.Signature,
             HasResponse = fiscalResponse is not null,
             CertificatePem = _certificatePem,
-            HasDepositOnEmpties = document.GetBusinessTransactionTypePositions(BusinessTransactionType.OnEmptiesDeposit).Any(),
-            DepositOnEmptiesSum = document.GetBusinessTransactionTypePositions(BusinessTransactionType.OnEmptiesDeposit).Sum(s => s.GrossValue),
+            HasDepositOnEmpties = document.GetBusinessTransactionTypePositions(BusinessTransactionType.DepositOnEmpties).Any(),
+            DepositOnEmptiesSum = document.GetBusinessTransactionTypePositions(BusinessTransactionType.DepositOnEmpties).Sum(s => s.GrossValue),
             MoneyTransferSum = document.GetBusinessTransactionTypePositions(BusinessTransactionType.MoneyTransfer).Sum(s => s.GrossValue),
             RevenueSum = document.GetBusinessTransactionTypePositions(BusinessTransactionType.Revenue).Sum(s => s.GrossValue),
             ReturnsSum = document.GetItemPositions().Where(w => w.Quantity < 0).Sum(s => s.GrossValue),
@@ -431,7 +431,7 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
         }
 
         var netValuePositions = document.GetBusinessTransactionTypePositions()
-            ?.Where(w => w.BusinessTransactionType != BusinessTransactionType.OnEmptiesDeposit)
+            ?.Where(w => w.BusinessTransactionType != BusinessTransactionType.DepositOnEmpties)
             .GetTaxPositions(
                 true,
                 document.AutomaticVatCalculation,
@@ -448,7 +448,7 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
         _saftDocument.NetValuePossitionsCashTransactionsVat.AddOnlyNew(document.DocumentGuid, netValuePositions);
 
         var noNetValuePositions = document.GetBusinessTransactionTypePositions()
-            ?.Where(w => w.BusinessTransactionType != BusinessTransactionType.OnEmptiesDeposit)
+            ?.Where(w => w.BusinessTransactionType != BusinessTransactionType.DepositOnEmpties)
             .GetTaxPositions(
                 false,
                 document.AutomaticVatCalculation,
@@ -576,7 +576,7 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
     {
         var document = storedDocument.Document;
 
-        if (document.DocumentType != DocumentType.Delivery)
+        if (document.DocumentType != DocumentType.DeliveryNote)
         {
             return;
         }
@@ -641,7 +641,7 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
     {
         var document = storedDocument.Document;
 
-        if (!document.DocumentType.In(DocumentType.ProFormaInvoice))
+        if (!document.DocumentType.In(DocumentType.ProformaInvoice))
         {
             return;
         }
@@ -682,7 +682,7 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
         _saftDocument.ReportElements.AddOnlyNew(cashReportIdentifier, []);
 
         // Iterate 
-        foreach (var item in document.GetBusinessTransactionTypePositions().Where(w => w.BusinessTransactionType == BusinessTransactionType.OnEmptiesDeposit))
+        foreach (var item in document.GetBusinessTransactionTypePositions().Where(w => w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties))
         {
             _saftDocument.ReportElements[cashReportIdentifier].Add(_CreateSaftReportElement(cashReportIdentifier, document, SaftReportElementTypesEnum.DepositOnEmpties, item.GrossValue));
         }

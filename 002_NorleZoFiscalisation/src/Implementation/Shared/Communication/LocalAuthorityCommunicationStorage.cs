@@ -966,7 +966,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
             }
 
             // Fallback- Generic search (globally): check queue first, then all Sent files, then all Done files.
-            var queueFiles = _FindFiles(documentIdentifier, _queueFolderPath);
+            var queueFiles = _FindFiles(documentIdentifier, _queueFolderPath, ".raw");
             var queueFile = queueFiles.FirstOrDefault();
             if (!string.IsNullOrWhiteSpace(queueFile))
             {

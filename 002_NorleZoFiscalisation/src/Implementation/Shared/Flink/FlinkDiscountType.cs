@@ -1,4 +1,4 @@
-namespace NorleZo.Fiscalisation.Implementation.Flink
+namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 {
     /// <summary>
     /// Surcharge is ordinal 0 and Discount 1; the printer commands take this type.

@@ -38,12 +38,12 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                 throw new ArgumentNullException(nameof(document));
             }
 
-            // Commands are only queued here; nothing reaches the printer until _sendAndGetResponse
-            // sends them.
-            _buildSalesReceiptCommands(document);
-
             try
             {
+                // Commands are only queued here; nothing reaches the printer until _sendAndGetResponse
+                // sends them.
+                _buildSalesReceiptCommands(document);
+
                 // Throws when the printer reply has no receipt number, so a receipt without a
                 // fiscal number is never reported as booked.
                 return _sendAndGetResponse(document.DocumentGuid);
@@ -180,7 +180,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 
         public PaperState GetPaperState()
         {
-            return _flinkInterface.IsPaperOut() ? PaperState.Empty : PaperState.Supplied;
+            return _flinkInterface.IsPaperOut() ? PaperState.PaperOut : PaperState.Ok;
         }
 
         public string GetFirmwareVersion(User user)
@@ -302,14 +302,14 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                 {
                     var itemPosition = (DocumentPositionItem)position;
 
-                    string quantityUnit = _config.FiscalCountry == FiscalCountry.Russia ? itemPosition.QuantityUnit?.Id : null;
+                    string quantityUnit = _config.FiscalCountry.In(FiscalCountry.Russia, FiscalCountry.Romania) ? itemPosition.QuantityUnit?.Id : null;
 
                     var positionCaption = _buildItemCaption(itemPosition);
                     // Sends the signed unit price with the absolute quantity, so a return keeps
                     // its sign in the price. For example, -2 at gross -10.00 becomes price -5.00
                     // and quantity 2. A zero quantity throws, and a VAT id missing from
                     // TaxGroupMapping throws KeyNotFoundException.
-                    _flinkInterface.ItemSale(itemPosition.ItemId, positionCaption, (itemPosition.GrossValue / itemPosition.Quantity), Math.Abs(itemPosition.Quantity), taxGroup: _config.TaxGroupMapping[itemPosition.VatIdentification], unitOfMeasure: quantityUnit);
+                    _flinkInterface.ItemSale(itemPosition.ItemId, positionCaption, (itemPosition.GrossValue / itemPosition.Quantity), Math.Abs(itemPosition.Quantity), taxGroup: _config.TaxGroupMapping[itemPosition.VatIdentification], quantityUnitId: quantityUnit);
                     // Prints a "base -> discounted" line when the gross value is smaller in
                     // magnitude than the base, e.g. "  12.00 -> 10.00".
                     if (Math.Abs(itemPosition.GrossValue) < Math.Abs(itemPosition.BaseGrossValue))
@@ -331,11 +331,11 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 
                     if (documentBookingPosition.BusinessTransactionType.In(BusinessTransactionType.ChipPurchase, BusinessTransactionType.ChipRefund))
                     {
-                        string unitOfMeasure = _config.FiscalCountry == FiscalCountry.Russia ? "PCS" : null;
+                        string unitOfMeasure = _config.FiscalCountry.In(FiscalCountry.Russia, FiscalCountry.Romania) ? "PCS" : null;
 
                         // Chip purchases and refunds are sold as one "VOUCHER" item at the full
                         // gross value. Every other booking becomes a cash in/out.
-                        _flinkInterface.ItemSale(string.Empty, "VOUCHER", documentBookingPosition.GrossValue, 1, taxGroup: _config.TaxGroupMapping[documentBookingPosition.VatIdentification], unitOfMeasure: unitOfMeasure);
+                        _flinkInterface.ItemSale(string.Empty, "VOUCHER", documentBookingPosition.GrossValue, 1, taxGroup: _config.TaxGroupMapping[documentBookingPosition.VatIdentification], quantityUnitId: unitOfMeasure);
                     }
                     else
                     {
@@ -356,8 +356,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                             _flinkInterface.PrintText("--------------------------------");
 
                             var documentTaxPositions = document.GetTaxPositions(
-                                getItemTextFromPositions: true,
-                                calculateNetValuePosition: _config.NetValuePositionCalculation
+                                true,
+                                valuePositionCalculation: _config.NetValuePositionCalculation
                             );
 
                             foreach (var documentTaxPosition in documentTaxPositions)

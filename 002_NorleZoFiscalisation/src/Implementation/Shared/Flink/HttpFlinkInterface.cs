@@ -8,6 +8,7 @@ using NorleZo.Fiscalisation.Model.Document;
 using System.Text.RegularExpressions;
 using System.Globalization;
 using Microsoft.Extensions.Logging;
+using NorleZo.Cloud.Shared.DebugInfoWriter;
 
 namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 {
@@ -21,6 +22,21 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
         private List<HttpFlinkCommand> _commandList;
         private int? _encoding;
         private readonly FiscalCountry _fiscalCountry;
+
+        public HttpFlinkInterface(ILogger logger, FiscalCountry fiscalCountry, bool sendDocumentAtOnce, IDebugInfoWriter debugInfoWriter,
+            string baseUrl = "http://localhost:5530", int? encoding = null)
+        {
+            // An empty or null base URL falls back to the same local default as the optional
+            // parameter, so callers can pass configuration values straight through.
+            if (string.IsNullOrEmpty(baseUrl))
+                baseUrl = "http://localhost:5530";
+
+            SendDocumentAtOnce = sendDocumentAtOnce;
+            _fiscalCountry = fiscalCountry;
+            _commandList = new List<HttpFlinkCommand>();
+            _restServiceClient = new FlinkHttpClient(baseUrl, logger, debugInfoWriter);
+            _encoding = encoding;
+        }
 
         public bool SendDocumentAtOnce { get; private set; }
 
@@ -79,14 +95,17 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
             var command = new HttpFlinkCommand('V');
             switch (_fiscalCountry)
             {
+                case FiscalCountry.Bulgaria:
+                case FiscalCountry.Poland:
                 case FiscalCountry.Latvia:
                 case FiscalCountry.Lithuania:
-                    // Latvia and Lithuania take type and barcode as two fields; Kazakhstan takes
+                    // Bulgaria, Poland, Latvia and Lithuania take type and barcode as two fields; Romania and Kazakhstan take
                     // one field with the barcode between [09] markers, e.g. type 2 and "123" give
                     // "[54]2[09]123[09]".
                     command.AddField($"[54]{(int)type}");
                     command.AddField(barcode);
                     break;
+                case FiscalCountry.Romania:
                 case FiscalCountry.Kazakhstan:
                     command.AddField($"[54]{(int)type}[09]{barcode}[09]");
                     break;
@@ -385,7 +404,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
             var command = new HttpFlinkCommand('V');
             command.AddField($"[77]R,{zReportNumberFrom},{zReportNumberTo}");
 
-            var message = _restServiceClient.Post(command, _encoding, isPrinterCommand: true);
+            var message = _restServiceClient.Post(command, _encoding, removeJEntries: true);
 
             // Pages are fetched with [77]N until an empty reply or the terminator containing ";F";
             // each page is cut after "P," and any prefix up to the "*," marker is dropped first.
@@ -401,7 +420,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                 command = new HttpFlinkCommand('V');
                 command.AddField("[77]N");
 
-                message = _restServiceClient.Post(command, _encoding, isPrinterCommand: true);
+                message = _restServiceClient.Post(command, _encoding, removeJEntries: true);
             }
 
             return rawResults.ToString();

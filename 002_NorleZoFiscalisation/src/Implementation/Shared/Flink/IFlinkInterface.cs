@@ -1,7 +1,7 @@
 using NorleZo.Fiscalisation.Model.Document;
 using System;
 
-namespace NorleZo.Fiscalisation.Implementation.Flink
+namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 {
     /// <summary>
     /// Builds printer commands as strings; most methods return a command rather than sending it.
@@ -70,5 +70,13 @@ namespace NorleZo.Fiscalisation.Implementation.Flink
         string ExportZReportByBlock(uint fromBlock, uint toBlock);
         
         string ExportKlen(uint zReportNumberFrom, uint zReportNumberTo);
+
+        string PrintFiscalCode(string vatNumber);
+
+        string DuplicateDocument(Document document);
+
+        MemoryStatus GetMemoryStatus();
+
+        bool IsPaperOut();
     }
 }

@@ -18,6 +18,7 @@ using NorleZo.Fiscalisation.Implementation.Shared.Communication.Types;
 using NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm;
 using NorleZo.Fiscalisation.Implementation.Slovakia.eKasa;
 using NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.MappingClasses;
+using ServiceReference2;
 
 namespace NorleZo.Fiscalisation.Implementation.Slovakia.Communication;
 
@@ -130,17 +131,17 @@ internal class AuthorityCommunicationSlovakiaImplementation : AuthorityCommunica
             // The sending count is the number of journal entries for the queued document plus one,
             // so a first attempt with no entries sends 1.
             eKasaReceipt.RegisterReceiptRequest.Header.SendingCount = (uint)AuthorityCommunicationStorage.GetJournalEntryCountForQueuedDocument(payload.DocumentIdentifiers.First()) +1;
-            var certificate = GetExternalCertificate(null);
+            var certificate = getExternalCertificate(null);
             
             // The async send runs on the thread pool and is waited on synchronously, because this
             // override returns synchronously.
             var httpTask = Task.Run(async () =>
             {
                 var customClient = new CustomSoapClient<RegisterReceiptRequest, RegisterReceiptResponse, EkasaFault>(
-                    endpointAddress: SlovakiaConstants.Endpoint.GetUrl(Client.TestClient),
-                    action: "http://ekasa.gov.sk/ekasa/v1/RegisterReceipt",
-                    certificate: certificate,
-                    requestTimeout: TimeSpan.FromSeconds(200)
+                    endpointUrl: SlovakiaConstants.Endpoint.GetUrl(Client.TestClient),
+                    soapAction: "http://ekasa.gov.sk/ekasa/v1/RegisterReceipt",
+                    clientCertificate: certificate,
+                    sendTimeout: TimeSpan.FromSeconds(200)
                 );
                 // The sending count is part of the archive name, so each retry gets its own entry,
                 // for example 2024-01-31-12-00-00_{uuid}_2_RegisterReceiptRequest. WriteDocument
@@ -151,7 +152,7 @@ internal class AuthorityCommunicationSlovakiaImplementation : AuthorityCommunica
                 _wormDocumentStore.WriteDocument(soapRequestNumber, customClient.CreateRequestString(eKasaReceipt.RegisterReceiptRequest,true,certificate));
 
 
-                var soapResult = await customClient.SendAsync(eKasaReceipt.RegisterReceiptRequest, useMockServer:true,certificate);
+                var soapResult = await customClient.SendAsync(eKasaReceipt.RegisterReceiptRequest, addWssSecurityHeader: true, certificate);
                 
 
                 var rawResponseSoap = soapResult.RawXml;

@@ -1,3 +1,5 @@
+using ServiceReference2;
+
 namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "8.0.0")]

@@ -57,13 +57,13 @@ public class AxenaCentralControlUnit : RestServiceBasicClient<ApiErrorModel>, IC
             {
                 case DocumentType.Invoice:
                 case DocumentType.ProForma:
-                case DocumentType.DefaultReceipt:
+                case DocumentType.Receipt:
                 case DocumentType.SaleReceipt:
                 case DocumentType.Refund:
                     documentTypeTextValue = "Normal";
                     break;
                 case DocumentType.DeliveryNote:
-                case DocumentType.ProFormaInvoice:
+                case DocumentType.ProformaInvoice:
                     documentTypeTextValue = "Proforma";
                     break;
                 default:
@@ -83,7 +83,7 @@ public class AxenaCentralControlUnit : RestServiceBasicClient<ApiErrorModel>, IC
             AdditionalParameters = taxPositions
         };
         var debugBody = JsonConvert.SerializeObject(body);
-        _debugInfoWriter?.WriteDebugInfo(request.DocumentGuid.ToString(), debugBody, DebugInfoTypes.Information);
+        _debugInfoWriter?.WriteDebugInfo(request.DocumentGuid.ToString(), debugBody, DebugInfoTypes.Request);
         _debugInfoWriter?.ClearDebugInfo();
         return Post<CentralControlUnitResponse>($"v45/{request.OrganizationId}/registration/{request.UniqueCashRegisterId}/kd", body);
     }

@@ -45,6 +45,6 @@ public class AxenaDriverInfo : ControlUnitDriverInfo
         };
     }
 
-    public override ControlUnitDriver ControlUnitDriver => ControlUnitDriver.Axena;
+    public override ControlUnitDriver ControlUnitDriver => ControlUnitDriver.AxenaCentralControlUnit;
     public override List<ParameterInfo> Parameters => _parameterInfos;
 }

@@ -23,6 +23,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using Vat = NorleZo.Fiscalisation.Model.Vat;
+using AuthenticationResponse = NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Impact.Model.AuthenticationResponse;
 
 namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Impact
 {
@@ -182,7 +183,7 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Impact
             };
 
             ImpactParty counterParty = null;
-            if (document.Partner != null && document.Partner.PartnerType != PartnerType.PrivateCustomer)
+            if (document.Partner != null && document.Partner.PartnerType != PartnerType.Private)
             {
                 counterParty = new ImpactParty()
                 {
@@ -289,7 +290,7 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Impact
 
                 // Card details are attached only for debit and credit card payments that carry
                 // card data.
-                if (p.PaymentType.Value.In(PaymentType.DebitCard, PaymentType.CreditCard) && p.CardData != null)
+                if (p.PaymentType.Value.In(PaymentType.EcCard, PaymentType.CreditCard) && p.CardData != null)
                 {
                     impactPayment.TransactionId = p.CardData.TransactionId;
                     impactPayment.TerminalId = p.CardData.TerminalId;

@@ -15,6 +15,7 @@ using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Model.ElectronicPayment;
 using NorleZo.Fiscalisation.Storage;
 using NorleZo.Fiscalisation.Storage.DocumentStorage;
+using Address = NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Primer.Model.Address;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -88,11 +89,11 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Primer
             });
             // The debug copy is serialized with camelCase names to mirror the body the client
             // serializer produces, so logged request and sent request match.
-            DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), invoiceJson, DebugInfoTypes.RequestData);
+            DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), invoiceJson, DebugInfoTypes.Request);
 
             restRequest.AddJsonBody(invoiceToSend);
             var restResponse = client.Execute<InvoiceResponse>(restRequest, Method.POST);
-            DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), restResponse.Content, DebugInfoTypes.ResponseData);
+            DebugInfoWriter.WriteDebugInfo(document.DocumentGuid.ToString(), restResponse.Content, DebugInfoTypes.Response);
             // Older debug entries are pruned after each send, keeping the debug store bounded.
             DebugInfoWriter.ClearDebugInfo(15);
 
@@ -315,12 +316,12 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Primer
                     TransactionDate = document.BookDate.ToString("yyyy-MM-dd"),
                     ProviderTransactionId = s.CardData?.ProviderTransactionId,
                     Tid = s.CardData?.TerminalId,
-                    ProvidersSignature = s.PaymentType!.Value.In(PaymentType.CreditCard, PaymentType.ECCard) ? new PaymentProviderSignature()
+                    ProvidersSignature = s.PaymentType!.Value.In(PaymentType.CreditCard, PaymentType.EcCard) ? new PaymentProviderSignature()
                     {
                         Signature = s.CardData?.ProviderSignature,
                         SigningAuthor = "MyData_V1_21012021"
                     } : null,
-                    TransactionDetails = s.PaymentType!.Value.In(PaymentType.CreditCard, PaymentType.ECCard) ? new TransactionDetails()
+                    TransactionDetails = s.PaymentType!.Value.In(PaymentType.CreditCard, PaymentType.EcCard) ? new TransactionDetails()
                     {
                         TransactionId = s.CardData!.TransactionId,
                         MerchantId = s.CardData.MerchantId,

@@ -413,11 +413,10 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
         /// </summary>
         private string _getReference(DocumentReference reference)
         {
-            var original = reference == null ? null : _documentStorageProvider.GetDocument(reference.DocumentGuid);
-            if (original?.FiscalResponse == null)
+            var response = reference == null ? null : _documentStorageProvider.GetDocumentResponse(reference);
+            if (response == null)
                 throw new InvalidOperationException("The referenced document was not printed by this client.");
 
-            var response = original.FiscalResponse;
             var date = DateTimeOffset.FromUnixTimeSeconds(response.FiscalDocumentStartTime).LocalDateTime;
             return $"{int.Parse(response.ZReportNumber() ?? "0", CultureInfo.InvariantCulture):0000} {response.FiscalisationDocumentNumber:0000} {date:ddMMyyyy} {response.PrinterSerial()}";
         }

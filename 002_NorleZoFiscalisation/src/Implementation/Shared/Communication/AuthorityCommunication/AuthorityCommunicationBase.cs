@@ -320,7 +320,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCom
                             var serializedError = string.IsNullOrEmpty(error.RawResponse) ? errorResult.ToString() : error.RawResponse;
                             _communicationStorage.AddJournalEntry(documentIdentifier, null, serializedError);
                         }
-                        var connectionProblemResult = _countrySpecificImplementation.RespondToConnectionError(chunk);
+                        // The answer is for the document being stored (still queued), not for the older queued document whose chunk failed first.
+                        var connectionProblemResult = _countrySpecificImplementation.RespondToConnectionError(currentDocumentIdentifier != Guid.Empty ? new[] { currentDocumentIdentifier } : chunk);
                         result = connectionProblemResult as T;
                         break;
                     }

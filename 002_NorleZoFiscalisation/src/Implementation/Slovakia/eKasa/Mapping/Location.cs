@@ -8,6 +8,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
+using ServiceReference2;
 
 namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
     /// <summary>
@@ -58,8 +59,8 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
         /// <returns>{GpsCType or PhysicalAddressSRCType}.</returns>
         private static object GetLocationDataType(FiscalClient fiscalClient)
         {
-            string gpsAxisX = fiscalClient.GetParameter<string>("GpsAxisX", null);
-            string gpsAxisY = fiscalClient.GetParameter<string>("GpsAxisY", null);
+            string gpsAxisX = fiscalClient.GetParameter("GpsAxisX", null);
+            string gpsAxisY = fiscalClient.GetParameter("GpsAxisY", null);
 
             // GPS wins only when both axes are present and parse as decimals; if either one is
             // missing or unparsable, the store or company address is used instead.

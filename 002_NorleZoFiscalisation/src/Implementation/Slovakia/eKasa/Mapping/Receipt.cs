@@ -12,6 +12,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml.Serialization;
+using ServiceReference2;
 using static NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping.Receipt;
 
 namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
@@ -123,12 +124,12 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
             }
 
             switch (position.BusinessTransactionType) {
-                // The guard clause matters because a Sale that is not cancelled maps to K, while a
-                // cancelled Sale falls through to V.
-                case BusinessTransactionType.Sale when !position.CancellationPosition:
+                // The guard clause matters because a Sales position that is not cancelled maps to K, while a
+                // cancelled one falls through to V.
+                case BusinessTransactionType.Sales when !position.CancellationPosition:
                     return ItemTypeType.K;
 
-                case BusinessTransactionType.Sale:
+                case BusinessTransactionType.Sales:
                     return ItemTypeType.V;
 
                 case BusinessTransactionType.Payment:
@@ -141,7 +142,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
                     return ItemTypeType.OZ;
 
                 // Other transactions that are not TipsOtherPayments fall to the default K.
-                case BusinessTransactionType.Other when position.Type == DocumentPositionType.TipsOtherPayments:
+                case BusinessTransactionType.Others when position.Type == DocumentPositionType.TipsOtherPayments:
                     return ItemTypeType.VP;
 
                 default:
@@ -403,7 +404,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
 
         internal static string GetCashRegisterCode(FiscalClient client) {
             // Returns null when the DkpCode parameter is not set.
-            return client.GetParameter<string>("DkpCode", null);
+            return client.GetParameter("DkpCode", null);
         }
     }
 }

@@ -144,4 +144,23 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Primer.Mode
         public string Name { get; set; }
         public Address Address { get; set; }
     }
+
+    public class Address
+    {
+        public string Street { get; set; }
+        public string Number { get; set; }
+        public string PostalCode { get; set; }
+        public string City { get; set; }
+    }
+
+    /// <summary>
+    /// Totals of the invoice lines and their income classifications summed per category and type.
+    /// </summary>
+    public class InvoiceSummary
+    {
+        public decimal TotalNetValue { get; set; }
+        public decimal TotalVatAmount { get; set; }
+        public decimal TotalGrossValue { get; set; }
+        public List<IncomeClassification> IncomeClassification { get; set; }
+    }
 }

@@ -1,0 +1,17 @@
+// The platform the service runs on; the Lithuanian module matches it against the supported-hardware list of its country properties.
+using System;
+
+namespace NorleZo.Fiscalisation
+{
+    public static class PlatformTypeHelper
+    {
+        public static PlatformType GetCurrentPlatformType()
+        {
+            if (OperatingSystem.IsWindows()) return PlatformType.Windows;
+            if (OperatingSystem.IsAndroid()) return PlatformType.Android;
+            if (OperatingSystem.IsIOS()) return PlatformType.Ios;
+            if (OperatingSystem.IsLinux()) return PlatformType.Linux;
+            return PlatformType.Undefined;
+        }
+    }
+}

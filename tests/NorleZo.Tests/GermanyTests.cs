@@ -1,0 +1,197 @@
+using System.ComponentModel.DataAnnotations;
+using System.Diagnostics;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using Microsoft.Extensions.Logging.Abstractions;
+using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Cloud;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Germany;
+using NorleZo.Fiscalisation.Implementation.Monitoring;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.Document;
+using NorleZo.Fiscalisation.Storage;
+using NorleZo.Fiscalisation.Storage.AuditLog;
+using Xunit;
+
+namespace NorleZo.Tests;
+
+/// <summary>
+/// The German module as FiscalModulCreator builds it: a test client with the program's own software TSE (TestTse),
+/// and a client on the Swissbit Cloud connector of the stand-in stubs/TseClouds.
+/// </summary>
+public class GermanyTests : IDisposable
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "de-" + Guid.NewGuid().ToString("N"));
+    private readonly User _user = new User("1", "Cashier", null, null, null);
+    private readonly List<TrustedFiscalModule> _modules = new();
+
+    public void Dispose()
+    {
+        _modules.ForEach(m => m.Dispose());
+        if (Directory.Exists(_folder))
+        {
+            Directory.Delete(_folder, true);
+        }
+    }
+
+    private TrustedFiscalModule CreateModule(TseConfiguration tse)
+    {
+        var logger = NullLogger.Instance;
+        var clientId = Guid.NewGuid();
+        var address = new Address { Street = "Hauptstraße", StreetNumber = "1", PostalCode = "10115", City = "Berlin", CountryCode = "DEU" };
+        Directory.CreateDirectory(Path.Combine(_folder, "Config"));
+        var provider = new FileConfigurationProvider(Path.Combine(_folder, "Config", "fiscalService.config.json"), logger);
+        new FiscalModuleManagement(logger, provider, _folder).CreateClient(new FiscalClient
+        {
+            UniqueClientId = clientId,
+            LicenseConsumerId = Guid.NewGuid(),
+            FiscalCountry = FiscalCountry.Germany,
+            TestClient = true,
+            CompanyName = "Testfirma GmbH",
+            CompanyAddress = address,
+            CompanyIdentification = new[]
+            {
+                new CompanyIdentification { Type = CompanyIdentification.IdentificationType.VatNumber, Identification = "DE123456789" },
+                new CompanyIdentification { Type = CompanyIdentification.IdentificationType.TaxNumber, Identification = "1123456789" }
+            },
+            StoreName = "Filiale Mitte",
+            StoreAddress = address,
+            StoreNumber = "1",
+            TerminalNumber = _modules.Count.ToString(),
+            CashRegister = new CashRegister { CurrencyIsoCode = "EUR", Brand = "NorleZo", Modelname = "Kasse 1" },
+            FiscalModulImplementationConfiguration = new ClientConfigurationGermany { PrimaryTse = tse }
+        });
+
+        var cloudService = new CloudService(logger, _folder, false);
+        var storage = new LocalFiscalDataStorageProvider(logger, clientId, new LocalMonitoringClient(cloudService), _folder);
+        var auditLog = new LocalAuditLogStorageProvider(clientId, logger, Path.Combine(_folder, clientId.ToString()));
+        var module = new FiscalModulCreator(provider, logger, cloudService).CreateFiscalModuleForClient(clientId, storage, auditLog, "", "");
+        _modules.Add(module);
+        module.InitializeClient(module.GetStartDocument(DateTimeOffset.Now, _user));
+        return module;
+    }
+
+    private Document NewReceipt(TrustedFiscalModule module, decimal vatPercent = 19)
+    {
+        var guid = Guid.NewGuid();
+        var receipt = new Document
+        {
+            UniqueClientId = module.UniqueClientId,
+            DocumentGuid = guid,
+            DocumentType = DocumentType.Receipt,
+            DocumentId = "R-" + guid.ToString("N").Substring(0, 8),
+            DocumentNumber = "1",
+            BookDate = DateTimeOffset.Now,
+            CreateDate = DateTimeOffset.Now,
+            User = _user,
+            Positions = new List<DocumentPositionBase>
+            {
+                new DocumentPositionItem { PositionNumber = 0, ItemId = "4711", ItemCaption = "Kaffee", Quantity = 1, QuantityUnit = new QuantityUnit("Stk"),
+                    VatIdentification = 1, VatPercent = vatPercent, NetValue = 2.94m, GrossValue = 3.5m, TaxValue = 0.56m, BaseNetValue = 2.94m, BaseGrossValue = 3.5m,
+                    BusinessTransactionType = BusinessTransactionType.Revenue }
+            },
+            Payments = new List<DocumentPayment>
+            {
+                new DocumentPayment { Amount = 3.5m, PaymentType = PaymentType.Cash, Caption = "Bar", CurrencyIsoCode = "EUR", UniqueReadablePaymentIdentifier = "CASH" }
+            }
+        };
+
+        // The TSE transaction is started by CreateDocument; its number and start time go into the document.
+        receipt.SetFiscalResponse(module.CreateDocument(DocumentType.Receipt, guid));
+        return receipt;
+    }
+
+    private static void AssertSigned(TrustedFiscalModule module, FiscalResponse response)
+    {
+        Assert.False(string.IsNullOrEmpty(response.Signature));
+        Assert.True(response.TseSignatureCounter() > 0);
+        Assert.False(string.IsNullOrEmpty(response.TseSerial()));
+        Assert.Equal("Kassenbeleg-V1", response.ProcessType());
+        Assert.StartsWith("V0;" + module.ModulImplementation.GetUniqueCashRegisterId() + ";Kassenbeleg-V1;Beleg^", response.QrCode);
+        Assert.EndsWith(";" + response.Signature + ";" + response.TsePublicKey(), response.QrCode);
+    }
+
+    [Fact]
+    public void ReceiptIsSignedByTheTestTse()
+    {
+        var module = CreateModule(new TseConfiguration { TseDriver = TseDriver.TestTse });
+        Assert.IsType<TrustedFiscalModuleGermany>(module.ModulImplementation);
+
+        AssertSigned(module, module.StoreDocument(NewReceipt(module)));
+    }
+
+    [Fact]
+    public void ReceiptWithAVatRateGermanyDoesNotKnowIsRefused()
+    {
+        var module = CreateModule(new TseConfiguration { TseDriver = TseDriver.TestTse });
+        var invalid = NewReceipt(module, vatPercent: 12);
+
+        Assert.Contains(module.ValidateDocument(invalid), e => e.Level == DocumentLevel.Position && e.ToString().Contains("Regelsteuersatz"));
+        Assert.Throws<ValidationException>(() => module.StoreDocument(invalid));
+    }
+
+    [Fact]
+    public void ReceiptIsSignedByTheSwissbitCloudConnectorStandIn()
+    {
+        var root = SourceFolder();
+        while (!Directory.Exists(Path.Combine(root, "stubs", "TseClouds")))
+        {
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar)) ?? throw new DirectoryNotFoundException("stubs/TseClouds");
+        }
+
+        var connectorPort = FreePort();
+        using var standIn = Process.Start(new ProcessStartInfo("dotnet",
+            $"run --project \"{Path.Combine(root, "stubs", "TseClouds")}\" -- --http {FreePort()} --proxy {FreePort()} --connector {connectorPort}"));
+        try
+        {
+            WaitForPort(connectorPort, TimeSpan.FromMinutes(3));
+            var module = CreateModule(new TseConfiguration
+            {
+                TseDriver = TseDriver.SwissbitCloud,
+                TseParameter = new List<ConfigurationParameter>
+                {
+                    new("TseConfiguredSerial", "TSE-TEST-1", false),
+                    new("ErsCode", "ERS-TEST-1", false),
+                    new("connectorUrl", $"http://127.0.0.1:{connectorPort}", false)
+                }
+            });
+
+            AssertSigned(module, module.StoreDocument(NewReceipt(module)));
+        }
+        finally
+        {
+            standIn.Kill(entireProcessTree: true);
+        }
+    }
+
+    private static string SourceFolder([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    private static void WaitForPort(int port, TimeSpan timeout)
+    {
+        var watch = Stopwatch.StartNew();
+        while (true)
+        {
+            try
+            {
+                using var client = new TcpClient();
+                client.Connect(IPAddress.Loopback, port);
+                return;
+            }
+            catch (SocketException) when (watch.Elapsed < timeout)
+            {
+                Thread.Sleep(500);
+            }
+        }
+    }
+}

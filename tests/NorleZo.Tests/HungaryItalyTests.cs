@@ -1,0 +1,171 @@
+using System.Net;
+using System.Net.Sockets;
+using Microsoft.Extensions.Logging.Abstractions;
+using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Cloud;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Hungary;
+using NorleZo.Fiscalisation.Implementation.Italy;
+using NorleZo.Fiscalisation.Implementation.Italy.Printer;
+using NorleZo.Fiscalisation.Implementation.Monitoring;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.Document;
+using NorleZo.Fiscalisation.Storage;
+using NorleZo.Fiscalisation.Storage.AuditLog;
+using Xunit;
+
+namespace NorleZo.Tests;
+
+/// <summary>
+/// Starts the fiscal printer stand-in (stubs/FiscalPrinters: the Adele box and the Epson printer) once, in this process,
+/// on a free 127.0.0.1 port, through its own entry point.
+/// </summary>
+public class FiscalPrintersStandIn
+{
+    public int Port { get; }
+
+    public FiscalPrintersStandIn()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var entryPoint = typeof(FiscalPrinters.AdeleBox).Assembly.EntryPoint;
+        new Thread(() => entryPoint.Invoke(null, new object[] { new[] { Port.ToString() } })) { IsBackground = true }.Start();
+        for (var i = 0; i < 100; i++)
+        {
+            try { using var client = new TcpClient("127.0.0.1", Port); return; }
+            catch (SocketException) { Thread.Sleep(100); }
+        }
+        throw new InvalidOperationException($"The fiscal printer stand-in did not start on port {Port}.");
+    }
+}
+
+/// <summary>
+/// The Hungarian (Adele box) and Italian (Epson fiscal printer) modules built by FiscalModulCreator, against the stand-in.
+/// </summary>
+public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposable
+{
+    private readonly string _folder = Path.Combine(Path.GetTempPath(), "hu-it-" + Guid.NewGuid().ToString("N"));
+    private readonly User _user = new User("1", "Cashier", null, null, null);
+    private readonly int _port;
+    private readonly List<TrustedFiscalModule> _modules = new List<TrustedFiscalModule>();
+
+    public HungaryItalyTests(FiscalPrintersStandIn standIn)
+    {
+        _port = standIn.Port;
+        Directory.CreateDirectory(Path.Combine(_folder, "Config"));
+    }
+
+    public void Dispose()
+    {
+        _modules.ForEach(m => m.Dispose());
+        Directory.Delete(_folder, true);
+    }
+
+    private TrustedFiscalModule NewModule(FiscalCountry country, IFiscalImplementationConfiguration configuration, string currency, List<ConfigurationParameter> terminalParameter = null)
+    {
+        var logger = NullLogger.Instance;
+        var clientId = Guid.NewGuid();
+        var provider = new FileConfigurationProvider(Path.Combine(_folder, "Config", "fiscalService.config.json"), logger);
+        new FiscalModuleManagement(logger, provider, _folder).CreateClient(new FiscalClient
+        {
+            UniqueClientId = clientId, LicenseConsumerId = Guid.NewGuid(), FiscalCountry = country, CompanyName = "Test company",
+            StoreNumber = "1", TerminalNumber = "1", CashRegister = new CashRegister { CurrencyIsoCode = currency },
+            FiscalModulImplementationConfiguration = configuration, TerminalParameter = terminalParameter ?? new List<ConfigurationParameter>()
+        });
+        var cloudService = new CloudService(logger, _folder, false);
+        var storage = new LocalFiscalDataStorageProvider(logger, clientId, new LocalMonitoringClient(cloudService), _folder);
+        var auditLog = new LocalAuditLogStorageProvider(clientId, logger, Path.Combine(_folder, clientId.ToString()));
+        var module = new FiscalModulCreator(provider, logger, cloudService).CreateFiscalModuleForClient(clientId, storage, auditLog, "", "");
+        _modules.Add(module);
+        module.InitializeClient(module.GetStartDocument(DateTimeOffset.Now, _user));
+        return module;
+    }
+
+    private TrustedFiscalModule NewHungary() =>
+        NewModule(FiscalCountry.Hungary, new ClientConfigurationHungary { WebServiceUrl = $"http://127.0.0.1:{_port}/AdeleService" }, "HUF");
+
+    private TrustedFiscalModule NewItaly() =>
+        NewModule(FiscalCountry.Italy, new ClientConfigurationItaly { FiscalisationTypeItaly = FiscalisationTypeItaly.Printer, PrinterConfiguration = new PrinterConfiguration { PrinterModel = PrinterModel.Epson_FP81II_FP90III } },
+            "EUR", new List<ConfigurationParameter> { new ConfigurationParameter("ipaddress", $"127.0.0.1:{_port}", false) });
+
+    private Document Receipt(TrustedFiscalModule module, decimal gross, decimal net, int vatId, decimal vatPercent, string currency) => new Document
+    {
+        UniqueClientId = module.FiscalClient.UniqueClientId, DocumentGuid = Guid.NewGuid(), DocumentType = DocumentType.Receipt,
+        DocumentId = "R-" + Guid.NewGuid().ToString("N").Substring(0, 8), DocumentNumber = "1", BookDate = DateTimeOffset.Now, CreateDate = DateTimeOffset.Now, User = _user,
+        Positions = new List<DocumentPositionBase>
+        {
+            new DocumentPositionItem { PositionNumber = 0, ItemId = "4711", ItemCaption = "Coffee", Quantity = 2, QuantityUnit = new QuantityUnit("PC"),
+                VatIdentification = vatId, VatPercent = vatPercent, NetValue = net, GrossValue = gross, TaxValue = gross - net, BaseNetValue = net, BaseGrossValue = gross,
+                BusinessTransactionType = BusinessTransactionType.Revenue }
+        },
+        Payments = new List<DocumentPayment> { new DocumentPayment { Amount = gross, PaymentType = PaymentType.Cash, Caption = "Cash", CurrencyIsoCode = currency, UniqueReadablePaymentIdentifier = "P1" } }
+    };
+
+    private static FiscalResponse Store(TrustedFiscalModule module, Document document)
+    {
+        document.FiscalDocumentStartTime = module.CreateDocument(document.DocumentType, document.DocumentGuid).FiscalDocumentStartTime;
+        return module.StoreDocument(document);
+    }
+
+    [Fact]
+    public void Hungary_receipt_gets_the_box_document_number()
+    {
+        var module = NewHungary();
+        Assert.IsType<TrustedFiscalModuleHungary>(module.ModulImplementation);
+
+        var first = Store(module, Receipt(module, 1270, 1000, 1, 27, "HUF"));
+        var second = Store(module, Receipt(module, 508, 400, 1, 27, "HUF"));
+
+        Assert.Matches(@"^A29000001/\d{4}/\d{5}$", first.FiscalDocumentNumber);
+        Assert.Matches(@"^A29000001/\d{4}/\d{5}$", second.FiscalDocumentNumber);
+        Assert.NotEqual(first.FiscalDocumentNumber, second.FiscalDocumentNumber);
+    }
+
+    [Fact]
+    public void Hungary_box_refuses_a_document_list_of_a_fiscal_day_not_reached()
+    {
+        var module = (TrustedFiscalModuleHungary)NewHungary().ModulImplementation;
+
+        Assert.Throws<InvalidOperationException>(() => module.PrintDocumentList(9999));
+    }
+
+    [Fact]
+    public void Italy_receipt_is_printed_and_numbered_by_the_printer()
+    {
+        var module = NewItaly();
+        Assert.IsType<TrustedFiscalModuleItaly>(module.ModulImplementation);
+
+        var first = Store(module, Receipt(module, 2.44m, 2m, 1, 22, "EUR"));
+        var second = Store(module, Receipt(module, 11m, 10m, 2, 10, "EUR"));
+
+        Assert.Equal("99MEX000001", first.PrinterSerial());
+        Assert.NotNull(first.ZReportNumber());
+        Assert.True(first.FiscalisationDocumentNumber > 0);
+        Assert.Equal(first.FiscalisationDocumentNumber + 1, second.FiscalisationDocumentNumber);
+    }
+
+    [Fact]
+    public void Italy_printer_refuses_a_second_void_of_the_same_receipt()
+    {
+        var module = NewItaly();
+        var receipt = Receipt(module, 2.44m, 2m, 1, 22, "EUR");
+        Store(module, receipt);
+
+        Document Cancellation()
+        {
+            var cancel = Receipt(module, -2.44m, -2m, 1, 22, "EUR");
+            ((DocumentPositionItem)cancel.Positions[0]).Quantity = -2;
+            cancel.CancellationDocument = true;
+            cancel.DocumentReference = new DocumentReference { DocumentGuid = receipt.DocumentGuid, DocumentNumber = receipt.DocumentNumber, DocumentBookDate = receipt.BookDate, DocumentType = DocumentType.Receipt, ReferenceType = ReferenceType.Cancellation };
+            return cancel;
+        }
+
+        var voided = Store(module, Cancellation());
+        var again = Store(module, Cancellation());
+
+        Assert.True(string.IsNullOrEmpty(voided.ErrorDescription), voided.ErrorDescription);
+        Assert.Contains("FP_INVALID_REFERENCE", again.ErrorDescription);
+    }
+}
