@@ -1,3 +1,4 @@
+// Part of the stand-in for the tax authority services of Spain and Croatia (see Program.cs).
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;

@@ -1,3 +1,4 @@
+// Part of the stand-in for the tax authority services of Spain and Croatia (see Program.cs).
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
