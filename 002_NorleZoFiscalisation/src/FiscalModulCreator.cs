@@ -3,13 +3,21 @@ using NorleZo.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation;
+using NorleZo.Fiscalisation.Implementation.Bulgaria;
 using NorleZo.Fiscalisation.Implementation.Croatia;
 using NorleZo.Fiscalisation.Implementation.Germany;
+using NorleZo.Fiscalisation.Implementation.Greece;
 using NorleZo.Fiscalisation.Implementation.Hungary;
 using NorleZo.Fiscalisation.Implementation.Italy;
 using NorleZo.Fiscalisation.Implementation.Lithuania;
 using NorleZo.Fiscalisation.Implementation.NoFiscalisation;
+using NorleZo.Fiscalisation.Implementation.Poland;
+using NorleZo.Fiscalisation.Implementation.Romania;
+using NorleZo.Fiscalisation.Implementation.Serbia;
+using NorleZo.Fiscalisation.Implementation.Slovakia;
+using NorleZo.Fiscalisation.Implementation.Slovenia;
 using NorleZo.Fiscalisation.Implementation.Spain;
+using NorleZo.Fiscalisation.Implementation.Sweden;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.ClientStatus;
 using NorleZo.Fiscalisation.Storage;
@@ -114,6 +122,22 @@ namespace NorleZo.Fiscalisation
                     return new TrustedFiscalModuleSpain(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 case FiscalCountry.Croatia:
                     return new TrustedFiscalModuleCroatia(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Bulgaria:
+                    return new TrustedFiscalModuleBulgaria(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Romania:
+                    return new TrustedFiscalModuleRomania(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Poland:
+                    return new TrustedFiscalModulePoland(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Slovakia:
+                    return new TrustedFiscalModuleSlovakia(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Sweden:
+                    return new TrustedFiscalModuleSweden(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Slovenia:
+                    return new TrustedFiscalModuleSlovenia(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Serbia:
+                    return new TrustedFiscalModuleSerbia(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Greece:
+                    return new TrustedFiscalModuleGreece(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 default:
                     throw new NotSupportedException($"Fiscal country '{client.FiscalCountry}' is not supported.");
             }

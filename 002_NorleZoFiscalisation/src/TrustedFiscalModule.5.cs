@@ -175,7 +175,7 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
         }
 
         // All amounts are summed across currencies into one tax-free position, with net equal to
-        // gross and tax 0.
+        // gross and tax 0 (without a TaxFreeVat: VAT identification 0 at 0 %).
         var sum = openingStockPayment.Sum(s => s.Amount);
         var guid = documentGuid ?? Guid.NewGuid();
         var defaultVat = _fiscalModule.CountryProperties.TaxFreeVat;
@@ -205,8 +205,8 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
                     Caption = "OpeningStock",
                     NetValue = sum,
                     GrossValue = sum,
-                    VatIdentification = defaultVat.VatIdentification,
-                    VatPercent = defaultVat.VatPercent,
+                    VatIdentification = defaultVat?.VatIdentification ?? 0,
+                    VatPercent = defaultVat?.VatPercent ?? 0,
                     TaxValue = 0
                 }
             ],

@@ -103,7 +103,7 @@ namespace NorleZo.Fiscalisation
                             ForeignAmount = s.ForeignAmount,
                             ForeignAmountExchangeRate = s.ForeignAmountExchangeRate,
                             VoucherId = !string.IsNullOrEmpty(s.GetVoucherId()) ? s.GetVoucherId() : Guid.NewGuid().ToString(),
-                            VatIdentification = s.VatIdentification ?? GetTaxFreeVat().VatIdentification,
+                            VatIdentification = s.VatIdentification ?? GetTaxFreeVat()?.VatIdentification,
                             VatPercent = s.VatPercent ?? 0,
                             TaxValue = s.TaxValue ?? 0,
                         })).ToList();

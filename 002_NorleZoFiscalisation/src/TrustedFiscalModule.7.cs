@@ -48,7 +48,8 @@ namespace NorleZo.Fiscalisation
             // fixes both.
             Guid bookingGuid = documentGuid ?? Guid.NewGuid();
             // The payout is booked at the country's tax-free VAT definition, which is why the
-            // position has zero tax and equal net and gross values.
+            // position has zero tax and equal net and gross values. TaxFreeVat is optional: without
+            // it (no fiscalisation) VAT identification 0 at 0 % is booked.
             var vat = _fiscalModule.CountryProperties.TaxFreeVat;
 
             Dictionary<string, string> additionalFields = null;
@@ -87,8 +88,8 @@ namespace NorleZo.Fiscalisation
                         GrossValue = amountToBook,
                         NetValue = amountToBook,
                         TaxValue = 0,
-                        VatIdentification = vat.VatIdentification,
-                        VatPercent = vat.VatPercent,
+                        VatIdentification = vat?.VatIdentification ?? 0,
+                        VatPercent = vat?.VatPercent ?? 0,
                         PositionNumber = 0,
                         AdditionalFields = additionalFields
                     }

@@ -15,7 +15,7 @@ namespace NorleZo.Common
         /// <summary>
         /// The value, or the replacement where the value is null or empty.
         /// </summary>
-        public static string IsNullOrEmpty(string value, string replacement) => string.IsNullOrEmpty(value) ? replacement : value;
+        public static string IsNullOrEmpty(this string value, string replacement) => string.IsNullOrEmpty(value) ? replacement : value;
 
         public static MemoryStream GetMemoryStreamFromBase64(this string base64) => new MemoryStream(Convert.FromBase64String(base64));
 

@@ -23,6 +23,6 @@ namespace NorleZo.Fiscalisation
         /// Host name of the IoT hub the clients connect to as devices.
         /// </summary>
         public static string IotHost { get; set; } =
-            Environment.GetEnvironmentVariable("NORLEZO_IOT_HOST") ?? "127.0.0.1";
+            Environment.GetEnvironmentVariable("NORLEZO_IOT_HOST") ?? "127.0.0.1:7680";
     }
 }

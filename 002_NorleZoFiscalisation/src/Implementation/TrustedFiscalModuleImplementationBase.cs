@@ -994,10 +994,7 @@ namespace NorleZo.Fiscalisation.Implementation
 
             // The first VATIN identification is used when there are several. With none, VatNumber
             // stays unset.
-            if (Client.CompanyIdentification.ToList()
-                .Exists(g => g.Type == CompanyIdentification.IdentificationType.VatNumber))
-                status.VatNumber = Client.CompanyIdentification.First(f =>
-                    f.Type == CompanyIdentification.IdentificationType.VatNumber).Identification;
+            status.VatNumber = Client.CompanyVatNumber;
 
             status.FiscalCountry = Client.FiscalCountry;
 

@@ -72,12 +72,11 @@ public static class ClientLicensingExtensions
             throw new ArgumentNullException(nameof(licenseId));
         }
 
-        // Unlike the access license lookup, no null check is made on the claim or its Licenses
-        // list before use.
+        // No token gives no claim: no license, as in HasAccessLicense.
         var claim = ClientLicensing.GetClientLicenseClaim(fiscalClient.UniqueClientId, fiscalClient.LicenseConsumerId, fiscalClient.LicenseKey);
 
         // Comparison is ordinal and case-sensitive; a license that appears more than once still
         // just returns true.
-        return claim.Licenses.Exists(e => e.LicenseId == licenseId);
+        return claim?.Licenses.Exists(e => e.LicenseId == licenseId) == true;
     }
 }

@@ -36,7 +36,9 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
             { DebugInfoTypes.FlinkCommand, "flinkcommand" },
             { DebugInfoTypes.RawOutputBytes, "rawoutputbytes" },
             { DebugInfoTypes.RawOutputTransmissionEncoding, "rawoutputencoding" },
-            { DebugInfoTypes.RawResponse, "rawresponse" }
+            { DebugInfoTypes.RawResponse, "rawresponse" },
+            { DebugInfoTypes.DataSentToCountryAuthority, "datasenttocountryauthority" },
+            { DebugInfoTypes.DataReceivedFromCountryAuthority, "datareceivedfromcountryauthority" }
         };
 
         /// <summary>

@@ -53,5 +53,8 @@ public enum BusinessSector
     /// An entity that provides GasStation services
     /// </summary>
     [EnumMember(Value = "GasStation")]
-    GasStation
+    GasStation,
+
+    [EnumMember(Value = "Dining")]
+    Dining, // used by Portugal
 }

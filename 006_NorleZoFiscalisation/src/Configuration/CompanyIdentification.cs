@@ -46,6 +46,12 @@ namespace NorleZo.Fiscalisation.Configuration
             NL_OIN, // used by Norway
             [System.Runtime.Serialization.EnumMember(Value = "[16] = FID")]
             FID, // used by SAF-T (Saft)
+            [System.Runtime.Serialization.EnumMember(Value = "[17] = Saftpt")]
+            Saftpt, // used by Portugal
+            [System.Runtime.Serialization.EnumMember(Value = "[18] = CPR")]
+            CPR, // used by Denmark (001 ManagementController_Denmark)
+            [System.Runtime.Serialization.EnumMember(Value = "[19] = OrganizationIdentificationNumber")]
+            OrganizationIdentificationNumber, // used by Norway (001 ManagementController_Norway)
         }
 
         public virtual IdentificationType Type { get; set; }

@@ -141,4 +141,9 @@ public enum BusinessTransactionType
     [EnumMember(Value = "[136] = Rounding")]
     Rounding = 136, // used by Greece, Portugal
     TipToWaiter = 137, // used by SAF-T (Saft)
+    BookingWithBenefit = 138, // used by Portugal
+    BookingWithPaidcard = 139, // used by Portugal
+    BookingWithTicket = 140, // used by Portugal
+    ProvisionsOfService = 141, // used by Portugal
+    GenericAdditionalTax = 142, // used by Portugal
 }

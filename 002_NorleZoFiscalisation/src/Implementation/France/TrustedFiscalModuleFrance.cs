@@ -150,7 +150,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
                     documentNumber,
                     reprintCount.ToString(CultureInfo.InvariantCulture),
                     document.DocumentType.ToString(),
-                    DateTime.Now.ToString(TimestampFormat, CultureInfo.InvariantCulture),
+                    _LocalTime(DateTimeOffset.Now).ToString(TimestampFormat, CultureInfo.InvariantCulture),
                     GetUniqueCashRegisterId(),
                     last == null ? "N" : "Y",
                     last?.Signature ?? "");
@@ -217,7 +217,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
                          .Where(w => !string.IsNullOrEmpty(w.FiscalResponse?.Signature) && w.FiscalResponse.AdditionalFields.ContainsKey("SignedData"))
                          .GroupBy(g => g.Document?.DocumentType))
             {
-                errors.AddRange(_VerifyChain($"document {group.Key}", group.Select(s => (s.FiscalResponse.AdditionalFields["SignedData"]?.ToString(), s.FiscalResponse.Signature, (string)null))));
+                errors.AddRange(_VerifyChain($"document {group.Key}", group.OrderBy(o => o.FiscalResponse.FiscalisationDocumentNumber).Select(s => (s.FiscalResponse.AdditionalFields["SignedData"]?.ToString(), s.FiscalResponse.Signature, (string)null))));
             }
 
             errors.AddRange(_VerifyChain("reprint preliminary receipt", _TrailChain(frenchArchive.ReprintPreliminaryReceiptSignatures)));
@@ -340,7 +340,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
                 _FormatAmount(grandTotal.GrossGrandTotal),
                 _FormatAmount(cumulative),
                 _FormatAmount(absolute),
-                timeStamp.ToString(TimestampFormat, CultureInfo.InvariantCulture),
+                _LocalTime(timeStamp).ToString(TimestampFormat, CultureInfo.InvariantCulture),
                 GetUniqueCashRegisterId(),
                 type + periodId,
                 previous == null ? "N" : "Y",
@@ -358,6 +358,8 @@ namespace NorleZo.Fiscalisation.Implementation.France
             var since = previousArchive?.ArchiveDateTime ?? DateTime.MinValue;
             var jetEntries = _eventLog.FetchAllAfter(since).Concat(_purgeableEventLog.FetchAllAfter(since)).OrderBy(o => o.EventId).ToList();
             var properties = CountryProperties;
+            var documentStorage = FiscalStorageProvider.DocumentStorageProvider;
+            var closingIdentifier = documentStorage.GetNextEndOfDayNumber();
             var archive = new FrenchArchive
             {
                 LastArchiveDateTime = previousArchive?.ArchiveDateTime,
@@ -368,8 +370,10 @@ namespace NorleZo.Fiscalisation.Implementation.France
                 FiscalCountryModuleVersion = properties.CountryModuleVersion.ToString(),
                 ApplicationVersion = Client.CashRegister?.Software?.Version,
                 CertifiedVersion = ClientConfiguration.CertifiedVersions,
-                Documents = FiscalStorageProvider.DocumentStorageProvider.FetchStoredDocuments(since == DateTime.MinValue ? DateTime.MinValue : since, archiveDateTime)
-                    .Select(s => new FranceStoredDocument { ClosingIdentifier = s.ClosingIdentifier, Document = s.Document, FiscalResponse = s.FiscalResponse, TaxPositions = s.FiscalResponse?.TaxPositions })
+                // the documents of the period being closed (every closing writes an archive)
+                Documents = documentStorage.GetActualDocuments()
+                    .Select(s => (Document: s, Response: documentStorage.GetDocumentResponse(s.DocumentGuid)))
+                    .Select(s => new FranceStoredDocument { ClosingIdentifier = closingIdentifier, Document = s.Document, FiscalResponse = s.Response, TaxPositions = s.Response?.TaxPositions })
                     .ToList(),
                 AuditTrail = jetEntries.Where(w => !w.Purgable).ToList(),
                 TechTrail = jetEntries.Where(w => w.Purgable).ToList(),

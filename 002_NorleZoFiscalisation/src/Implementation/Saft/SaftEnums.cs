@@ -59,7 +59,8 @@ namespace NorleZo.Fiscalisation.Implementation.Saft.Models
     {
         Cancellation,
         Predecessor,
-        Reprint
+        Reprint,
+        GenericReference // used by Portugal
     }
 
     public enum SaftCustomerTypesEnum

@@ -31,4 +31,12 @@ public enum AdditionalTaxType
     /// </summary>
     [EnumMember(Value = "[99] = Other")]
     Other = 99,
+    CarbonDioxideEmission = 100, // used by Portugal
+    AlcoholProductionType = 101, // used by Portugal
+    AlcoholContent = 102, // used by Portugal
+    RestaurantConsumption = 103, // used by Portugal
+    FuelOilContent = 104, // used by Portugal
+    Isp = 105, // used by Portugal
+    WasteTax = 106, // used by Portugal
+    PaidBags = 107, // used by Portugal
 }

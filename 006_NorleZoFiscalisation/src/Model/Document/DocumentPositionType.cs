@@ -42,4 +42,5 @@ public enum DocumentPositionType
     EndOfDay = 19, // used by SAF-T (Saft)
     CompensationItem = 20, // used by SAF-T (Saft)
     ItemByDateAndWeek = 21, // used by Denmark
+    GenericAdditionalTax = 22, // used by Portugal
 }

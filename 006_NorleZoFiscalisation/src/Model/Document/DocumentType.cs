@@ -285,4 +285,7 @@ public enum DocumentType
     MasterProforma = 1210, // used by Denmark
     CashRegisterMessage = 1211, // used by Denmark
     ControlClosing = 1212, // used by Denmark
+    PaymentNote = 1213, // used by Portugal
+    OrderReceipt = 1214, // used by Portugal
+    TicketInvoice = 1215, // used by Portugal
 }

@@ -25,5 +25,7 @@ public enum ItemType
     [EnumMember(Value = "[0] = Article")]
     Article = 0,
     [EnumMember(Value = "[1] = Service")]
-    Service = 1
+    Service = 1,
+    [EnumMember(Value = "[2] = Item")]
+    Item = 2, // used by Portugal
 }

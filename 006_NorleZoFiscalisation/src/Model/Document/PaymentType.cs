@@ -78,4 +78,15 @@ public enum PaymentType
     OtherPayments = 28, // used by Slovakia
     DeductionForConversion = 29, // used by Serbia
     CreditSale = 30, // used by SAF-T (Saft)
+    Card = 31, // used by Portugal
+    VoucherValue = 32, // used by Portugal
+    BonusCard = 33, // used by Portugal
+    Bon = 34, // used by Portugal
+    OtherBonus = 35, // used by Portugal
+    Coupon = 36, // used by Portugal
+    BankTransfer = 37, // used by Portugal
+    Credit = 38, // used by Portugal
+    Debit = 39, // used by Portugal
+    Debt = 40, // used by Portugal
+    Other = 41, // used by Portugal
 }

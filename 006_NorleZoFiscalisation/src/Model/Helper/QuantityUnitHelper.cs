@@ -998,7 +998,7 @@ namespace NorleZo.Fiscalisation.Model.Helper
         /// <summary>
         ///     Same as the baseline TryGetIsoCode but returns a string representation of the Iso Code in all caps.
         /// </summary>
-        public static bool TryGetIsoCodeAllCaps(QuantityUnitIsoCode unitIsoCode, out string isoCode)
+        public static bool TryGetIsoCodeAllCaps(this QuantityUnitIsoCode unitIsoCode, out string isoCode)
         {
             // Same contract as TryGetIsoCode: null on a miss, with the out parameter assigned on
             // every path.

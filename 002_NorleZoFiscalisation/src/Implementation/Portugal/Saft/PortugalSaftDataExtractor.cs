@@ -1,4 +1,3 @@
-using NorleZo.Fiscalisation.Common;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Saft.Implementation;
 using NorleZo.Fiscalisation.Implementation.Saft.Models;

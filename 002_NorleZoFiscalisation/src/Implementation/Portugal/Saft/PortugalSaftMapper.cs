@@ -39,7 +39,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
     private static readonly Dictionary<Region, string> _regionMapper = new Dictionary<Region, string>
     {
-        { Region.PT, "PT-MA" }, { Region.EUR, "PT" }, { Region.PTAC, "PT-AC" }
+        { Region.Madeira, "PT-MA" }, { Region.Portugal, "PT" }, { Region.Acores, "PT-AC" }
     };
 
     private static readonly Dictionary<string, MovementType> _movementOfGoodsTypeMap =
@@ -116,7 +116,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
             AuditFileVersion          = "1.04_01",
             CompanyID                 = saftDocument.GeneralInfo.CompanyBusinessIdenticationNumber,
             TaxRegistrationNumber     = saftDocument.GeneralInfo.CompanyTaxNumber,
-            TaxAccountingBasis        = saftDocument.GeneralInfo.ProgramType.Value == ProgramType.Billing ? TaxAccountingBasis.F : TaxAccountingBasis.R,
+            TaxAccountingBasis        = saftDocument.GeneralInfo.ProgramType.Value == ProgramType.InvoicingAndReceipts ? TaxAccountingBasis.F : TaxAccountingBasis.R,
             CompanyName               = saftDocument.GeneralInfo.CompanyName,
             BusinessName              = null,
             CompanyAddress            = MapAddress(saftDocument.GeneralInfo.CompanyAddress, hardcodePT: true),
@@ -925,7 +925,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
             var productType = ProductType.O;
             switch (additionalType)
             {
-                case AdditionalTaxType.Luxury:
+                case AdditionalTaxType.LuxuryGoods:
                 case AdditionalTaxType.CarbonDioxideEmission:
                 case AdditionalTaxType.AlcoholProductionType:
                 case AdditionalTaxType.AlcoholContent:
@@ -1381,7 +1381,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
         }
 
         var result = addresses
-            .Where(a => a.AddressType == AddressType.Delivery)
+            .Where(a => a.AddressType == AddressType.DeliveryAddress)
             .Select(a => MapAddress(a))
             .ToArray();
 
@@ -1437,7 +1437,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
     private static CustomerAddressStructure[] MapCustomerShipToAddresses(List<SaftAddress> addresses)
     {
         var result = addresses
-            .Where(a => a.AddressType == AddressType.Delivery)
+            .Where(a => a.AddressType == AddressType.DeliveryAddress)
             .Select(a => MapCustomerAddress(a))
             .ToArray();
 
@@ -1603,7 +1603,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
         var partner = saftDocument.Partners[documentPartnerId];
         // Takes the first delivery address when there are several.
-        data.DeliveryAddress = partner.Addresses.Where(a => a.AddressType == AddressType.Delivery).FirstOrDefault();
+        data.DeliveryAddress = partner.Addresses.Where(a => a.AddressType == AddressType.DeliveryAddress).FirstOrDefault();
         data.BillingAddress = partner.GetBillingAddressOrDefault();
         data.IsBusiness = partner.IsBusiness ?? false;
         data.PartnerId = documentPartnerId;
@@ -1677,7 +1677,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
         // References are written only for cancellations that point to a generic reference. Every
         // other line gets null.
-        if (reference is not null && isCancellation && reference.ReferenceType == global::NorleZo.Fiscalisation.Model.ReferenceType.GenericReference)
+        if (reference is not null && isCancellation && reference.ReferenceType == SaftReferenceType.GenericReference)
         {
             return new[] { new References { Reason = reference.ReturnReasonText, Reference = reference.DocumentId } };
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using NorleZo.Common.Validation;
-using NorleZo.Fiscalisation.Implementation.Portugal.Common;
 using NorleZo.Fiscalisation.Implementation.Saft.Helpers;
 using NorleZo.Fiscalisation.Model;
 
