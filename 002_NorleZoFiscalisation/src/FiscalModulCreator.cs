@@ -3,8 +3,10 @@ using NorleZo.Common;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation;
+using NorleZo.Fiscalisation.Implementation.Austria;
 using NorleZo.Fiscalisation.Implementation.Bulgaria;
 using NorleZo.Fiscalisation.Implementation.Croatia;
+using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using NorleZo.Fiscalisation.Implementation.Greece;
 using NorleZo.Fiscalisation.Implementation.Hungary;
@@ -138,6 +140,10 @@ namespace NorleZo.Fiscalisation
                     return new TrustedFiscalModuleSerbia(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 case FiscalCountry.Greece:
                     return new TrustedFiscalModuleGreece(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Austria:
+                    return new TrustedFiscalModuleAustria(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.France:
+                    return new TrustedFiscalModuleFrance(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 default:
                     throw new NotSupportedException($"Fiscal country '{client.FiscalCountry}' is not supported.");
             }

@@ -304,7 +304,7 @@ namespace NorleZo.Fiscalisation
             // resend.
             if (FiscalModuleEnvironment != FiscalModuleEnvironment.Local)
                 throw new NotSupportedException("Its only possible for local service to upload files to cloud");
-            if (!FiscalClientStatus.Online)
+            if (!FiscalClientStatus.CloudConnectionPossible)
                 throw new ValidationException("Client isn't connected with cloud call cloudConnect first!");
 
             if (FiscalClientStatus.CloudMessagesQueued > 0)

@@ -79,7 +79,7 @@ namespace NorleZo.Fiscalisation;
             else
             {
                 var fiscalClientStatus = FiscalClientStatus;
-                if (!fiscalClientStatus.Online)
+                if (!fiscalClientStatus.CloudConnectionPossible)
                 {
                     return "Can't move to cloud because client isn't connected with cloud!";
                 }

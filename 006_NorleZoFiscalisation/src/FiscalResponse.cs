@@ -10,7 +10,9 @@ namespace NorleZo.Fiscalisation
     /// <summary>
     /// The answer of the fiscal module to a document: fiscal numbers, signature, tax positions and the
     /// country-specific fields, which the FiscalResponse[Country] helpers write and read by name.
+    /// Stored as "*.response.json", the name the document storage reads responses back by.
     /// </summary>
+    [Storage.StorageName("Response")]
     public class FiscalResponse
     {
         [JsonConstructor]

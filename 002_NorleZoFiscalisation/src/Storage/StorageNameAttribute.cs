@@ -1,3 +1,5 @@
+using System;
+
 namespace NorleZo.Fiscalisation.Storage
 {
     /// <summary>

@@ -205,10 +205,10 @@ namespace NorleZo.Fiscalisation.Implementation.NoFiscalisation
         {
             if (string.IsNullOrEmpty(destinationFolder)) throw new ArgumentNullException(nameof(destinationFolder));
 
-            // Appends a backslash only to an existing directory path without a trailing one.
-            if (!destinationFolder.EndsWith(@"\") && Directory.Exists(destinationFolder) && (File.GetAttributes(destinationFolder) & FileAttributes.Directory) == FileAttributes.Directory)
+            // Appends a directory separator only to an existing directory path without a trailing one.
+            if (!destinationFolder.EndsWith(Path.DirectorySeparatorChar) && Directory.Exists(destinationFolder) && (File.GetAttributes(destinationFolder) & FileAttributes.Directory) == FileAttributes.Directory)
             {
-                destinationFolder += "\\";
+                destinationFolder += Path.DirectorySeparatorChar;
             }
 
             if (!Directory.Exists(destinationFolder))
