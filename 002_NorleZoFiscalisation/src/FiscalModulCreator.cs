@@ -6,6 +6,7 @@ using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Implementation.Austria;
 using NorleZo.Fiscalisation.Implementation.Bulgaria;
 using NorleZo.Fiscalisation.Implementation.Croatia;
+using NorleZo.Fiscalisation.Implementation.Denmark;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using NorleZo.Fiscalisation.Implementation.Greece;
@@ -13,7 +14,9 @@ using NorleZo.Fiscalisation.Implementation.Hungary;
 using NorleZo.Fiscalisation.Implementation.Italy;
 using NorleZo.Fiscalisation.Implementation.Lithuania;
 using NorleZo.Fiscalisation.Implementation.NoFiscalisation;
+using NorleZo.Fiscalisation.Implementation.Norway;
 using NorleZo.Fiscalisation.Implementation.Poland;
+using NorleZo.Fiscalisation.Implementation.Portugal;
 using NorleZo.Fiscalisation.Implementation.Romania;
 using NorleZo.Fiscalisation.Implementation.Serbia;
 using NorleZo.Fiscalisation.Implementation.Slovakia;
@@ -144,6 +147,12 @@ namespace NorleZo.Fiscalisation
                     return new TrustedFiscalModuleAustria(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 case FiscalCountry.France:
                     return new TrustedFiscalModuleFrance(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Denmark:
+                    return new TrustedFiscalModuleDenmark(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Norway:
+                    return new TrustedFiscalModuleNorway(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Portugal:
+                    return new TrustedFiscalModulePortugal(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 default:
                     throw new NotSupportedException($"Fiscal country '{client.FiscalCountry}' is not supported.");
             }

@@ -141,8 +141,7 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
         }
 
         _clientStatusReporter = clientStatusReporter;
-        _cloudApiKey = cloudApiKey ?? string.Empty;
-        _cloudApiSecret = cloudApiSecret ?? string.Empty;
+        // the credentials are kept by CloudConnect once the cloud has accepted them (the service connects right after)
         _timeChecker = TimeCheckerFactory.Create(logger, fiscalModule.CountryProperties, client.UniqueClientId, storageProvider.FiscalModuleEnvironment);
 
         void Persist(Action<FiscalClient> change)

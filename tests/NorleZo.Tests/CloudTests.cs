@@ -1,0 +1,390 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using FiscalCloud;
+using ICSharpCode.SharpZipLib.Zip;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Cloud;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.ClientStatus;
+using Xunit;
+
+namespace NorleZo.Tests;
+
+/// <summary>
+/// The fiscal cloud stand-in (stubs/FiscalCloud, its IoT hub included) in-process on a free port; the service's cloud
+/// addresses (NorleZoCloudUrl) point at it.
+/// </summary>
+public sealed class FiscalCloudStandIn : IDisposable
+{
+    public const string Key = "cloud-key";
+    public const string Secret = "cloud-secret";
+
+    public readonly int Port = FreePort();
+    public readonly WebApplication App;
+    public readonly CloudState State;
+
+    public FiscalCloudStandIn()
+    {
+        App = Start(Port);
+        State = App.Services.GetRequiredService<CloudState>();
+        NorleZoCloudUrl.FiscalCloudServiceUrl = $"http://127.0.0.1:{Port}/api/v1/";
+        NorleZoCloudUrl.PresignedFunctionUrl = $"http://127.0.0.1:{Port}/api/v1/functions/";
+        NorleZoCloudUrl.IotHost = $"127.0.0.1:{Port}";
+    }
+
+    public static WebApplication Start(int port)
+    {
+        var app = FiscalCloudServer.Create(port, new Dictionary<string, string> { [Key] = Secret });
+        app.StartAsync().GetAwaiter().GetResult();
+        return app;
+    }
+
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    public void Dispose() => App.DisposeAsync().AsTask().Wait();
+}
+
+[CollectionDefinition("service")]
+public class ServiceCollection : ICollectionFixture<ServiceHost>
+{
+}
+
+/// <summary>
+/// The cloud jobs of the service from its routes, against the fiscal cloud stand-in; then the error paths of the upload
+/// queue. No licence token is issued: licensed features refuse.
+/// </summary>
+[Collection("service")]
+public class CloudTests : IClassFixture<FiscalCloudStandIn>
+{
+    private const string Credentials = "cloudApiKey=" + FiscalCloudStandIn.Key;
+
+    private readonly ServiceHost _host;
+    private readonly FiscalCloudStandIn _cloud;
+
+    public CloudTests(ServiceHost host, FiscalCloudStandIn cloud)
+    {
+        _host = host;
+        _cloud = cloud;
+    }
+
+    /// <summary>A client registered in the cloud with its licences and created locally (POST management/clients/withCloud).</summary>
+    private async Task<FiscalClient> CreateWithCloud()
+    {
+        var client = ServiceHost.NewClient();
+        client.TerminalNumber = Guid.NewGuid().ToString("N").Substring(0, 8);
+        client.CompanyIdentification[0].Identification = "ATU" + Random.Shared.Next(10000000, 99999999);
+        Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Post, "management/clients/withCloud", new
+        {
+            FiscalClient = client, Licenses = new[] { "CloudBackup", "CloudArchiveDE", "DigitalReceiptStore" }, CloudApiKey = FiscalCloudStandIn.Key, CloudApiSecret = FiscalCloudStandIn.Secret
+        }));
+        _host.Clients.Add(client.UniqueClientId);
+        return client;
+    }
+
+    private async Task Connect(Guid clientId)
+    {
+        var response = await _host.Send(HttpMethod.Post, $"management/cloud/connect?clientId={clientId}&{Credentials}", FiscalCloudStandIn.Secret);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+    }
+
+    [Fact]
+    public async Task ClientCreatedWithCloudIsRegisteredThereWithoutLicenceToken()
+    {
+        var client = await CreateWithCloud();
+
+        var terminal = _cloud.State.Terminals[client.UniqueClientId];
+        Assert.Equal(new[] { "CloudBackup", "CloudArchiveDE", "DigitalReceiptStore" }, terminal.Licenses);
+        Assert.Equal(client.LicenseConsumerId, terminal.LicenseConsumerId);
+        Assert.Equal(1, terminal.LicenseTokenRequests);
+        Assert.Null((await _host.Get<FiscalClient>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}")).LicenseKey);
+    }
+
+    [Fact]
+    public async Task ClientIsCreatedByCloudUpdatedAndRestored()
+    {
+        var client = await CreateWithCloud();
+        var identification = client.CompanyIdentification[0];
+        await _host.Send(HttpMethod.Delete, $"management/clients/{client.UniqueClientId}");
+
+        var byCompany = $"Type={identification.Type}&Identification={identification.Identification}&storeNumber=1&terminalNumber={client.TerminalNumber}&{Credentials}";
+        var byId = $"licenseConsumerId={client.LicenseConsumerId}&storeNumber=1&terminalNumber={client.TerminalNumber}&{Credentials}";
+        Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Put, "management/clients/byCloud?" + byCompany, FiscalCloudStandIn.Secret));
+        Assert.Equal("Test company", (await _host.Get<FiscalClient>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}")).CompanyName);
+        Assert.Equal(HttpStatusCode.UnprocessableEntity, (await _host.Send(HttpMethod.Put, "management/clients/byCloud/id?" + byId, FiscalCloudStandIn.Secret)).StatusCode);
+
+        Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Put, $"management/clients/byCloud/{client.UniqueClientId}?{Credentials}", FiscalCloudStandIn.Secret)).StatusCode);
+        Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Post, "management/clients/recovery/restoreByCloud/id?" + byId, FiscalCloudStandIn.Secret));
+        Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Post, "management/clients/recovery/restoreByCloud?" + byCompany, FiscalCloudStandIn.Secret));
+
+        var unknown = await _host.Send(HttpMethod.Put, $"management/clients/byCloud/id?licenseConsumerId={client.LicenseConsumerId}&storeNumber=1&terminalNumber=none&{Credentials}", FiscalCloudStandIn.Secret);
+        Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
+    }
+
+    [Fact]
+    public async Task CloudConnectsButTheLicenceServerRefusesTheLicence()
+    {
+        var client = await CreateWithCloud();
+        await Connect(client.UniqueClientId);
+        Assert.True((await _host.Get<FiscalClientStatus>(HttpMethod.Get, $"information/client/{client.UniqueClientId}/status")).CloudConnectionPossible);
+
+        var update = await _host.Send(HttpMethod.Post, $"management/cloud/updateLicense?clientId={client.UniqueClientId}&{Credentials}", FiscalCloudStandIn.Secret);
+        Assert.Equal(HttpStatusCode.BadRequest, update.StatusCode);
+        Assert.Contains("Error getting license key from cloud.", await update.Content.ReadAsStringAsync());
+        Assert.Equal(2, _cloud.State.Terminals[client.UniqueClientId].LicenseTokenRequests);
+        Assert.False(await _host.Get<bool>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}/licenses/license?licenseId=CloudBackup"));
+
+        var wrongSecret = await _host.Send(HttpMethod.Post, $"management/cloud/connect?clientId={client.UniqueClientId}&{Credentials}", "wrong");
+        Assert.Equal(HttpStatusCode.Forbidden, wrongSecret.StatusCode);
+    }
+
+    [Fact]
+    public async Task MessageQueueStopKeepsFilesAndStartSendsThem()
+    {
+        var client = await CreateWithCloud();
+        var cloudService = _host.Server.Services.GetRequiredService<CloudService>();
+        var file = Path.Combine(cloudService.GetLocalClientTempUploadDirectory(client.UniqueClientId), "U_1_queued.json");
+        File.WriteAllText(file, "{\"queued\":true}");
+        try
+        {
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Head, "management/cloud/queue?command=stop")).StatusCode);
+            await cloudService.AddNewFile(client.UniqueClientId, FiscalCloudStandIn.Key, FiscalCloudStandIn.Secret, "CloudArchiveDE", file);
+            Assert.True(File.Exists(file));
+            Assert.Empty(_cloud.State.FilesOf(client.UniqueClientId, null, null));
+
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Head, "management/cloud/queue?command=start")).StatusCode);
+            for (var i = 0; i < 100 && File.Exists(file); i++)
+                await Task.Delay(100);
+
+            Assert.False(File.Exists(file));
+            var stored = Assert.Single(_cloud.State.FilesOf(client.UniqueClientId, "CloudArchiveDE", ""));
+            Assert.Equal("{\"queued\":true}", Encoding.UTF8.GetString(stored.Content));
+            Assert.Equal(HttpStatusCode.UnprocessableEntity, (await _host.Send(HttpMethod.Head, "management/cloud/queue?command=pause")).StatusCode);
+        }
+        finally
+        {
+            cloudService.StopQueueProcessing = false;
+        }
+    }
+
+    [Fact]
+    public async Task ClientMovesToTheCloud()
+    {
+        var client = await CreateWithCloud();
+        await Connect(client.UniqueClientId);
+
+        var state = await _host.Get<string>(HttpMethod.Post, $"management/clients/{client.UniqueClientId}/moveToCloud?{Credentials}", FiscalCloudStandIn.Secret);
+        Assert.Equal("Finalized", state);
+        Assert.Equal("Finalized", _cloud.State.Terminals[client.UniqueClientId].MoveState);
+        Assert.True((await _host.Get<FiscalClient>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}")).MovedToCloud);
+    }
+
+    [Fact]
+    public async Task CloudBackupIsRefusedWithoutLicence()
+    {
+        var client = await CreateWithCloud();
+        await Connect(client.UniqueClientId);
+        var backupFile = Path.GetTempFileName();
+        try
+        {
+            Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Send(HttpMethod.Post, $"backup/{client.UniqueClientId}", backupFile)).StatusCode);
+            Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Send(HttpMethod.Delete, $"backup/{client.UniqueClientId}")).StatusCode);
+            Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Send(HttpMethod.Get, $"backup/{client.UniqueClientId}/restore")).StatusCode);
+            Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Send(HttpMethod.Post, $"backup/{client.UniqueClientId}/restore", Path.GetTempPath())).StatusCode);
+            Assert.Empty(_cloud.State.FilesOf(client.UniqueClientId, null, null));
+        }
+        finally
+        {
+            File.Delete(backupFile);
+        }
+    }
+
+    [Fact]
+    public async Task CloudSyncAsksTheCloudThenFindsNoEndOfDayFilesWithoutFiscalisation()
+    {
+        var client = await CreateWithCloud();
+        var notConnected = await _host.Send(HttpMethod.Get, $"cloudsync/{client.UniqueClientId}/isSyncRequired");
+        Assert.Contains("call cloudConnect first", await notConnected.Content.ReadAsStringAsync());
+
+        await Connect(client.UniqueClientId);
+        var required = await _host.Send(HttpMethod.Get, $"cloudsync/{client.UniqueClientId}/isSyncRequired");
+        Assert.Contains("not supported in this country", await required.Content.ReadAsStringAsync());
+        var send = await _host.Send(HttpMethod.Post, $"cloudsync/{client.UniqueClientId}/startSendingToCloud");
+        Assert.Contains("not supported in this country", await send.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task GermanCloudArchiveIsUploadedAndDownloadedWithoutTheBackupFolders()
+    {
+        var client = await CreateWithCloud();
+        await Connect(client.UniqueClientId);
+        var folder = Directory.CreateTempSubdirectory("archive-").FullName;
+        try
+        {
+            Directory.CreateDirectory(Path.Combine(folder, "export"));
+            Directory.CreateDirectory(Path.Combine(folder, "backup"));
+            Directory.CreateDirectory(Path.Combine(folder, "download"));
+            File.WriteAllText(Path.Combine(folder, "export", "cashpointclosing.csv"), "Z_KASSE_ID;Z_NR\n1;1\n");
+            File.WriteAllText(Path.Combine(folder, "backup", "data.bak"), "backup");
+
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Post, $"archive/de/{client.UniqueClientId}", new[]
+            {
+                new { Entity = Path.Combine(folder, "export"), Type = "ExportDirectory", Recursive = true },
+                new { Entity = Path.Combine(folder, "backup"), Type = "Backup", Recursive = true }
+            })).StatusCode);
+            var archive = Assert.Single(_cloud.State.FilesOf(client.UniqueClientId, "CloudArchiveDE", ""));
+            using (var zip = new ZipFile(new MemoryStream(archive.Content)))
+            {
+                Assert.Single(zip.Cast<ZipEntry>(), e => e.IsFile);
+            }
+
+            var today = DateTime.Today.ToString("yyyy-MM-dd");
+            Assert.Equal(HttpStatusCode.OK, (await _host.Send(HttpMethod.Get,
+                $"archive/de/{client.UniqueClientId}?fromDate={today}&tillDate={today}&destinationFolder={Uri.EscapeDataString(Path.Combine(folder, "download"))}")).StatusCode);
+            var downloaded = Assert.Single(Directory.GetFiles(Path.Combine(folder, "download"), "*.csv", SearchOption.AllDirectories));
+            Assert.Equal("Z_KASSE_ID;Z_NR\n1;1\n", File.ReadAllText(downloaded));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public async Task DigitalReceiptOfACloudClientIsRefusedForWantOfLicence()
+    {
+        var client = await CreateWithCloud();
+        await Connect(client.UniqueClientId);
+        using var form = new MultipartFormDataContent
+        {
+            { new ByteArrayContent(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n")), "file", "receipt.pdf" },
+            { new StringContent("{}"), "receiptMetaData" }
+        };
+
+        Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Http.PostAsync($"/api/v1/receipts/{client.UniqueClientId}", form)).StatusCode);
+        var cloudService = _host.Server.Services.GetRequiredService<CloudService>();
+        Assert.Empty(Directory.GetFiles(cloudService.GetLocalClientTempUploadDirectory(client.UniqueClientId)));
+        Assert.Empty(_cloud.State.FilesOf(client.UniqueClientId, null, null));
+    }
+
+    [Fact]
+    public async Task IotDirectMethodReachesIotServiceThroughTheHub()
+    {
+        var client = await CreateWithCloud();
+        await Connect(client.UniqueClientId);
+        // without a licence the service asks for no IoT access: the terminal is no device of the hub
+        using var hub = new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{_cloud.Port}/") };
+        hub.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic",
+            Convert.ToBase64String(Encoding.UTF8.GetBytes(FiscalCloudStandIn.Key + ":" + FiscalCloudStandIn.Secret)));
+        var call = new { methodName = "PushConfiguration", payload = new { }, responseTimeoutInSeconds = 10 };
+        Assert.Equal(HttpStatusCode.NotFound, (await hub.PostAsync($"twins/{client.UniqueClientId}/methods", Json(call))).StatusCode);
+
+        // the IoT access the cloud issues (as CloudConnect asks for it under a CloudArchive licence) makes the terminal a device
+        using var connector = new CloudConnector(NullLogger.Instance, nameof(CloudTests));
+        connector.Authenticate(FiscalCloudStandIn.Key, FiscalCloudStandIn.Secret);
+        var access = connector.Get<IoTModel>($"masterdata/terminals/{client.UniqueClientId}/iotAccess");
+
+        var pushed = new TaskCompletionSource<CommandExecutionParameter>();
+        var iotService = _host.Server.Services.GetRequiredService<IotService>();
+        iotService.AddPushConfigurationClientListener(client.UniqueClientId, access.AccessKey, FiscalCloudStandIn.Key, FiscalCloudStandIn.Secret,
+            (key, secret, parameter) => pushed.TrySetResult(parameter));
+
+        HttpResponseMessage answer = null;
+        for (var i = 0; i < 50 && answer?.StatusCode != HttpStatusCode.OK; i++)
+        {
+            await Task.Delay(100);
+            answer = await hub.PostAsync($"twins/{client.UniqueClientId}/methods", Json(call));
+        }
+
+        Assert.Equal(200, (int)JObject.Parse(await answer!.Content.ReadAsStringAsync())["status"]!);
+        Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(5000)));
+        Assert.NotNull(pushed.Task.Result);
+
+        var unknownMethod = await hub.PostAsync($"twins/{client.UniqueClientId}/methods", Json(new { methodName = "Reboot", payload = new { }, responseTimeoutInSeconds = 10 }));
+        Assert.Equal(501, (int)JObject.Parse(await unknownMethod.Content.ReadAsStringAsync())["status"]!);
+    }
+
+    [Fact]
+    public async Task QueuedFileIsKeptWhileTheCloudIsUnreachableAndSentOnRetry()
+    {
+        var clientId = Guid.NewGuid();
+        var folder = Directory.CreateTempSubdirectory("queue-").FullName;
+        var port = FiscalCloudStandIn.FreePort();
+        var cloudUrl = NorleZoCloudUrl.FiscalCloudServiceUrl;
+        NorleZoCloudUrl.FiscalCloudServiceUrl = $"http://127.0.0.1:{port}/api/v1/";
+        using var cloudService = new CloudService(NullLogger.Instance, folder);
+        WebApplication laterCloud = null;
+        try
+        {
+            var failures = new List<FileUploadFailureEventArgs>();
+            cloudService.FileUploadFailure += (_, e) => failures.Add(e);
+            var file = Path.Combine(cloudService.GetLocalClientTempUploadDirectory(clientId), "U_1_later.json");
+            File.WriteAllText(file, "later");
+
+            await cloudService.AddNewFile(clientId, FiscalCloudStandIn.Key, FiscalCloudStandIn.Secret, "CloudArchiveDE", file);
+            Assert.True(File.Exists(file));
+            Assert.Equal(1, cloudService.QueuedFiles);
+            Assert.Equal(file, Assert.Single(failures).FilenamePath);
+            Assert.True(cloudService.LastFileExceptions.ContainsKey(file));
+
+            laterCloud = FiscalCloudStandIn.Start(port);
+            cloudService.StartQueueProcessing();
+            for (var i = 0; i < 100 && File.Exists(file); i++)
+                await Task.Delay(100);
+
+            Assert.False(File.Exists(file));
+            Assert.Equal(0, cloudService.QueuedFiles);
+            Assert.Empty(cloudService.LastFileExceptions);
+            Assert.Equal("later", Encoding.UTF8.GetString(Assert.Single(laterCloud.Services.GetRequiredService<CloudState>().FilesOf(clientId, "CloudArchiveDE", "")).Content));
+        }
+        finally
+        {
+            NorleZoCloudUrl.FiscalCloudServiceUrl = cloudUrl;
+            if (laterCloud != null)
+                await laterCloud.DisposeAsync();
+            Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public async Task RefusedCredentialsRaiseTheAuthenticationFailureAndKeepTheFile()
+    {
+        var clientId = Guid.NewGuid();
+        var folder = Directory.CreateTempSubdirectory("queue-").FullName;
+        using var cloudService = new CloudService(NullLogger.Instance, folder);
+        try
+        {
+            AuthenticationFailureEventArgs failure = null;
+            cloudService.AuthenticationFailure += (_, e) => failure = e;
+            var file = Path.Combine(cloudService.GetLocalClientTempUploadDirectory(clientId), "U_1_refused.json");
+            File.WriteAllText(file, "refused");
+
+            await cloudService.AddNewFile(clientId, FiscalCloudStandIn.Key, "wrong secret", "CloudArchiveDE", file);
+
+            Assert.NotNull(failure);
+            Assert.Equal(clientId, failure.UniqueClientId);
+            Assert.Equal("wrong secret", failure.CloudApiSecret);
+            Assert.True(File.Exists(file));
+            Assert.Empty(_cloud.State.FilesOf(clientId, null, null));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
+    }
+
+    private static StringContent Json(object value) => new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
+}
