@@ -1612,10 +1612,10 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             string str;
 
-            // The reason parameter is not part of this request; only certificateSerial is sent.
             str = DoRequest(
                 $"management/austria/{clientId}/fon/certificate",
                 "DELETE", null,
+                new QueryParameter("reason", reason.ToString()),
                 new QueryParameter("certificateSerial", certificateSerial));
 
             LastServiceResponseString = str;
@@ -2090,7 +2090,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             queryParameters.Add(new QueryParameter("fromDate", fromDate));
             queryParameters.Add(new QueryParameter("tillDate", tillDate));
 
-            string str = DoRequest($"management/france/{clientId}/eventlog",
+            string str = DoRequest($"management/france/eventlog/{clientId}",
                         "GET", null,
                         queryParameters.ToArray());
 

@@ -126,7 +126,8 @@ public sealed class ServiceHost : ProgramServiceBase, IDisposable
 /// <summary>
 /// The service's routes in-process, one test per route family, then the error paths the global exception handler maps.
 /// </summary>
-public class ServiceTests : IClassFixture<ServiceHost>
+[Collection("service")]
+public class ServiceTests
 {
     private readonly ServiceHost _host;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using NorleZo.Fiscalisation.Implementation.Denmark;
-using NorleZo.Fiscalisation.Mapper;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.FiscalService.Base;
 using NorleZo.FiscalService.Base.Controllers;

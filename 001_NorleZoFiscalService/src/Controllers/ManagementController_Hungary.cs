@@ -64,7 +64,7 @@ namespace NorleZo.FiscalService.Controllers
         /// </summary>
         [Route("{clientId}/commands/getLedState")]
         [HttpPost]
-        public AdeleServiceHungary.LedStateHungary GetLedState([FromRoute] Guid clientId)
+        public NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary.LedStateHungary GetLedState([FromRoute] Guid clientId)
         {
             if (GetFiscalModuleImplementation(clientId, out TrustedFiscalModuleHungary fm))
             {

@@ -146,4 +146,6 @@ public enum BusinessTransactionType
     BookingWithTicket = 140, // used by Portugal
     ProvisionsOfService = 141, // used by Portugal
     GenericAdditionalTax = 142, // used by Portugal
+    [EnumMember(Value = "[143] = CashPayment")]
+    CashPayment = 143, // used by Canada
 }

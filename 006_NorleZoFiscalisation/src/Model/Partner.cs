@@ -49,6 +49,12 @@ namespace NorleZo.Fiscalisation.Model
         public List<DocumentAddress> Addresses { get; set; } = new List<DocumentAddress>();
 
         /// <summary>
+        /// Role of the partner's own address (used by Canada).
+        /// </summary>
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
+        public AddressType? AddressType { get; set; }
+
+        /// <summary>
         /// The partner's own address fields as an address without type.
         /// </summary>
         public DocumentAddress GetDefaultAddress()

@@ -10,4 +10,6 @@ public enum ReprintType
     Copy = 2, // used by Lithuania
     None = 3, // used by Lithuania
     TestDocument = 4, // used by Slovakia
+    Customer = 5, // used by Canada
+    Merchant = 6, // used by Canada
 }

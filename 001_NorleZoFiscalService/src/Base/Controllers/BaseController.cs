@@ -52,7 +52,7 @@ namespace NorleZo.FiscalService.Base.Controllers
 				throw new ArgumentNullException("clientId");
 			}
 			TrustedFiscalModule trustedFiscalModule = FiscalModuleCache.GetTrustedFiscalModule(clientId, "", "");
-			if (trustedFiscalModule.ModulImplementation is TFiscalModuleImplementation)
+			if (trustedFiscalModule?.ModulImplementation is TFiscalModuleImplementation)
 			{
 				fiscalModuleImplementation = (TFiscalModuleImplementation)trustedFiscalModule.ModulImplementation;
 				return true;

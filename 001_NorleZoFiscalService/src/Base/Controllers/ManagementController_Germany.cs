@@ -67,8 +67,8 @@ namespace NorleZo.FiscalService.Base.Controllers
 				return fiscalModuleGermany.Tse.Status;
 			}
 
-			// Unknown clients report Offline rather than an error.
-			return TseStatus.Offline;
+			// Unknown clients report Disconnected rather than an error.
+			return TseStatus.Disconnected;
 		}
 
 		[Route("{clientId}/tse/tar")]

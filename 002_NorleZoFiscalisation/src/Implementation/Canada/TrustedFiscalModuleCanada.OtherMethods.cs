@@ -50,11 +50,11 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             {
                 if (payment.PaymentType == PaymentType.Cash)
                     paymentMethodNote = "ARGENT COMPTANT";
-                if (payment.PaymentType == PaymentType.DebitCard)
+                if (payment.PaymentType == PaymentType.EcCard)
                     paymentMethodNote = "CARTE DE DÉBIT";
                 if (payment.PaymentType == PaymentType.CreditCard)
                     paymentMethodNote = "CARTE DE CRÉDIT";
-                if (payment.PaymentType == PaymentType.Coupons)
+                if (payment.PaymentType == PaymentType.Coupon)
                     paymentMethodNote = "COUPON";
                 if (payment.PaymentType == PaymentType.papierCadeaux)  
                     paymentMethodNote = "CERTIFICAT-CADEAU";
@@ -62,17 +62,17 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                     paymentMethodNote = "PORTFEUILLE ÉLECTRONIQUE"; 
                 if (payment.PaymentType == PaymentType.None)
                     paymentMethodNote = "AUCUN PAIEMENT";
-                if (payment.PaymentType == PaymentType.Cryptomonnaie)
+                if (payment.PaymentType == PaymentType.Crypto)
                     paymentMethodNote = "CRYPTOMONNAIE";
                 if (payment.PaymentType == PaymentType.portefeuilleElectroniqueClient)
                     paymentMethodNote = "PORTFEUILLE ÉLECTRONIQUE";
                 if (payment.PaymentType == PaymentType.fundsTransfer)
                     paymentMethodNote = "TRANSFER DE FONDS";
-                if (payment.PaymentType == PaymentType.other)
+                if (payment.PaymentType == PaymentType.Other)
                     paymentMethodNote = "AUTRE";
                 if (payment.PaymentType == PaymentType.MembershipLoyalty)
                     paymentMethodNote = "PROGRAMME DE FIDÉLISATION";
-                if (payment.PaymentType == PaymentType.cheque)
+                if (payment.PaymentType == PaymentType.Cheque)
                     paymentMethodNote = "CHÉQUE";
                 if (payment.PaymentType == PaymentType.Unknown)
                     paymentMethodNote = "INCONNU";

@@ -12,7 +12,6 @@ using NorleZo.Fiscalisation.Implementation.Canada.Communication;
 using NorleZo.Fiscalisation.Implementation.Canada.Models;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Model;
 using NorleZo.Fiscalisation.Implementation.Shared.Communication.Types;
-using NorleZo.Fiscalisation.Implementation.Shared.JSON;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Model.AuditLog;
@@ -65,11 +64,11 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 if (this.ClientConfiguration.SevCertSerialNumber == null ||
                     this.ClientConfiguration.WebSrmCertSerialNumber == null)
                 {
-                    clientStatus.State = FiscalClientState.JustCreatedNotActivated;
+                    clientStatus.State = FiscalClientState.NotInitialized;
                 }
                 else 
                 {
-                    clientStatus.State = FiscalClientState.Ok;
+                    clientStatus.State = FiscalClientState.Initialized;
                 }
 
                 return clientStatus;
@@ -195,7 +194,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
 
                 string newQuNoci = _GetNewFiscalDocumentNumber(this.TrustedFiscalModule);
 
-                decimal lastPositionnedValueAdjustment = this._CalculateAmounts(document).Item1;
+                decimal lastPositionnedValueAdjustment = _CalculateAmounts(document).Item1;
 
                 // The reference is stored after sending, so later documents can refer to this one.
                 // Validation rejects references to documents this store does not know.
@@ -264,7 +263,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 // Customer or Merchant change the type, and voided documents keep the cancellation
                 // type unless one of those later checks overrides it.
                 logEntryType = LogEntryType.SRS_NormalCopyPrintingTransaction;
-                if (document.DocumentType == DocumentType.VoidDocument)
+                if (document.DocumentType == DocumentType.Void)
                 {
                     logEntryType = LogEntryType.SRS_CancellationVoided;
                 }
@@ -293,7 +292,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                         document.User
                     ), true, out bool addLogResult);
 
-                decimal lastPositionnedValueAdjustment = this._CalculateAmounts(document).Item1;
+                decimal lastPositionnedValueAdjustment = _CalculateAmounts(document).Item1;
 
                 _GetDocumentStore().StoreDocumentReference(document);
 
@@ -868,7 +867,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             // (including error responses) are used, whatever the year's own documents say. For
             // past years the values found in the loops above are used.
             NorleZo.Fiscalisation.Model.Document.Document lastFiscalDocument = (selectedYear == DateTime.Now.Year) ? this.TrustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocument(true) : lastDocument;
-            FiscalResponse lastFiscalResponseForReport = (selectedYear == DateTime.Now.Year) ? this.TrustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(includeNotSent: false, includeSentError: true) : lastFiscalResponse;
+            FiscalResponse lastFiscalResponseForReport = (selectedYear == DateTime.Now.Year) ? this.TrustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(onlyActual: false, requiresFiscalResponseSignature: true) : lastFiscalResponse;
 
             var report = new UserReportCanada();
             report.BusinessIdentificationNumber = clientConfigurationCA.GstNumberUser ?? "";
@@ -1012,11 +1011,11 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         protected override FiscalResponse GetEmptyFiscalResponse()
         {
             return FiscalResponseCanada.GetFiscalResponseCanada(
-                fiscalDocumentType: 0,
+                fiscalisationDocumentNumber: 0,
                 taxPositions: null,
-                fiscalDocumentTotalAmount: 0,
-                fiscalDocumentSignature: "",
-                dailyClosingIdentifier: this.GetUniqueCashRegisterId(),
+                fiscalDocumentStartTime: 0,
+                signature: "",
+                cashRegisterId: this.GetUniqueCashRegisterId(),
                 printingFields: new Dictionary<string, string>(),
                 errorDescription: string.Empty,
                 qrCode: string.Empty,
@@ -1028,7 +1027,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 psiNoTrans: string.Empty,
                 psiDatTrans: string.Empty,
                 noLot: string.Empty,
-                datLot: string.Empty,
+                datLog: string.Empty,
                 noTPS: string.Empty,
                 noTVQ: string.Empty,
                 jsonVersi: string.Empty,
@@ -1038,7 +1037,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 thumbprint: string.Empty,
                 reprintType: null,
                 fiscalDocumentNumber: "0",
-                lastPositionnedValueAdjustment: 0.00M,
+                lastPositionNetValueAdjustment: 0.00M,
                 errors: new List<ResponseError>()
             );
         }
@@ -1046,11 +1045,11 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         private FiscalResponse _getFiscalResponse(string deviceIdentifier, string casEssai, string noTPS, string noTVQ, string jsonVersi)
         {
             return FiscalResponseCanada.GetFiscalResponseCanada(
-                fiscalDocumentType: 0,
+                fiscalisationDocumentNumber: 0,
                 taxPositions: null,
-                fiscalDocumentTotalAmount: 0,
-                fiscalDocumentSignature: "",
-                dailyClosingIdentifier: this.GetUniqueCashRegisterId(),
+                fiscalDocumentStartTime: 0,
+                signature: "",
+                cashRegisterId: this.GetUniqueCashRegisterId(),
                 printingFields: new Dictionary<string, string>(),
                 errorDescription: string.Empty,
                 qrCode: string.Empty,
@@ -1062,7 +1061,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 psiNoTrans: string.Empty,
                 psiDatTrans: string.Empty,
                 noLot: string.Empty,
-                datLot: string.Empty,
+                datLog: string.Empty,
                 noTPS: noTPS,
                 noTVQ: noTVQ,
                 jsonVersi: jsonVersi,
@@ -1072,7 +1071,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 thumbprint: string.Empty,
                 reprintType: null,
                 fiscalDocumentNumber: "0",
-                lastPositionnedValueAdjustment: 0.00M,
+                lastPositionNetValueAdjustment: 0.00M,
                 errors: new List<ResponseError>()
             );
         }
@@ -1106,11 +1105,11 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         )
         {
             return FiscalResponseCanada.GetFiscalResponseCanada(
-                fiscalDocumentType: 0,
+                fiscalisationDocumentNumber: 0,
                 taxPositions: taxPositions,
-                fiscalDocumentTotalAmount: 0,
-                fiscalDocumentSignature: signature,
-                dailyClosingIdentifier: this.GetUniqueCashRegisterId(),
+                fiscalDocumentStartTime: 0,
+                signature: signature,
+                cashRegisterId: this.GetUniqueCashRegisterId(),
                 printingFields: printingFields,
                 errorDescription: errorDescription,
                 qrCode: qrCode,
@@ -1122,7 +1121,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 psiNoTrans: psiNoTrans,
                 psiDatTrans: psiDatTrans,
                 noLot: noLot,
-                datLot: datLot,
+                datLog: datLot,
                 noTPS: noTPS,
                 noTVQ: noTVQ,
                 jsonVersi: jsonVersi,
@@ -1132,7 +1131,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 thumbprint: thumbprint,
                 reprintType: reprintType,
                 fiscalDocumentNumber: fiscalDocumentNumber,
-                lastPositionnedValueAdjustment: lastPositionnedValueAdjustment,
+                lastPositionNetValueAdjustment: lastPositionnedValueAdjustment,
                 errors: errors
             );
         }
@@ -1147,7 +1146,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         /// </summary>
         private string _GetNewFiscalDocumentNumber(TrustedFiscalModule trustedFiscalModule)
         {
-            var lastFiscalResponse = trustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(includeNotSent: false, includeSentError: true);
+            var lastFiscalResponse = trustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(onlyActual: false, requiresFiscalResponseSignature: true);
             var lastFiscalDocumentNumber = lastFiscalResponse != null ? lastFiscalResponse.FiscalDocumentNumber : "TODO";
 
             string newFiscalDocumentNumber = "1";
@@ -1216,7 +1215,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         /// </summary>
         private string _GetPreviousSignature()
         {
-            var lastFiscalResponse = this.TrustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(includeNotSent: false, includeSentError: true);
+            var lastFiscalResponse = this.TrustedFiscalModule.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(onlyActual: false, requiresFiscalResponseSignature: true);
 
             // RQ info about the first document: "Avoir la chaine à 88 caractère Numérique (0 à 9) ou alpha (Espace à_)."
             var nullString = "========================================================================================";
@@ -1466,7 +1465,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             {
                 if (documentPositionBase is DocumentPositionItemBase position)
                 {
-                    IEnumerable<DocumentTaxPosition> taxPositions = position.GetTaxPositionsFromSinglePosition(document.AutomaticVatCalculation);
+                    IEnumerable<DocumentTaxPosition> taxPositions = DocumentExtension.GetTaxPositionsFromSinglePosition(position, document.AutomaticVatCalculation);
 
                     afterTaxation += taxPositions.Sum(s => s.GrossAmount);
                     beforeTaxation += taxPositions.Sum(s => s.NetAmount);
@@ -1794,7 +1793,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                     {
                         AmountBeforeTaxation = document.GetTotalNetAmount().ToQuebecDecimalString(9, 2),
                         TransactionDate = document.DocumentReference.DocumentBookDate.DateTime.ToQuebecFormattedDateTime(),
-                        TransactionNr = document.DocumentReference.DocumentNumber.ToAsciiString(length: -1, useReplacementCharacter: true)
+                        TransactionNr = document.DocumentReference.DocumentNumber.ToAsciiString(maxLength: -1)
                     }
                 };
             }
@@ -1903,8 +1902,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             }
 
             return inputStr.ToAsciiString(
-                length: length,
-                useReplacementCharacter: true
+                maxLength: length
             );
         }
 

@@ -232,4 +232,20 @@ public enum LogEntryType
     PriceCheck = 10024, // used by Denmark
     CloseSystem = 10025, // used by Denmark
     DocumentCopy = 10026, // used by Denmark
+    CanadaWebSRMErrorPart = 10027, // used by Canada
+    SRS_TrainingMode = 10028, // used by Canada
+    SRS_NormalMode = 10029, // used by Canada
+    SVS_ItemRemoval = 10030, // used by Canada
+    SAF_T_PowerDown = 10031, // used by Canada
+    SAF_T_PowerUp = 10032, // used by Canada
+    SRS_SystemError = 10033, // used by Canada
+    SRS_NormalCopyPrintingTransaction = 10034, // used by Canada
+    SRS_CancellationVoided = 10035, // used by Canada
+    SRS_ClientCopyReceipt = 10036, // used by Canada
+    SRS_ClientCopyBill = 10037, // used by Canada
+    SRS_CopyMerchantReceipt = 10038, // used by Canada
+    SRS_CopyMerchantBill = 10039, // used by Canada
+    SRS_DocumentCancellation = 10040, // used by Canada
+    SAF_T_TraceLogin = 10041, // used by Canada
+    SRS_UserReport = 10042, // used by Canada
 }

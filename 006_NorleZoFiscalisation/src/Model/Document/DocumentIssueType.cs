@@ -9,4 +9,7 @@ public enum DocumentIssueType
     DigitalReceipt = 1,
     PaperAndDigitalReceipt = 2,
     NotIssued = 3,
+    Reverse = 4, // used by Canada
+    Copy = 5, // used by Canada
+    Duplicate = 6, // used by Canada
 }

@@ -288,4 +288,10 @@ public enum DocumentType
     PaymentNote = 1213, // used by Portugal
     OrderReceipt = 1214, // used by Portugal
     TicketInvoice = 1215, // used by Portugal
+    [EnumMember(Value = "[1216] = QuoteOrOrder")]
+    QuoteOrOrder = 1216, // used by Canada
+    [EnumMember(Value = "[1217] = Transfer")]
+    Transfer = 1217, // used by Canada
+    [EnumMember(Value = "[1218] = UserDocument")]
+    UserDocument = 1218, // used by Canada
 }

@@ -89,4 +89,10 @@ public enum PaymentType
     Debit = 39, // used by Portugal
     Debt = 40, // used by Portugal
     Other = 41, // used by Portugal
+    papierCadeaux = 42, // used by Canada
+    PortefeuilleElectronique = 43, // used by Canada
+    portefeuilleElectroniqueClient = 44, // used by Canada
+    fundsTransfer = 45, // used by Canada
+    MembershipLoyalty = 46, // used by Canada
+    Unknown = 47, // used by Canada
 }

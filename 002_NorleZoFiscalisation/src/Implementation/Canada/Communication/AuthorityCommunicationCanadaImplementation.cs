@@ -1,7 +1,5 @@
 using Microsoft.Extensions.Logging;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.FiscalStorage;
-using NorleZo.Fiscalisation.FiscalStorage.Sql;
 using NorleZo.Fiscalisation.Implementation.Canada.Batch;
 using NorleZo.Fiscalisation.Implementation.Canada.Model;
 using NorleZo.Fiscalisation.Implementation.Canada.Models;
@@ -269,8 +267,8 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
             // from it.
             var stateAtLastDocumentSigned =
                 this._trustedFiscalModuleCanada.FiscalStorageProvider.DocumentStorageProvider.GetLastDocumentResponse(
-                    ignoreUnfiscalizedIdentifiers: false,
-                    considerOnlyCurrentYear: true
+                    onlyActual: false,
+                    requiresFiscalResponseSignature: true
                 );
 
             // counters start again with every new year
@@ -753,10 +751,10 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
 
             this._trustedFiscalModuleCanada.AddAuditLog(
                 new AuditLogEntry(
-                    clientIdentifier: this.Client.UniqueClientId,
-                    created: DateTime.Now,
-                    type: LogEntryType.CanadaWebSRMErrorPart,
-                    eventData: errorLogInformation
+                    uniqueClientId: this.Client.UniqueClientId,
+                    auditDateTime: DateTime.Now,
+                    logEntryType: LogEntryType.CanadaWebSRMErrorPart,
+                    message: errorLogInformation
                 ),
                 out bool _
             );

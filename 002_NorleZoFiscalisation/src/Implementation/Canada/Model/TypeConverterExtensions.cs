@@ -203,8 +203,8 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Model
             }
 
             // Any reprint type other than true or duplicata reprint maps to "SOB".
-            return reprintType == ReprintType.TrueReprint ? "RPR" 
-                    : (reprintType == ReprintType.DuplicataReprint ? "DUP" :
+            return reprintType == ReprintType.Reproduction ? "RPR" 
+                    : (reprintType == ReprintType.Duplicate ? "DUP" :
                         "SOB");
         }
 

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Logging;
 using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Security;
-using NorleZo.Common.HelpersAndExtensions;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Canada.Model;
 using NorleZo.Fiscalisation.Implementation.Canada.WebSrm.Model;
