@@ -110,7 +110,7 @@ namespace FiscalServiceClientSample.net2 {
                             Id = "STK"
                     },
                     InHouse = false,
-                    BusinessTransactionType = BusinessTransactionType.Goods
+                    BusinessTransactionType = BusinessTransactionType.Revenue
             });
 
             document.Payments.Add(new DocumentPayment {

@@ -178,6 +178,15 @@ public static class FiscalCloudServer
 
         api.MapGet("configuration/{country}/clientConfiguration/{id:guid}", (string country, Guid id) =>
             state.CountryConfigurations.TryGetValue($"{country}/{id}", out var json) ? Results.Text(json, "application/json") : Results.NoContent());
+
+        // Canada: the WEB-SRM device identifier of a terminal, kept after its enrolment and removed when it leaves WEB-SRM
+        api.MapPost("configuration/ca/terminalInsights/{id:guid}", async (Guid id, HttpContext context) =>
+        {
+            state.CountryConfigurations[$"ca/terminalInsights/{id}"] = await new StreamReader(context.Request.Body).ReadToEndAsync();
+            return Results.Json(true);
+        });
+
+        api.MapDelete("configuration/ca/terminalInsights/{id:guid}", (Guid id) => Results.Json(state.CountryConfigurations.TryRemove($"ca/terminalInsights/{id}", out _)));
     }
 
     private static void _MapStorage(WebApplication app, RouteGroupBuilder api, CloudState state)
