@@ -1,0 +1,121 @@
+using System;
+using System.Linq;
+using System.Net;
+using NorleZo.Common.Validation;
+using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.AuditLog;
+using NorleZo.Fiscalisation.Model.Document;
+using Xunit;
+
+namespace NorleZo.ClientTests
+{
+    /// <summary>
+    /// The client library (010, on 009's model) against the running service: the client, a receipt stored and read back,
+    /// validation and error statuses as the library reports them.
+    /// </summary>
+    public class FiscalServiceClientTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture _service;
+
+        public FiscalServiceClientTests(ServiceFixture service)
+        {
+            _service = service;
+        }
+
+        private Document NewReceipt(Guid clientId, decimal paid = 3.5m)
+        {
+            // The transaction is started by CreateDocument; its start time goes into the document.
+            var receipt = new Document(_service.Client.CreateDocument(clientId, DocumentType.Receipt))
+            {
+                UniqueClientId = clientId,
+                DocumentGuid = Guid.NewGuid(),
+                DocumentType = DocumentType.Receipt,
+                DocumentNumber = "1",
+                CreateDate = DateTime.Now,
+                BookDate = DateTime.Now,
+                User = new User { Id = "1", Caption = "Cashier" }
+            };
+            receipt.DocumentId = "R-" + receipt.DocumentGuid.ToString("N").Substring(0, 8);
+            receipt.Positions.Add(new DocumentPositionItem
+            {
+                ItemId = "4711", ItemCaption = "Kaffee", Quantity = 1, QuantityUnit = new QuantityUnit { Id = "Stk" },
+                VatIdentification = 1, VatPercent = 20, NetValue = 2.92m, TaxValue = 0.58m, GrossValue = 3.5m,
+                BaseNetValue = 2.92m, BaseTaxValue = 0.58m, BaseGrossValue = 3.5m, BusinessTransactionType = BusinessTransactionType.Revenue
+            });
+            receipt.Payments.Add(new DocumentPayment { Amount = paid, PaymentType = PaymentType.Cash, Caption = "Bar", CurrencyIsoCode = "EUR" });
+            return receipt;
+        }
+
+        [Fact]
+        public void TheCreatedClientIsListedAndReadBack()
+        {
+            Assert.Contains(_service.Client.GetClients(), c => c.UniqueClientId == _service.ClientId);
+
+            var client = _service.Client.GetClient(_service.ClientId);
+            Assert.Equal(FiscalCountry.NoFiscalisation, client.FiscalCountry);
+            Assert.Equal("Client tests", client.CompanyName);
+            Assert.Equal(CompanyIdentification.IdentificationType.VatNumber, client.CompanyIdentification.Single().Type);
+        }
+
+        [Fact]
+        public void AReceiptIsStoredAndReadBack()
+        {
+            var receipt = NewReceipt(_service.ClientId);
+            Assert.Empty(_service.Client.ValidateDocument(receipt));
+
+            var response = _service.Client.StoreDocument(receipt);
+            Assert.Equal(FiscalCountry.NoFiscalisation, response.FiscalCountry);
+            Assert.Equal(ServiceFixture.StoreNumber + "-" + ServiceFixture.TerminalNumber, response.CashRegisterId);
+
+            Assert.True(_service.Client.DocumentExists(_service.ClientId, receipt.DocumentGuid));
+            var stored = _service.Client.GetDocument(_service.ClientId, receipt.DocumentGuid);
+            Assert.Equal(DocumentType.Receipt, stored.DocumentType);
+            Assert.Equal(receipt.DocumentId, stored.DocumentId);
+            var item = Assert.IsType<DocumentPositionItem>(stored.Positions.Single());
+            Assert.Equal("4711", item.ItemId);
+            Assert.Equal(3.5m, item.GrossValue);
+            Assert.Equal(PaymentType.Cash, stored.Payments.Single().PaymentType);
+            Assert.Equal(response.CashRegisterId, _service.Client.GetDocumentResponse(_service.ClientId, receipt.DocumentGuid).CashRegisterId);
+            Assert.Equal(receipt.DocumentGuid, _service.Client.GetDocument(_service.ClientId, receipt.DocumentId).DocumentGuid);
+        }
+
+        [Fact]
+        public void TheServersCountryPropertiesAndAuditLogAreRead()
+        {
+            // the server writes the names of its whole enums ("[3] = Bill", "positiveSale"): the client model reads them
+            var properties = _service.Client.GetFiscalCountryProperties(_service.ClientId);
+            Assert.Equal(FiscalCountry.NoFiscalisation, properties.FiscalCountry);
+            Assert.Contains(DocumentType.Bill, properties.NotSupportedDocumentTypes);
+
+            var receipt = NewReceipt(_service.ClientId);
+            _service.Client.StoreDocument(receipt);
+            Assert.Contains(_service.Client.GetAuditLog(_service.ClientId), e => e.LogEntryType == LogEntryType.PositiveSale && e.DocumentGuid == receipt.DocumentGuid);
+        }
+
+        [Fact]
+        public void AnUnknownDocumentOrClientIsReportedAbsent()
+        {
+            Assert.False(_service.Client.DocumentExists(_service.ClientId, Guid.NewGuid()));
+            Assert.Null(_service.Client.GetClient(Guid.NewGuid()));
+        }
+
+        [Fact]
+        public void AReceiptWhosePaymentsDoNotMatchItsPositionsIsReportedByValidation()
+        {
+            var errors = _service.Client.ValidateDocument(NewReceipt(_service.ClientId, paid: 5m));
+            Assert.Contains(errors, e => e.ErrorLevel == ErrorLevel.Error);
+        }
+
+        [Fact]
+        public void AnErrorStatusOfTheServiceSurfacesAsTheClientsException()
+        {
+            var receipt = NewReceipt(_service.ClientId);
+            receipt.UniqueClientId = Guid.NewGuid();
+
+            var ex = Assert.Throws<WebException>(() => _service.Client.StoreDocument(receipt));
+            Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)ex.Response).StatusCode);
+        }
+    }
+}
