@@ -5,6 +5,7 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Implementation.Austria;
 using NorleZo.Fiscalisation.Implementation.Bulgaria;
+using NorleZo.Fiscalisation.Implementation.Canada;
 using NorleZo.Fiscalisation.Implementation.Croatia;
 using NorleZo.Fiscalisation.Implementation.Denmark;
 using NorleZo.Fiscalisation.Implementation.France;
@@ -153,6 +154,8 @@ namespace NorleZo.Fiscalisation
                     return new TrustedFiscalModuleNorway(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 case FiscalCountry.Portugal:
                     return new TrustedFiscalModulePortugal(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
+                case FiscalCountry.Canada:
+                    return new TrustedFiscalModuleCanada(client, _logger, storeConfiguration, storageProvider, _cloudService, cloudApiKey, cloudApiSecret, _iotService);
                 default:
                     throw new NotSupportedException($"Fiscal country '{client.FiscalCountry}' is not supported.");
             }

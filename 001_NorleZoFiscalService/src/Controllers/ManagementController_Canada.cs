@@ -4,7 +4,6 @@ using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Implementation.Canada;
 using NorleZo.Fiscalisation.Implementation.Canada.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Model.Document.AbstractParts;
 using NorleZo.FiscalService.Base;
 using NorleZo.FiscalService.Base.Controllers;
 using Microsoft.AspNetCore.Authorization;

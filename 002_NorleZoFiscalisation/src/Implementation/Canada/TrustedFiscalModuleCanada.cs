@@ -136,9 +136,9 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         }
 
         /// <summary>
-        /// Removes the certificates, then the user. Both network calls need the SEV serial number,
-        /// so the check is made once up front. RemoveCertificates clears the configuration before
-        /// RemoveUser runs, which then throws because its own certificate check fails.
+        /// Removes the user, then the certificates. Both network calls need the SEV serial number,
+        /// so the check is made once up front; the user goes first, as its removal is authenticated
+        /// with the SEV certificate that RemoveCertificates revokes and clears from the configuration.
         /// </summary>
         public override FiscalResponse DecommissionClient(NorleZo.Fiscalisation.Model.Document.Document endDocument)
         {
@@ -148,8 +148,9 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 // WEB-SRM serial number is treated as already decommissioned.
                 if (this.ClientConfiguration.SevCertSerialNumber != null)
                 {
+                    FiscalResponse removeUserResponse = this.RemoveUser(endDocument, null);
                     this.RemoveCertificates(endDocument, null);
-                    return this.RemoveUser(endDocument, null);
+                    return removeUserResponse;
                 }
                 else
                 {

@@ -226,6 +226,18 @@ namespace NorleZo.Fiscalisation.Model.AuditLog
                 items = preItems.ToArray();
             }
 
+            // A type name with '_' (e.g. SRS_TrainingMode) was split as well: its parts are joined
+            // again (the longest defined name), so the fields after it keep their positions.
+            for (int parts = items.Length - 3; parts > 1; parts--)
+            {
+                string typeName = string.Join("_", items, 2, parts);
+                if (Enum.IsDefined(typeof(LogEntryType), typeName))
+                {
+                    items = items.Take(2).Append(typeName).Concat(items.Skip(2 + parts)).ToArray();
+                    break;
+                }
+            }
+
             // Split always returns at least one item, so this check never throws.
             if (items.Length == 0)
             {

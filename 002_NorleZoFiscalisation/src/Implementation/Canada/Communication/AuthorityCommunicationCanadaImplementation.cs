@@ -749,13 +749,14 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
                 )
             );
 
-            this._trustedFiscalModuleCanada.AddAuditLog(
+            this._trustedFiscalModuleCanada.TrustedFiscalModule.AddAuditLog(
                 new AuditLogEntry(
                     uniqueClientId: this.Client.UniqueClientId,
                     auditDateTime: DateTime.Now,
                     logEntryType: LogEntryType.CanadaWebSRMErrorPart,
                     message: errorLogInformation
                 ),
+                true,
                 out bool _
             );
         }

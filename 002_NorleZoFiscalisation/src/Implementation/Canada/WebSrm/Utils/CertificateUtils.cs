@@ -32,7 +32,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.WebSrm.Utils
             var attributes = subject.Split(';', StringSplitOptions.RemoveEmptyEntries).Select(part => part.Split('=', 2)).ToList();
             var oids = attributes.Select(a => _AttributeOid(a[0].Trim())).ToList();
             var values = attributes.Select(a => a.Length > 1 ? a[1] : "").ToList();
-            var request = new Pkcs10CertificationRequest(new Asn1SignatureFactory("SHA256WITHECDSA", keys.Private), new X509Name(oids, values), keys.Public, null);
+            var request = new Pkcs10CertificationRequest(new Asn1SignatureFactory("SHA256WITHECDSA", keys.Private), new X509Name(oids, values), keys.Public, new DerSet());
 
             string csr = "-----BEGIN CERTIFICATE REQUEST-----\n" + Convert.ToBase64String(request.GetEncoded()) + "\n-----END CERTIFICATE REQUEST-----";
             return (keys, csr);
