@@ -2259,12 +2259,10 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            // The block numbers are sent under the names fromDate and tillDate, the same names the
-            // date export uses.
             DownloadFile($"management/bulgaria/{clientId}/reports/block",
                         "GET", filename, null,
-                        new QueryParameter("fromDate", fromBlock.ToString()),
-                        new QueryParameter("tillDate", toBlock.ToString()));
+                        new QueryParameter("fromBlock", fromBlock.ToString()),
+                        new QueryParameter("toBlock", toBlock.ToString()));
         }
 
         /// <summary>
@@ -2279,11 +2277,10 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            // The z-report numbers go out under the same fromDate and tillDate names.
             DownloadFile($"management/bulgaria/{clientId}/reports/klen",
                         "GET", filename, null,
-                        new QueryParameter("fromDate", zReportNumberFrom.ToString()),
-                        new QueryParameter("tillDate", zReportNumberTo.ToString()));
+                        new QueryParameter("zReportNumberFrom", zReportNumberFrom.ToString()),
+                        new QueryParameter("zReportNumberTo", zReportNumberTo.ToString()));
         }
         #endregion
 
@@ -2321,8 +2318,8 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             DownloadFile($"management/poland/{clientId}/reports/block",
                         "GET", filename, null,
-                        new QueryParameter("fromDate", fromBlock.ToString()),
-                        new QueryParameter("tillDate", toBlock.ToString()));
+                        new QueryParameter("fromBlock", fromBlock.ToString()),
+                        new QueryParameter("toBlock", toBlock.ToString()));
         }
 
         /// <summary>
@@ -2339,8 +2336,8 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             DownloadFile($"management/poland/{clientId}/reports/klen",
                         "GET", filename, null,
-                        new QueryParameter("fromDate", zReportNumberFrom.ToString()),
-                        new QueryParameter("tillDate", zReportNumberTo.ToString()));
+                        new QueryParameter("zReportNumberFrom", zReportNumberFrom.ToString()),
+                        new QueryParameter("zReportNumberTo", zReportNumberTo.ToString()));
         }
         #endregion
 
@@ -2378,8 +2375,8 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             DownloadFile($"management/romania/{clientId}/reports/block",
                         "GET", filename, null,
-                        new QueryParameter("fromDate", fromBlock.ToString()),
-                        new QueryParameter("tillDate", toBlock.ToString()));
+                        new QueryParameter("fromBlock", fromBlock.ToString()),
+                        new QueryParameter("toBlock", toBlock.ToString()));
         }
         #endregion
         #region Italy
