@@ -1,6 +1,6 @@
 // Stands in for the vendor's fiscal cloud: what the cloud keeps, in memory for the life of the process
 // (terminals registered with their client configuration and licences, country configurations, stored files,
-// moves to the cloud, IoT devices).
+// moves to the cloud, IoT devices, the certificates issued to the terminals, their FinanzOnline and i.EKA registrations).
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
@@ -27,6 +27,11 @@ public class CloudState
     public ConcurrentDictionary<string, string> CountryConfigurations { get; } = new();
 
     public List<StoredFile> Files { get; } = new();
+
+    /// <summary>
+    /// Issues the terminals' signing certificates.
+    /// </summary>
+    public CertificateAuthority CertificateAuthority { get; } = new();
 
     /// <summary>
     /// Key that signs the download addresses of stored files.
@@ -77,6 +82,11 @@ public class Terminal
 
     public string TerminalNumber => (string)FiscalClient?["TerminalNumber"];
 
+    /// <summary>
+    /// The country as the model writes it ("[1] = Austria").
+    /// </summary>
+    public string FiscalCountry => (string)FiscalClient?["FiscalCountry"];
+
     public string GlobalShortId { get; set; }
 
     public string InitializationDate { get; set; }
@@ -101,6 +111,26 @@ public class Terminal
     /// The IoT hub device key of the terminal (base64), once the cloud has issued IoT access.
     /// </summary>
     public string DeviceKey { get; set; }
+
+    /// <summary>
+    /// The signing certificates issued to the terminal by name ("" = its default certificate).
+    /// </summary>
+    public ConcurrentDictionary<string, IssuedCertificate> Certificates { get; } = new();
+
+    /// <summary>
+    /// Austria: cash registers and signature certificates the terminal registered with FinanzOnline through the cloud.
+    /// </summary>
+    public FinanzOnlineAccount FinanzOnline { get; } = new();
+
+    /// <summary>
+    /// Messages the client sent for its contacts (CloudMessage / MessageApiModel as sent, with the contact type).
+    /// </summary>
+    public List<JsonObject> Messages { get; } = new();
+
+    /// <summary>
+    /// Lithuania: the terminal's i.EKA registration (null until it registers).
+    /// </summary>
+    public LithuaniaRegistration Lithuania { get; set; }
 }
 
 public class StoredFile

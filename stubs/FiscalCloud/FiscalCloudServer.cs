@@ -1,6 +1,7 @@
 // Stands in for the vendor's fiscal cloud: the REST API (base /api/v1/) the service's CloudConnector, CloudClient
-// and CloudService call — authentication, terminal master data, licensing, client configuration, client storage,
-// move to cloud fiscalisation, cloud sync — and the cloud functions without authentication (/api/v1/functions/).
+// and CloudService call — authentication, terminal master data, licensing, client configuration, the clients'
+// signing certificates, client storage, move to cloud fiscalisation, cloud sync, Austria's FinanzOnline relay
+// (FinanzOnline.cs), Lithuania's i.EKA registration (Lithuania.cs) — and the cloud functions without authentication (/api/v1/functions/).
 // Every answer comes from what the cloud was sent before (CloudState). The licence server issues no licence token.
 using System.Net;
 using System.Security.Cryptography;
@@ -13,10 +14,10 @@ namespace FiscalCloud;
 public static class FiscalCloudServer
 {
     /// <summary>
-    /// The IoT access key is encrypted with the secret the service decrypts it with
-    /// (TrustedFiscalModule.GetExternalCertificateKeySecHelper).
+    /// The IoT access key and the passwords of the issued certificates are encrypted with the secret the service
+    /// decrypts them with (TrustedFiscalModule.GetExternalCertificateKeySecHelper).
     /// </summary>
-    private static string _DeviceKeySecret(Guid clientId) => $"!${clientId}EXTERNAL_CERTIFICATE_SECRET_PLACEHOLDER";
+    public static string ExternalCertificateKeySecret(Guid clientId) => $"!${clientId}EXTERNAL_CERTIFICATE_SECRET_PLACEHOLDER";
 
     /// <summary>
     /// How often a client reports its status over IoT (cloud configuration).
@@ -54,6 +55,8 @@ public static class FiscalCloudServer
         _MapMasterData(api, state);
         _MapLicensing(api, state);
         _MapConfiguration(api, state);
+        FinanzOnline.Map(api, state);
+        Lithuania.Map(api, state);
         _MapStorage(app, api, state);
         _MapMoveToCloud(api, state);
         IotHub.Map(app, state);
@@ -94,7 +97,7 @@ public static class FiscalCloudServer
 
             return Results.Json(new
             {
-                AccessKey = PasswordEncryption.EncryptString(terminal.DeviceKey, _DeviceKeySecret(id)),
+                AccessKey = PasswordEncryption.EncryptString(terminal.DeviceKey, ExternalCertificateKeySecret(id)),
                 StatusReportMinimumIntervalInMinutes
             });
         });
@@ -123,6 +126,27 @@ public static class FiscalCloudServer
             terminal.DecommissioningDate = decommissioningDate;
             return Results.Json(decommissioningDate);
         }));
+
+        // messages of the client for its contacts (e.g. Germany's TSE warnings), kept with the terminal
+        api.MapPost("information/message/{id:guid}", async (Guid id, string contactType, HttpContext context) =>
+        {
+            var message = JsonNode.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync())?.AsObject();
+            return _WithTerminal(state, id, terminal =>
+            {
+                if (message?["MessageTypeName"] == null)
+                {
+                    return Results.BadRequest("MessageTypeName missing.");
+                }
+
+                message["contactType"] = contactType;
+                lock (terminal)
+                {
+                    terminal.Messages.Add(message);
+                }
+
+                return Results.Json(true);
+            });
+        });
 
         api.MapPut("information/{id:guid}/version", (Guid id, string clientVersion, string upgradeTime) => _WithTerminal(state, id, terminal =>
         {
@@ -170,6 +194,18 @@ public static class FiscalCloudServer
             return terminal == null ? Results.NoContent() : Results.Json(terminal.FiscalClient.ToJsonString());
         });
 
+        // the terminal's signing certificate (by name; without one its default certificate), issued on the first download
+        api.MapGet("configuration/certificate/{id:guid}", (Guid id, string certificateName) => _WithTerminal(state, id, terminal =>
+        {
+            var certificate = terminal.Certificates.GetOrAdd(certificateName ?? "", name => state.CertificateAuthority.Issue(terminal, name));
+            lock (certificate)
+            {
+                certificate.Downloads++;
+            }
+
+            return Results.Json(new { certificate.CertificatePfx, certificate.PrivateKeySecretEncrypted, CertificateFormat = 0, OnlyPublicKey = false });
+        }));
+
         api.MapPost("configuration/{country}/clientConfiguration/{id:guid}", async (string country, Guid id, HttpContext context) =>
         {
             state.CountryConfigurations[$"{country}/{id}"] = await new StreamReader(context.Request.Body).ReadToEndAsync();
@@ -178,6 +214,27 @@ public static class FiscalCloudServer
 
         api.MapGet("configuration/{country}/clientConfiguration/{id:guid}", (string country, Guid id) =>
             state.CountryConfigurations.TryGetValue($"{country}/{id}", out var json) ? Results.Text(json, "application/json") : Results.NoContent());
+
+        // Germany: the TSE version a client reports (after a firmware update or a TSE change) and the TSE information of a
+        // distributor's TSEs (kept by TSE id, else serial number)
+        api.MapPost("configuration/de/clientConfiguration/{id:guid}/tseVersion", (Guid id, string tseVersionInformation) =>
+        {
+            state.CountryConfigurations[$"de/tseVersion/{id}"] = tseVersionInformation;
+            return Results.Json(true);
+        });
+
+        api.MapPost("implementation/de/{distributorId:guid}/tse/information2", (Guid distributorId, HttpContext context) =>
+        {
+            var information = new JsonObject(context.Request.Query.Select(q => KeyValuePair.Create(q.Key, (JsonNode)JsonValue.Create(q.Value.ToString()))));
+            var tse = (string)information["tseId"] ?? (string)information["serialNumber"];
+            if (tse == null)
+            {
+                return Results.BadRequest("tseId or serialNumber missing.");
+            }
+
+            state.CountryConfigurations[$"de/tse/{distributorId}/{tse}"] = information.ToJsonString();
+            return Results.Json(true);
+        });
 
         // Canada: the WEB-SRM device identifier of a terminal, kept after its enrolment and removed when it leaves WEB-SRM
         api.MapPost("configuration/ca/terminalInsights/{id:guid}", async (Guid id, HttpContext context) =>

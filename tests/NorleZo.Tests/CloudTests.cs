@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using FiscalCloud;
 using ICSharpCode.SharpZipLib.Zip;
@@ -11,9 +13,15 @@ using Newtonsoft.Json.Linq;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Austria;
+using NorleZo.Fiscalisation.Implementation.Austria.Model;
+using NorleZo.Fiscalisation.Implementation.Denmark;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.ClientStatus;
+using NorleZo.Fiscalisation.Model.Document;
+using NorleZo.Fiscalisation.Signing;
 using Xunit;
+using IdentificationType = NorleZo.Fiscalisation.Configuration.CompanyIdentification.IdentificationType;
 
 namespace NorleZo.Tests;
 
@@ -65,34 +73,46 @@ public class ServiceCollection : ICollectionFixture<ServiceHost>
 
 /// <summary>
 /// The cloud jobs of the service from its routes, against the fiscal cloud stand-in; then the error paths of the upload
-/// queue. No licence token is issued: licensed features refuse.
+/// queue. No licence token is issued: licensed features refuse. Country calls: the signing certificate fetched at
+/// initialisation, Austria's FinanzOnline registrations (signature devices from their stand-in).
 /// </summary>
 [Collection("service")]
-public class CloudTests : IClassFixture<FiscalCloudStandIn>
+public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<SignatureDevicesAustriaStandIn>
 {
     private const string Credentials = "cloudApiKey=" + FiscalCloudStandIn.Key;
 
     private readonly ServiceHost _host;
     private readonly FiscalCloudStandIn _cloud;
+    private readonly int _signatureDevicePort;
 
-    public CloudTests(ServiceHost host, FiscalCloudStandIn cloud)
+    public CloudTests(ServiceHost host, FiscalCloudStandIn cloud, SignatureDevicesAustriaStandIn signatureDevices)
     {
         _host = host;
         _cloud = cloud;
+        _signatureDevicePort = signatureDevices.Port;
     }
 
     /// <summary>A client registered in the cloud with its licences and created locally (POST management/clients/withCloud).</summary>
-    private async Task<FiscalClient> CreateWithCloud()
+    private async Task<FiscalClient> CreateWithCloud(FiscalClient client = null)
     {
-        var client = ServiceHost.NewClient();
-        client.TerminalNumber = Guid.NewGuid().ToString("N").Substring(0, 8);
-        client.CompanyIdentification[0].Identification = "ATU" + Random.Shared.Next(10000000, 99999999);
+        client ??= ServiceHost.NewClient();
+        client.TerminalNumber = client.FiscalCountry == FiscalCountry.NoFiscalisation ? Guid.NewGuid().ToString("N").Substring(0, 8) : Random.Shared.Next(1, 1000).ToString();
+        client.CompanyIdentification[0].Identification = client.FiscalCountry == FiscalCountry.NoFiscalisation ? "ATU" + Random.Shared.Next(10000000, 99999999) : client.CompanyIdentification[0].Identification;
         Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Post, "management/clients/withCloud", new
         {
             FiscalClient = client, Licenses = new[] { "CloudBackup", "CloudArchiveDE", "DigitalReceiptStore" }, CloudApiKey = FiscalCloudStandIn.Key, CloudApiSecret = FiscalCloudStandIn.Secret
         }));
         _host.Clients.Add(client.UniqueClientId);
         return client;
+    }
+
+    /// <summary>Cloud connect, then the client's start document (GET transactions/document/{id}/start) initialises it.</summary>
+    private async Task<FiscalResponse> ConnectAndInitialize(Guid clientId, User user)
+    {
+        await Connect(clientId);
+        var start = await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{clientId}/start");
+        start.User ??= user;
+        return await _host.Get<FiscalResponse>(HttpMethod.Post, "management/clients/initialize", start);
     }
 
     private async Task Connect(Guid clientId)
@@ -384,6 +404,86 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>
         {
             Directory.Delete(folder, true);
         }
+    }
+
+    [Fact]
+    public async Task SigningCertificateIsIssuedByTheCloudAtInitialisationAndSignsTheReceipts()
+    {
+        var user = new User("1", "Cashier", "Anna", "Hansen", DateTimeOffset.Now.AddYears(-1));
+        var address = new Address { Street = "Vestergade", StreetNumber = "1", PostalCode = "1456", City = "København", CountryCode = "DNK" };
+        var client = await CreateWithCloud(new FiscalClient
+        {
+            UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Denmark, TestClient = true, CompanyName = "Test Denmark",
+            CompanyIdentification = new[] { (IdentificationType.VatNumber, "DK12345678"), (IdentificationType.BusinessIdenticationNumber, "12345678"), (IdentificationType.FID, "12345678") }
+                .Select(i => new CompanyIdentification { Type = i.Item1, Identification = i.Item2 }).ToArray(),
+            StoreNumber = "1", CompanyAddress = address, StoreAddress = address, PlatformType = PlatformType.DotNET, FiscalYearStartMonth = 1,
+            CashRegister = new CashRegister { CurrencyIsoCode = "DKK", Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" } },
+            FiscalModulImplementationConfiguration = new ClientConfigurationDenmark()
+        });
+        await ConnectAndInitialize(client.UniqueClientId, user);
+
+        // issued by the stand-in's authority for the client's company, and kept by the client as its default certificate
+        var issued = Assert.Single(_cloud.State.Terminals[client.UniqueClientId].Certificates.Values);
+        Assert.Equal(1, issued.Downloads);
+        var secret = TrustedFiscalModule.GetExternalCertificateKeySecHelper(client.UniqueClientId);
+        using var certificate = new Certificate { CertificatePfx = issued.CertificatePfx, PrivateKeySecretEncrypted = issued.PrivateKeySecretEncrypted }.GetCertificate2(secret);
+        Assert.Equal(_cloud.State.CertificateAuthority.Certificate.Subject, certificate.Issuer);
+        Assert.Contains("SERIALNUMBER=DK12345678", certificate.Subject);
+        var stored = new CertificateFileSystemStore(Path.Combine(TrustedFiscalModule.GetStaticStandardLocalClientDataPath(client.UniqueClientId), "certificates"), client.UniqueClientId);
+        Assert.Equal(certificate.Thumbprint, stored.GetCertificate().Thumbprint);
+
+        // the receipt's signature verifies with the issued certificate
+        var receipt = ServiceHost.NewReceipt(client.UniqueClientId);
+        receipt.User = user;
+        receipt.PositionCount = 1;
+        var item = (DocumentPositionItem)receipt.Positions[0];
+        (item.VatIdentification, item.VatPercent, item.GrossValue, item.BaseGrossValue, item.NetValue, item.BaseNetValue, item.TaxValue) = (1, 25, 125m, 125m, 100m, 100m, 25m);
+        (receipt.Payments[0].Amount, receipt.Payments[0].CurrencyIsoCode) = (125m, "DKK");
+        receipt.FiscalDocumentStartTime = (await _host.Get<FiscalResponse>(HttpMethod.Put, $"transactions/createDocument?uniqueClientId={client.UniqueClientId}&documentType=Receipt")).FiscalDocumentStartTime;
+        var response = await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", receipt);
+        Assert.True(certificate.GetRSAPublicKey()!.VerifyData(Encoding.UTF8.GetBytes(response.SignedData()), Convert.FromBase64String(response.Signature), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
+    }
+
+    [Fact]
+    public async Task AustrianCashRegisterIsRegisteredWithFinanzOnlineThroughTheCloud()
+    {
+        var client = await CreateWithCloud(new FiscalClient
+        {
+            UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Austria, TestClient = true, CompanyName = "Test Austria",
+            CompanyIdentification = new[] { new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "ATU12345678" } },
+            StoreNumber = "1", CashRegister = new CashRegister { CurrencyIsoCode = "EUR" },
+            FiscalModulImplementationConfiguration = new ClientConfigurationAustria
+            {
+                SignDeviceConfiguration = new List<SignDeviceConfiguration> { new SignDeviceConfiguration { SignDeviceDriver = SignDeviceDriver.ATrustHsm, SignDeviceParameter = new List<ConfigurationParameter>
+                {
+                    new("username", "u" + Guid.NewGuid().ToString("N"), false), new("password", "secret", false), new("testUrl", $"http://127.0.0.1:{_signatureDevicePort}/asignrkonline/v2/", false)
+                } } }
+            }
+        });
+        var fon = $"management/austria/{client.UniqueClientId}/fon/";
+        Assert.Equal(HttpStatusCode.BadRequest, (await _host.Send(HttpMethod.Post, fon + "cashregister")).StatusCode);
+        await ConnectAndInitialize(client.UniqueClientId, new User("1", "Cashier"));
+
+        Assert.False(await _host.Get<bool>(HttpMethod.Get, fon + "cashregister?expectedResponse=true"));
+        Assert.True(await _host.Get<bool>(HttpMethod.Post, fon + "cashregister"));
+        Assert.False(await _host.Get<bool>(HttpMethod.Post, fon + "cashregister"));
+        Assert.True(await _host.Get<bool>(HttpMethod.Get, fon + "cashregister?expectedResponse=true"));
+
+        // FinanzOnline holds the cash register with the AES key the client made at initialisation
+        var configuration = (await _host.Get<FiscalClient>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}")).FiscalModulImplementationConfiguration as ClientConfigurationAustria;
+        var registered = Assert.Single(_cloud.State.Terminals[client.UniqueClientId].FinanzOnline.CashRegisters);
+        Assert.Equal($"1/{client.TerminalNumber}", registered.Key);
+        Assert.Equal(configuration!.AesKey, registered.Value.AesKey);
+        Assert.True(registered.Value.Test);
+
+        // the start receipt checks out once the signature certificate is registered too; a dropped out cash register's does not
+        Assert.False(await _host.Get<bool>(HttpMethod.Get, fon + "document"));
+        Assert.True(Assert.Single(await _host.Get<List<SignatureDeviceActivated>>(HttpMethod.Get, fon + "certificate?registerIfNot=true")).Activated);
+        Assert.True(await _host.Get<bool>(HttpMethod.Get, fon + "document"));
+        Assert.True(await _host.Get<bool>(HttpMethod.Delete, fon + "cashregister?reason=Stolen"));
+        Assert.False(await _host.Get<bool>(HttpMethod.Get, fon + "cashregister?expectedResponse=false"));
+        Assert.False(await _host.Get<bool>(HttpMethod.Get, fon + "document"));
+        Assert.Equal("Stolen", registered.Value.DropoutReason);
     }
 
     private static StringContent Json(object value) => new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");

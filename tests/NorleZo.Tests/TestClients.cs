@@ -1,4 +1,5 @@
 using System.Net;
+using Xunit;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
@@ -14,6 +15,9 @@ using NorleZo.Fiscalisation.Model.Document;
 using NorleZo.Fiscalisation.Signing;
 using NorleZo.Fiscalisation.Storage;
 using NorleZo.Fiscalisation.Storage.AuditLog;
+
+// the stand-ins share the process-wide proxy and the trusted root store: test classes run one after the other
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace NorleZo.Tests;
 

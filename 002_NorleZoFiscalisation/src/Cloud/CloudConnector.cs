@@ -135,7 +135,13 @@ namespace NorleZo.Fiscalisation
             }
 
             var client = _CreateClient();
-            var request = _CreateRequest(method, url, body, parameters);
+            // a cloud function call carries its body as JSON text already (CloudFunctionCall.Body): sent as it is
+            var request = _CreateRequest(method, url, body is string ? null : body, parameters);
+            if (body is string json && json.Length > 0)
+            {
+                request.AddParameter("application/json", json, ParameterType.RequestBody);
+            }
+
             var response = execute(request, client);
             _CheckResponse(method, url, response);
             return response;

@@ -43,7 +43,16 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
         {
         }
 
-        public override FiscalClientStatus FiscalClientStatus => GetCountryUnspecificFiscalClientStatus();
+        public override FiscalClientStatus FiscalClientStatus
+        {
+            get
+            {
+                // initialized once the start document (certificate download) went through
+                var status = GetCountryUnspecificFiscalClientStatus();
+                status.State = Client.FiscalClientState;
+                return status;
+            }
+        }
 
         public override FiscalResponse InitializeClient(Document startDocument)
         {

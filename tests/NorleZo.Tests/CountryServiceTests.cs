@@ -1,0 +1,292 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using FiscalCloud;
+using Newtonsoft.Json.Linq;
+using NorleZo.Common.Security;
+using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Austria;
+using NorleZo.Fiscalisation.Implementation.Austria.Dep;
+using NorleZo.Fiscalisation.Implementation.France;
+using NorleZo.Fiscalisation.Implementation.Denmark;
+using NorleZo.Fiscalisation.Implementation.Germany;
+using NorleZo.Fiscalisation.Implementation.Norway;
+using NorleZo.Fiscalisation.Implementation.Norway.Signing;
+using NorleZo.Fiscalisation.Implementation.Portugal;
+using NorleZo.Fiscalisation.Model;
+using NorleZo.Fiscalisation.Model.Document;
+using Xunit;
+using IdentificationType = NorleZo.Fiscalisation.Configuration.CompanyIdentification.IdentificationType;
+
+namespace NorleZo.Tests;
+
+/// <summary>
+/// Each country's receipt job through the service's routes (client sent as JSON to PUT management/clients, initialized
+/// with its start document, receipt opened with createDocument and stored with storeDocument), on the ServiceHost.
+/// </summary>
+public static class CountryJobs
+{
+    public static FiscalClient Client(FiscalCountry country, IFiscalImplementationConfiguration configuration, string storeNumber = "1") => new FiscalClient
+    {
+        UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = country, TestClient = true, CompanyName = "Test company",
+        StoreNumber = storeNumber, TerminalNumber = Random.Shared.Next(100, 999).ToString(), CashRegister = new CashRegister { CurrencyIsoCode = "EUR" },
+        FiscalModulImplementationConfiguration = configuration
+    };
+
+    /// <summary>PUT management/clients, then POST management/clients/initialize with the client's start document.</summary>
+    public static async Task<FiscalResponse?> Create(ServiceHost host, FiscalClient client, Func<Task>? beforeInitialize = null)
+    {
+        Assert.Equal(HttpStatusCode.OK, (await host.Send(HttpMethod.Put, "management/clients", client)).StatusCode);
+        host.Clients.Add(client.UniqueClientId);
+        if (beforeInitialize != null)
+        {
+            await beforeInitialize();
+        }
+
+        var start = await host.Get<Document>(HttpMethod.Get, $"transactions/document/{client.UniqueClientId}/start");
+        var response = await host.Send(HttpMethod.Post, "management/clients/initialize", start);
+        Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+        return response.StatusCode == HttpStatusCode.NoContent ? null : JObject.Parse(await response.Content.ReadAsStringAsync()).ToObject<FiscalResponse>();
+    }
+
+    /// <summary>PUT transactions/createDocument, its number and start time into the receipt, POST transactions/validateDocument (no errors), POST transactions/storeDocument.</summary>
+    public static async Task<FiscalResponse> Store(ServiceHost host, Guid clientId, decimal gross, decimal net, int vatId, decimal vatPercent, Action<Document>? change = null)
+    {
+        var receipt = ServiceHost.NewReceipt(clientId);
+        receipt.PositionCount = 1;
+        var item = (DocumentPositionItem)receipt.Positions[0];
+        (item.VatIdentification, item.VatPercent, item.GrossValue, item.NetValue, item.TaxValue, item.BaseGrossValue, item.BaseNetValue) = (vatId, vatPercent, gross, net, gross - net, gross, net);
+        receipt.Payments[0].Amount = gross;
+        receipt.SetFiscalResponse(await host.Get<FiscalResponse>(HttpMethod.Put, $"transactions/createDocument?uniqueClientId={clientId}&documentType=Receipt"));
+        change?.Invoke(receipt);
+        Assert.Empty(await host.Get<List<DocumentValidationError>>(HttpMethod.Post, "transactions/validateDocument", receipt));
+        return await host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", receipt);
+    }
+}
+
+[Collection("service")]
+public class GermanyServiceTests
+{
+    private readonly ServiceHost _host;
+
+    public GermanyServiceTests(ServiceHost host) => _host = host;
+
+    [Fact]
+    public async Task Germany_receipt_through_the_service_is_signed_by_the_test_tse()
+    {
+        var address = new Address { Street = "Hauptstraße", StreetNumber = "1", PostalCode = "10115", City = "Berlin", CountryCode = "DEU" };
+        var client = CountryJobs.Client(FiscalCountry.Germany, new ClientConfigurationGermany { PrimaryTse = new TseConfiguration { TseDriver = TseDriver.TestTse } });
+        (client.CompanyAddress, client.StoreAddress, client.StoreName) = (address, address, "Filiale Mitte");
+        client.CompanyIdentification = new[] { new CompanyIdentification { Type = IdentificationType.TaxNumber, Identification = "1123456789" } };
+        client.CashRegister = new CashRegister { CurrencyIsoCode = "EUR", Brand = "NorleZo", Modelname = "Kasse 1" };
+        await CountryJobs.Create(_host, client);
+
+        var response = await CountryJobs.Store(_host, client.UniqueClientId, 3.5m, 2.94m, 1, 19);
+
+        Assert.Equal(FiscalCountry.Germany, response.FiscalCountry);
+        Assert.True(response.TseSignatureCounter() > 0);
+        Assert.StartsWith($"V0;1-{client.TerminalNumber};Kassenbeleg-V1;Beleg^3.50_0.00_0.00_0.00_0.00^3.50:Bar;{response.FiscalisationDocumentNumber};", response.QrCode);
+        Assert.EndsWith($";ecdsa-plain-SHA256;unixTime;{response.Signature};{response.TsePublicKey()}", response.QrCode);
+        Assert.Equal(new[] { $"1-{client.TerminalNumber}" }, await _host.Get<string[]>(HttpMethod.Get, $"management/germany/{client.UniqueClientId}/tse/listClients"));
+    }
+}
+
+[Collection("service")]
+public class AustriaServiceTests : IClassFixture<SignatureDevicesAustriaStandIn>
+{
+    private readonly ServiceHost _host;
+    private readonly int _port;
+
+    public AustriaServiceTests(ServiceHost host, SignatureDevicesAustriaStandIn standIn) => (_host, _port) = (host, standIn.Port);
+
+    [Fact]
+    public async Task Austria_receipt_through_the_service_is_signed_chained_and_its_signature_verifies_with_the_dep_certificate()
+    {
+        var client = CountryJobs.Client(FiscalCountry.Austria, new ClientConfigurationAustria
+        {
+            SignDeviceConfiguration = new List<SignDeviceConfiguration> { new SignDeviceConfiguration { SignDeviceDriver = SignDeviceDriver.ATrustHsm, SignDeviceParameter = new List<ConfigurationParameter>
+            {
+                new("username", "u" + Guid.NewGuid().ToString("N"), false), new("password", "secret", false), new("testUrl", $"http://127.0.0.1:{_port}/asignrkonline/v2/", false)
+            } } }
+        });
+        client.CompanyIdentification = new[] { new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "ATU12345678" } };
+        var start = await CountryJobs.Create(_host, client);
+
+        var line = new ReceiptLine((await CountryJobs.Store(_host, client.UniqueClientId, 12m, 10m, 1, 20)).QrCode, "", false);
+
+        Assert.Equal("2", line.ReceiptNumber);
+        Assert.Equal(12m, line.AmountNormal);
+        var startReceipt = await _host.Get<string>(HttpMethod.Get, $"management/austria/{client.UniqueClientId}/dep/startReceipt");
+        Assert.EndsWith(start!.Signature, startReceipt);
+        Assert.Equal(ReceiptLine.GetChainingValue(startReceipt), line.PreviousSignature);
+        var dep = await _host.Get<JObject>(HttpMethod.Get, $"management/austria/{client.UniqueClientId}/dep?fromDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}&tillDate={DateTime.Now.AddDays(1):yyyy-MM-dd}");
+        using var certificate = X509CertificateLoader.LoadCertificate(Convert.FromBase64String((string)dep["Belege-Gruppe"]![0]!["Signaturzertifikat"]!));
+        var parts = ((string)dep["Belege-Gruppe"]![0]!["Belege-kompakt"]![1]!).Split('.');
+        Assert.True(certificate.GetECDsaPublicKey()!.VerifyData(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]), NorleZo.Common.Base64UrlEncode.FromBase64UrlString(parts[2]), HashAlgorithmName.SHA256));
+    }
+}
+
+[Collection("service")]
+public class FranceServiceTests
+{
+    private readonly ServiceHost _host;
+
+    public FranceServiceTests(ServiceHost host) => _host = host;
+
+    [Fact]
+    public async Task France_receipt_through_the_service_is_signed_with_the_certificate_uploaded_to_the_certificate_route()
+    {
+        var client = CountryJobs.Client(FiscalCountry.France, new ClientConfigurationFrance { CertificateNumber = "0042", CertifiedVersions = "6.0" }, "00012");
+        (client.LegalForm, client.Capital) = ("SAS", 10000m);
+        client.CompanyAddress = new Address { Street = "Rue de Rivoli", StreetNumber = "1", PostalCode = "75001", City = "Paris", CountryCode = "FR" };
+        client.CashRegister.Software = new Software { Brand = "TestPos", Version = "6.0" };
+        client.CompanyIdentification = new[]
+        {
+            new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "FR12345678901" },
+            new CompanyIdentification { Type = IdentificationType.BusinessIdenticationNumber, Identification = "123456789" },
+            new CompanyIdentification { Type = IdentificationType.StatisticalClassification, Identification = "5610A" },
+            new CompanyIdentification { Type = IdentificationType.CommercialRegisterNumber, Identification = "RCS Paris 123456789" }
+        };
+        using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+        using var certificate = new CertificateRequest("CN=Test NF525", key, HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+        await CountryJobs.Create(_host, client, async () =>
+        {
+            var file = new ByteArrayContent(certificate.Export(X509ContentType.Pfx, "pw"));
+            file.Headers.ContentType = new MediaTypeHeaderValue("application/x-pkcs12");
+            using var upload = new HttpRequestMessage(HttpMethod.Post, $"/api/v1/management/clients/{client.UniqueClientId}/certificate")
+            {
+                Content = new MultipartFormDataContent { { file, "pfxFile", "client.pfx" } }
+            };
+            upload.Headers.Add("pfxPassword", "pw");
+            Assert.Equal(HttpStatusCode.OK, (await _host.Http.SendAsync(upload)).StatusCode);
+        });
+
+        var first = await CountryJobs.Store(_host, client.UniqueClientId, 12m, 10m, 1, 20);
+        var second = await CountryJobs.Store(_host, client.UniqueClientId, 5.5m, 5.21m, 3, 5.5m);
+
+        Assert.Equal(FiscalCountry.France, second.FiscalCountry);
+        Assert.Equal("12345678900012", second.AdditionalFields["Siret"]);
+        var signedData = (string)second.AdditionalFields["SignedData"];
+        Assert.StartsWith("3:550:521:550,550,", signedData);
+        Assert.EndsWith($",00012-{client.TerminalNumber},2,Receipt,Y,{first.Signature}", signedData);
+        Assert.True(key.VerifyData(Encoding.UTF8.GetBytes(signedData), NorleZo.Common.Base64UrlEncode.FromBase64UrlString(second.Signature), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
+    }
+}
+
+[Collection("service")]
+public class PortugalServiceTests
+{
+    private readonly ServiceHost _host;
+
+    public PortugalServiceTests(ServiceHost host) => _host = host;
+
+    [Fact]
+    public async Task Portugal_receipt_through_the_service_carries_the_registers_hash_and_atcud()
+    {
+        var client = CountryJobs.Client(FiscalCountry.Portugal, new ClientConfigurationPortugal
+        {
+            SupportOnlySafTExport = true, ProgramType = ProgramType.InvoicingAndReceipts, SoftwareCertificateNumber = 9999, NifSoftwareProducer = "999999990"
+        });
+        var address = new Address { Street = "Rua Augusta", StreetNumber = "1", PostalCode = "1100-048", City = "Lisboa", CountryCode = "PRT" };
+        (client.FiscalRegion, client.FiscalYearStartMonth, client.PlatformType, client.CompanyAddress, client.StoreAddress) = ("Portugal", 1, PlatformType.DotNET, address, address);
+        client.CashRegister.Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" };
+        client.CompanyIdentification = new[] { IdentificationType.VatNumber, IdentificationType.TaxNumber, IdentificationType.BusinessIdenticationNumber, IdentificationType.Saftpt }
+            .Select(t => new CompanyIdentification { Type = t, Identification = t == IdentificationType.VatNumber ? "PT501964843" : "501964843" }).ToArray();
+        await CountryJobs.Create(_host, client);
+
+        var response = await CountryJobs.Store(_host, client.UniqueClientId, 12.3m, 10m, 1, 23, receipt =>
+        {
+            receipt.DocumentId = "FS A-1";
+            var item = (DocumentPositionItem)receipt.Positions[0];
+            (item.QuantityUnit.IsoCode, item.ItemSerialNumber) = (QuantityUnitIsoCode.Quantity, "SN-4711");
+            receipt.AdditionalFields = new Dictionary<string, string>
+            {
+                [PortugalDocumentAdditionalFields.Hash] = "aGFzaA==", [PortugalDocumentAdditionalFields.HashControl] = "1",
+                [PortugalDocumentAdditionalFields.ATCUD] = "ABCD1234-1", [PortugalDocumentAdditionalFields.FiscalDocumentType] = "FS"
+            };
+        });
+
+        Assert.Equal(FiscalCountry.Portugal, response.FiscalCountry);
+        Assert.Equal("FS A-1", response.InvoiceNo());
+        Assert.Equal("aGFzaA==", response.AdditionalFields[PortugalDocumentAdditionalFields.Hash]);
+        Assert.Equal("ABCD1234-1", response.AdditionalFields[PortugalDocumentAdditionalFields.ATCUD]);
+        Assert.Equal($"1-{client.TerminalNumber}", response.CashRegisterId);
+    }
+}
+
+/// <summary>
+/// Denmark and Norway sign with the certificate the vendor cloud hands out when the client is initialized: the client
+/// is created with the cloud (POST management/clients/withCloud), connected (POST management/cloud/connect), then
+/// initialized; the fiscal cloud stand-in issues the certificate.
+/// </summary>
+[Collection("service")]
+public class DenmarkNorwayServiceTests : IClassFixture<FiscalCloudStandIn>
+{
+    private readonly ServiceHost _host;
+    private readonly FiscalCloudStandIn _cloud;
+
+    public DenmarkNorwayServiceTests(ServiceHost host, FiscalCloudStandIn cloud) => (_host, _cloud) = (host, cloud);
+
+    private async Task<(FiscalClient Client, RSA Key)> CreateWithCloud(FiscalCountry country, IFiscalImplementationConfiguration configuration, string currency, string countryCode, params (IdentificationType, string)[] identifications)
+    {
+        var client = CountryJobs.Client(country, configuration);
+        var address = new Address { Street = "Main street", StreetNumber = "1", PostalCode = "1000", City = "City", CountryCode = countryCode };
+        // the Norwegian module runs only for test clients (BETA)
+        (client.TestClient, client.PlatformType, client.FiscalYearStartMonth, client.CompanyAddress, client.StoreAddress) = (country == FiscalCountry.Norway, PlatformType.DotNET, 1, address, address);
+        client.CashRegister = new CashRegister { CurrencyIsoCode = currency, Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" } };
+        client.CompanyIdentification = identifications.Select(i => new CompanyIdentification { Type = i.Item1, Identification = i.Item2 }).ToArray();
+        Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Post, "management/clients/withCloud", new
+        {
+            FiscalClient = client, Licenses = new[] { "GetConfiguration" }, CloudApiKey = FiscalCloudStandIn.Key, CloudApiSecret = FiscalCloudStandIn.Secret
+        }));
+        _host.Clients.Add(client.UniqueClientId);
+        await _host.Get<string>(HttpMethod.Post, $"management/cloud/connect?clientId={client.UniqueClientId}&cloudApiKey={FiscalCloudStandIn.Key}", FiscalCloudStandIn.Secret);
+        var start = await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{client.UniqueClientId}/start");
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "management/clients/initialize", start);
+
+        var issued = _cloud.State.Terminals[client.UniqueClientId].Certificates[""];
+        using var certificate = X509CertificateLoader.LoadPkcs12(Convert.FromBase64String(issued.CertificatePfx),
+            PasswordEncryption.DecryptPasswordString(issued.PrivateKeySecretEncrypted, FiscalCloudServer.ExternalCertificateKeySecret(client.UniqueClientId)));
+        return (client, certificate.GetRSAPublicKey()!);
+    }
+
+    private static void WithCashier(Document receipt) => receipt.User = new User("1", "Cashier", "Anna", "Hansen", DateTimeOffset.Now.AddYears(-1));
+
+    [Fact]
+    public async Task Denmark_receipts_through_the_service_are_chained_and_signed_with_the_cloud_certificate()
+    {
+        var (client, key) = await CreateWithCloud(FiscalCountry.Denmark, new ClientConfigurationDenmark(), "DKK", "DNK",
+            (IdentificationType.BusinessIdenticationNumber, "12345678"), (IdentificationType.VatNumber, "DK12345678"), (IdentificationType.FID, "12345678"));
+        Assert.Equal(FiscalClientState.Initialized, (await _host.Get<FiscalClientStatus>(HttpMethod.Get, $"information/client/{client.UniqueClientId}/status")).State);
+
+        var first = await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, WithCashier);
+        var second = await CountryJobs.Store(_host, client.UniqueClientId, 50m, 40m, 1, 25, WithCashier);
+
+        Assert.Equal(FiscalCountry.Denmark, second.FiscalCountry);
+        Assert.Equal("2", second.FiscalDocumentNumber);
+        var signedData = (string)second.AdditionalFields["SignedData"];
+        Assert.StartsWith(first.Signature + ";", signedData);
+        Assert.EndsWith(";2;50.00;40.00", signedData);
+        Assert.True(key.VerifyData(Encoding.UTF8.GetBytes(signedData), Convert.FromBase64String(second.Signature), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
+    }
+
+    [Fact]
+    public async Task Norway_receipts_through_the_service_are_chained_and_signed_with_the_cloud_certificate()
+    {
+        var (client, key) = await CreateWithCloud(FiscalCountry.Norway, new ClientConfigurationNorway(), "NOK", "NOR",
+            (IdentificationType.BusinessIdenticationNumber, "987654321"), (IdentificationType.VatNumber, "NO987654321MVA"));
+        Document second = null!;
+
+        var first = await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, WithCashier);
+        var response = await CountryJobs.Store(_host, client.UniqueClientId, 115m, 100m, 2, 15, receipt => { WithCashier(receipt); second = receipt; });
+
+        Assert.Equal(FiscalCountry.Norway, response.FiscalCountry);
+        Assert.Equal("2", response.FiscalDocumentNumber);
+        var oslo = TimeZoneInfo.ConvertTime(second.BookDate, TimeZoneInfo.FindSystemTimeZoneById("Europe/Oslo")).DateTime;
+        var rawData = NorwaySignatureRawData.Build(first.Signature, oslo.Date, oslo.TimeOfDay, 2, 115m, 100m);
+        Assert.True(key.VerifyData(Encoding.UTF8.GetBytes(rawData), Convert.FromBase64String(response.Signature), HashAlgorithmName.SHA1, RSASignaturePadding.Pkcs1));
+    }
+}
