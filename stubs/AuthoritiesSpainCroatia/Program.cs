@@ -1,10 +1,11 @@
-// Stand-in for the tax authority services of Spain and Croatia (they can't be had here): one server on 127.0.0.1 that
+// Stand-in for the tax authority services of Spain and Croatia, and Slovakia's eKasa (they can't be had here): one server on 127.0.0.1 that
 // answers on the paths of the real services, so that only the host name has to point here:
 //   AEAT VERI*FACTU  /wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP (and RequerimientoSOAP): registration and query
 //   AEAT NIF check   /wlpl/BURT-JDIT/ws/VNifV2SOAP
 //   TicketBAI        /TicketBAI/v1/facturas/ (Araba), /WAS/HACI/HTBRecepcionFacturasWEB/rest/recepcionFacturas/alta and
 //                    /sarrerak/alta (Gipuzkoa), /N3B4000M/aurkezpena (Bizkaia, LROE 240 gzip)
 //   Croatian CIS     /FiskalizacijaServiceTest, /FiskalizacijaService
+//   Slovak eKasa     /mdu/soap/services/v2 (SOAP 1.2: RegisterReceipt, RegisterLocation)
 // The modules call HTTPS with a client certificate: the server listens with HTTPS on the given ports with a self-signed
 // certificate for the authority host names (exported as PEM with --export-cert, for the client's trust: SSL_CERT_FILE),
 // on plain HTTP, and as an HTTP proxy (CONNECT) that ends the TLS itself: a client with HTTPS_PROXY=http://127.0.0.1:4795
@@ -60,6 +61,7 @@ var verifactu = new AeatVerifactu();
 var nifCheck = new AeatNifCheck();
 var ticketBai = new TicketBaiService();
 var cis = new CroatiaCis();
+var eKasa = new EKasaSlovakia();
 
 app.MapPost("/wlpl/TIKE-CONT/ws/SistemaFacturacion/VerifactuSOAP", async (HttpRequest r) => Soap(await Body(r), verifactu.Handle));
 app.MapPost("/wlpl/TIKE-CONT/ws/SistemaFacturacion/RequerimientoSOAP", async (HttpRequest r) => Soap(await Body(r), verifactu.Handle));
@@ -79,6 +81,11 @@ app.MapPost("/N3B4000M/aurkezpena", async (HttpRequest r, HttpResponse response)
 });
 app.MapPost("/FiskalizacijaServiceTest", async (HttpRequest r) => Soap(await Body(r), cis.Handle));
 app.MapPost("/FiskalizacijaService", async (HttpRequest r) => Soap(await Body(r), cis.Handle));
+app.MapPost("/mdu/soap/services/v2", async (HttpRequest r) =>
+{
+    var (status, envelope) = eKasa.Handle(await Body(r));
+    return Results.Text(envelope, "application/soap+xml; charset=utf-8", Encoding.UTF8, status);
+});
 
 ConnectProxy.Start(proxyPort, httpPort, certificate);
 Console.WriteLine($"Spain/Croatia authority stand-ins listening on http://127.0.0.1:{httpPort}, https://127.0.0.1:{string.Join(",", httpsPorts)}, proxy 127.0.0.1:{proxyPort}");
@@ -120,7 +127,8 @@ static X509Certificate2 CreateServerCertificate()
     var names = new SubjectAlternativeNameBuilder();
     names.AddIpAddress(IPAddress.Loopback);
     foreach (var host in new[] { "localhost", "www1.agenciatributaria.gob.es", "prewww1.aeat.es", "prewww10.aeat.es", "pruebas-ticketbai.araba.eus", "ticketbai.araba.eus",
-                 "tbai-prep.egoitza.gipuzkoa.eus", "tbai-z.egoitza.gipuzkoa.eus", "pruesarrerak.bizkaia.eus", "sarrerak.bizkaia.eus", "cistest.apis-it.hr", "cis.porezna-uprava.hr" })
+                 "tbai-prep.egoitza.gipuzkoa.eus", "tbai-z.egoitza.gipuzkoa.eus", "pruesarrerak.bizkaia.eus", "sarrerak.bizkaia.eus", "cistest.apis-it.hr", "cis.porezna-uprava.hr",
+                 "iekasa.financnasprava.sk", "ekasa.financnasprava.sk" })
     {
         names.AddDnsName(host);
     }

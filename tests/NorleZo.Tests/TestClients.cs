@@ -162,6 +162,8 @@ public sealed class TestClients : IDisposable
 /// </summary>
 public abstract class AuthorityStandIn : IDisposable
 {
+    // a stand-in started twice in the process exports the same certificate: it stays trusted until the last one ends
+    private static readonly Dictionary<string, int> TrustCount = new();
     private readonly X509Certificate2 _certificate;
 
     protected AuthorityStandIn(string standIn, params string[] hosts)
@@ -172,8 +174,10 @@ public abstract class AuthorityStandIn : IDisposable
         TestClients.StartInProcess(Assembly.Load(standIn), ProxyPort, "--http", HttpPort.ToString(), "--https", TestClients.FreePort().ToString(), "--proxy", ProxyPort.ToString(), "--export-cert", pem);
         _certificate = X509Certificate2.CreateFromPem(File.ReadAllText(pem));
         File.Delete(pem);
-        using (var root = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
+        lock (TrustCount)
         {
+            TrustCount[_certificate.Thumbprint] = TrustCount.GetValueOrDefault(_certificate.Thumbprint) + 1;
+            using var root = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
             root.Open(OpenFlags.ReadWrite);
             root.Add(_certificate);
         }
@@ -190,9 +194,14 @@ public abstract class AuthorityStandIn : IDisposable
 
     public void Dispose()
     {
-        using var root = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
-        root.Open(OpenFlags.ReadWrite);
-        root.Remove(_certificate);
+        lock (TrustCount)
+        {
+            if (--TrustCount[_certificate.Thumbprint] > 0)
+                return;
+            using var root = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+            root.Open(OpenFlags.ReadWrite);
+            root.Remove(_certificate);
+        }
     }
 }
 

@@ -266,7 +266,9 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
         if (stream == null)
             throw new ArgumentNullException(nameof(stream));
 
-        IDictionary<Guid, Guid?> docIds = _authorityCommunication.GetDocumentIdentifiers(AuthorityDocumentStatus.Sent, fromDate, tillDate);
+        // Sent and answered: a receipt's request is answered at once (eKasa is synchronous), so it is finished (Success or
+        // Error) right after sending and stays in the Sent state only until then.
+        IDictionary<Guid, Guid?> docIds = _authorityCommunication.GetDocumentIdentifiers(AuthorityDocumentStatus.Sent | AuthorityDocumentStatus.Success | AuthorityDocumentStatus.Error, fromDate, tillDate);
 
         int count = 0;
         using ZipArchive archive = new(stream, ZipArchiveMode.Create, true);
@@ -1190,6 +1192,10 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
             if (xDoc != null && xDoc.Root != null)
             {
                 XElement root = xDoc.Root;
+                // The stick holds SOAP envelopes (each request as signed and sent, eKasa's answer): they are classified by
+                // the element in their body.
+                if (root.Name.LocalName == "Envelope")
+                    root = root.Elements().FirstOrDefault(e => e.Name.LocalName == "Body")?.Elements().FirstOrDefault() ?? root;
 
                 // Classify XML
                 if (root.Name.LocalName == "RegisterLocationRequest" || root.Name.LocalName == "RegisterLocationResponse")

@@ -221,10 +221,10 @@ internal class AuthorityCommunicationSlovakiaImplementation : AuthorityCommunica
         }
         catch (HttpRequestException hre)
         {
-            // Any HTTP transport failure is reported with status 404, whatever the real cause.
+            // An HTTP transport failure (eKasa unreachable) is a connection error: the receipt is issued offline.
             error = new CommunicationsErrorResponse
             {
-                StatusCode = 404,
+                StatusCode = CommunicationsErrorResponse.CONNECTION_ERROR_STATUS_CODE,
                 Error = hre.Message,
                 RawResponse = hre.ToString()
             };

@@ -18,7 +18,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.DLLUsage
         /// </summary>
         private const string Windows64Lib = @"ExternalLibraries\SwissBit\Worm\Windows\WindowsRel64\WormAPI.dll";
         private const string Windows32Lib = @"ExternalLibraries\SwissBit\Worm\Windows\WindowsRel32\WormAPI.dll";
-        private const string LinuxLib = @"ExternalLibraries\SwissBit\Worm\Linux\Linux64\libWormAPI.so";
+        private const string LinuxLib = "ExternalLibraries/SwissBit/Worm/Linux/Linux64/libWormAPI.so";
 
         #region P/Invoke Declarations
 
