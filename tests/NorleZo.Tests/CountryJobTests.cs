@@ -15,6 +15,8 @@ using NorleZo.Fiscalisation.Implementation.France.TechnicalEventLog;
 using NorleZo.Fiscalisation.Implementation.Portugal;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Xunit;
 using IdentificationType = NorleZo.Fiscalisation.Configuration.CompanyIdentification.IdentificationType;
 
@@ -132,5 +134,21 @@ public class CountryJobTests : IClassFixture<FiscalCloudStandIn>
             Assert.True(key.VerifyData(Encoding.UTF8.GetBytes(signed[i].ToString()), NorleZo.Common.Base64UrlEncode.FromBase64UrlString(signed[i].Signature), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence), signed[i].ToString());
             Assert.Equal(i == 0 ? "" : signed[i - 1].Signature, signed[i].PreviousSignature ?? "");
         }
+
+        // the archive the closing writes, downloaded through the archive route, passes the verify route; tampered, it doesn't
+        await _host.Get<FiscalResponse>(HttpMethod.Post, $"closing/{client.UniqueClientId}/cashpointClose?userId=1&userCaption=Cashier");
+        var archives = await _host.Get<JArray>(HttpMethod.Get, $"management/france/archive/{client.UniqueClientId}?fromDate={DateTime.Today.AddDays(-1):yyyy-MM-dd}&tillDate={DateTime.Today.AddDays(1):yyyy-MM-dd}");
+        var archive = (JObject)Assert.Single(archives);
+        async Task<List<JObject>> Verify(string json)
+        {
+            var response = await _host.Http.PostAsync($"/api/v1/management/france/archive/{client.UniqueClientId}/verify",
+                new MultipartFormDataContent { { new StringContent(json), "frenchArchiveFile", "archive.json" } });
+            var text = await response.Content.ReadAsStringAsync();
+            Assert.True(response.IsSuccessStatusCode, text);
+            return JsonConvert.DeserializeObject<List<JObject>>(text)!;
+        }
+        Assert.Empty(await Verify(archive.ToString()));
+        archive["archiveDateTime"] = DateTime.Now.AddDays(-5);
+        Assert.NotEmpty(await Verify(archive.ToString()));
     }
 }

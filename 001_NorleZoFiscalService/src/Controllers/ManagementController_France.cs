@@ -118,9 +118,8 @@ public class ManagementController_France : BaseController
                 var errorList = new List<ValidationError>();
                 // The second argument is always null from this endpoint.
                 errorList.AddRange(fiscalModuleFrance.VerifyFiscalArchive(deserializedContent, null));
-                // The signature is checked against the raw uploaded text rather than the
-                // deserialised object, so whitespace or field order changes in the file affect the
-                // result.
+                // The signature is checked against the uploaded text, which the module reads back
+                // into the archive it signed.
                 if (!fiscalModuleFrance.VerifySignature(jsonContent))
                 {
                     // A bad signature is reported alongside the content errors instead of being

@@ -241,19 +241,20 @@ namespace NorleZo.Fiscalisation.Implementation.France
         }
 
         /// <summary>
-        /// Checks the signature of an archive (its JCS canonical form without the signature).
+        /// Checks the signature of an archive: the JCS canonical form of the archive without its signature, written as
+        /// the archive was signed (so an archive the service sent in its own JSON form verifies as well).
         /// </summary>
         public bool VerifySignature(string frenchArchiveJson)
         {
-            var archive = JObject.Parse(frenchArchiveJson);
-            var signature = archive.Value<string>("signature");
+            var archive = JsonConvert.DeserializeObject<FrenchArchive>(frenchArchiveJson);
+            var signature = archive?.Signature;
             if (string.IsNullOrEmpty(signature))
             {
                 return false;
             }
 
-            archive.Remove("signature");
-            return VerifySignature(new JsonCanonicalizer(archive.ToString(Formatting.None)).GetEncodedUTF8(), signature, true);
+            archive.Signature = null;
+            return VerifySignature(new JsonCanonicalizer(JsonConvert.SerializeObject(archive)).GetEncodedUTF8(), signature, true);
         }
 
         protected override List<DocumentValidationError> ValidateDocumentImplementation(Document document, bool reprintDocument = false, ReprintType? reprintType = null)
