@@ -135,35 +135,153 @@ public class GermanyTests : IDisposable
     [Fact]
     public void ReceiptIsSignedByTheSwissbitCloudConnectorStandIn()
     {
-        var root = SourceFolder();
-        while (!Directory.Exists(Path.Combine(root, "stubs", "TseClouds")))
-        {
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar)) ?? throw new DirectoryNotFoundException("stubs/TseClouds");
-        }
-
-        var connectorPort = FreePort();
-        using var standIn = Process.Start(new ProcessStartInfo("dotnet",
-            $"run --project \"{Path.Combine(root, "stubs", "TseClouds")}\" -- --http {FreePort()} --proxy {FreePort()} --connector {connectorPort}"));
+        using var standIn = StartConnectorStandIn(out var connectorPort);
         try
         {
-            WaitForPort(connectorPort, TimeSpan.FromMinutes(3));
-            var module = CreateModule(new TseConfiguration
-            {
-                TseDriver = TseDriver.SwissbitCloud,
-                TseParameter = new List<ConfigurationParameter>
-                {
-                    new("TseConfiguredSerial", "TSE-TEST-1", false),
-                    new("ErsCode", "ERS-TEST-1", false),
-                    new("connectorUrl", $"http://127.0.0.1:{connectorPort}", false)
-                }
-            });
-
+            var module = CreateSwissbitCloudModule(connectorPort, "TSE-TEST-1");
             AssertSigned(module, module.StoreDocument(NewReceipt(module)));
         }
         finally
         {
             standIn.Kill(entireProcessTree: true);
         }
+    }
+
+    [Fact]
+    public void ReceiptIsStoredWhileTheConnectorIsUnreachableAndSignedLater()
+    {
+        using var standIn = StartConnectorStandIn(out var connectorPort);
+        try
+        {
+            using var relay = new Relay(connectorPort);
+            // Unreachable, the driver names the TSE by its configured serial (the offline folder's name): the connector's
+            // serial, learned by a first till with the same ERS code (the stand-in shares the TSE per ERS code).
+            var serial = ((TrustedFiscalModuleGermany)CreateSwissbitCloudModule(connectorPort, "TSE-TEST-1").ModulImplementation).Tse.TseSerial;
+            var module = CreateSwissbitCloudModule(relay.Port, serial);
+            var germany = (TrustedFiscalModuleGermany)module.ModulImplementation;
+            var receipt = NewReceipt(module);
+
+            relay.Stop();
+            Assert.Equal("Tse not connected.", module.StoreDocument(receipt).Signature);
+            Assert.Equal(1, germany.GetTseOpenofflineSignatureCount());
+            Assert.Equal(new List<long> { receipt.FiscalDocumentNumber }, germany.GetOpenOfflineSignatures());
+
+            relay.Start();
+            germany.ProcessTseOpenOfflineSignatures(-1);
+            Assert.Equal(0, germany.GetTseOpenofflineSignatureCount());
+            Assert.DoesNotContain(receipt.FiscalDocumentNumber, germany.Tse.ListStartedTransactions(module.UniqueClientId));
+        }
+        finally
+        {
+            standIn.Kill(entireProcessTree: true);
+        }
+    }
+
+    private TrustedFiscalModule CreateSwissbitCloudModule(int connectorPort, string serial)
+    {
+        return CreateModule(new TseConfiguration
+        {
+            TseDriver = TseDriver.SwissbitCloud,
+            TseParameter = new List<ConfigurationParameter>
+            {
+                new("TseConfiguredSerial", serial, false),
+                new("ErsCode", "ERS-TEST-1", false),
+                new("connectorUrl", $"http://127.0.0.1:{connectorPort}", false)
+            }
+        });
+    }
+
+    private static Process StartConnectorStandIn(out int connectorPort)
+    {
+        var root = SourceFolder();
+        while (!Directory.Exists(Path.Combine(root, "stubs", "TseClouds")))
+        {
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar)) ?? throw new DirectoryNotFoundException("stubs/TseClouds");
+        }
+
+        connectorPort = FreePort();
+        var standIn = Process.Start(new ProcessStartInfo("dotnet",
+            $"run --project \"{Path.Combine(root, "stubs", "TseClouds")}\" -- --http {FreePort()} --proxy {FreePort()} --connector {connectorPort}"));
+        try
+        {
+            WaitForPort(connectorPort, TimeSpan.FromMinutes(3));
+            return standIn;
+        }
+        catch
+        {
+            standIn.Kill(entireProcessTree: true);
+            throw;
+        }
+    }
+
+    /// <summary>
+    /// TCP relay to the connector stand-in: Stop makes the connector unreachable (port closed, open connections cut)
+    /// without restarting it, Start brings it back on the same port.
+    /// </summary>
+    private sealed class Relay : IDisposable
+    {
+        private readonly int _target;
+        private readonly List<TcpClient> _connections = new();
+        private TcpListener _listener;
+
+        public Relay(int target)
+        {
+            _target = target;
+            Port = FreePort();
+            Start();
+        }
+
+        public int Port { get; }
+
+        public void Start()
+        {
+            var listener = _listener = new TcpListener(IPAddress.Loopback, Port);
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            listener.Start();
+            _ = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    TcpClient client;
+                    try
+                    {
+                        client = await listener.AcceptTcpClientAsync();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+
+                    var server = new TcpClient();
+                    await server.ConnectAsync(IPAddress.Loopback, _target);
+                    lock (_connections)
+                    {
+                        _connections.AddRange(new[] { client, server });
+                    }
+
+                    void Close(Task _)
+                    {
+                        client.Dispose();
+                        server.Dispose();
+                    }
+
+                    _ = client.GetStream().CopyToAsync(server.GetStream()).ContinueWith(Close);
+                    _ = server.GetStream().CopyToAsync(client.GetStream()).ContinueWith(Close);
+                }
+            });
+        }
+
+        public void Stop()
+        {
+            _listener.Stop();
+            lock (_connections)
+            {
+                _connections.ForEach(c => c.Dispose());
+                _connections.Clear();
+            }
+        }
+
+        public void Dispose() => Stop();
     }
 
     private static string SourceFolder([CallerFilePath] string path = "") => Path.GetDirectoryName(path);

@@ -44,6 +44,8 @@ public abstract class TseBase : TseDriverBase
 
     public string TseSerial { get; protected set; }
 
+    private TseResponse _lastResponse;
+
     public virtual TseStatus Status { get; protected set; } = TseStatus.Disconnected;
 
     /// <summary>
@@ -116,7 +118,14 @@ public abstract class TseBase : TseDriverBase
     /// </summary>
     public TseResponse StartTransaction(Guid clientId, DocumentType documentType)
     {
-        return StartTransactionImplementation(clientId, GetProcessType(documentType));
+        try
+        {
+            return _lastResponse = StartTransactionImplementation(clientId, GetProcessType(documentType));
+        }
+        catch (Exception ex) when (Status == TseStatus.Disconnected)
+        {
+            return _GetOfflineResponse(ex, GetProcessType(documentType));
+        }
     }
 
     /// <summary>
@@ -126,8 +135,27 @@ public abstract class TseBase : TseDriverBase
     /// <param name="transactionStartTime">Log time of the start of the transaction (unix seconds).</param>
     public TseFinishResponse FinishTransaction(Guid clientId, TseRequest request, long transactionStartTime)
     {
-        var response = FinishTransactionImplementation(clientId, request);
-        return new TseFinishResponse(response, GetQrCodeDataString(response, transactionStartTime));
+        try
+        {
+            var response = _lastResponse = FinishTransactionImplementation(clientId, request);
+            return new TseFinishResponse(response, GetQrCodeDataString(response, transactionStartTime));
+        }
+        catch (Exception ex) when (Status == TseStatus.Disconnected)
+        {
+            return new TseFinishResponse(_GetOfflineResponse(ex, request.ProcessType), string.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Answer when the TSE can't be reached: document number -99, which makes the module store the
+    /// document and sign it later. Time format, algorithm and public key are those of the TSE's last answer.
+    /// </summary>
+    private TseResponse _GetOfflineResponse(Exception ex, string processType)
+    {
+        _logger.LogWarning(ex, "TSE not reachable, the document is signed later.");
+        var now = DateTimeOffset.Now.ToUnixTimeSeconds();
+        return new TseResponse(-99, -99, string.Empty, processType, string.Empty, 0, now, now, ex.Message, TseSerial,
+            _lastResponse?.TseTimeFormat, _lastResponse?.TseHashAlgorithm, _lastResponse?.TsePublicKey, string.Empty);
     }
 
     public TseResponse CancelTransaction(Guid clientId, int number, int lastRevision, string processType)
