@@ -203,14 +203,6 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
         set => FiscalStorageProvider.DocumentStorageProvider.StoreErrorDocumentsToDisk = value;
     }
 
-    /// <summary>
-    /// Adds a storage written in the same transaction as each stored document.
-    /// </summary>
-    public void AddStorageProvider(IStorageProvider storageProvider)
-    {
-        _storageProviders.Add(storageProvider ?? throw new ArgumentNullException(nameof(storageProvider)));
-    }
-
     #region Initialization and migration
 
     /// <summary>

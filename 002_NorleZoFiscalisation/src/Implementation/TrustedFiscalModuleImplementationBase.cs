@@ -992,7 +992,7 @@ namespace NorleZo.Fiscalisation.Implementation
             status.StoreNumber = Client.StoreNumber;
             status.TerminalNumber = Client.TerminalNumber;
 
-            // The first VATIN identification is used when there are several. With none, VatNumber
+            // The first VAT number identification is used when there are several. With none, VatNumber
             // stays unset.
             status.VatNumber = Client.CompanyVatNumber;
 

@@ -215,8 +215,8 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
 
         errorList.AddRange(ValidateClientImplementation(client, isNewClient) ?? new List<ValidationError>());
 
-        // A new client gets Fatal errors for format problems; an existing client only gets Error,
-        // so stored settings still load.
+        // Format problems are errors for a new client and an existing one alike (ErrorLevel has no
+        // Fatal level).
         ErrorLevel errorLevel = isNewClient ? ErrorLevel.Error : ErrorLevel.Error;
 
         // Both number checks use a whole-string pattern, so an empty store or terminal number
@@ -305,7 +305,7 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
     }
 
     /// <summary>
-    /// Adds Fatal errors to the given list and never throws for address content; a null address
+    /// Adds errors to the given list and never throws for address content; a null address
     /// yields one error and skips the field checks.
     /// </summary>
     protected void CheckAddress(List<ValidationError> errorList, string objectName, Address? address)

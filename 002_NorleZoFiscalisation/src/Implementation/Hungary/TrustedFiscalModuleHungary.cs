@@ -841,7 +841,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
 
                         // When a line has discounts, the line Value carries the undiscounted
                         // BaseGrossValue from _getGrossValue. Each discount then follows as its
-                        // own line: a negative DiscountValue becomes a Charge and a non-negative
+                        // own line: a negative DiscountValue becomes a Surcharge and a non-negative
                         // one a Discount. Discount values are not multiplied by voidMultiplier.
                         if (itemPosition.Discounts?.Count > 0)
                         {

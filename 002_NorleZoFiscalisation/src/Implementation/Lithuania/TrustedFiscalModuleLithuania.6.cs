@@ -137,7 +137,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
 
       // Booking positions and negative BookV1 positions go into one collection of type "2",
       // separate from the type "1" entries. The direction follows the sign of the summed gross
-      // value, e.g. -30 becomes a Decrease of 30.
+      // value, e.g. -30 becomes an OUT of 30.
       decimal num3 = (from p in document.GetItemAndBookingPositions()
                       where p.BusinessTransactionType == BusinessTransactionType.Booking || p.BusinessTransactionType == BusinessTransactionType.BookV1 && p.GrossValue < decimal.Zero
                       select p).Sum(delegate (IBusinessTransactionTypePosition p)

@@ -105,7 +105,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         }
 
         /// <summary>
-        /// Any code other than NoError is logged with its value and then thrown as a plain
+        /// Any code other than OK is logged with its value and then thrown as a plain
         /// exception, which ends the current operation.
         /// </summary>
         internal void CheckAndLogStickError(LithuaniaSecurityModuleErrorCode errorCode, string errorText)

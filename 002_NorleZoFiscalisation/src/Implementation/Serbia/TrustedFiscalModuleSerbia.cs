@@ -346,7 +346,7 @@ public sealed class TrustedFiscalModuleSerbia
                 return invoiceItem;
             }));
 
-        // Without payments, one "Other" payment covers the whole gross total. Otherwise conversion
+        // Without payments, one "OtherPayments" payment covers the whole gross total. Otherwise conversion
         // deductions are dropped and amounts are summed per type, e.g. cash 5 and cash 7 give one
         // cash payment of 12.
         if ((document.Payments == null) || (document.Payments.Count == 0))

@@ -1017,7 +1017,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         "DocumentGuid was not set.",
                         VALIDATION_ERROR_SOURCE));
                 // Fills in a missing DocumentGuid as a side effect of validation, even though a
-                // Critical error is still recorded.
+                // validation error is still recorded.
                 DocumentGuid = Guid.NewGuid();
             }
 
@@ -1185,7 +1185,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         && position.GrossAmount != calculatedPosition.GrossAmount)
                     {
                         // The severity looks inverted. A difference under 0.05 (for example 0.01)
-                        // is Critical, and a larger one (for example 0.10) is only a Warning. The
+                        // is an Error, and a larger one (for example 0.10) is only a Warning. The
                         // same pattern repeats for net, VAT and VatAmount2.
                         if (Math.Abs(position.GrossAmount - calculatedPosition.GrossAmount) < 0.05m)
                         {

@@ -141,7 +141,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
                 case BusinessTransactionType.Booking:
                     return ItemTypeType.OZ;
 
-                // Other transactions that are not TipsOtherPayments fall to the default K.
+                // Others transactions that are not TipsOtherPayments fall to the default K.
                 case BusinessTransactionType.Others when position.Type == DocumentPositionType.TipsOtherPayments:
                     return ItemTypeType.VP;
 
