@@ -102,7 +102,8 @@ public class AdeleBox
         }
 
         _documentNumber++;
-        _drawerCash += document.Elements("Payments").Where(w => (string)w.Element("PaymentType") == "Cash").Sum(s => Number(s, "Amount"));
+        // A pay-out's cash leaves the drawer (the box gets its amounts unsigned).
+        _drawerCash += ((string)document.Element("ReceiptType") == "PayOut" ? -1 : 1) * document.Elements("Payments").Where(w => (string)w.Element("PaymentType") == "Cash").Sum(s => Number(s, "Amount"));
         var documentId = $"{ApNumber}/{_fiscalDay:D4}/{_documentNumber:D5}";
         _documents.Add(documentId);
         return new XElement("return", Error("errOK", "Error"), new XElement("DocumentID", documentId));

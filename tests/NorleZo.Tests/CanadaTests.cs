@@ -141,6 +141,7 @@ public class CanadaTests : IClassFixture<WebSrmCanadaStandIn>, IClassFixture<Fis
         var report = canada.GetUserReportCanada(DateTime.Now.Year);
         Assert.Equal(ValidGst, report.BusinessIdentificationNumber);
         Assert.Equal(2, report.CountTransactions);
+        Assert.Equal(afterReplace.FiscalDocumentNumber, report.LastFiscalDocumentNumber);
         Assert.NotEmpty(report.DigitalSignature);
 
         canada.DecommissionClient(module.GetStartDocument(DateTimeOffset.Now, _clients.User));

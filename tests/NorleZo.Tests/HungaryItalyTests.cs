@@ -124,6 +124,27 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
     }
 
     [Fact]
+    public void Hungary_pay_out_reaches_the_box_with_its_reason_code()
+    {
+        var module = NewHungary();
+        Store(module, Receipt(module, 1270, 1000, 1, 27, "HUF"));
+        Document PayOut(decimal amount)
+        {
+            var payOut = Receipt(module, -amount, -amount, 5, 0, "HUF");
+            payOut.DocumentType = DocumentType.PayOut;
+            payOut.Positions = new List<DocumentPositionBase> { new DocumentPositionBooking { PositionNumber = 0, Caption = "Pay-out", BusinessTransactionType = BusinessTransactionType.PayOut,
+                PayOutType = PayOutType.PayOut, VatIdentification = 5, NetValue = -amount, GrossValue = -amount } };
+            return payOut;
+        }
+
+        var paidOut = Store(module, PayOut(1000));
+        var tooMuch = Assert.Throws<InvalidOperationException>(() => Store(module, PayOut(1_000_000_000)));
+
+        Assert.Matches(@"^A29000001/\d{4}/\d{5}$", paidOut.FiscalDocumentNumber);
+        Assert.Contains("errEkasaCashdrawerContentCannotBeNegative", tooMuch.Message);
+    }
+
+    [Fact]
     public void Hungary_box_refuses_a_document_list_of_a_fiscal_day_not_reached()
     {
         var module = (TrustedFiscalModuleHungary)NewHungary().ModulImplementation;

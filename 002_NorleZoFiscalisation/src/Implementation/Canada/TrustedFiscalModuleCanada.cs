@@ -874,10 +874,10 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             report.BusinessIdentificationNumber = clientConfigurationCA.GstNumberUser ?? "";
             report.TaxNumber = clientConfigurationCA.QstNumberUser ?? "";
             report.CompanyName = RqString(clientConfigurationCA.MainUserName, 64);
-            // The last fiscal number, the gross of the last document and its book date all come
-            // from lastFiscalDocument. When there is none, the number and date are empty and the
-            // gross is "+000000000.00".
-            report.LastFiscalDocumentNumber = lastFiscalDocument?.FiscalDocumentNumber != null ? lastFiscalDocument.FiscalDocumentNumber.ToString() : "";
+            // The last fiscal number is the text number of lastFiscalResponseForReport; the gross of
+            // the last document and its book date come from lastFiscalDocument. When there is none,
+            // the number and date are empty and the gross is "+000000000.00".
+            report.LastFiscalDocumentNumber = lastFiscalResponseForReport?.FiscalDocumentNumber ?? "";
             report.SumGrossValue = FixedDecimal(lastFiscalDocument != null ? lastFiscalDocument.GetTotalGrossAmount() : 0.0M);
             report.BookDate = _FixedDateTime(lastFiscalDocument?.BookDate);
             report.Year = FixedString(selectedYear.ToString(), 4);

@@ -526,7 +526,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
 
                     // Only these types carry a single business transaction, which is why the
                     // conversion can map the first one to a reason code.
-                    if (document.DocumentType.In(DocumentType.Refund, DocumentType.Void, DocumentType.OpeningBalance))
+                    if (document.DocumentType.In(DocumentType.PayIn, DocumentType.PayOut, DocumentType.OpeningBalance))
                     {
                         if (document.GetBusinessTransactionTypePositions().Select(s => s.BusinessTransactionType).Distinct().Count() > 1)
                         {
@@ -693,12 +693,12 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
 
             var dayOpened = GetDayOpened();
             // When an OpeningBalance is booked while the printer reports the fiscal day as already
-            // open, it is sent as a Refund-type document with reason "01". When the day state is
+            // open, it is sent as a PayIn document with reason "01". When the day state is
             // unknown (null) or closed, it keeps its own mapped receipt type. This queries the
             // printer on every conversion.
             if (document.DocumentType == DocumentType.OpeningBalance && dayOpened.HasValue && dayOpened.Value)
             {
-                hunDocument.ReceiptType = HungarianValidationAdditional.DocumentTypeDictionary[DocumentType.Refund];
+                hunDocument.ReceiptType = HungarianValidationAdditional.DocumentTypeDictionary[DocumentType.PayIn];
                 hunDocument.Reason = "01";
             }
 
@@ -719,10 +719,10 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
 
             hunDocument.Cancelled = document.CancelledDocument;
 
-            if (document.DocumentType == DocumentType.Refund)
+            if (document.DocumentType == DocumentType.PayIn)
             {
                 // Only the first business-transaction-type position decides the reason. Validation
-                // rejects mixed types for Refund, Void and OpeningBalance, which keeps that choice
+                // rejects mixed types for PayIn, PayOut and OpeningBalance, which keeps that choice
                 // unambiguous. First() throws if the document has no such position, and any
                 // unlisted type throws NotImplementedException.
                 hunDocument.Reason = document.GetBusinessTransactionTypePositions().Select(s => s.BusinessTransactionType).First() switch
@@ -740,12 +740,12 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
             if (_isMissingTokenTransaction())
             {
                 hunDocument.Reason = "05";
-                hunDocument.ReceiptType = HungarianValidationAdditional.DocumentTypeDictionary[DocumentType.Refund];
+                hunDocument.ReceiptType = HungarianValidationAdditional.DocumentTypeDictionary[DocumentType.PayIn];
             }
 
-            if (document.DocumentType == DocumentType.Void)
+            if (document.DocumentType == DocumentType.PayOut)
             {
-                // For a Void, a PayOut reason comes from the PayOutType of the first booking
+                // For a PayOut document, a PayOut reason comes from the PayOutType of the first booking
                 // position. This can be a different position from the one that chose PayOut if the
                 // document holds several booking positions. A null PayOutType throws here as well,
                 // although validation already flags PayOut positions without one.
@@ -774,7 +774,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
             // voidMultiplier = -1. For example, a cancelled receipt with a gross total of 1000 and
             // one cash payment of 1000 is sent with Amount -1000 and a payment Amount of -1000,
             // assuming GetMiddlewareAmount keeps the value's scale.
-            if (document.DocumentType.In(DocumentType.Receipt, DocumentType.Invoice, DocumentType.Refund, DocumentType.Void, DocumentType.OpeningBalance) && document.CancellationDocument)
+            if (document.DocumentType.In(DocumentType.Receipt, DocumentType.Invoice, DocumentType.PayIn, DocumentType.PayOut, DocumentType.OpeningBalance) && document.CancellationDocument)
             {
                 // Only cancellations that contain item positions are turned into a Void
                 // referencing the original document number and its book date, in yyyy.MM.dd
@@ -807,9 +807,9 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
                 voidMultiplier = -1;
             }
 
-            // Refund and Void totals and payment amounts are requested as absolute values, so
+            // PayIn and PayOut totals and payment amounts are requested as absolute values, so
             // their sign is set only by voidMultiplier and not by the sign the point of sale used.
-            var useAbsValue = document.DocumentType.In(DocumentType.Refund, DocumentType.Void);
+            var useAbsValue = document.DocumentType.In(DocumentType.PayIn, DocumentType.PayOut);
             hunDocument.Amount = document.GetTotalGrossAmount().GetMiddlewareAmount(useAbsValue) * voidMultiplier;
 
             //Add items only if it is a receipt type and not a the missing token
@@ -908,13 +908,13 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
                 hunDocument.TakeawaySpecified = true;
             }
             
-            // Refunds, voids, opening balances, null receipts and missing-token receipts carry no
+            // Pay-ins, pay-outs, opening balances, null receipts and missing-token receipts carry no
             // item lines, so their text and pay-in/pay-out information positions go out as free
             // lines with ItemIndex -1. This assignment replaces any FreeLines set in the item
             // branch above, but the two branches only overlap for a document that is both a
             // Receipt and a missing-token transaction, and that case is excluded from the item
             // branch.
-            if (document.DocumentType.In(DocumentType.Refund, DocumentType.Void, DocumentType.OpeningBalance, DocumentType.NullReceipt) || _isMissingTokenTransaction())
+            if (document.DocumentType.In(DocumentType.PayIn, DocumentType.PayOut, DocumentType.OpeningBalance, DocumentType.NullReceipt) || _isMissingTokenTransaction())
             {
                 if (document.Positions.Any(a => a.Type == DocumentPositionType.Text || a.Type == DocumentPositionType.PayInPayOutInformationLine))
                 {
@@ -942,7 +942,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
             // A missing-token transaction is a plain Receipt that holds at least one Voucher
             // booking position and has a positive total gross amount. It is evaluated again at
             // each call, so it always reflects the current document. When it holds, the receipt is
-            // sent as a Refund-type document with reason "05" and no item lines.
+            // sent as a PayIn document with reason "05" and no item lines.
             bool _isMissingTokenTransaction()
             {
                 return document.DocumentType == DocumentType.Receipt && document.GetBusinessTransactionTypePositions(BusinessTransactionType.MultiPurposeVoucher).Any() && document.GetTotalGrossAmount() > 0;

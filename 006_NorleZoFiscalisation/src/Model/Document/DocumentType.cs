@@ -222,7 +222,7 @@ public enum DocumentType
     [EnumMember(Value = "[1174] = TrainingReceipt")]
     TrainingReceipt = 1174, // used by Lithuania
     [EnumMember(Value = "[1175] = Void")]
-    Void = 1175, // used by Hungary
+    Void = 1175, // used by Canada
     [EnumMember(Value = "[1176] = BuyVoid")]
     BuyVoid = 1176, // used by Slovakia
     [EnumMember(Value = "[1177] = SaleVoid")]
