@@ -21,7 +21,14 @@ public sealed class FlinkFiscalPrinter
     private TimeSpan _clockOffset = TimeSpan.FromMinutes(3); // an unsynchronised device clock
     private string _display = "";
 
-    public FlinkFiscalPrinter(string fiscalMemoryNumber) => FiscalMemoryNumber = fiscalMemoryNumber;
+    private readonly bool _memoryLeftOnly;
+
+    /// <param name="memoryLeftOnly">the Romanian model answers the memory status with the records left only</param>
+    public FlinkFiscalPrinter(string fiscalMemoryNumber, bool memoryLeftOnly = false)
+    {
+        FiscalMemoryNumber = fiscalMemoryNumber;
+        _memoryLeftOnly = memoryLeftOnly;
+    }
 
     public string FiscalMemoryNumber { get; }
 
@@ -305,7 +312,7 @@ public sealed class FlinkFiscalPrinter
         }
         else if (data == "[44]")
         {
-            answer.Append($"W{Header}{_fiscalMemory.Count},{FiscalMemorySize}\r\n");
+            answer.Append(_memoryLeftOnly ? $"W{Header}\\-{FiscalMemorySize - _fiscalMemory.Count}\r\n" : $"W{Header}{_fiscalMemory.Count},{FiscalMemorySize}\r\n");
         }
         else if (data.StartsWith("[77]R,"))
         {

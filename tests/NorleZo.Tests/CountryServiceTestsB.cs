@@ -6,6 +6,7 @@ using NorleZo.Fiscalisation.Implementation.Bulgaria;
 using NorleZo.Fiscalisation.Implementation.Hungary;
 using NorleZo.Fiscalisation.Implementation.Italy;
 using NorleZo.Fiscalisation.Implementation.Italy.Printer;
+using NorleZo.Fiscalisation.Implementation.Shared.Flink;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using Xunit;
@@ -57,6 +58,9 @@ public class CountryServiceTestsB : IClassFixture<FlinkPrinterStandIn>, IClassFi
         Assert.Contains($";ZTaxGroup;{zNumber};B;12.00", await _host.Get<string>(HttpMethod.Get, $"{route}/reports/block?fromBlock={zNumber}&toBlock={zNumber}"));
         Assert.Contains($"FISCAL RECEIPT No {int.Parse(receipt.FiscalDocumentNumber):000000}", await _host.Get<string>(HttpMethod.Get, $"{route}/reports/klen?zReportNumberFrom={zNumber}&zReportNumberTo={zNumber}"));
         Assert.Equal(HttpStatusCode.UnprocessableEntity, (await _host.Send(HttpMethod.Get, $"{route}/reports/block?fromBlock=2&toBlock=1")).StatusCode);
+        var memory = await _host.Get<MemoryStatus>(HttpMethod.Get, $"{route}/printer/memoryStatus");
+        Assert.Equal(1825, memory.MemorySize);
+        Assert.Equal(1825 - zNumber, memory.MemoryLeft);
     }
 
     [Fact]

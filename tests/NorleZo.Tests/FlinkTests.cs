@@ -19,7 +19,11 @@ public sealed class FlinkPrinterStandIn
 {
     public const string FiscalMemoryNumber = "FM00000042";
 
-    public FlinkPrinterStandIn() => TestClients.StartInProcess(Assembly.Load("FlinkPrinter"), Port, Port.ToString(), FiscalMemoryNumber);
+    public FlinkPrinterStandIn() : this(false)
+    {
+    }
+
+    internal FlinkPrinterStandIn(bool romanianModel) => TestClients.StartInProcess(Assembly.Load("FlinkPrinter"), Port, Port.ToString(), FiscalMemoryNumber, romanianModel ? "RO" : "BG");
 
     public int Port { get; } = TestClients.FreePort();
 }
@@ -80,6 +84,21 @@ public class FlinkTests : IClassFixture<FlinkPrinterStandIn>, IDisposable
 
         var e = Assert.Throws<InvalidOperationException>(() => module.ReprintDocument(receipt.DocumentGuid, _clients.User, "copy"));
         Assert.Contains("-113002", e.Message);
+    }
+
+    [Fact]
+    public void Memory_status_is_read_in_the_format_of_the_country_model()
+    {
+        var romania = (TrustedFiscalModuleRomania)NewModule(FiscalCountry.Romania, new FlinkPrinterStandIn(romanianModel: true).Port).ModulImplementation;
+        var romaniaStatus = romania.GetMemoryStatus();
+        Assert.Equal(1825, romaniaStatus.MemoryLeft);
+        Assert.Null(romaniaStatus.MemorySize);
+
+        romania.SendClosing();
+        Assert.Equal(1824, romania.GetMemoryStatus().MemoryLeft);
+
+        var poland = (TrustedFiscalModulePoland)NewModule(FiscalCountry.Poland, _port).ModulImplementation;
+        Assert.Throws<NotImplementedException>(() => poland.GetMemoryStatus());
     }
 
     [Fact]

@@ -315,6 +315,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 
             switch (_fiscalCountry)
             {
+                case FiscalCountry.Bulgaria:
                 case FiscalCountry.Latvia:
                     var splittedResponse = response.Split(',');
                     if (splittedResponse != null && splittedResponse.Length > 5)
@@ -330,6 +331,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                     }
 
                     break;
+                case FiscalCountry.Romania:
                 case FiscalCountry.Kazakhstan:
                     // The pattern matches a literal backslash followed by '-', and the value after
                     // the first one is the memory left.

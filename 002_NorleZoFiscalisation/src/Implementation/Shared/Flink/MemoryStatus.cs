@@ -1,7 +1,7 @@
 namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
 {
     /// <summary>
-    /// MemorySize stays null when the device reply carries no total size, as for Kazakhstan.
+    /// MemorySize stays null when the device reply carries no total size, as for Romania and Kazakhstan.
     /// </summary>
     public class MemoryStatus
     {
