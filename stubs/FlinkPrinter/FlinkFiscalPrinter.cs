@@ -22,12 +22,14 @@ public sealed class FlinkFiscalPrinter
     private string _display = "";
 
     private readonly bool _memoryLeftOnly;
+    private int _paperLines; // lines left on the paper roll: every journal line of a document is printed
 
     /// <param name="memoryLeftOnly">the Romanian model answers the memory status with the records left only</param>
-    public FlinkFiscalPrinter(string fiscalMemoryNumber, bool memoryLeftOnly = false)
+    public FlinkFiscalPrinter(string fiscalMemoryNumber, bool memoryLeftOnly = false, int paperLines = 100000)
     {
         FiscalMemoryNumber = fiscalMemoryNumber;
         _memoryLeftOnly = memoryLeftOnly;
+        _paperLines = paperLines;
     }
 
     public string FiscalMemoryNumber { get; }
@@ -39,7 +41,7 @@ public sealed class FlinkFiscalPrinter
     public string ReadStatus(string body)
     {
         lock (_lock)
-            return $"STATUS;OK;FMNumber;{FiscalMemoryNumber};DocumentOpen;{(_open != null ? 1 : 0)};Z;{_fiscalMemory.Count + 1}\r\n";
+            return $"STATUS;{(_paperLines > 0 ? "OK" : "ERROR;PaperOut")};FMNumber;{FiscalMemoryNumber};DocumentOpen;{(_open != null ? 1 : 0)};Z;{_fiscalMemory.Count + 1}\r\n";
     }
 
     /// <summary>
@@ -54,6 +56,7 @@ public sealed class FlinkFiscalPrinter
             var documentCommands = false;
             var lines = body.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
             var previous = ' ';
+            var journalLines = _journal.Count;
             for (var i = 0; i < lines.Length; i++)
             {
                 var line = lines[i].Trim();
@@ -64,6 +67,7 @@ public sealed class FlinkFiscalPrinter
                 try
                 {
                     if ("SYTIKMNOCPZ".IndexOf(command) >= 0) documentCommands = true;
+                    if (documentCommands && _paperLines <= 0) throw new PrinterException(-100010, "Paper out");
                     Run(command, fields, previous, answer);
                 }
                 catch (PrinterException e)
@@ -77,6 +81,7 @@ public sealed class FlinkFiscalPrinter
                 }
                 previous = command;
             }
+            _paperLines -= Math.Max(0, _journal.Count - journalLines);
 
             if (documentCommands)
             {

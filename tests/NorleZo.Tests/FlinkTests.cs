@@ -2,6 +2,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation;
 using NorleZo.Fiscalisation.Implementation.Bulgaria;
 using NorleZo.Fiscalisation.Implementation.Poland;
 using NorleZo.Fiscalisation.Implementation.Romania;
@@ -23,7 +24,8 @@ public sealed class FlinkPrinterStandIn
     {
     }
 
-    internal FlinkPrinterStandIn(bool romanianModel) => TestClients.StartInProcess(Assembly.Load("FlinkPrinter"), Port, Port.ToString(), FiscalMemoryNumber, romanianModel ? "RO" : "BG");
+    internal FlinkPrinterStandIn(bool romanianModel, int paperLines = 100000) =>
+        TestClients.StartInProcess(Assembly.Load("FlinkPrinter"), Port, Port.ToString(), FiscalMemoryNumber, romanianModel ? "RO" : "BG", paperLines.ToString());
 
     public int Port { get; } = TestClients.FreePort();
 }
@@ -99,6 +101,18 @@ public class FlinkTests : IClassFixture<FlinkPrinterStandIn>, IDisposable
 
         var poland = (TrustedFiscalModulePoland)NewModule(FiscalCountry.Poland, _port).ModulImplementation;
         Assert.Throws<NotImplementedException>(() => poland.GetMemoryStatus());
+    }
+
+    [Fact]
+    public void Printer_out_of_paper_reports_it_and_refuses_the_next_receipt()
+    {
+        var module = NewModule(FiscalCountry.Bulgaria, new FlinkPrinterStandIn(romanianModel: false, paperLines: 1).Port);
+        Assert.Equal(PaperState.Ok, module.ModulImplementation.PrinterPaperState());
+        TestClients.Store(module, _clients.Receipt(module, 12m, 1, 20));
+
+        Assert.Equal(PaperState.PaperOut, module.ModulImplementation.PrinterPaperState());
+        var e = Assert.Throws<InvalidOperationException>(() => TestClients.Store(module, _clients.Receipt(module, 12m, 1, 20)));
+        Assert.Contains("-100010", e.Message);
     }
 
     [Fact]
