@@ -20,7 +20,7 @@ namespace NorleZo.Fiscalisation.Samples.FiscalServiceClientSample.Example
                 if (form.ShowDialog() != DialogResult.OK)
                     return 0;
 
-                var serviceClient = new FiscalServiceClient(args.Length > 0 ? args[0] : "http://localhost:7678/api/v1/");
+                var serviceClient = args.Length > 0 ? new FiscalServiceClient(args[0]) : new FiscalServiceClient();
                 try
                 {
                     var response = serviceClient.StoreDocument(form.Document);

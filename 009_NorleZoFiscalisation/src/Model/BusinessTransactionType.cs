@@ -13,11 +13,6 @@ namespace NorleZo.Fiscalisation.Model
         [EnumMember(Value = "[0] = " + nameof(Revenue))]
         Revenue = 0,
         /// <summary>
-        /// A sale of goods: the same wire value as Revenue, which the service books it as.
-        /// </summary>
-        [EnumMember(Value = "[0] = " + nameof(Goods))]
-        Goods = Revenue,
-        /// <summary>
         /// Kept only so existing data still deserialises; new code puts discounts on the position.
         /// </summary>
         [Obsolete("No longer used, used Discount on position instead. Only for backward compatibility.")]

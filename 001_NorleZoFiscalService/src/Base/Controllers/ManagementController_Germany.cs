@@ -216,35 +216,6 @@ namespace NorleZo.FiscalService.Base.Controllers
 			throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
 		}
 
-		/// <summary>
-		/// Runs the action on the local Swissbit device whose serial matches exactly, stopping at
-		/// the first match.
-		/// </summary>
-		private void tse_serial_function(string tseSerial, Action<SwissbitHardware> function)
-		{
-			if (String.IsNullOrEmpty(tseSerial))
-				throw new ArgumentNullException(nameof(tseSerial));
-			if (function == null)
-				throw new ArgumentNullException(nameof(function));
-
-			// The count only distinguishes "no devices at all" from "devices present but none
-			// match" for the error message.
-			int count = 0;
-			foreach (SwissbitHardwareDevice device in SwissbitHardwareDevice.GetLocalSecuritySystems())
-			{
-				if (device.TseSerial == tseSerial)
-				{
-					// A fresh interface is created per call, bound to this controller's logger.
-					function(device.CreateInterface(Logger));
-					return;
-				}
-				count++;
-			}
-			if (count == 0)
-				throw new KeyNotFoundException("No Tse found.");
-			else
-				throw new KeyNotFoundException($"Tse with serial {tseSerial} not found.");
-		}
 		#endregion TSE commands
 	}
 }
