@@ -59,17 +59,7 @@ namespace NorleZo.Fiscalisation
                 throw new ArgumentNullException(nameof(client));
             }
 
-            if (client.UniqueClientId == Guid.Empty)
-            {
-                client.UniqueClientId = Guid.NewGuid();
-            }
-
-            _ValidateClient(client, true);
-
-            if (_configurationProvider.ClientExists(client.UniqueClientId))
-            {
-                throw new ArgumentException($"Client with id '{client.UniqueClientId}' already exists.");
-            }
+            _PrepareNewClient(client);
 
             if (client.LicenseConsumerId != Guid.Empty && _configurationProvider.ClientExists(client.LicenseConsumerId, client.StoreNumber, client.TerminalNumber))
             {
@@ -205,16 +195,7 @@ namespace NorleZo.Fiscalisation
                 throw new ArgumentNullException(nameof(licenses));
             }
 
-            if (client.UniqueClientId == Guid.Empty)
-            {
-                client.UniqueClientId = Guid.NewGuid();
-            }
-
-            _ValidateClient(client, true);
-            if (_configurationProvider.ClientExists(client.UniqueClientId))
-            {
-                throw new ArgumentException($"Client with id '{client.UniqueClientId}' already exists.");
-            }
+            _PrepareNewClient(client);
 
             using (var connector = new CloudConnector(_logger, _logSource, _proxyConfiguration))
             {
@@ -438,6 +419,23 @@ namespace NorleZo.Fiscalisation
             if (errors.Any(w => w.ErrorLevel == ErrorLevel.Error))
             {
                 throw new ValidationException("Fiscal client has validation errors: " + string.Join("; ", errors.Where(w => w.ErrorLevel == ErrorLevel.Error).Select(s => $"{s.ErrorSource}: {s.ErrorText}")));
+            }
+        }
+
+        /// <summary>
+        /// Gives a new client an id if it has none, validates it and refuses an id that exists.
+        /// </summary>
+        private void _PrepareNewClient(FiscalClient client)
+        {
+            if (client.UniqueClientId == Guid.Empty)
+            {
+                client.UniqueClientId = Guid.NewGuid();
+            }
+
+            _ValidateClient(client, true);
+            if (_configurationProvider.ClientExists(client.UniqueClientId))
+            {
+                throw new ArgumentException($"Client with id '{client.UniqueClientId}' already exists.");
             }
         }
 

@@ -346,9 +346,8 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
             throw new ValidationException("One or more audit log validation error occured: " + string.Join("; ", validationErrors.Select(s => s.ErrorText)));
         }
 
-        var ensureAscending = ensureRecordDateTimeAscending;
         var response = _fiscalModule.AddAuditLog(auditLogEntry, out var moduleEnsuresAscending);
-        ensureAscending &= moduleEnsuresAscending;
+        var ensureAscending = ensureRecordDateTimeAscending && moduleEnsuresAscending;
 
         if (ensureAscending)
         {

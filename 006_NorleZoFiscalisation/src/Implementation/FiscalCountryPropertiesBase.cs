@@ -217,7 +217,7 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
 
         // Format problems are errors for a new client and an existing one alike (ErrorLevel has no
         // Fatal level).
-        ErrorLevel errorLevel = isNewClient ? ErrorLevel.Error : ErrorLevel.Error;
+        ErrorLevel errorLevel = ErrorLevel.Error;
 
         // Both number checks use a whole-string pattern, so an empty store or terminal number
         // fails with the default pattern.

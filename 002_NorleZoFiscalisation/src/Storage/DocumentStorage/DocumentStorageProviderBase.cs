@@ -445,11 +445,6 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
     }
 
     /// <summary>
-    /// Sums payments across non-training documents, one entry per caption, identifier, currency,
-    /// rate and type. Invoice gross is then added as an invoice payment in the register's currency,
-    /// or in EUR when the register has none.
-    /// </summary>
-    /// <summary>
     /// The bookings summed per type, VAT, account, caption and pay-out type: all but payments and
     /// cash deposits (copied one by one), cash differences and cashbox balances (placed after the
     /// balances).
@@ -460,6 +455,11 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
             BusinessTransactionType.CashDifference, BusinessTransactionType.CashboxBalance);
     }
 
+    /// <summary>
+    /// Sums payments across non-training documents, one entry per caption, identifier, currency,
+    /// rate and type. Invoice gross is then added as an invoice payment in the register's currency,
+    /// or in EUR when the register has none.
+    /// </summary>
     internal static List<DocumentPayment> GetEndOfDayPayments(List<Document> actualDayDocuments, FiscalClient client)
     {
         List<DocumentPayment> payments = actualDayDocuments
