@@ -8,16 +8,12 @@ namespace NorleZo.Fiscalisation.Model
     public static class DocumentModelExtensions
     {
         /// <summary>
-        /// The item caption of an item position, the caption of a booking position.
+        /// The item caption of an item position, the caption of a booking position (the only two
+        /// position types that carry a business transaction type).
         /// </summary>
         public static string GetCaption(this IBusinessTransactionTypePosition position)
         {
-            return position switch
-            {
-                DocumentPositionItemBase item => item.ItemCaption,
-                DocumentPositionBooking booking => booking.Caption,
-                _ => position?.ToString()
-            };
+            return Implementation.Spain.DocumentModelExtensions.GetCaption(position);
         }
     }
 }

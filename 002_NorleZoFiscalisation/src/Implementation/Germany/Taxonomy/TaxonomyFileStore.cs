@@ -44,18 +44,19 @@ public class TaxonomyFileStore : TaxonomyStore<TaxonomyFileStoreConfiguration>, 
         return finished.Count == 0 ? TaxonomyStoreConstants.FS_FILE_INITIAL_CLOSINGNUMBER : finished.Max() + 1;
     }
 
+    /// <summary>
+    /// The highest transaction number of the open closing, read from the entry names (a
+    /// transaction is stored under its head number), so no transaction is deserialized.
+    /// </summary>
     public long? GetLastTransactionHeadNumber(Guid uniqueClientId, int cashPointClosingNr)
     {
-        var transactions = LoadTransactions(uniqueClientId, cashPointClosingNr);
-        return transactions.Count == 0 ? null : transactions.Max(t => t.Head.Number);
+        return _ReadOpenClosing(uniqueClientId, cashPointClosingNr, zip => _TransactionEntries(zip).Select(e => (long?)e.Number).Max());
     }
 
     public override List<Transaction> LoadTransactions(Guid uniqueClientId, int cashPointClosingNr)
     {
-        return _ReadOpenClosing(uniqueClientId, cashPointClosingNr, zip => zip.Entries
-            .Select(e => (Entry: e, Match: Regex.Match(e.Name, TaxonomyStoreConstants.FS_TRANSACTION_ENTRY_RX)))
-            .Where(e => e.Match.Success)
-            .OrderBy(e => long.Parse(e.Match.Groups[TaxonomyStoreConstants.FS_TRANSACTION_ENTRY_RX_KEY].Value))
+        return _ReadOpenClosing(uniqueClientId, cashPointClosingNr, zip => _TransactionEntries(zip)
+            .OrderBy(e => e.Number)
             .Select(e => _ReadEntry<Transaction>(e.Entry))
             .ToList()) ?? new List<Transaction>();
     }
@@ -232,6 +233,17 @@ public class TaxonomyFileStore : TaxonomyStore<TaxonomyFileStoreConfiguration>, 
             .Where(f => f.Match.Success)
             .Select(f => (f.Path, int.Parse(f.Match.Groups[TaxonomyStoreConstants.FS_FILE_NAME_CLOSINGNUMBER_RX_KEY].Value), f.Match.Groups[1].Success))
             .ToList();
+    }
+
+    /// <summary>
+    /// The transaction entries of an open closing zip with the number in their name.
+    /// </summary>
+    private static IEnumerable<(ZipArchiveEntry Entry, long Number)> _TransactionEntries(ZipArchive zip)
+    {
+        return zip.Entries
+            .Select(e => (Entry: e, Match: Regex.Match(e.Name, TaxonomyStoreConstants.FS_TRANSACTION_ENTRY_RX)))
+            .Where(e => e.Match.Success)
+            .Select(e => (e.Entry, long.Parse(e.Match.Groups[TaxonomyStoreConstants.FS_TRANSACTION_ENTRY_RX_KEY].Value)));
     }
 
     private TResult _ReadOpenClosing<TResult>(Guid uniqueClientId, int cashPointClosingNr, Func<ZipArchive, TResult> read)

@@ -365,7 +365,7 @@ public sealed class SwissbitHardware : TseBase, IDisposable
         {
             if (!communication.GetSwissbitStatus().TseSecurityValidTimeSet)
             {
-                _AsUser(USER_TIME_ADMIN, _timeAdminPin, () => _Check(communication.CommandUpdateTime(DateTimeOffset.UtcNow), "update time"));
+                UpdateTime();
             }
 
             return transaction(communication);
