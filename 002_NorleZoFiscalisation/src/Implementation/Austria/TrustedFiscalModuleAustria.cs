@@ -172,7 +172,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria
         /// </summary>
         public Dep.Dep ExportDep(DateTime fromDate, DateTime tillDate)
         {
-            var certificate = _signDevice.Certificate ?? _signDevice.GetCertificate(true);
+            var certificate = _GetCertificate();
             return new Dep.Dep(_depStore.GetReceiptLinesByDate(Client.UniqueClientId, fromDate, tillDate).ToArray(), certificate?.SignatureCertificate, certificate?.CertificateAuthorities);
         }
 
@@ -242,7 +242,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria
         public bool UnregisterSecurityCertificate(SecurityCertificateDropoutReason reason, string certificateSerial = null, DateTime? fromDate = null)
         {
             var serialHex = _GetCertificateSerialHex(certificateSerial);
-            var serial = string.IsNullOrEmpty(certificateSerial) ? long.Parse((_signDevice.Certificate ?? _signDevice.GetCertificate(true)).CertificateSerial) : Convert.ToInt64(certificateSerial, 16);
+            var serial = string.IsNullOrEmpty(certificateSerial) ? long.Parse(_GetCertificate().CertificateSerial) : Convert.ToInt64(certificateSerial, 16);
             using (var fonServiceClient = _GetFonServiceClient())
             {
                 var unregistered = _IsOk(fonServiceClient.UnregisterSecurityCertificate(serial, reason, fromDate, DateTime.Now));
@@ -411,8 +411,15 @@ namespace NorleZo.Fiscalisation.Implementation.Austria
                 return certificateSerial;
             }
 
-            var certificate = _signDevice.Certificate ?? _signDevice.GetCertificate(true);
-            return certificate?.CertificateSerialHex ?? throw new InvalidOperationException("Cannot get certificate from signature device.");
+            return _GetCertificate()?.CertificateSerialHex ?? throw new InvalidOperationException("Cannot get certificate from signature device.");
+        }
+
+        /// <summary>
+        /// The signature device's certificate, read from the device when it has none yet.
+        /// </summary>
+        private Certificate _GetCertificate()
+        {
+            return _signDevice.Certificate ?? _signDevice.GetCertificate(true);
         }
 
         private void _SetSignDeviceActivated(string certificateSerial, DateTime? activated)

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -8,6 +7,7 @@ using Microsoft.Extensions.Logging;
 using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Denmark.Saft;
+using NorleZo.Fiscalisation.Implementation.Norway.Signing;
 using NorleZo.Fiscalisation.Implementation.Saft.Models;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
@@ -106,17 +106,12 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
         /// <summary>
         /// The signed text: previous signature ("0" for the first document); local date; local time;
-        /// number; total gross; total net, e.g. "0;2024-01-05;09:07:03;12;125.00;100.00".
+        /// number; total gross; total net, e.g. "0;2024-01-05;09:07:03;12;125.00;100.00" (the same
+        /// layout as Norway's, so <see cref="NorwaySignatureRawData.Build"/> writes it).
         /// </summary>
         public static string GetSignatureRawData(string previousSignature, DateTime localTime, long fiscalDocumentNumber, decimal totalGross, decimal totalNet)
         {
-            return string.Join(";",
-                string.IsNullOrEmpty(previousSignature) ? "0" : previousSignature,
-                localTime.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
-                localTime.ToString("HH:mm:ss", CultureInfo.InvariantCulture),
-                fiscalDocumentNumber.ToString(CultureInfo.InvariantCulture),
-                Math.Round(totalGross, 2, MidpointRounding.AwayFromZero).ToString("0.00", CultureInfo.InvariantCulture),
-                Math.Round(totalNet, 2, MidpointRounding.AwayFromZero).ToString("0.00", CultureInfo.InvariantCulture));
+            return NorwaySignatureRawData.Build(previousSignature, localTime.Date, localTime.TimeOfDay, fiscalDocumentNumber, totalGross, totalNet);
         }
 
         /// <summary>

@@ -310,7 +310,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
                     }
                 }
 
-                archive = _WriteArchive(now);
+                archive = _WriteArchive(now, grandTotals);
             }
 
             TrustedFiscalModule?.AddAuditLog(LogEntryType.FiscalArchiveIntermediate, DateTime.Now, false, out _, $"AUTO: Archive {archive.ArchiveDateTime:yyyyMMddHHmmss} written.");
@@ -352,7 +352,8 @@ namespace NorleZo.Fiscalisation.Implementation.France
             return grandTotal;
         }
 
-        private FrenchArchive _WriteArchive(DateTime archiveDateTime)
+        /// <param name="grandTotals">All grand totals signed so far, the ones of this closing included.</param>
+        private FrenchArchive _WriteArchive(DateTime archiveDateTime, List<GrandTotal> grandTotals)
         {
             var previous = _GetArchiveFiles().LastOrDefault();
             var previousArchive = previous.File == null ? null : JsonConvert.DeserializeObject<FrenchArchive>(File.ReadAllText(previous.File));
@@ -382,7 +383,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
                 ReprintReceiptSignatures = _GetTrail("reprint." + DocumentType.Receipt).FetchAllAfter(since).ToList(),
                 ReprintInvoiceSignatures = _GetTrail("reprint." + DocumentType.Invoice).FetchAllAfter(since).ToList(),
                 ReprintProformaInvoiceSignatures = _GetTrail("reprint." + DocumentType.ProformaInvoice).FetchAllAfter(since).ToList(),
-                GrandTotals = _ReadGrandTotals().Where(w => w.TimeStamp > since).ToList(),
+                GrandTotals = grandTotals.Where(w => w.TimeStamp > since).ToList(),
                 SignatureChaining = previousArchive == null ? 'N' : 'Y',
                 PreviousSignature = previousArchive?.Signature,
                 SignatureCanonicalization = true,

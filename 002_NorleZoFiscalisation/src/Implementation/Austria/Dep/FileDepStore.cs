@@ -47,24 +47,12 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
 
         public void StoreReceiptLine(Guid uniqueClientId, string norlezoDepLine)
         {
-            lock (_fileLock)
-            {
-                using (var stream = new FileStream(_GetFile(uniqueClientId), FileMode.Append, FileAccess.Write, FileShare.Read))
-                {
-                    StoreReceiptLine(stream, norlezoDepLine);
-                }
-            }
+            _Append(uniqueClientId, stream => StoreReceiptLine(stream, norlezoDepLine));
         }
 
         public void StoreReceiptLine(Guid uniqueClientId, ReceiptLine receiptLine, decimal revenueSumCalculated, string receiptFlag = "")
         {
-            lock (_fileLock)
-            {
-                using (var stream = new FileStream(_GetFile(uniqueClientId), FileMode.Append, FileAccess.Write, FileShare.Read))
-                {
-                    StoreReceiptLine(stream, receiptLine, revenueSumCalculated, receiptFlag);
-                }
-            }
+            _Append(uniqueClientId, stream => StoreReceiptLine(stream, receiptLine, revenueSumCalculated, receiptFlag));
         }
 
         public ReceiptLine ReadLastSignedReceiptline(Guid uniqueClientId)
@@ -90,12 +78,12 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
 
         public char? GetCashRegisterCountrySeparator(Guid uniqueClientId, string storeNumber, string terminalNumber)
         {
-            return IsEmpty(uniqueClientId) ? null : _Read(uniqueClientId, stream => GetCashRegisterCountrySeparator(stream, storeNumber, terminalNumber));
+            return _Read(uniqueClientId, stream => GetCashRegisterCountrySeparator(stream, storeNumber, terminalNumber));
         }
 
         public string ReadLastLine(Guid uniqueClientId)
         {
-            return IsEmpty(uniqueClientId) ? null : _Read(uniqueClientId, stream => ReadLastLine(stream, 0));
+            return _Read(uniqueClientId, stream => ReadLastLine(stream, 0));
         }
 
         /// <summary>
@@ -130,6 +118,17 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
                 using (var stream = new FileStream(_GetFile(uniqueClientId), FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     return read(stream);
+                }
+            }
+        }
+
+        private void _Append(Guid uniqueClientId, Action<Stream> write)
+        {
+            lock (_fileLock)
+            {
+                using (var stream = new FileStream(_GetFile(uniqueClientId), FileMode.Append, FileAccess.Write, FileShare.Read))
+                {
+                    write(stream);
                 }
             }
         }

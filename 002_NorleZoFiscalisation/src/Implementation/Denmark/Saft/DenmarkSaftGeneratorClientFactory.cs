@@ -12,7 +12,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
     /// Denmark SAF-T generator client factory: documents and audit log of the client storage, the
     /// common data extractor and <see cref="DenmarkSaftMapper"/>, split by closing.
     /// </summary>
-    internal class DenmarkSaftGeneratorClientFactory : BaseSaftGeneratorFactory<auditfile>, ISaftStreamGeneratorFactory<SaftStreamClientFactoryParameter>, ISaftCollectionGeneratorFactory<SaftCollectionClientFactoryParameter, auditfile>
+    internal class DenmarkSaftGeneratorClientFactory : BaseSaftGeneratorFactory<auditfile>, ISaftStreamGeneratorFactory<SaftStreamClientFactoryParameter>
     {
         public static DenmarkSaftGeneratorClientFactory Instance { get; } = new DenmarkSaftGeneratorClientFactory();
 
@@ -38,15 +38,6 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
             return new SaftStreamGenerator<auditfile>(CreateDocumentRepository(parameter), CreateLogRepository(parameter), CreateDataExtractor(parameter),
                 new DenmarkSaftMapper(parameter.TimeZoneInfo), CreateWriter(parameter.WriterType, parameter.Encoding, parameter.IdentificationString),
                 CreateWorkflowManager(parameter.SaftWorkflowManagerType, parameter.FromDate, parameter.ToDate));
-        }
-
-        public ISaftCollectionGenerator<auditfile> CreateCollectionGenerator(SaftCollectionClientFactoryParameter parameter)
-        {
-            if (parameter == null)
-                throw new ArgumentNullException(nameof(parameter));
-
-            return new SaftCollectionGenerator<auditfile>(CreateDocumentRepository(parameter), CreateLogRepository(parameter), CreateDataExtractor(parameter),
-                new DenmarkSaftMapper(parameter.TimeZoneInfo), CreateWorkflowManager(parameter.SaftWorkflowManagerType, parameter.FromDate, parameter.ToDate));
         }
 
         private static ISaftDataExtractor CreateDataExtractor(SaftCollectionClientFactoryParameter parameter) => new BaseSaftDataExtractor(parameter.FiscalClient, parameter.UserId, false, parameter.ExportRawData, parameter.CertificatePem, parameter.FromDate, parameter.ToDate, SaftDataExtractionTypesEnum.Undefined);
