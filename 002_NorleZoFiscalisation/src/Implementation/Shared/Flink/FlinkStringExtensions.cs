@@ -15,11 +15,7 @@ namespace NorleZo.Common
         /// </summary>
         public static string GenerateFixLengthString(this (string Text, int Length)[] columns)
         {
-            return string.Concat(columns.Select(c =>
-            {
-                var text = c.Text ?? string.Empty;
-                return text.Length > c.Length ? text.Substring(0, c.Length) : text.PadLeft(c.Length);
-            }));
+            return string.Concat(columns.Select(c => c.Text.SubstringChecked(0, c.Length).PadLeft(c.Length)));
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Xml;
+using NorleZo.Common;
 
 namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
 {
@@ -28,7 +29,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
         /// </summary>
         internal static string GetTicketBaiIdentifier(TicketBai ticketBai, string signatureValue)
         {
-            var identifierSansCrc8 = $"TBAI-{ticketBai.Sujetos.Emisor.NIF}-{ExtractFechaExpedicionFactura(ticketBai, "ddMMyy")}-{signatureValue.Substring(0, Math.Min(13, signatureValue.Length))}-";
+            var identifierSansCrc8 = $"TBAI-{ticketBai.Sujetos.Emisor.NIF}-{ExtractFechaExpedicionFactura(ticketBai, "ddMMyy")}-{signatureValue.SubstringChecked(0, 13)}-";
             return identifierSansCrc8 + Crc8(identifierSansCrc8);
         }
 

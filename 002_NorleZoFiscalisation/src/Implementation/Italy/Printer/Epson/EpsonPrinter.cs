@@ -107,7 +107,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
                         receipt.Add((grossValue < 0 ? ItemsChoiceType.printRecRefund : ItemsChoiceType.printRecItem, new printRecItem
                         {
                             @operator = op,
-                            description = _cut(item.ItemCaption, 38),
+                            description = item.ItemCaption.SubstringChecked(0, 38),
                             quantity = _format(Math.Abs(item.Quantity), "0.###"),
                             unitPrice = _format(Math.Abs(grossValue / item.Quantity)),
                             department = department,
@@ -119,7 +119,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
                             {
                                 @operator = op,
                                 adjustmentType = discount.DiscountValue < 0 ? ADJUSTMENT_SURCHARGE : ADJUSTMENT_DISCOUNT,
-                                description = _cut(discount.Caption, 38),
+                                description = discount.Caption.SubstringChecked(0, 38),
                                 amount = _format(Math.Abs(discount.DiscountValue)),
                                 department = department,
                                 justification = 1
@@ -130,7 +130,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
                         receipt.Add((booking.GrossValue < 0 ? ItemsChoiceType.printRecRefund : ItemsChoiceType.printRecItem, new printRecItem
                         {
                             @operator = op,
-                            description = _cut(booking.Caption, 38),
+                            description = booking.Caption.SubstringChecked(0, 38),
                             quantity = "1",
                             unitPrice = _format(Math.Abs(booking.GrossValue)),
                             department = ItalianValidation.VatDictionary[booking.VatIdentification],
@@ -141,7 +141,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
                         receipt.Add((ItemsChoiceType.printBarCode, new printBarCode { @operator = op, codeType = text.BarcodeType.Value.ToString().ToUpperInvariant(), code = text.Barcode }));
                         break;
                     case DocumentPositionText text when !string.IsNullOrEmpty(text.Text):
-                        receipt.Add((ItemsChoiceType.printRecMessage, new printRecMessage { @operator = op, messageType = MESSAGE_TYPE_DESCRIPTION, message = _cut(text.Text, 46) }));
+                        receipt.Add((ItemsChoiceType.printRecMessage, new printRecMessage { @operator = op, messageType = MESSAGE_TYPE_DESCRIPTION, message = text.Text.SubstringChecked(0, 46) }));
                         break;
                 }
             }
@@ -158,7 +158,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
                 receipt.Add((ItemsChoiceType.printRecTotal, new printRecTotal
                 {
                     @operator = op,
-                    description = _cut(payment.Caption, 38),
+                    description = payment.Caption.SubstringChecked(0, 38),
                     payment = _format(Math.Abs(payment.Amount)),
                     paymentType = printerPayment.Item1,
                     index = printerPayment.Item2,
@@ -198,8 +198,8 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
                 var line = position switch
                 {
                     DocumentPositionText text => text.Text,
-                    DocumentPositionItem item => $"{_cut(item.ItemCaption, 30)} {_format(item.GrossValue)}",
-                    DocumentPositionBooking booking => $"{_cut(booking.Caption, 30)} {_format(booking.GrossValue)}",
+                    DocumentPositionItem item => $"{item.ItemCaption.SubstringChecked(0, 30)} {_format(item.GrossValue)}",
+                    DocumentPositionBooking booking => $"{booking.Caption.SubstringChecked(0, 30)} {_format(booking.GrossValue)}",
                     _ => null
                 };
                 if (line != null)
@@ -220,7 +220,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
         public override void DisplayText(string line1, string line2, User user)
         {
             // The customer display shows two lines of 20 characters.
-            var data = _cut(line1 ?? string.Empty, 20).PadRight(20) + _cut(line2 ?? string.Empty, 20);
+            var data = line1.SubstringChecked(0, 20).PadRight(20) + line2.SubstringChecked(0, 20);
             _checkSuccess(_send(_getCommand(ItemChoiceType.displayText, new displayText { @operator = _getOperator(user), data = data })), "displayText");
         }
 
@@ -450,7 +450,5 @@ namespace NorleZo.Fiscalisation.Implementation.Italy.Printer.Epson
         private static string _format(decimal value, string format = "0.00") => value.ToString(format, _numberFormat);
 
         private static decimal _parse(string value) => string.IsNullOrEmpty(value) ? 0 : decimal.Parse(value.Replace(".", string.Empty), _numberFormat);
-
-        private static string _cut(string value, int length) => value == null || value.Length <= length ? value ?? string.Empty : value.Substring(0, length);
     }
 }
