@@ -25,7 +25,7 @@ namespace AuthoritiesSpainCroatia
             {
                 "RegFactuSistemaFacturacion" => Register(request),
                 "ConsultaFactuSistemaFacturacion" => Query(request),
-                _ => (500, $"<s:Fault><faultcode>s:Client</faultcode><faultstring>Operation '{Escape(request.LocalName)}' not offered.</faultstring></s:Fault>")
+                _ => (500, Fault($"Operation '{request.LocalName}' not offered."))
             };
         }
 

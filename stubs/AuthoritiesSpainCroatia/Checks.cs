@@ -122,5 +122,10 @@ namespace AuthoritiesSpainCroatia
         }
 
         internal static string Escape(string text) => System.Security.SecurityElement.Escape(text ?? "");
+
+        /// <summary>
+        /// A SOAP 1.1 fault of the client's side with the text.
+        /// </summary>
+        internal static string Fault(string text) => $"<s:Fault><faultcode>s:Client</faultcode><faultstring>{Escape(text)}</faultstring></s:Fault>";
     }
 }

@@ -3,6 +3,7 @@ using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
 using System.Security.Authentication;
+using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
@@ -27,6 +28,34 @@ namespace AuthoritiesSpainCroatia
                     _ = Task.Run(() => Serve(client, httpPort, certificate));
                 }
             });
+        }
+
+        /// <summary>
+        /// The stand-in's self-signed certificate for its host names (and localhost, 127.0.0.1), with which the proxy and
+        /// any HTTPS port end the TLS; written as PEM to exportPath when one is given (for the clients' trust).
+        /// </summary>
+        internal static X509Certificate2 CreateServerCertificate(string subject, string exportPath, params string[] hosts)
+        {
+            using var key = RSA.Create(2048);
+            var request = new CertificateRequest(subject, key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            var names = new SubjectAlternativeNameBuilder();
+            names.AddIpAddress(IPAddress.Loopback);
+            foreach (var host in hosts.Prepend("localhost"))
+            {
+                names.AddDnsName(host);
+            }
+
+            request.CertificateExtensions.Add(names.Build());
+            request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+            request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
+            using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2));
+            var certificate = X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
+            if (exportPath != null)
+            {
+                File.WriteAllText(exportPath, certificate.ExportCertificatePem());
+            }
+
+            return certificate;
         }
 
         private static async Task Serve(TcpClient client, int httpPort, X509Certificate2 certificate)

@@ -19,7 +19,7 @@ namespace AuthoritiesSpainCroatia
         {
             if (request.LocalName != "RacunZahtjev" || request.NamespaceURI != F73)
             {
-                return (500, $"<s:Fault><faultcode>s:Client</faultcode><faultstring>Operation '{Escape(request.LocalName)}' not offered.</faultstring></s:Fault>");
+                return (500, Fault($"Operation '{request.LocalName}' not offered."));
             }
 
             var header = Child(request, "Zaglavlje");

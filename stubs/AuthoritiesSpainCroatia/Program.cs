@@ -12,8 +12,6 @@
 // reaches the stand-in under the real authority URLs.
 // Usage: AuthoritiesSpainCroatia [--http 4793] [--https 4794] [--proxy 4795] [--export-cert file.pem]
 using System.Net;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using AuthoritiesSpainCroatia;
 using Microsoft.AspNetCore.Server.Kestrel.Https;
@@ -33,11 +31,11 @@ for (var i = 0; i + 1 < args.Length; i += 2)
     }
 }
 
-var certificate = CreateServerCertificate();
-if (exportCert != null)
-{
-    File.WriteAllText(exportCert, certificate.ExportCertificatePem());
-}
+var certificate = ConnectProxy.CreateServerCertificate("CN=Spain/Croatia authority stand-in", exportCert,
+    "www1.agenciatributaria.gob.es", "prewww1.aeat.es", "prewww10.aeat.es", "pruebas-ticketbai.araba.eus",
+    "ticketbai.araba.eus", "tbai-prep.egoitza.gipuzkoa.eus", "tbai-z.egoitza.gipuzkoa.eus", "pruesarrerak.bizkaia.eus",
+    "sarrerak.bizkaia.eus", "cistest.apis-it.hr", "cis.porezna-uprava.hr", "iekasa.financnasprava.sk",
+    "ekasa.financnasprava.sk");
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -110,32 +108,10 @@ static IResult Soap(string envelope, Func<System.Xml.XmlElement, (int Status, st
     (int Status, string Body) answer;
     lock (handler.Target)
     {
-        answer = request == null ? (500, Fault("No request in the SOAP body.")) : handler(request);
+        answer = request == null ? (500, Checks.Fault("No request in the SOAP body.")) : handler(request);
     }
 
     return Results.Text($"<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body>{answer.Body}</s:Body></s:Envelope>", "text/xml; charset=utf-8", Encoding.UTF8, answer.Status);
 }
 
 static IResult Xml((int Status, string Xml) answer) => Results.Text(answer.Xml, "application/xml; charset=utf-8", Encoding.UTF8, answer.Status);
-
-static string Fault(string text) => $"<s:Fault><faultcode>s:Client</faultcode><faultstring>{System.Security.SecurityElement.Escape(text)}</faultstring></s:Fault>";
-
-static X509Certificate2 CreateServerCertificate()
-{
-    using var key = RSA.Create(2048);
-    var request = new CertificateRequest("CN=Spain/Croatia authority stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-    var names = new SubjectAlternativeNameBuilder();
-    names.AddIpAddress(IPAddress.Loopback);
-    foreach (var host in new[] { "localhost", "www1.agenciatributaria.gob.es", "prewww1.aeat.es", "prewww10.aeat.es", "pruebas-ticketbai.araba.eus", "ticketbai.araba.eus",
-                 "tbai-prep.egoitza.gipuzkoa.eus", "tbai-z.egoitza.gipuzkoa.eus", "pruesarrerak.bizkaia.eus", "sarrerak.bizkaia.eus", "cistest.apis-it.hr", "cis.porezna-uprava.hr",
-                 "iekasa.financnasprava.sk", "ekasa.financnasprava.sk" })
-    {
-        names.AddDnsName(host);
-    }
-
-    request.CertificateExtensions.Add(names.Build());
-    request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-    request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-    using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2));
-    return X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
-}

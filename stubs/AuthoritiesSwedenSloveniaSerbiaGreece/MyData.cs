@@ -17,7 +17,6 @@ namespace AuthoritiesSwedenSloveniaSerbiaGreece
         private sealed record Registration(string Uid, long Mark, string AuthenticationCode, string Url);
 
         private readonly Dictionary<string, Registration> _byUid = new();
-        private readonly HashSet<long> _marks = new();
         private long _lastMark = 400000000000;
         private readonly RSA _key = RSA.Create(2048);
         private readonly Dictionary<string, (string Vat, DateTimeOffset Expires)> _accessTokens = new();
@@ -35,13 +34,12 @@ namespace AuthoritiesSwedenSloveniaSerbiaGreece
                    ?? (Regex.IsMatch(type ?? "", @"^[0-9]{1,2}\.[0-9]{1,2}$") ? null : $"Invoice type '{type}' is not valid.")
                    ?? (string.IsNullOrEmpty(series) || string.IsNullOrEmpty(aa) ? "Series and number (aa) are required." : null)
                    ?? (Math.Abs(net - lineNet) > 0.01m || Math.Abs(vatAmount - lineVat) > 0.01m ? $"Summary net {Json.Money(net)} / VAT {Json.Money(vatAmount)} differ from the lines' {Json.Money(lineNet)} / {Json.Money(lineVat)}." : null)
-                   ?? connectedMarks.Where(m => !_marks.Contains(m)).Select(m => $"Connected MARK {m} is not registered.").FirstOrDefault();
+                   ?? connectedMarks.Where(m => !_byUid.Values.Any(r => r.Mark == m)).Select(m => $"Connected MARK {m} is not registered.").FirstOrDefault();
         }
 
         private Registration Register(string uid, decimal gross, string urlBase)
         {
             var mark = ++_lastMark;
-            _marks.Add(mark);
             var code = Json.Hex(SHA1.HashData(Encoding.UTF8.GetBytes($"{uid}|{mark}|{Json.Money(gross)}")));
             return _byUid[uid] = new Registration(uid, mark, code, urlBase + uid);
         }
@@ -173,18 +171,7 @@ namespace AuthoritiesSwedenSloveniaSerbiaGreece
 
         private string Sign(string data) => Convert.ToBase64String(_key.SignData(Encoding.UTF8.GetBytes(data), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
 
-        private static bool IsBasic(string authorization)
-        {
-            if (authorization == null || !authorization.StartsWith("Basic ", StringComparison.OrdinalIgnoreCase)) return false;
-            try
-            {
-                var pair = Encoding.UTF8.GetString(Convert.FromBase64String(authorization.Substring(6).Trim()));
-                return pair.IndexOf(':') > 0;
-            }
-            catch (FormatException)
-            {
-                return false;
-            }
-        }
+        /// <summary>Basic authentication with a user name: "user:password" (decoded as the Axena API key is).</summary>
+        private static bool IsBasic(string authorization) => AxenaCcu.ApiKey(authorization)?.IndexOf(':') > 0;
     }
 }

@@ -11,8 +11,6 @@
 // HTTP port; the service reaches it through the proxy setting (ProxyConfiguration, or HTTPS_PROXY).
 // Usage: AuthoritiesSwedenSloveniaSerbiaGreece [--http 4960] [--proxy 4962] [--export-cert file.pem]
 using System.Net;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text.Json.Nodes;
 using AuthoritiesSpainCroatia;
 using AuthoritiesSwedenSloveniaSerbiaGreece;
@@ -30,11 +28,9 @@ for (var i = 0; i + 1 < args.Length; i += 2)
     }
 }
 
-var certificate = CreateServerCertificate();
-if (exportCert != null)
-{
-    File.WriteAllText(exportCert, certificate.ExportCertificatePem());
-}
+var certificate = ConnectProxy.CreateServerCertificate("CN=Sweden/Slovenia/Serbia/Greece host stand-in", exportCert,
+    "s.srv4pos.com", "a.srv4pos.com", "blagajne-test.fu.gov.si", "blagajne.fu.gov.si", "vsdc.sandbox.suf.purs.gov.rs",
+    "test-mydataapi.primer.gr", "wp-mydataapi.primer.gr", "einvoiceapiuat.impact.gr", "einvoiceapi.impact.gr");
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -102,23 +98,4 @@ IResult Answer(Func<(int Status, object Body)> handler)
     }
 
     return Results.Json(answer.Body, statusCode: answer.Status);
-}
-
-static X509Certificate2 CreateServerCertificate()
-{
-    using var key = RSA.Create(2048);
-    var request = new CertificateRequest("CN=Sweden/Slovenia/Serbia/Greece host stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-    var names = new SubjectAlternativeNameBuilder();
-    names.AddIpAddress(IPAddress.Loopback);
-    foreach (var host in new[] { "localhost", "s.srv4pos.com", "a.srv4pos.com", "blagajne-test.fu.gov.si", "blagajne.fu.gov.si", "vsdc.sandbox.suf.purs.gov.rs",
-                 "test-mydataapi.primer.gr", "wp-mydataapi.primer.gr", "einvoiceapiuat.impact.gr", "einvoiceapi.impact.gr" })
-    {
-        names.AddDnsName(host);
-    }
-
-    request.CertificateExtensions.Add(names.Build());
-    request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-    request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-    using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2));
-    return X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
 }

@@ -18,7 +18,7 @@ namespace AuthoritiesSwedenSloveniaSerbiaGreece
         private readonly RSA _key = RSA.Create(2048);
         private readonly string _signedBy = "NZSD" + Json.Hex(RandomNumberGenerator.GetBytes(2));
         private readonly Dictionary<string, int> _counters = new();
-        private readonly Dictionary<string, JsonNode> _issued = new();
+        private readonly HashSet<string> _issued = new();
         private readonly DateTime _validFrom = DateTime.Today.AddYears(-1);
 
         internal (int Status, object Body) Status() => (200, new
@@ -52,7 +52,7 @@ namespace AuthoritiesSwedenSloveniaSerbiaGreece
 
             // Refunds and copies name an invoice this SDC issued.
             var referent = body.Str("ReferentDocumentNumber");
-            if ((transactionType == 1 || invoiceType == 2) && (string.IsNullOrEmpty(referent) || !_issued.ContainsKey(referent)))
+            if ((transactionType == 1 || invoiceType == 2) && (string.IsNullOrEmpty(referent) || !_issued.Contains(referent)))
                 errors.Add($"Referent document '{referent}' is not an invoice of this SDC.");
 
             var total = items.Sum(i => i.Dec("TotalAmount"));
@@ -79,7 +79,7 @@ namespace AuthoritiesSwedenSloveniaSerbiaGreece
             var signature = Convert.ToBase64String(_key.SignData(Encoding.UTF8.GetBytes(signed), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
             var verification = Convert.ToBase64String(Encoding.UTF8.GetBytes(signed + "|" + Json.Hex(SHA256.HashData(Convert.FromBase64String(signature)))))
                 .Replace('+', '-').Replace('/', '_');
-            _issued[invoiceNumber] = body.DeepClone();
+            _issued.Add(invoiceNumber);
 
             return (200, new
             {

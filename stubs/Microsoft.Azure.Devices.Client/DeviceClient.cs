@@ -2,8 +2,8 @@
 // (Azure IoT Hub device SDK), which is not served here; IoT Hub can't be had. The client keeps its direct-method
 // handlers and dispatches a call to them (InvokeMethodAsync). The hub is the IoT hub of the stand-in
 // stubs/FiscalCloud, reached over HTTP at the host name given to Create ("host[:port]"): once a handler is set,
-// the client fetches its direct-method calls from the hub and sends the answers back; events sent are kept on the
-// client (SentEvents) and sent to the hub. Requests carry a shared access signature made from the device key.
+// the client fetches its direct-method calls from the hub and sends the answers back; events are sent to the hub,
+// which keeps them. Requests carry a shared access signature made from the device key.
 using System;
 using System.Collections.Concurrent;
 using System.Net;
@@ -111,11 +111,6 @@ namespace Microsoft.Azure.Devices.Client
 
         public string DeviceId { get; }
 
-        /// <summary>
-        /// The events sent through this client, oldest first.
-        /// </summary>
-        public ConcurrentQueue<Message> SentEvents { get; } = new ConcurrentQueue<Message>();
-
         public static DeviceClient Create(string hostname, IAuthenticationMethod authenticationMethod, TransportType transportType)
         {
             if (string.IsNullOrEmpty(hostname))
@@ -151,7 +146,7 @@ namespace Microsoft.Azure.Devices.Client
 
         public async Task SendEventAsync(Message message)
         {
-            SentEvents.Enqueue(message ?? throw new ArgumentNullException(nameof(message)));
+            ArgumentNullException.ThrowIfNull(message);
             using var response = await _hub.SendAsync(_Request(HttpMethod.Post, $"devices/{DeviceId}/messages/events", new ByteArrayContent(message.GetBytes())));
             response.EnsureSuccessStatusCode();
         }

@@ -11,7 +11,7 @@ namespace TseClouds
         private readonly Dictionary<string, string> _apiKeys = new();
         private readonly HashSet<string> _tokens = new();
         private readonly Dictionary<string, Tse> _tss = new();
-        private readonly Dictionary<string, (string State, byte[] Tar)> _exports = new();
+        private readonly Dictionary<string, byte[]> _exports = new();
         private readonly Dictionary<string, (string Serial, string State, long Created)> _clients = new();
 
         public IResult Handle(string method, string path, IQueryCollection query, string authorization, JsonNode body)
@@ -237,17 +237,17 @@ namespace TseClouds
             {
                 long? from = long.TryParse(query["start_date"], out var f) ? f : null;
                 long? till = long.TryParse(query["end_date"], out var t) ? t : null;
-                _exports[key] = ("COMPLETED", tss.Export(from, till));
+                _exports[key] = tss.Export(from, till);
             }
 
-            if (!_exports.TryGetValue(key, out var export))
+            if (!_exports.TryGetValue(key, out var tar))
             {
                 return Error(404, "E_EXPORT_NOT_FOUND", "Export not found.");
             }
 
             return parts.Length == 5 && parts[4] == "file"
-                ? Results.Bytes(export.Tar, "application/x-tar")
-                : Results.Json(new JsonObject { ["_id"] = parts[3], ["tss_id"] = tss.Id, ["state"] = export.State });
+                ? Results.Bytes(tar, "application/x-tar")
+                : Results.Json(new JsonObject { ["_id"] = parts[3], ["tss_id"] = tss.Id, ["state"] = "COMPLETED" });
         }
 
         private JsonObject Client(Tse tss, string clientId)

@@ -8,8 +8,6 @@
 // for those host names (export it with --export-cert and trust it with SSL_CERT_FILE).
 // Usage: TseClouds [--http 4890] [--proxy 4892] [--connector 20001] [--export-cert file.pem]
 using System.Net;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json.Nodes;
 using AuthoritiesSpainCroatia;
@@ -30,11 +28,8 @@ for (var i = 0; i + 1 < args.Length; i += 2)
     }
 }
 
-var certificate = CreateServerCertificate();
-if (exportCert != null)
-{
-    File.WriteAllText(exportCert, certificate.ExportCertificatePem());
-}
+var certificate = ConnectProxy.CreateServerCertificate("CN=TSE cloud stand-in", exportCert,
+    "kassensichv-middleware.fiskaly.com", "web-tse.de", "dev.web-tse.de");
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -62,14 +57,6 @@ app.Map("/api/v1/tse/{**path}", async (HttpContext context, string path) =>
     lock (state)
     {
         return swissbit.HandleCloud2(context.Request.Method, path ?? "", context.Request.Headers.Authorization.ToString(), body);
-    }
-});
-app.Map("/api/v1/tse", async (HttpContext context) =>
-{
-    var body = await Json(context.Request);
-    lock (state)
-    {
-        return swissbit.HandleCloud2(context.Request.Method, "", context.Request.Headers.Authorization.ToString(), body);
     }
 });
 // Swissbit Cloud connector v1 (its own port): oauth/token, tssdetails, clients, transaction(s), export/transactions/time
@@ -101,21 +88,4 @@ static async Task<JsonNode> Json(HttpRequest request)
 {
     var text = await Text(request);
     return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text);
-}
-
-static X509Certificate2 CreateServerCertificate()
-{
-    using var key = RSA.Create(2048);
-    var request = new CertificateRequest("CN=TSE cloud stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-    var names = new SubjectAlternativeNameBuilder();
-    foreach (var host in new[] { "kassensichv-middleware.fiskaly.com", "web-tse.de", "dev.web-tse.de", "localhost" })
-    {
-        names.AddDnsName(host);
-    }
-
-    names.AddIpAddress(IPAddress.Loopback);
-    request.CertificateExtensions.Add(names.Build());
-    request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-    using var created = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(2));
-    return X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
 }

@@ -13,7 +13,7 @@ namespace TseClouds
     internal sealed class SwissbitCloud
     {
         private readonly Dictionary<string, (string Token, Tse Tse)> _cloud2 = new();
-        private readonly Dictionary<string, (Tse Tse, string Status, string Created)> _exports = new();
+        private readonly Dictionary<string, (Tse Tse, long Created)> _exports = new();
         private readonly Dictionary<string, (string ErsCode, Tse Tse)> _connector = new();
         private readonly Dictionary<string, string> _connectorTokens = new();
 
@@ -59,7 +59,7 @@ namespace TseClouds
                     return Transaction(tse, parts[0] == "startTransaction", body);
                 case ("POST", "export"):
                     var exportId = Guid.NewGuid().ToString();
-                    _exports[exportId] = (tse, "success", DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(CultureInfo.InvariantCulture));
+                    _exports[exportId] = (tse, DateTimeOffset.UtcNow.ToUnixTimeSeconds());
                     return Results.Json(new JsonObject { ["id"] = exportId });
                 case ("GET", "export") when parts.Length == 1:
                     return Results.Json(new JsonArray(_exports.Where(e => e.Value.Tse == tse).Select(e => (JsonNode)Export(e.Key)).ToArray()));
@@ -129,7 +129,7 @@ namespace TseClouds
 
         private JsonObject Export(string id) => new()
         {
-            ["id"] = id, ["createdAt"] = long.Parse(_exports[id].Created, CultureInfo.InvariantCulture), ["status"] = _exports[id].Status,
+            ["id"] = id, ["createdAt"] = _exports[id].Created, ["status"] = "success",
             ["downloadUrl"] = $"api/v1/tse/export/{id}/download", ["filename"] = $"export_{id}.tar"
         };
 

@@ -12,8 +12,6 @@
 // service reaches it through HTTPS_PROXY (the WEB-SRM calls use the process's default proxy).
 // Usage: WebSrmCanada [--http 4970] [--https 4971] [--proxy 4972] [--export-cert file.pem]
 using System.Net;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.Json.Nodes;
 using AuthoritiesSpainCroatia;
@@ -35,11 +33,9 @@ for (var i = 0; i + 1 < args.Length; i += 2)
     }
 }
 
-var certificate = CreateServerCertificate();
-if (exportCert != null)
-{
-    File.WriteAllText(exportCert, certificate.ExportCertificatePem());
-}
+var certificate = ConnectProxy.CreateServerCertificate("CN=WEB-SRM stand-in", exportCert,
+    "api.rq-fo.ca", "cnfr.api.rq-fo.ca", "certificats.api.rq-fo.ca", "certificats.cnfr.api.rq-fo.ca", "qr.mev-web.ca",
+    "cnfr.qr.mev-web.ca");
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
@@ -87,21 +83,3 @@ static async Task<JsonObject> Body(HttpRequest request)
 
 static IResult Answer((int Status, JsonObject Body) answer) =>
     Results.Text(answer.Body.ToJsonString(), "application/json; charset=utf-8", Encoding.UTF8, answer.Status);
-
-static X509Certificate2 CreateServerCertificate()
-{
-    using var key = RSA.Create(2048);
-    var request = new CertificateRequest("CN=WEB-SRM stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-    var names = new SubjectAlternativeNameBuilder();
-    names.AddIpAddress(IPAddress.Loopback);
-    foreach (var host in new[] { "localhost", "api.rq-fo.ca", "cnfr.api.rq-fo.ca", "certificats.api.rq-fo.ca", "certificats.cnfr.api.rq-fo.ca", "qr.mev-web.ca", "cnfr.qr.mev-web.ca" })
-    {
-        names.AddDnsName(host);
-    }
-
-    request.CertificateExtensions.Add(names.Build());
-    request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
-    request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
-    using var created = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(2));
-    return X509CertificateLoader.LoadPkcs12(created.Export(X509ContentType.Pfx), null);
-}

@@ -29,7 +29,7 @@ namespace WebSrmCanada
         private readonly ECDsa _caKey = ECDsa.Create(ECCurve.NamedCurves.nistP256);
         private readonly X509Certificate2 _ca;
         private readonly RSA _webSrmKey = RSA.Create(4096);
-        private readonly X509Certificate2 _webSrmCertificate;
+        private readonly string _webSrmCertificatePem;
         private int _lastDevice;
         private long _lastPsi;
         private long _lastLot;
@@ -43,7 +43,8 @@ namespace WebSrmCanada
 
             // the WEB-SRM certificate ("certifPSI"): its RSA key (4096 bits: the 329 characters fit PKCS#1 v1.5) encrypts the receipts' QR code data
             var webSrmRequest = new CertificateRequest("CN=MEV-WEB stand-in, O=Revenu Quebec stand-in, C=CA", _webSrmKey, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            _webSrmCertificate = webSrmRequest.Create(_ca.SubjectName, X509SignatureGenerator.CreateForECDsa(_caKey), DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5), Serial());
+            using var webSrmCertificate = webSrmRequest.Create(_ca.SubjectName, X509SignatureGenerator.CreateForECDsa(_caKey), DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(5), Serial());
+            _webSrmCertificatePem = webSrmCertificate.ExportCertificatePem();
         }
 
         /// <summary>
@@ -416,7 +417,7 @@ namespace WebSrmCanada
             ["retourCertif"] = new JsonObject
             {
                 ["casEssai"] = headers.GetValueOrDefault("CASESSAI"), ["jsonVersi"] = JsonVersion, ["idApprl"] = device?.Id,
-                ["certif"] = certificate?.ExportCertificatePem(), ["certifPSI"] = certificate == null ? null : _webSrmCertificate.ExportCertificatePem(), ["listErr"] = errors
+                ["certif"] = certificate?.ExportCertificatePem(), ["certifPSI"] = certificate == null ? null : _webSrmCertificatePem, ["listErr"] = errors
             }
         };
 
