@@ -1,24 +1,17 @@
 using System.ComponentModel.DataAnnotations;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
-using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json;
 using NorleZo.Fiscalisation;
-using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Austria;
 using NorleZo.Fiscalisation.Implementation.Austria.Dep;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.France.Archive;
-using NorleZo.Fiscalisation.Implementation.Monitoring;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Storage;
-using NorleZo.Fiscalisation.Storage.AuditLog;
 using Xunit;
 using IdentificationType = NorleZo.Fiscalisation.Configuration.CompanyIdentification.IdentificationType;
 
@@ -30,23 +23,18 @@ namespace NorleZo.Tests;
 /// </summary>
 public class SignatureDevicesAustriaStandIn
 {
-    public int Port { get; }
+    public SignatureDevicesAustriaStandIn() => TestClients.StartInProcess(typeof(SignatureDevicesAustria.KeyStore).Assembly, Port, Port.ToString());
 
-    public SignatureDevicesAustriaStandIn()
+    public int Port { get; } = TestClients.FreePort();
+
+    /// <summary>A configuration signing with an A-Trust HSM account of its own on the stand-in.</summary>
+    public ClientConfigurationAustria ATrustHsm() => new()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var entryPoint = typeof(SignatureDevicesAustria.KeyStore).Assembly.EntryPoint;
-        new Thread(() => entryPoint.Invoke(null, new object[] { new[] { Port.ToString() } })) { IsBackground = true }.Start();
-        for (var i = 0; i < 100; i++)
+        SignDeviceConfiguration = new List<SignDeviceConfiguration> { new SignDeviceConfiguration { SignDeviceDriver = SignDeviceDriver.ATrustHsm, SignDeviceParameter = new List<ConfigurationParameter>
         {
-            try { using var client = new TcpClient("127.0.0.1", Port); return; }
-            catch (SocketException) { Thread.Sleep(100); }
-        }
-        throw new InvalidOperationException($"The signature device stand-in did not start on port {Port}.");
-    }
+            new("username", "u" + Guid.NewGuid().ToString("N"), false), new("password", "secret", false), new("testUrl", $"http://127.0.0.1:{Port}/asignrkonline/v2/", false)
+        } } }
+    };
 }
 
 /// <summary>
@@ -54,35 +42,13 @@ public class SignatureDevicesAustriaStandIn
 /// </summary>
 public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>, IDisposable
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "at-fr-" + Guid.NewGuid().ToString("N"));
+    private readonly TestClients _clients = new();
     private readonly User _user = new User("1", "Cashier", null, null, null);
     private readonly int _port;
-    private readonly List<TrustedFiscalModule> _modules = new List<TrustedFiscalModule>();
 
-    public AustriaFranceTests(SignatureDevicesAustriaStandIn standIn)
-    {
-        _port = standIn.Port;
-        Directory.CreateDirectory(Path.Combine(_folder, "Config"));
-    }
+    public AustriaFranceTests(SignatureDevicesAustriaStandIn standIn) => _port = standIn.Port;
 
-    public void Dispose()
-    {
-        _modules.ForEach(m => m.Dispose());
-        Directory.Delete(_folder, true);
-    }
-
-    private TrustedFiscalModule NewModule(FiscalClient client)
-    {
-        var logger = NullLogger.Instance;
-        var provider = new FileConfigurationProvider(Path.Combine(_folder, "Config", "fiscalService.config.json"), logger);
-        new FiscalModuleManagement(logger, provider, _folder).CreateClient(client);
-        var cloudService = new CloudService(logger, _folder, false);
-        var storage = new LocalFiscalDataStorageProvider(logger, client.UniqueClientId, new LocalMonitoringClient(cloudService), _folder);
-        var auditLog = new LocalAuditLogStorageProvider(client.UniqueClientId, logger, Path.Combine(_folder, client.UniqueClientId.ToString()));
-        var module = new FiscalModulCreator(provider, logger, cloudService).CreateFiscalModuleForClient(client.UniqueClientId, storage, auditLog, "", "");
-        _modules.Add(module);
-        return module;
-    }
+    public void Dispose() => _clients.Dispose();
 
     private TrustedFiscalModule NewAustria(string driver = "ATrustHsm", int? port = null)
     {
@@ -93,7 +59,7 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
             "ATrustHsmLocal" => new List<ConfigurationParameter> { new("baseUrl", url, false), new("keyLabel", Guid.NewGuid().ToString("N"), false), new("username", "u", false), new("password", "p", false) },
             _ => new List<ConfigurationParameter> { new("baseUrl", url, false), new("keyId", Guid.NewGuid().ToString("N"), false), new("username", "u", false), new("password", "p", false) }
         };
-        var module = NewModule(new FiscalClient
+        var module = _clients.Build(new FiscalClient
         {
             UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Austria, CompanyName = "Test company",
             StoreNumber = "1", TerminalNumber = "1", CashRegister = new CashRegister { CurrencyIsoCode = "EUR" },
@@ -109,7 +75,7 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
 
     private TrustedFiscalModule NewFrance(bool storeCertificate = true)
     {
-        var module = NewModule(new FiscalClient
+        var module = _clients.Build(new FiscalClient
         {
             UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.France, CompanyName = "Test company",
             StoreNumber = "00012", TerminalNumber = "1", LegalForm = "SAS", Capital = 10000m,
@@ -148,19 +114,13 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
         Payments = gross == 0 ? new List<DocumentPayment>() : new List<DocumentPayment> { new DocumentPayment { Amount = gross, PaymentType = PaymentType.Cash, Caption = "Cash", CurrencyIsoCode = "EUR", UniqueReadablePaymentIdentifier = "P1" } }
     };
 
-    private static FiscalResponse Store(TrustedFiscalModule module, Document document)
-    {
-        document.FiscalDocumentStartTime = module.CreateDocument(document.DocumentType, document.DocumentGuid).FiscalDocumentStartTime;
-        return module.StoreDocument(document);
-    }
-
     [Fact]
     public void Austria_receipts_are_signed_into_the_rksv_chain_and_written_to_the_dep()
     {
         var module = NewAustria();
         var austria = (TrustedFiscalModuleAustria)module.ModulImplementation;
-        var first = Store(module, Receipt(module, 12m, 10m, 1, 20));
-        var second = Store(module, Receipt(module, 11m, 10m, 2, 10));
+        var first = TestClients.Store(module, Receipt(module, 12m, 10m, 1, 20));
+        var second = TestClients.Store(module, Receipt(module, 11m, 10m, 2, 10));
 
         var line1 = new ReceiptLine(first.QrCode, "", false);
         var line2 = new ReceiptLine(second.QrCode, "", false);
@@ -189,7 +149,7 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
     public void Austria_signs_with_the_local_hsm_and_primesign(string driver, string issuer)
     {
         var module = NewAustria(driver);
-        var line = new ReceiptLine(Store(module, Receipt(module, 12m, 10m, 1, 20)).QrCode, "", false);
+        var line = new ReceiptLine(TestClients.Store(module, Receipt(module, 12m, 10m, 1, 20)).QrCode, "", false);
         Assert.True(line.SignatureValid);
         Assert.Equal(issuer, line.CertificateIssuer);
     }
@@ -201,8 +161,8 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
         var austria = (TrustedFiscalModuleAustria)module.ModulImplementation;
         var training = Receipt(module, 12m, 10m, 1, 20);
         training.IsTraining = true;
-        Assert.Equal(ReceiptLine.TrainingTurnover, new ReceiptLine(Store(module, training).QrCode, "", false).EncryptedTurnover);
-        var nullReceipt = Store(module, Receipt(module, 0, 0, 1, 20, DocumentType.NullReceipt));
+        Assert.Equal(ReceiptLine.TrainingTurnover, new ReceiptLine(TestClients.Store(module, training).QrCode, "", false).EncryptedTurnover);
+        var nullReceipt = TestClients.Store(module, Receipt(module, 0, 0, 1, 20, DocumentType.NullReceipt));
         var monthReceipts = austria.GetMonthReceipts(null, null);
         Assert.Single(monthReceipts);
         Assert.Equal(nullReceipt.Signature, monthReceipts[0].Split('.')[2]);
@@ -214,12 +174,8 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
     [Fact]
     public void Austria_receipt_with_unreachable_device_is_stored_as_device_failed()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var deadPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var module = NewAustria(port: deadPort);
-        var response = Store(module, Receipt(module, 12m, 10m, 1, 20));
+        var module = NewAustria(port: TestClients.FreePort());
+        var response = TestClients.Store(module, Receipt(module, 12m, 10m, 1, 20));
         Assert.Equal(ReceiptLine.SignatureDeviceFailed, response.Signature);
         Assert.Equal("Sicherheitseinrichtung ausgefallen", response.PrintMessage);
     }
@@ -237,9 +193,9 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
     {
         var module = NewFrance();
         var france = (TrustedFiscalModuleFrance)module.ModulImplementation;
-        var first = Store(module, Receipt(module, 12m, 10m, 1, 20));
+        var first = TestClients.Store(module, Receipt(module, 12m, 10m, 1, 20));
         var secondDocument = Receipt(module, 5.5m, 5.21m, 3, 5.5m);
-        var second = Store(module, secondDocument);
+        var second = TestClients.Store(module, secondDocument);
         Assert.EndsWith("," + first.Signature, second.SignedData());
         Assert.True(france.VerifySignature(Encoding.UTF8.GetBytes(second.SignedData()), second.Signature, true));
         Assert.Equal("12345678900012", first.Siret());
@@ -270,7 +226,7 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
     [Fact]
     public void France_refuses_a_client_without_certificate_number_and_a_receipt_without_signing_certificate()
     {
-        Assert.Throws<ValidationException>(() => NewModule(new FiscalClient
+        Assert.Throws<ValidationException>(() => _clients.Build(new FiscalClient
         {
             UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.France, StoreNumber = "00012", TerminalNumber = "1",
             FiscalModulImplementationConfiguration = new ClientConfigurationFrance()

@@ -1,14 +1,10 @@
-using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Canada;
-using NorleZo.Fiscalisation.Implementation.Monitoring;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Storage;
-using NorleZo.Fiscalisation.Storage.AuditLog;
 using Xunit;
 
 namespace NorleZo.Tests;
@@ -34,17 +30,12 @@ public class CanadaTests : IClassFixture<WebSrmCanadaStandIn>, IClassFixture<Fis
     private const string ValidGst = "123456782RT0001";
     private const string Qst = "5678912340TQ0001";
     private readonly TestClients _clients = new();
-    private readonly List<TrustedFiscalModule> _modules = new();
 
     public CanadaTests(ServiceHost host, WebSrmCanadaStandIn webSrm, FiscalCloudStandIn cloud)
     {
     }
 
-    public void Dispose()
-    {
-        _modules.ForEach(m => m.Dispose());
-        _clients.Dispose();
-    }
+    public void Dispose() => _clients.Dispose();
 
     private TrustedFiscalModule NewCanada(string gstNumber = ValidGst)
     {
@@ -58,15 +49,8 @@ public class CanadaTests : IClassFixture<WebSrmCanadaStandIn>, IClassFixture<Fis
         client.BusinessSector = BusinessSector.Hospitality;
         client.CompanyAddress = new Address { Street = "Rue Saint-Paul", StreetNumber = "12", City = "Montréal", PostalCode = "H2Y1Z4", CountryCode = "CAN" };
 
-        // as TestClients.Create, with the cloud credentials: the module keeps its terminal's device id in the vendor cloud
-        var logger = NullLogger.Instance;
-        var provider = new FileConfigurationProvider(Path.Combine(_clients.Folder, "Config", "fiscalService.config.json"), logger);
-        new FiscalModuleManagement(logger, provider, _clients.Folder).CreateClient(client);
-        var storage = new LocalFiscalDataStorageProvider(logger, client.UniqueClientId, new LocalMonitoringClient(_clients.CloudService), _clients.Folder);
-        var auditLog = new LocalAuditLogStorageProvider(client.UniqueClientId, logger, Path.Combine(_clients.Folder, client.UniqueClientId.ToString()));
-        var module = new FiscalModulCreator(provider, logger, _clients.CloudService)
-            .CreateFiscalModuleForClient(client.UniqueClientId, storage, auditLog, FiscalCloudStandIn.Key, FiscalCloudStandIn.Secret);
-        _modules.Add(module);
+        // with the cloud credentials: the module keeps its terminal's device id in the vendor cloud
+        var module = _clients.Build(client, FiscalCloudStandIn.Key, FiscalCloudStandIn.Secret);
         var start = module.GetStartDocument(DateTimeOffset.Now, _clients.User);
         start.ApplicationVersion = "1.0";
         module.InitializeClient(start);

@@ -1,5 +1,4 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
@@ -34,7 +33,7 @@ public sealed class FiscalCloudStandIn : IDisposable
     public const string Key = "cloud-key";
     public const string Secret = "cloud-secret";
 
-    public readonly int Port = FreePort();
+    public readonly int Port = TestClients.FreePort();
     public readonly WebApplication App;
     public readonly CloudState State;
 
@@ -52,15 +51,6 @@ public sealed class FiscalCloudStandIn : IDisposable
         var app = FiscalCloudServer.Create(port, new Dictionary<string, string> { [Key] = Secret });
         app.StartAsync().GetAwaiter().GetResult();
         return app;
-    }
-
-    public static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 
     public void Dispose() => App.DisposeAsync().AsTask().Wait();
@@ -83,13 +73,13 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
 
     private readonly ServiceHost _host;
     private readonly FiscalCloudStandIn _cloud;
-    private readonly int _signatureDevicePort;
+    private readonly SignatureDevicesAustriaStandIn _signatureDevices;
 
     public CloudTests(ServiceHost host, FiscalCloudStandIn cloud, SignatureDevicesAustriaStandIn signatureDevices)
     {
         _host = host;
         _cloud = cloud;
-        _signatureDevicePort = signatureDevices.Port;
+        _signatureDevices = signatureDevices;
     }
 
     /// <summary>A client registered in the cloud with its licences and created locally (POST management/clients/withCloud).</summary>
@@ -342,7 +332,7 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
     {
         var clientId = Guid.NewGuid();
         var folder = Directory.CreateTempSubdirectory("queue-").FullName;
-        var port = FiscalCloudStandIn.FreePort();
+        var port = TestClients.FreePort();
         var cloudUrl = NorleZoCloudUrl.FiscalCloudServiceUrl;
         NorleZoCloudUrl.FiscalCloudServiceUrl = $"http://127.0.0.1:{port}/api/v1/";
         using var cloudService = new CloudService(NullLogger.Instance, folder);
@@ -452,13 +442,7 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
             UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Austria, TestClient = true, CompanyName = "Test Austria",
             CompanyIdentification = new[] { new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "ATU12345678" } },
             StoreNumber = "1", CashRegister = new CashRegister { CurrencyIsoCode = "EUR" },
-            FiscalModulImplementationConfiguration = new ClientConfigurationAustria
-            {
-                SignDeviceConfiguration = new List<SignDeviceConfiguration> { new SignDeviceConfiguration { SignDeviceDriver = SignDeviceDriver.ATrustHsm, SignDeviceParameter = new List<ConfigurationParameter>
-                {
-                    new("username", "u" + Guid.NewGuid().ToString("N"), false), new("password", "secret", false), new("testUrl", $"http://127.0.0.1:{_signatureDevicePort}/asignrkonline/v2/", false)
-                } } }
-            }
+            FiscalModulImplementationConfiguration = _signatureDevices.ATrustHsm()
         });
         var fon = $"management/austria/{client.UniqueClientId}/fon/";
         Assert.Equal(HttpStatusCode.BadRequest, (await _host.Send(HttpMethod.Post, fon + "cashregister")).StatusCode);

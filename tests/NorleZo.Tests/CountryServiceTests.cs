@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using NorleZo.Common.Security;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.Austria;
 using NorleZo.Fiscalisation.Implementation.Austria.Dep;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Denmark;
@@ -65,6 +64,93 @@ public static class CountryJobs
         Assert.Empty(await host.Get<List<DocumentValidationError>>(HttpMethod.Post, "transactions/validateDocument", receipt));
         return await host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", receipt);
     }
+
+    public static void WithCashier(Document receipt) => receipt.User = new User("1", "Cashier", "Anna", "Hansen", DateTimeOffset.Now.AddYears(-1));
+
+    /// <summary>A French client (NF525) of store 00012 with the company's identifications.</summary>
+    public static FiscalClient France()
+    {
+        var client = Client(FiscalCountry.France, new ClientConfigurationFrance { CertificateNumber = "0042", CertifiedVersions = "6.0" }, "00012");
+        (client.LegalForm, client.Capital) = ("SAS", 10000m);
+        client.CompanyAddress = new Address { Street = "Rue de Rivoli", StreetNumber = "1", PostalCode = "75001", City = "Paris", CountryCode = "FR" };
+        client.CashRegister.Software = new Software { Brand = "TestPos", Version = "6.0" };
+        client.CompanyIdentification = new[]
+        {
+            new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "FR12345678901" },
+            new CompanyIdentification { Type = IdentificationType.BusinessIdenticationNumber, Identification = "123456789" },
+            new CompanyIdentification { Type = IdentificationType.StatisticalClassification, Identification = "5610A" },
+            new CompanyIdentification { Type = IdentificationType.CommercialRegisterNumber, Identification = "RCS Paris 123456789" }
+        };
+        return client;
+    }
+
+    /// <summary>Creates the French client, its signing certificate uploaded (POST management/clients/{id}/certificate) before it is initialized.</summary>
+    public static Task CreateFrance(ServiceHost host, FiscalClient client, X509Certificate2 certificate) => Create(host, client, async () =>
+    {
+        var file = new ByteArrayContent(certificate.Export(X509ContentType.Pfx, "pw"));
+        file.Headers.ContentType = new MediaTypeHeaderValue("application/x-pkcs12");
+        using var upload = new HttpRequestMessage(HttpMethod.Post, $"/api/v1/management/clients/{client.UniqueClientId}/certificate")
+        {
+            Content = new MultipartFormDataContent { { file, "pfxFile", "client.pfx" } }
+        };
+        upload.Headers.Add("pfxPassword", "pw");
+        Assert.Equal(HttpStatusCode.OK, (await host.Http.SendAsync(upload)).StatusCode);
+    });
+
+    /// <summary>A Portuguese client that only exports SAF-T PT, with the company's identifications.</summary>
+    public static FiscalClient Portugal()
+    {
+        var client = Client(FiscalCountry.Portugal, new ClientConfigurationPortugal
+        {
+            SupportOnlySafTExport = true, ProgramType = ProgramType.InvoicingAndReceipts, SoftwareCertificateNumber = 9999, NifSoftwareProducer = "999999990"
+        });
+        var address = new Address { Street = "Rua Augusta", StreetNumber = "1", PostalCode = "1100-048", City = "Lisboa", CountryCode = "PRT" };
+        (client.FiscalRegion, client.FiscalYearStartMonth, client.PlatformType, client.CompanyAddress, client.StoreAddress) = ("Portugal", 1, PlatformType.DotNET, address, address);
+        client.CashRegister.Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" };
+        client.CompanyIdentification = new[] { IdentificationType.VatNumber, IdentificationType.TaxNumber, IdentificationType.BusinessIdenticationNumber, IdentificationType.Saftpt }
+            .Select(t => new CompanyIdentification { Type = t, Identification = t == IdentificationType.VatNumber ? "PT501964843" : "501964843" }).ToArray();
+        return client;
+    }
+
+    /// <summary>The receipt as the point of sale's invoice FS A-{number}, with its hash and ATCUD.</summary>
+    public static Action<Document> PortugueseInvoice(int number, string hash) => receipt =>
+    {
+        receipt.DocumentId = $"FS A-{number}";
+        var item = (DocumentPositionItem)receipt.Positions[0];
+        (item.QuantityUnit.IsoCode, item.ItemSerialNumber) = (QuantityUnitIsoCode.Quantity, "SN-4711");
+        receipt.AdditionalFields = new Dictionary<string, string>
+        {
+            [PortugalDocumentAdditionalFields.Hash] = hash, [PortugalDocumentAdditionalFields.HashControl] = "1",
+            [PortugalDocumentAdditionalFields.ATCUD] = $"ABCD1234-{number}", [PortugalDocumentAdditionalFields.FiscalDocumentType] = "FS"
+        };
+    };
+
+    /// <summary>
+    /// A client created with the cloud (POST management/clients/withCloud), connected (POST management/cloud/connect)
+    /// and initialized; the public key of the certificate the fiscal cloud stand-in issued to it.
+    /// </summary>
+    public static async Task<(FiscalClient Client, RSA Key)> CreateWithCloud(ServiceHost host, FiscalCloudStandIn cloud, FiscalCountry country, IFiscalImplementationConfiguration configuration, string currency, string countryCode, params (IdentificationType, string)[] identifications)
+    {
+        var client = Client(country, configuration);
+        var address = new Address { Street = "Main street", StreetNumber = "1", PostalCode = "1000", City = "City", CountryCode = countryCode };
+        // the Norwegian module runs only for test clients (BETA)
+        (client.TestClient, client.PlatformType, client.FiscalYearStartMonth, client.CompanyAddress, client.StoreAddress) = (country == FiscalCountry.Norway, PlatformType.DotNET, 1, address, address);
+        client.CashRegister = new CashRegister { CurrencyIsoCode = currency, Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" } };
+        client.CompanyIdentification = identifications.Select(i => new CompanyIdentification { Type = i.Item1, Identification = i.Item2 }).ToArray();
+        Assert.Equal(client.UniqueClientId, await host.Get<Guid>(HttpMethod.Post, "management/clients/withCloud", new
+        {
+            FiscalClient = client, Licenses = new[] { "GetConfiguration" }, CloudApiKey = FiscalCloudStandIn.Key, CloudApiSecret = FiscalCloudStandIn.Secret
+        }));
+        host.Clients.Add(client.UniqueClientId);
+        await host.Get<string>(HttpMethod.Post, $"management/cloud/connect?clientId={client.UniqueClientId}&cloudApiKey={FiscalCloudStandIn.Key}", FiscalCloudStandIn.Secret);
+        var start = await host.Get<Document>(HttpMethod.Get, $"transactions/document/{client.UniqueClientId}/start");
+        await host.Get<FiscalResponse>(HttpMethod.Post, "management/clients/initialize", start);
+
+        var issued = cloud.State.Terminals[client.UniqueClientId].Certificates[""];
+        using var certificate = X509CertificateLoader.LoadPkcs12(Convert.FromBase64String(issued.CertificatePfx),
+            PasswordEncryption.DecryptPasswordString(issued.PrivateKeySecretEncrypted, FiscalCloudServer.ExternalCertificateKeySecret(client.UniqueClientId)));
+        return (client, certificate.GetRSAPublicKey()!);
+    }
 }
 
 [Collection("service")]
@@ -98,20 +184,14 @@ public class GermanyServiceTests
 public class AustriaServiceTests : IClassFixture<SignatureDevicesAustriaStandIn>
 {
     private readonly ServiceHost _host;
-    private readonly int _port;
+    private readonly SignatureDevicesAustriaStandIn _standIn;
 
-    public AustriaServiceTests(ServiceHost host, SignatureDevicesAustriaStandIn standIn) => (_host, _port) = (host, standIn.Port);
+    public AustriaServiceTests(ServiceHost host, SignatureDevicesAustriaStandIn standIn) => (_host, _standIn) = (host, standIn);
 
     [Fact]
     public async Task Austria_receipt_through_the_service_is_signed_chained_and_its_signature_verifies_with_the_dep_certificate()
     {
-        var client = CountryJobs.Client(FiscalCountry.Austria, new ClientConfigurationAustria
-        {
-            SignDeviceConfiguration = new List<SignDeviceConfiguration> { new SignDeviceConfiguration { SignDeviceDriver = SignDeviceDriver.ATrustHsm, SignDeviceParameter = new List<ConfigurationParameter>
-            {
-                new("username", "u" + Guid.NewGuid().ToString("N"), false), new("password", "secret", false), new("testUrl", $"http://127.0.0.1:{_port}/asignrkonline/v2/", false)
-            } } }
-        });
+        var client = CountryJobs.Client(FiscalCountry.Austria, _standIn.ATrustHsm());
         client.CompanyIdentification = new[] { new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "ATU12345678" } };
         var start = await CountryJobs.Create(_host, client);
 
@@ -139,30 +219,10 @@ public class FranceServiceTests
     [Fact]
     public async Task France_receipt_through_the_service_is_signed_with_the_certificate_uploaded_to_the_certificate_route()
     {
-        var client = CountryJobs.Client(FiscalCountry.France, new ClientConfigurationFrance { CertificateNumber = "0042", CertifiedVersions = "6.0" }, "00012");
-        (client.LegalForm, client.Capital) = ("SAS", 10000m);
-        client.CompanyAddress = new Address { Street = "Rue de Rivoli", StreetNumber = "1", PostalCode = "75001", City = "Paris", CountryCode = "FR" };
-        client.CashRegister.Software = new Software { Brand = "TestPos", Version = "6.0" };
-        client.CompanyIdentification = new[]
-        {
-            new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "FR12345678901" },
-            new CompanyIdentification { Type = IdentificationType.BusinessIdenticationNumber, Identification = "123456789" },
-            new CompanyIdentification { Type = IdentificationType.StatisticalClassification, Identification = "5610A" },
-            new CompanyIdentification { Type = IdentificationType.CommercialRegisterNumber, Identification = "RCS Paris 123456789" }
-        };
+        var client = CountryJobs.France();
         using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
         using var certificate = new CertificateRequest("CN=Test NF525", key, HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
-        await CountryJobs.Create(_host, client, async () =>
-        {
-            var file = new ByteArrayContent(certificate.Export(X509ContentType.Pfx, "pw"));
-            file.Headers.ContentType = new MediaTypeHeaderValue("application/x-pkcs12");
-            using var upload = new HttpRequestMessage(HttpMethod.Post, $"/api/v1/management/clients/{client.UniqueClientId}/certificate")
-            {
-                Content = new MultipartFormDataContent { { file, "pfxFile", "client.pfx" } }
-            };
-            upload.Headers.Add("pfxPassword", "pw");
-            Assert.Equal(HttpStatusCode.OK, (await _host.Http.SendAsync(upload)).StatusCode);
-        });
+        await CountryJobs.CreateFrance(_host, client, certificate);
 
         var first = await CountryJobs.Store(_host, client.UniqueClientId, 12m, 10m, 1, 20);
         var second = await CountryJobs.Store(_host, client.UniqueClientId, 5.5m, 5.21m, 3, 5.5m);
@@ -186,28 +246,10 @@ public class PortugalServiceTests
     [Fact]
     public async Task Portugal_receipt_through_the_service_carries_the_registers_hash_and_atcud()
     {
-        var client = CountryJobs.Client(FiscalCountry.Portugal, new ClientConfigurationPortugal
-        {
-            SupportOnlySafTExport = true, ProgramType = ProgramType.InvoicingAndReceipts, SoftwareCertificateNumber = 9999, NifSoftwareProducer = "999999990"
-        });
-        var address = new Address { Street = "Rua Augusta", StreetNumber = "1", PostalCode = "1100-048", City = "Lisboa", CountryCode = "PRT" };
-        (client.FiscalRegion, client.FiscalYearStartMonth, client.PlatformType, client.CompanyAddress, client.StoreAddress) = ("Portugal", 1, PlatformType.DotNET, address, address);
-        client.CashRegister.Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" };
-        client.CompanyIdentification = new[] { IdentificationType.VatNumber, IdentificationType.TaxNumber, IdentificationType.BusinessIdenticationNumber, IdentificationType.Saftpt }
-            .Select(t => new CompanyIdentification { Type = t, Identification = t == IdentificationType.VatNumber ? "PT501964843" : "501964843" }).ToArray();
+        var client = CountryJobs.Portugal();
         await CountryJobs.Create(_host, client);
 
-        var response = await CountryJobs.Store(_host, client.UniqueClientId, 12.3m, 10m, 1, 23, receipt =>
-        {
-            receipt.DocumentId = "FS A-1";
-            var item = (DocumentPositionItem)receipt.Positions[0];
-            (item.QuantityUnit.IsoCode, item.ItemSerialNumber) = (QuantityUnitIsoCode.Quantity, "SN-4711");
-            receipt.AdditionalFields = new Dictionary<string, string>
-            {
-                [PortugalDocumentAdditionalFields.Hash] = "aGFzaA==", [PortugalDocumentAdditionalFields.HashControl] = "1",
-                [PortugalDocumentAdditionalFields.ATCUD] = "ABCD1234-1", [PortugalDocumentAdditionalFields.FiscalDocumentType] = "FS"
-            };
-        });
+        var response = await CountryJobs.Store(_host, client.UniqueClientId, 12.3m, 10m, 1, 23, CountryJobs.PortugueseInvoice(1, "aGFzaA=="));
 
         Assert.Equal(FiscalCountry.Portugal, response.FiscalCountry);
         Assert.Equal("FS A-1", response.InvoiceNo());
@@ -230,40 +272,15 @@ public class DenmarkNorwayServiceTests : IClassFixture<FiscalCloudStandIn>
 
     public DenmarkNorwayServiceTests(ServiceHost host, FiscalCloudStandIn cloud) => (_host, _cloud) = (host, cloud);
 
-    private async Task<(FiscalClient Client, RSA Key)> CreateWithCloud(FiscalCountry country, IFiscalImplementationConfiguration configuration, string currency, string countryCode, params (IdentificationType, string)[] identifications)
-    {
-        var client = CountryJobs.Client(country, configuration);
-        var address = new Address { Street = "Main street", StreetNumber = "1", PostalCode = "1000", City = "City", CountryCode = countryCode };
-        // the Norwegian module runs only for test clients (BETA)
-        (client.TestClient, client.PlatformType, client.FiscalYearStartMonth, client.CompanyAddress, client.StoreAddress) = (country == FiscalCountry.Norway, PlatformType.DotNET, 1, address, address);
-        client.CashRegister = new CashRegister { CurrencyIsoCode = currency, Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" } };
-        client.CompanyIdentification = identifications.Select(i => new CompanyIdentification { Type = i.Item1, Identification = i.Item2 }).ToArray();
-        Assert.Equal(client.UniqueClientId, await _host.Get<Guid>(HttpMethod.Post, "management/clients/withCloud", new
-        {
-            FiscalClient = client, Licenses = new[] { "GetConfiguration" }, CloudApiKey = FiscalCloudStandIn.Key, CloudApiSecret = FiscalCloudStandIn.Secret
-        }));
-        _host.Clients.Add(client.UniqueClientId);
-        await _host.Get<string>(HttpMethod.Post, $"management/cloud/connect?clientId={client.UniqueClientId}&cloudApiKey={FiscalCloudStandIn.Key}", FiscalCloudStandIn.Secret);
-        var start = await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{client.UniqueClientId}/start");
-        await _host.Get<FiscalResponse>(HttpMethod.Post, "management/clients/initialize", start);
-
-        var issued = _cloud.State.Terminals[client.UniqueClientId].Certificates[""];
-        using var certificate = X509CertificateLoader.LoadPkcs12(Convert.FromBase64String(issued.CertificatePfx),
-            PasswordEncryption.DecryptPasswordString(issued.PrivateKeySecretEncrypted, FiscalCloudServer.ExternalCertificateKeySecret(client.UniqueClientId)));
-        return (client, certificate.GetRSAPublicKey()!);
-    }
-
-    private static void WithCashier(Document receipt) => receipt.User = new User("1", "Cashier", "Anna", "Hansen", DateTimeOffset.Now.AddYears(-1));
-
     [Fact]
     public async Task Denmark_receipts_through_the_service_are_chained_and_signed_with_the_cloud_certificate()
     {
-        var (client, key) = await CreateWithCloud(FiscalCountry.Denmark, new ClientConfigurationDenmark(), "DKK", "DNK",
+        var (client, key) = await CountryJobs.CreateWithCloud(_host, _cloud, FiscalCountry.Denmark, new ClientConfigurationDenmark(), "DKK", "DNK",
             (IdentificationType.BusinessIdenticationNumber, "12345678"), (IdentificationType.VatNumber, "DK12345678"), (IdentificationType.FID, "12345678"));
         Assert.Equal(FiscalClientState.Initialized, (await _host.Get<FiscalClientStatus>(HttpMethod.Get, $"information/client/{client.UniqueClientId}/status")).State);
 
-        var first = await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, WithCashier);
-        var second = await CountryJobs.Store(_host, client.UniqueClientId, 50m, 40m, 1, 25, WithCashier);
+        var first = await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, CountryJobs.WithCashier);
+        var second = await CountryJobs.Store(_host, client.UniqueClientId, 50m, 40m, 1, 25, CountryJobs.WithCashier);
 
         Assert.Equal(FiscalCountry.Denmark, second.FiscalCountry);
         Assert.Equal("2", second.FiscalDocumentNumber);
@@ -276,12 +293,12 @@ public class DenmarkNorwayServiceTests : IClassFixture<FiscalCloudStandIn>
     [Fact]
     public async Task Norway_receipts_through_the_service_are_chained_and_signed_with_the_cloud_certificate()
     {
-        var (client, key) = await CreateWithCloud(FiscalCountry.Norway, new ClientConfigurationNorway(), "NOK", "NOR",
+        var (client, key) = await CountryJobs.CreateWithCloud(_host, _cloud, FiscalCountry.Norway, new ClientConfigurationNorway(), "NOK", "NOR",
             (IdentificationType.BusinessIdenticationNumber, "987654321"), (IdentificationType.VatNumber, "NO987654321MVA"));
         Document second = null!;
 
-        var first = await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, WithCashier);
-        var response = await CountryJobs.Store(_host, client.UniqueClientId, 115m, 100m, 2, 15, receipt => { WithCashier(receipt); second = receipt; });
+        var first = await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, CountryJobs.WithCashier);
+        var response = await CountryJobs.Store(_host, client.UniqueClientId, 115m, 100m, 2, 15, receipt => { CountryJobs.WithCashier(receipt); second = receipt; });
 
         Assert.Equal(FiscalCountry.Norway, response.FiscalCountry);
         Assert.Equal("2", response.FiscalDocumentNumber);

@@ -3,16 +3,11 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
-using Microsoft.Extensions.Logging.Abstractions;
 using NorleZo.Fiscalisation;
-using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Germany;
-using NorleZo.Fiscalisation.Implementation.Monitoring;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Storage;
-using NorleZo.Fiscalisation.Storage.AuditLog;
 using Xunit;
 
 namespace NorleZo.Tests;
@@ -23,29 +18,18 @@ namespace NorleZo.Tests;
 /// </summary>
 public class GermanyTests : IDisposable
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "de-" + Guid.NewGuid().ToString("N"));
+    private readonly TestClients _clients = new();
     private readonly User _user = new User("1", "Cashier", null, null, null);
-    private readonly List<TrustedFiscalModule> _modules = new();
+    private int _tills;
 
-    public void Dispose()
-    {
-        _modules.ForEach(m => m.Dispose());
-        if (Directory.Exists(_folder))
-        {
-            Directory.Delete(_folder, true);
-        }
-    }
+    public void Dispose() => _clients.Dispose();
 
     private TrustedFiscalModule CreateModule(TseConfiguration tse)
     {
-        var logger = NullLogger.Instance;
-        var clientId = Guid.NewGuid();
         var address = new Address { Street = "Hauptstraße", StreetNumber = "1", PostalCode = "10115", City = "Berlin", CountryCode = "DEU" };
-        Directory.CreateDirectory(Path.Combine(_folder, "Config"));
-        var provider = new FileConfigurationProvider(Path.Combine(_folder, "Config", "fiscalService.config.json"), logger);
-        new FiscalModuleManagement(logger, provider, _folder).CreateClient(new FiscalClient
+        var module = _clients.Build(new FiscalClient
         {
-            UniqueClientId = clientId,
+            UniqueClientId = Guid.NewGuid(),
             LicenseConsumerId = Guid.NewGuid(),
             FiscalCountry = FiscalCountry.Germany,
             TestClient = true,
@@ -59,16 +43,10 @@ public class GermanyTests : IDisposable
             StoreName = "Filiale Mitte",
             StoreAddress = address,
             StoreNumber = "1",
-            TerminalNumber = _modules.Count.ToString(),
+            TerminalNumber = _tills++.ToString(),
             CashRegister = new CashRegister { CurrencyIsoCode = "EUR", Brand = "NorleZo", Modelname = "Kasse 1" },
             FiscalModulImplementationConfiguration = new ClientConfigurationGermany { PrimaryTse = tse }
         });
-
-        var cloudService = new CloudService(logger, _folder, false);
-        var storage = new LocalFiscalDataStorageProvider(logger, clientId, new LocalMonitoringClient(cloudService), _folder);
-        var auditLog = new LocalAuditLogStorageProvider(clientId, logger, Path.Combine(_folder, clientId.ToString()));
-        var module = new FiscalModulCreator(provider, logger, cloudService).CreateFiscalModuleForClient(clientId, storage, auditLog, "", "");
-        _modules.Add(module);
         module.InitializeClient(module.GetStartDocument(DateTimeOffset.Now, _user));
         return module;
     }
@@ -199,9 +177,9 @@ public class GermanyTests : IDisposable
             root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar)) ?? throw new DirectoryNotFoundException("stubs/TseClouds");
         }
 
-        connectorPort = FreePort();
+        connectorPort = TestClients.FreePort();
         var standIn = Process.Start(new ProcessStartInfo("dotnet",
-            $"run --project \"{Path.Combine(root, "stubs", "TseClouds")}\" -- --http {FreePort()} --proxy {FreePort()} --connector {connectorPort}"));
+            $"run --project \"{Path.Combine(root, "stubs", "TseClouds")}\" -- --http {TestClients.FreePort()} --proxy {TestClients.FreePort()} --connector {connectorPort}"));
         try
         {
             WaitForPort(connectorPort, TimeSpan.FromMinutes(3));
@@ -227,7 +205,7 @@ public class GermanyTests : IDisposable
         public Relay(int target)
         {
             _target = target;
-            Port = FreePort();
+            Port = TestClients.FreePort();
             Start();
         }
 
@@ -285,15 +263,6 @@ public class GermanyTests : IDisposable
     }
 
     private static string SourceFolder([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 
     private static void WaitForPort(int port, TimeSpan timeout)
     {

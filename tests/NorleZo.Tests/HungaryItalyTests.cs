@@ -1,17 +1,10 @@
-using System.Net;
-using System.Net.Sockets;
-using Microsoft.Extensions.Logging.Abstractions;
 using NorleZo.Fiscalisation;
-using NorleZo.Fiscalisation.Cloud;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Hungary;
 using NorleZo.Fiscalisation.Implementation.Italy;
 using NorleZo.Fiscalisation.Implementation.Italy.Printer;
-using NorleZo.Fiscalisation.Implementation.Monitoring;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
-using NorleZo.Fiscalisation.Storage;
-using NorleZo.Fiscalisation.Storage.AuditLog;
 using Xunit;
 
 namespace NorleZo.Tests;
@@ -22,23 +15,9 @@ namespace NorleZo.Tests;
 /// </summary>
 public class FiscalPrintersStandIn
 {
-    public int Port { get; }
+    public FiscalPrintersStandIn() => TestClients.StartInProcess(typeof(FiscalPrinters.AdeleBox).Assembly, Port, Port.ToString());
 
-    public FiscalPrintersStandIn()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        var entryPoint = typeof(FiscalPrinters.AdeleBox).Assembly.EntryPoint;
-        new Thread(() => entryPoint.Invoke(null, new object[] { new[] { Port.ToString() } })) { IsBackground = true }.Start();
-        for (var i = 0; i < 100; i++)
-        {
-            try { using var client = new TcpClient("127.0.0.1", Port); return; }
-            catch (SocketException) { Thread.Sleep(100); }
-        }
-        throw new InvalidOperationException($"The fiscal printer stand-in did not start on port {Port}.");
-    }
+    public int Port { get; } = TestClients.FreePort();
 }
 
 /// <summary>
@@ -46,39 +25,22 @@ public class FiscalPrintersStandIn
 /// </summary>
 public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposable
 {
-    private readonly string _folder = Path.Combine(Path.GetTempPath(), "hu-it-" + Guid.NewGuid().ToString("N"));
+    private readonly TestClients _clients = new();
     private readonly User _user = new User("1", "Cashier", null, null, null);
     private readonly int _port;
-    private readonly List<TrustedFiscalModule> _modules = new List<TrustedFiscalModule>();
 
-    public HungaryItalyTests(FiscalPrintersStandIn standIn)
-    {
-        _port = standIn.Port;
-        Directory.CreateDirectory(Path.Combine(_folder, "Config"));
-    }
+    public HungaryItalyTests(FiscalPrintersStandIn standIn) => _port = standIn.Port;
 
-    public void Dispose()
-    {
-        _modules.ForEach(m => m.Dispose());
-        Directory.Delete(_folder, true);
-    }
+    public void Dispose() => _clients.Dispose();
 
     private TrustedFiscalModule NewModule(FiscalCountry country, IFiscalImplementationConfiguration configuration, string currency, List<ConfigurationParameter> terminalParameter = null)
     {
-        var logger = NullLogger.Instance;
-        var clientId = Guid.NewGuid();
-        var provider = new FileConfigurationProvider(Path.Combine(_folder, "Config", "fiscalService.config.json"), logger);
-        new FiscalModuleManagement(logger, provider, _folder).CreateClient(new FiscalClient
+        var module = _clients.Build(new FiscalClient
         {
-            UniqueClientId = clientId, LicenseConsumerId = Guid.NewGuid(), FiscalCountry = country, CompanyName = "Test company",
+            UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = country, CompanyName = "Test company",
             StoreNumber = "1", TerminalNumber = "1", CashRegister = new CashRegister { CurrencyIsoCode = currency },
             FiscalModulImplementationConfiguration = configuration, TerminalParameter = terminalParameter ?? new List<ConfigurationParameter>()
         });
-        var cloudService = new CloudService(logger, _folder, false);
-        var storage = new LocalFiscalDataStorageProvider(logger, clientId, new LocalMonitoringClient(cloudService), _folder);
-        var auditLog = new LocalAuditLogStorageProvider(clientId, logger, Path.Combine(_folder, clientId.ToString()));
-        var module = new FiscalModulCreator(provider, logger, cloudService).CreateFiscalModuleForClient(clientId, storage, auditLog, "", "");
-        _modules.Add(module);
         module.InitializeClient(module.GetStartDocument(DateTimeOffset.Now, _user));
         return module;
     }
@@ -103,20 +65,14 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
         Payments = new List<DocumentPayment> { new DocumentPayment { Amount = gross, PaymentType = PaymentType.Cash, Caption = "Cash", CurrencyIsoCode = currency, UniqueReadablePaymentIdentifier = "P1" } }
     };
 
-    private static FiscalResponse Store(TrustedFiscalModule module, Document document)
-    {
-        document.FiscalDocumentStartTime = module.CreateDocument(document.DocumentType, document.DocumentGuid).FiscalDocumentStartTime;
-        return module.StoreDocument(document);
-    }
-
     [Fact]
     public void Hungary_receipt_gets_the_box_document_number()
     {
         var module = NewHungary();
         Assert.IsType<TrustedFiscalModuleHungary>(module.ModulImplementation);
 
-        var first = Store(module, Receipt(module, 1270, 1000, 1, 27, "HUF"));
-        var second = Store(module, Receipt(module, 508, 400, 1, 27, "HUF"));
+        var first = TestClients.Store(module, Receipt(module, 1270, 1000, 1, 27, "HUF"));
+        var second = TestClients.Store(module, Receipt(module, 508, 400, 1, 27, "HUF"));
 
         Assert.Matches(@"^A29000001/\d{4}/\d{5}$", first.FiscalDocumentNumber);
         Assert.Matches(@"^A29000001/\d{4}/\d{5}$", second.FiscalDocumentNumber);
@@ -127,7 +83,7 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
     public void Hungary_pay_out_reaches_the_box_with_its_reason_code()
     {
         var module = NewHungary();
-        Store(module, Receipt(module, 1270, 1000, 1, 27, "HUF"));
+        TestClients.Store(module, Receipt(module, 1270, 1000, 1, 27, "HUF"));
         Document PayOut(decimal amount)
         {
             var payOut = Receipt(module, -amount, -amount, 5, 0, "HUF");
@@ -137,8 +93,8 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
             return payOut;
         }
 
-        var paidOut = Store(module, PayOut(1000));
-        var tooMuch = Assert.Throws<InvalidOperationException>(() => Store(module, PayOut(1_000_000_000)));
+        var paidOut = TestClients.Store(module, PayOut(1000));
+        var tooMuch = Assert.Throws<InvalidOperationException>(() => TestClients.Store(module, PayOut(1_000_000_000)));
 
         Assert.Matches(@"^A29000001/\d{4}/\d{5}$", paidOut.FiscalDocumentNumber);
         Assert.Contains("errEkasaCashdrawerContentCannotBeNegative", tooMuch.Message);
@@ -158,8 +114,8 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
         var module = NewItaly();
         Assert.IsType<TrustedFiscalModuleItaly>(module.ModulImplementation);
 
-        var first = Store(module, Receipt(module, 2.44m, 2m, 1, 22, "EUR"));
-        var second = Store(module, Receipt(module, 11m, 10m, 2, 10, "EUR"));
+        var first = TestClients.Store(module, Receipt(module, 2.44m, 2m, 1, 22, "EUR"));
+        var second = TestClients.Store(module, Receipt(module, 11m, 10m, 2, 10, "EUR"));
 
         Assert.Equal("99MEX000001", first.PrinterSerial());
         Assert.NotNull(first.ZReportNumber());
@@ -172,7 +128,7 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
     {
         var module = NewItaly();
         var receipt = Receipt(module, 2.44m, 2m, 1, 22, "EUR");
-        Store(module, receipt);
+        TestClients.Store(module, receipt);
 
         Document Cancellation()
         {
@@ -183,8 +139,8 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
             return cancel;
         }
 
-        var voided = Store(module, Cancellation());
-        var again = Store(module, Cancellation());
+        var voided = TestClients.Store(module, Cancellation());
+        var again = TestClients.Store(module, Cancellation());
 
         Assert.True(string.IsNullOrEmpty(voided.ErrorDescription), voided.ErrorDescription);
         Assert.Contains("FP_INVALID_REFERENCE", again.ErrorDescription);

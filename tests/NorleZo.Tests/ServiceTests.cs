@@ -82,10 +82,7 @@ public sealed class ServiceHost : ProgramServiceBase, IDisposable
     public async Task<Guid> CreateClient(FiscalClient? client = null)
     {
         client ??= NewClient();
-        Assert.Equal(HttpStatusCode.OK, (await Send(HttpMethod.Put, "management/clients", client)).StatusCode);
-        Clients.Add(client.UniqueClientId);
-        var start = await Get<Document>(HttpMethod.Get, $"transactions/document/{client.UniqueClientId}/start");
-        await Send(HttpMethod.Post, "management/clients/initialize", start);
+        await CountryJobs.Create(this, client);
         return client.UniqueClientId;
     }
 

@@ -62,8 +62,6 @@ public sealed class TestClients : IDisposable
     /// </summary>
     public TrustedFiscalModule Create(FiscalClient client, params string[] certificateNames)
     {
-        var logger = NullLogger.Instance;
-        var provider = new FileConfigurationProvider(Path.Combine(Folder, "Config", "fiscalService.config.json"), logger);
         if (certificateNames.Length > 0)
         {
             client.InitializationDate = DateTimeOffset.Now;
@@ -77,16 +75,27 @@ public sealed class TestClients : IDisposable
             }
         }
 
-        new FiscalModuleManagement(logger, provider, Folder).CreateClient(client);
-        var storage = new LocalFiscalDataStorageProvider(logger, client.UniqueClientId, new LocalMonitoringClient(CloudService), Folder);
-        var auditLog = new LocalAuditLogStorageProvider(client.UniqueClientId, logger, Path.Combine(Folder, client.UniqueClientId.ToString()));
-        var module = new FiscalModulCreator(provider, logger, CloudService).CreateFiscalModuleForClient(client.UniqueClientId, storage, auditLog, "", "");
-        _modules.Add(module);
+        var module = Build(client);
         if (certificateNames.Length == 0)
         {
             module.InitializeClient(module.GetStartDocument(DateTimeOffset.Now, User));
         }
 
+        return module;
+    }
+
+    /// <summary>
+    /// Creates the client and builds its module, not initialized, with the module's cloud credentials.
+    /// </summary>
+    public TrustedFiscalModule Build(FiscalClient client, string cloudApiKey = "", string cloudApiSecret = "")
+    {
+        var logger = NullLogger.Instance;
+        var provider = new FileConfigurationProvider(Path.Combine(Folder, "Config", "fiscalService.config.json"), logger);
+        new FiscalModuleManagement(logger, provider, Folder).CreateClient(client);
+        var storage = new LocalFiscalDataStorageProvider(logger, client.UniqueClientId, new LocalMonitoringClient(CloudService), Folder);
+        var auditLog = new LocalAuditLogStorageProvider(client.UniqueClientId, logger, Path.Combine(Folder, client.UniqueClientId.ToString()));
+        var module = new FiscalModulCreator(provider, logger, CloudService).CreateFiscalModuleForClient(client.UniqueClientId, storage, auditLog, cloudApiKey, cloudApiSecret);
+        _modules.Add(module);
         return module;
     }
 
