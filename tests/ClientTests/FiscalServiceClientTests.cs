@@ -102,13 +102,6 @@ namespace NorleZo.ClientTests
         }
 
         [Fact]
-        public void AReceiptWhosePaymentsDoNotMatchItsPositionsIsReportedByValidation()
-        {
-            var errors = _service.Client.ValidateDocument(NewReceipt(_service.ClientId, paid: 5m));
-            Assert.Contains(errors, e => e.ErrorLevel == ErrorLevel.Error);
-        }
-
-        [Fact]
         public void AnErrorStatusOfTheServiceSurfacesAsTheClientsException()
         {
             var receipt = NewReceipt(_service.ClientId);

@@ -196,7 +196,8 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
         var first = TestClients.Store(module, Receipt(module, 12m, 10m, 1, 20));
         var secondDocument = Receipt(module, 5.5m, 5.21m, 3, 5.5m);
         var second = TestClients.Store(module, secondDocument);
-        Assert.EndsWith("," + first.Signature, second.SignedData());
+        Assert.StartsWith("3:550:521:550,550,", second.SignedData());
+        Assert.EndsWith(",00012-1,2,Receipt,Y," + first.Signature, second.SignedData());
         Assert.True(france.VerifySignature(Encoding.UTF8.GetBytes(second.SignedData()), second.Signature, true));
         Assert.Equal("12345678900012", first.Siret());
         Assert.Equal(4, first.FiscalMark().Length);

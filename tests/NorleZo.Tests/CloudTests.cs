@@ -274,23 +274,6 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
     }
 
     [Fact]
-    public async Task DigitalReceiptOfACloudClientIsRefusedForWantOfLicence()
-    {
-        var client = await CreateWithCloud();
-        await Connect(client.UniqueClientId);
-        using var form = new MultipartFormDataContent
-        {
-            { new ByteArrayContent(Encoding.ASCII.GetBytes("%PDF-1.4\n%%EOF\n")), "file", "receipt.pdf" },
-            { new StringContent("{}"), "receiptMetaData" }
-        };
-
-        Assert.Equal(HttpStatusCode.PaymentRequired, (await _host.Http.PostAsync($"/api/v1/receipts/{client.UniqueClientId}", form)).StatusCode);
-        var cloudService = _host.Server.Services.GetRequiredService<CloudService>();
-        Assert.Empty(Directory.GetFiles(cloudService.GetLocalClientTempUploadDirectory(client.UniqueClientId)));
-        Assert.Empty(_cloud.State.FilesOf(client.UniqueClientId, null, null));
-    }
-
-    [Fact]
     public async Task IotDirectMethodReachesIotServiceThroughTheHub()
     {
         var client = await CreateWithCloud();

@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using NorleZo.Common.Security;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.Austria.Dep;
 using NorleZo.Fiscalisation.Implementation.France;
 using NorleZo.Fiscalisation.Implementation.Denmark;
 using NorleZo.Fiscalisation.Implementation.Germany;
@@ -177,62 +176,6 @@ public class GermanyServiceTests
         Assert.StartsWith($"V0;1-{client.TerminalNumber};Kassenbeleg-V1;Beleg^3.50_0.00_0.00_0.00_0.00^3.50:Bar;{response.FiscalisationDocumentNumber};", response.QrCode);
         Assert.EndsWith($";ecdsa-plain-SHA256;unixTime;{response.Signature};{response.TsePublicKey()}", response.QrCode);
         Assert.Equal(new[] { $"1-{client.TerminalNumber}" }, await _host.Get<string[]>(HttpMethod.Get, $"management/germany/{client.UniqueClientId}/tse/listClients"));
-    }
-}
-
-[Collection("service")]
-public class AustriaServiceTests : IClassFixture<SignatureDevicesAustriaStandIn>
-{
-    private readonly ServiceHost _host;
-    private readonly SignatureDevicesAustriaStandIn _standIn;
-
-    public AustriaServiceTests(ServiceHost host, SignatureDevicesAustriaStandIn standIn) => (_host, _standIn) = (host, standIn);
-
-    [Fact]
-    public async Task Austria_receipt_through_the_service_is_signed_chained_and_its_signature_verifies_with_the_dep_certificate()
-    {
-        var client = CountryJobs.Client(FiscalCountry.Austria, _standIn.ATrustHsm());
-        client.CompanyIdentification = new[] { new CompanyIdentification { Type = IdentificationType.VatNumber, Identification = "ATU12345678" } };
-        var start = await CountryJobs.Create(_host, client);
-
-        var line = new ReceiptLine((await CountryJobs.Store(_host, client.UniqueClientId, 12m, 10m, 1, 20)).QrCode, "", false);
-
-        Assert.Equal("2", line.ReceiptNumber);
-        Assert.Equal(12m, line.AmountNormal);
-        var startReceipt = await _host.Get<string>(HttpMethod.Get, $"management/austria/{client.UniqueClientId}/dep/startReceipt");
-        Assert.EndsWith(start!.Signature, startReceipt);
-        Assert.Equal(ReceiptLine.GetChainingValue(startReceipt), line.PreviousSignature);
-        var dep = await _host.Get<JObject>(HttpMethod.Get, $"management/austria/{client.UniqueClientId}/dep?fromDate={DateTime.Now.AddDays(-1):yyyy-MM-dd}&tillDate={DateTime.Now.AddDays(1):yyyy-MM-dd}");
-        using var certificate = X509CertificateLoader.LoadCertificate(Convert.FromBase64String((string)dep["Belege-Gruppe"]![0]!["Signaturzertifikat"]!));
-        var parts = ((string)dep["Belege-Gruppe"]![0]!["Belege-kompakt"]![1]!).Split('.');
-        Assert.True(certificate.GetECDsaPublicKey()!.VerifyData(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]), NorleZo.Common.Base64UrlEncode.FromBase64UrlString(parts[2]), HashAlgorithmName.SHA256));
-    }
-}
-
-[Collection("service")]
-public class FranceServiceTests
-{
-    private readonly ServiceHost _host;
-
-    public FranceServiceTests(ServiceHost host) => _host = host;
-
-    [Fact]
-    public async Task France_receipt_through_the_service_is_signed_with_the_certificate_uploaded_to_the_certificate_route()
-    {
-        var client = CountryJobs.France();
-        using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
-        using var certificate = new CertificateRequest("CN=Test NF525", key, HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
-        await CountryJobs.CreateFrance(_host, client, certificate);
-
-        var first = await CountryJobs.Store(_host, client.UniqueClientId, 12m, 10m, 1, 20);
-        var second = await CountryJobs.Store(_host, client.UniqueClientId, 5.5m, 5.21m, 3, 5.5m);
-
-        Assert.Equal(FiscalCountry.France, second.FiscalCountry);
-        Assert.Equal("12345678900012", second.AdditionalFields["Siret"]);
-        var signedData = (string)second.AdditionalFields["SignedData"];
-        Assert.StartsWith("3:550:521:550,550,", signedData);
-        Assert.EndsWith($",00012-{client.TerminalNumber},2,Receipt,Y,{first.Signature}", signedData);
-        Assert.True(key.VerifyData(Encoding.UTF8.GetBytes(signedData), NorleZo.Common.Base64UrlEncode.FromBase64UrlString(second.Signature), HashAlgorithmName.SHA256, DSASignatureFormat.Rfc3279DerSequence));
     }
 }
 

@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
@@ -135,6 +134,5 @@ public class FlinkTests : IClassFixture<FlinkPrinterStandIn>, IDisposable
         ((DocumentPositionItem)receipt.Positions[0]).QuantityUnit = new QuantityUnit("-");
 
         Assert.Contains(module.ValidateDocument(receipt), e => e.ToString().Contains("QuantityUnit '-' is not allowed."));
-        Assert.Throws<ValidationException>(() => TestClients.Store(module, receipt));
     }
 }

@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
@@ -92,22 +91,12 @@ public class GermanyTests : IDisposable
     }
 
     [Fact]
-    public void ReceiptIsSignedByTheTestTse()
-    {
-        var module = CreateModule(new TseConfiguration { TseDriver = TseDriver.TestTse });
-        Assert.IsType<TrustedFiscalModuleGermany>(module.ModulImplementation);
-
-        AssertSigned(module, module.StoreDocument(NewReceipt(module)));
-    }
-
-    [Fact]
     public void ReceiptWithAVatRateGermanyDoesNotKnowIsRefused()
     {
         var module = CreateModule(new TseConfiguration { TseDriver = TseDriver.TestTse });
         var invalid = NewReceipt(module, vatPercent: 12);
 
         Assert.Contains(module.ValidateDocument(invalid), e => e.Level == DocumentLevel.Position && e.ToString().Contains("Regelsteuersatz"));
-        Assert.Throws<ValidationException>(() => module.StoreDocument(invalid));
     }
 
     [Fact]

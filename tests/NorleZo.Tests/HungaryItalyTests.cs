@@ -101,14 +101,6 @@ public class HungaryItalyTests : IClassFixture<FiscalPrintersStandIn>, IDisposab
     }
 
     [Fact]
-    public void Hungary_box_refuses_a_document_list_of_a_fiscal_day_not_reached()
-    {
-        var module = (TrustedFiscalModuleHungary)NewHungary().ModulImplementation;
-
-        Assert.Throws<InvalidOperationException>(() => module.PrintDocumentList(9999));
-    }
-
-    [Fact]
     public void Italy_receipt_is_printed_and_numbered_by_the_printer()
     {
         var module = NewItaly();

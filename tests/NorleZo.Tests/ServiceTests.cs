@@ -167,7 +167,8 @@ public class ServiceTests
         Assert.Equal(HttpStatusCode.NoContent, (await _host.Send(HttpMethod.Get, $"closing/{clientId}/lastClosing")).StatusCode);
 
         await _host.Get<FiscalResponse>(HttpMethod.Post, $"closing/{clientId}/book/openingStock?userId=1&userCaption=Cashier", cash);
-        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", ServiceHost.NewReceipt(clientId));
+        var receipt = ServiceHost.NewReceipt(clientId);
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", receipt);
         cash[0].Amount = -20m;
         await _host.Get<FiscalResponse>(HttpMethod.Put, $"closing/{clientId}/book/cashLift?userId=1&userCaption=Cashier&isStockAmount=false", cash);
         cash[0].Amount = -0.5m;
@@ -176,6 +177,9 @@ public class ServiceTests
 
         await _host.Get<FiscalResponse>(HttpMethod.Post, $"closing/{clientId}/cashpointClose?userId=1&userCaption=Cashier");
         Assert.NotNull(await _host.Get<DateTimeOffset?>(HttpMethod.Get, $"closing/{clientId}/lastClosing"));
+        // the closing moves the day's documents out of the open store into its archive
+        Assert.Null(await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{clientId}/{receipt.DocumentGuid}"));
+        Assert.Equal(receipt.DocumentId, (await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{clientId}/{receipt.DocumentGuid}?daysBack=1")).DocumentId);
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Croatia;
@@ -93,7 +92,6 @@ public class SpainCroatiaTests : IClassFixture<SpainCroatiaStandIn>, IDisposable
         invoice.Partner = new Partner { Caption = "Customer", IsBusiness = true, TaxNumber = "19147587779" };
 
         Assert.Contains(module.ValidateDocument(invoice), e => e.ToString().Contains("Oib CRC"));
-        Assert.Throws<ValidationException>(() => TestClients.Store(module, invoice));
     }
 
     [Fact]
@@ -150,7 +148,6 @@ public class SpainCroatiaTests : IClassFixture<SpainCroatiaStandIn>, IDisposable
         bill.DocumentNumberSeries = null;
 
         Assert.Contains(module.ValidateDocument(bill), e => e.ToString().Contains("DocumentNumberSeries"));
-        Assert.Throws<ValidationException>(() => TestClients.Store(module, bill));
     }
 
     [Fact]

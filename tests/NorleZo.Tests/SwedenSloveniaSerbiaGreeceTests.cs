@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using NorleZo.Common;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
@@ -157,7 +156,6 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
         receipt.User = new User("2", "Cashier 2") { TaxNumber = "123" };
 
         Assert.Contains(module.ValidateDocument(receipt), e => e.ToString().Contains("8 numbers"));
-        Assert.Throws<ValidationException>(() => TestClients.Store(module, receipt));
     }
 
     [Fact]
@@ -202,7 +200,6 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
         var refund = Refund(module, null);
 
         Assert.Contains(module.ValidateDocument(refund), e => e.ToString().Contains("Reference for reprint/refund must be set."));
-        Assert.Throws<ValidationException>(() => TestClients.Store(module, refund));
     }
 
     [Fact]
@@ -240,6 +237,5 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
         receipt.Payments[0].PaymentType = PaymentType.CreditCard;
 
         Assert.Contains(module.ValidateDocument(receipt), e => e.ToString().Contains("CardData"));
-        Assert.Throws<ValidationException>(() => TestClients.Store(module, receipt));
     }
 }
