@@ -142,9 +142,4 @@ public class IssuedCertificate
     public string CertificatePfx { get; set; }
 
     public string PrivateKeySecretEncrypted { get; set; }
-
-    /// <summary>
-    /// How often the client downloaded it.
-    /// </summary>
-    public int Downloads { get; set; }
 }

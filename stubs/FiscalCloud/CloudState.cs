@@ -98,11 +98,6 @@ public class Terminal
     public string UpgradeTime { get; set; }
 
     /// <summary>
-    /// Licence tokens asked for (and not issued).
-    /// </summary>
-    public int LicenseTokenRequests { get; set; }
-
-    /// <summary>
     /// State of the move to cloud fiscalisation: null (not started), Preparing, Finished, Moved, Finalized or Error...
     /// </summary>
     public string MoveState { get; set; }

@@ -159,21 +159,8 @@ public static class FiscalCloudServer
     private static void _MapLicensing(RouteGroupBuilder api, CloudState state)
     {
         // The licence server: no licence token is issued (no key signs one), the answer carries none.
-        IResult Token(Guid id)
-        {
-            if (state.Terminals.TryGetValue(id, out var terminal))
-            {
-                lock (terminal)
-                {
-                    terminal.LicenseTokenRequests++;
-                }
-            }
-
-            return Results.NoContent();
-        }
-
-        api.MapGet("licensing/token/{id:guid}", (Guid id) => Token(id));
-        api.MapGet("licensing/token/{id:guid}/{accessLicenseId}", (Guid id, string accessLicenseId) => Token(id));
+        api.MapGet("licensing/token/{id:guid}", () => Results.NoContent());
+        api.MapGet("licensing/token/{id:guid}/{accessLicenseId}", () => Results.NoContent());
 
         // the licence consumer whose registered terminals carry the company identification (its type is sent by
         // name, kept as the model writes it: "[0] = VatNumber")
@@ -198,11 +185,6 @@ public static class FiscalCloudServer
         api.MapGet("configuration/certificate/{id:guid}", (Guid id, string certificateName) => _WithTerminal(state, id, terminal =>
         {
             var certificate = terminal.Certificates.GetOrAdd(certificateName ?? "", name => state.CertificateAuthority.Issue(terminal, name));
-            lock (certificate)
-            {
-                certificate.Downloads++;
-            }
-
             return Results.Json(new { certificate.CertificatePfx, certificate.PrivateKeySecretEncrypted, CertificateFormat = 0, OnlyPublicKey = false });
         }));
 

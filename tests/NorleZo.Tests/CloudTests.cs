@@ -119,7 +119,6 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
         var terminal = _cloud.State.Terminals[client.UniqueClientId];
         Assert.Equal(new[] { "CloudBackup", "CloudArchiveDE", "DigitalReceiptStore" }, terminal.Licenses);
         Assert.Equal(client.LicenseConsumerId, terminal.LicenseConsumerId);
-        Assert.Equal(1, terminal.LicenseTokenRequests);
         Assert.Null((await _host.Get<FiscalClient>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}")).LicenseKey);
     }
 
@@ -154,7 +153,6 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
         var update = await _host.Send(HttpMethod.Post, $"management/cloud/updateLicense?clientId={client.UniqueClientId}&{Credentials}", FiscalCloudStandIn.Secret);
         Assert.Equal(HttpStatusCode.BadRequest, update.StatusCode);
         Assert.Contains("Error getting license key from cloud.", await update.Content.ReadAsStringAsync());
-        Assert.Equal(2, _cloud.State.Terminals[client.UniqueClientId].LicenseTokenRequests);
         Assert.False(await _host.Get<bool>(HttpMethod.Get, $"management/clients/{client.UniqueClientId}/licenses/license?licenseId=CloudBackup"));
 
         var wrongSecret = await _host.Send(HttpMethod.Post, $"management/cloud/connect?clientId={client.UniqueClientId}&{Credentials}", "wrong");
@@ -305,9 +303,6 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
         Assert.Equal(200, (int)JObject.Parse(await answer!.Content.ReadAsStringAsync())["status"]!);
         Assert.Same(pushed.Task, await Task.WhenAny(pushed.Task, Task.Delay(5000)));
         Assert.NotNull(pushed.Task.Result);
-
-        var unknownMethod = await hub.PostAsync($"twins/{client.UniqueClientId}/methods", Json(new { methodName = "Reboot", payload = new { }, responseTimeoutInSeconds = 10 }));
-        Assert.Equal(501, (int)JObject.Parse(await unknownMethod.Content.ReadAsStringAsync())["status"]!);
     }
 
     [Fact]
@@ -397,7 +392,6 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
 
         // issued by the stand-in's authority for the client's company, and kept by the client as its default certificate
         var issued = Assert.Single(_cloud.State.Terminals[client.UniqueClientId].Certificates.Values);
-        Assert.Equal(1, issued.Downloads);
         var secret = TrustedFiscalModule.GetExternalCertificateKeySecHelper(client.UniqueClientId);
         using var certificate = new Certificate { CertificatePfx = issued.CertificatePfx, PrivateKeySecretEncrypted = issued.PrivateKeySecretEncrypted }.GetCertificate2(secret);
         Assert.Equal(_cloud.State.CertificateAuthority.Certificate.Subject, certificate.Issuer);

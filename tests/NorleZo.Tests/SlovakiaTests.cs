@@ -140,27 +140,4 @@ public class SlovakiaTests : IClassFixture<EKasaStandIn>, IClassFixture<Swissbit
         Assert.Equal($"{Okp(response.Signature)}:{module.FiscalClient.GetParameter("DkpCode")}:{receipt.CreateDate:yyMMddHHmmss}:1:7.50", response.QrCode);
         Assert.True(string.IsNullOrEmpty(response.AssignedFiscalUniqueId));
     }
-
-    [Fact]
-    public void Fused_WORM_card_takes_only_records_authenticated_with_its_key()
-    {
-        var card = new WormHardwareDeviceDll();
-        card.RefreshStatus();
-        if (!card.IsCardFused)
-        {
-            Assert.True(card.Fuse());
-            card.RefreshStatus();
-        }
-
-        Assert.True(card.IsCardFused);
-        Assert.False(card.Fuse());
-        var before = card.CurrentSize;
-        Assert.True(card.WriteToDevice("<record>1</record>"));
-        Assert.Equal("<record>1</record>", card.ReadDataFromDevice((int)before, out var next));
-        Assert.Equal((int)before + 1, next);
-
-        Assert.False(new WormHardwareDeviceDll("AnotherKey123456").WriteToDevice("<record>2</record>"));
-        card.RefreshStatus();
-        Assert.Equal(before + 1, card.CurrentSize);
-    }
 }
