@@ -6,6 +6,8 @@ using System.Security.Authentication;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.AspNetCore.Server.Kestrel.Https;
 
 namespace AuthoritiesSpainCroatia
 {
@@ -28,6 +30,24 @@ namespace AuthoritiesSpainCroatia
                     _ = Task.Run(() => Serve(client, httpPort, certificate));
                 }
             });
+        }
+
+        /// <summary>
+        /// The stand-in's ports on 127.0.0.1: plain HTTP, and HTTPS with its certificate. The modules authenticate with
+        /// their certificate; any is taken (the stand-in has no census of them).
+        /// </summary>
+        internal static void Listen(KestrelServerOptions kestrel, int httpPort, IEnumerable<int> httpsPorts, X509Certificate2 certificate)
+        {
+            kestrel.Listen(IPAddress.Loopback, httpPort);
+            foreach (var port in httpsPorts)
+            {
+                kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(new HttpsConnectionAdapterOptions
+                {
+                    ServerCertificate = certificate,
+                    ClientCertificateMode = ClientCertificateMode.AllowCertificate,
+                    ClientCertificateValidation = (_, _, _) => true
+                }));
+            }
         }
 
         /// <summary>

@@ -11,10 +11,8 @@
 // on plain HTTP, and as an HTTP proxy (CONNECT) that ends the TLS itself: a client with HTTPS_PROXY=http://127.0.0.1:4795
 // reaches the stand-in under the real authority URLs.
 // Usage: AuthoritiesSpainCroatia [--http 4793] [--https 4794] [--proxy 4795] [--export-cert file.pem]
-using System.Net;
 using System.Text;
 using AuthoritiesSpainCroatia;
-using Microsoft.AspNetCore.Server.Kestrel.Https;
 
 var httpPort = 4793;
 var httpsPorts = new List<int> { 4794 };
@@ -39,20 +37,7 @@ var certificate = ConnectProxy.CreateServerCertificate("CN=Spain/Croatia authori
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
-builder.WebHost.ConfigureKestrel(kestrel =>
-{
-    kestrel.Listen(IPAddress.Loopback, httpPort);
-    foreach (var port in httpsPorts)
-    {
-        kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(new HttpsConnectionAdapterOptions
-        {
-            ServerCertificate = certificate,
-            // The modules authenticate with their certificate; any is taken (the stand-in has no census of them).
-            ClientCertificateMode = ClientCertificateMode.AllowCertificate,
-            ClientCertificateValidation = (_, _, _) => true
-        }));
-    }
-});
+builder.WebHost.ConfigureKestrel(kestrel => ConnectProxy.Listen(kestrel, httpPort, httpsPorts, certificate));
 var app = builder.Build();
 
 var verifactu = new AeatVerifactu();

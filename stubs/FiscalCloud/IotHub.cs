@@ -3,7 +3,7 @@
 // their key. A device (the Microsoft.Azure.Devices.Client stand-in) fetches its direct-method calls with
 // GET /devices/{id}/methods/pending and answers them with POST /devices/{id}/methods/{requestId}/response;
 // the cloud invokes a direct method with POST /twins/{id}/methods ({methodName, payload, responseTimeoutInSeconds},
-// answered {status, payload} as IoT Hub does). Device-to-cloud events are kept (GET /devices/{id}/messages/events).
+// answered {status, payload} as IoT Hub does). Device-to-cloud events (POST /devices/{id}/messages/events) are taken.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Security.Cryptography;
@@ -20,8 +20,6 @@ public static class IotHub
         public Channel<JsonObject> Calls { get; } = Channel.CreateUnbounded<JsonObject>();
 
         public ConcurrentDictionary<string, TaskCompletionSource<JsonObject>> Responses { get; } = new();
-
-        public ConcurrentQueue<string> Events { get; } = new();
 
         public DateTime LastSeenUtc { get; set; }
 
@@ -74,21 +72,10 @@ public static class IotHub
                 : Results.NotFound();
         });
 
-        app.MapPost("/devices/{id:guid}/messages/events", async (Guid id, HttpContext context) =>
-        {
-            if (!_IsDevice(context, state, id))
-            {
-                return Results.Unauthorized();
-            }
-
-            devices.GetOrAdd(id, _ => new Device()).Events.Enqueue(await new StreamReader(context.Request.Body).ReadToEndAsync());
-            return Results.NoContent();
-        });
+        app.MapPost("/devices/{id:guid}/messages/events", (Guid id, HttpContext context) =>
+            _IsDevice(context, state, id) ? Results.NoContent() : Results.Unauthorized());
 
         // the cloud side (authenticated as a cloud account)
-        app.MapGet("/twins/{id:guid}/messages/events", (Guid id) =>
-            Results.Json(devices.TryGetValue(id, out var device) ? device.Events.ToList() : new List<string>()));
-
         app.MapPost("/twins/{id:guid}/methods", async (Guid id, HttpContext context) =>
         {
             var request = JsonNode.Parse(await new StreamReader(context.Request.Body).ReadToEndAsync())?.AsObject();

@@ -22,8 +22,6 @@ public class EpsonFiscalPrinter
     private decimal _drawerCash;
     private int _lotteryCodesUsed;
     private int _lotteryCodesRejected;
-    private string _display = string.Empty;
-    private readonly Dictionary<int, byte[]> _logos = new();
     // Journal: (Z period, number) -> (date, amount, voided)
     private readonly Dictionary<(int Z, int Number), (DateTime Date, decimal Amount, bool Voided)> _journal = new();
 
@@ -124,7 +122,6 @@ public class EpsonFiscalPrinter
         return new Dictionary<string, string>
         {
             ["lastCommand"] = "74",
-            ["printerStatus"] = PrinterStatus(),
             ["fiscalReceiptNumber"] = number.ToString(CultureInfo.InvariantCulture),
             ["fiscalReceiptAmount"] = Math.Abs(amount).ToString("0.00", Comma),
             ["fiscalReceiptDate"] = now.ToString("d/M/yyyy", CultureInfo.InvariantCulture),
@@ -138,7 +135,6 @@ public class EpsonFiscalPrinter
         var addInfo = new Dictionary<string, string>
         {
             ["lastCommand"] = report.Name.LocalName == "printZReport" ? "74" : "73",
-            ["printerStatus"] = PrinterStatus(),
             ["zRepNumber"] = _zReportNumber.ToString(CultureInfo.InvariantCulture),
             ["dailyAmount"] = _dailyAmount.ToString("0.00", Comma)
         };
@@ -157,7 +153,7 @@ public class EpsonFiscalPrinter
 
     private (bool, string, Dictionary<string, string>) Commands(List<XElement> commands)
     {
-        var addInfo = new Dictionary<string, string> { ["printerStatus"] = PrinterStatus() };
+        var addInfo = new Dictionary<string, string>();
         foreach (var command in commands)
         {
             switch (command.Name.LocalName)
@@ -169,8 +165,7 @@ public class EpsonFiscalPrinter
                         return (false, "FP_DOCUMENT_NOT_FOUND", null);
                     break;
                 case "displayText":
-                    _display = (string)command.Attribute("data") ?? string.Empty;
-                    if (_display.Length > 40)
+                    if (((string)command.Attribute("data") ?? string.Empty).Length > 40)
                         return (false, "FP_DISPLAY_TEXT_TOO_LONG", null);
                     break;
                 case "getSerialNumber":
@@ -178,7 +173,6 @@ public class EpsonFiscalPrinter
                     break;
                 case "queryPrinterStatus":
                     addInfo["cpuRel"] = FirmwareRelease;
-                    addInfo["mfStatus"] = "0";
                     break;
                 case "printRecCash":
                     // direction 1 = cash in, 2 = cash out; the drawer may not go negative.
@@ -201,7 +195,7 @@ public class EpsonFiscalPrinter
                 case "setLogo":
                     try
                     {
-                        _logos[(int?)command.Attribute("index") ?? 0] = Convert.FromBase64String(command.Value);
+                        Convert.FromBase64String(command.Value);
                     }
                     catch (FormatException)
                     {
@@ -214,9 +208,6 @@ public class EpsonFiscalPrinter
         }
         return (true, string.Empty, addInfo);
     }
-
-    // Five status digits: printer, electronic journal, cash drawer (0 = closed), receipt (0 = none open), mode.
-    private string PrinterStatus() => "00000";
 
     private static decimal Amount(XElement element, string attribute) =>
         decimal.Parse(((string)element.Attribute(attribute) ?? "0").Replace(".", string.Empty), Comma);

@@ -19,7 +19,6 @@ public sealed class FlinkFiscalPrinter
     private readonly DayTotals _day = new();
     private Receipt _open;
     private TimeSpan _clockOffset = TimeSpan.FromMinutes(3); // an unsynchronised device clock
-    private string _display = "";
 
     private readonly bool _memoryLeftOnly;
     private int _paperLines; // lines left on the paper roll: every journal line of a document is printed
@@ -110,7 +109,6 @@ public sealed class FlinkFiscalPrinter
             case 'Z': DailyClosing(answer); break;
             case 'L': Service(f, answer); break;
             case 'E':
-                _display = $"{Field(f, 0)} / {Field(f, 1)}";
                 answer.Append($"J{Header}Display;{Field(f, 0)};{Field(f, 1)}\r\n");
                 break;
             case 'G': Status(f, answer); break;

@@ -11,11 +11,9 @@
 // names (export it with --export-cert, trust it with SSL_CERT_FILE) and hands the HTTP inside to the HTTP port; the
 // service reaches it through HTTPS_PROXY (the WEB-SRM calls use the process's default proxy).
 // Usage: WebSrmCanada [--http 4970] [--https 4971] [--proxy 4972] [--export-cert file.pem]
-using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
 using AuthoritiesSpainCroatia;
-using Microsoft.AspNetCore.Server.Kestrel.Https;
 using WebSrmCanada;
 
 var httpPort = 4970;
@@ -39,19 +37,7 @@ var certificate = ConnectProxy.CreateServerCertificate("CN=WEB-SRM stand-in", ex
 
 var builder = WebApplication.CreateSlimBuilder();
 builder.Logging.SetMinimumLevel(LogLevel.Warning);
-builder.WebHost.ConfigureKestrel(kestrel =>
-{
-    kestrel.Listen(IPAddress.Loopback, httpPort);
-    foreach (var port in httpsPorts)
-    {
-        kestrel.Listen(IPAddress.Loopback, port, listen => listen.UseHttps(new HttpsConnectionAdapterOptions
-        {
-            ServerCertificate = certificate,
-            ClientCertificateMode = ClientCertificateMode.AllowCertificate,
-            ClientCertificateValidation = (_, _, _) => true
-        }));
-    }
-});
+builder.WebHost.ConfigureKestrel(kestrel => ConnectProxy.Listen(kestrel, httpPort, httpsPorts, certificate));
 var app = builder.Build();
 
 var webSrm = new WebSrm();
