@@ -1,4 +1,3 @@
-using NorleZo.Cloud.Shared.Server.Models.Iot;
 using System.Threading.Tasks;
 
 namespace NorleZo.Cloud.Shared
@@ -9,10 +8,6 @@ namespace NorleZo.Cloud.Shared
     public interface IIotHubServer
     {
         Task<(bool, bool)> CheckDeviceExistsAsync(string deviceId);
-
-        Task<IotDevice> CreateOrGetIotDeviceAsync(string deviceId);
-
-        Task DeleteIotDeviceAsync(string deviceId);
 
         Task<(bool, V, string)> TryCallDeviceMethodAsync<T, V>(string deviceId, string functionName, T payloadJson);
     }

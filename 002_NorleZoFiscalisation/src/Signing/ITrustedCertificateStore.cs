@@ -4,15 +4,13 @@ using System.Security.Cryptography.X509Certificates;
 namespace NorleZo.Fiscalisation.Signing
 {
     /// <summary>
-    /// A store of trusted certificates (with private keys), looked up by serial number, thumbprint or subject.
+    /// A store of trusted certificates (with private keys), looked up by serial number or subject.
     /// </summary>
     public interface ITrustedCertificateStore
     {
         void StoreCertificate(byte[] certificatePfx, string pfxPassword);
 
         X509Certificate2Collection GetCertificateBySerialNumber(string serialNumber, bool validOnly = false);
-
-        X509Certificate2Collection GetCertificateByThumbprint(string thumbprint, bool validOnly = false);
 
         X509Certificate2Collection GetCertificates(string subjectName, bool validOnly = false);
 

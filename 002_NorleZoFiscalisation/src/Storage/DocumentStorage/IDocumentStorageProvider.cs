@@ -62,8 +62,6 @@ public interface IDocumentStorageProvider
 
     void StoreDocumentErrorInformation(DocumentErrorInformation errorInformation);
 
-    void StoreCreatedDocumentType(Guid documentGuid, DocumentType documentType);
-
     Dictionary<Guid, FiscalResponse> GetCreatedDocuments();
 
     bool StoreCreatedDocument(Guid documentGuid, out FiscalResponse response);

@@ -5,5 +5,4 @@ namespace NorleZo.Fiscalisation.Implementation.Sweden.CentralControlUnit;
 /// </summary>
 public interface ICentralControlUnitConfiguration<TDriverInfo> where TDriverInfo : ControlUnitDriverInfo
 {
-    TDriverInfo GetUnitDriverInfo();
 }

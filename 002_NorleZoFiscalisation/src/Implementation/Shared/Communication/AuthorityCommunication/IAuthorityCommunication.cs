@@ -30,7 +30,5 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCom
         Guid GetRequestIdentifier(Guid documentIdentifier);
 
         string GetResponse(Guid requestIdentifier);
-
-        string GetIntermediateResponse(Guid requestIdentifier);
     }
 }

@@ -18,8 +18,6 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
 
         bool IsUniqueQueueDate(Guid terminalId, DateTimeOffset documentDate);
 
-        IEnumerable<DtoAuthComMetaData> GetMetaDataByGroupId(Guid terminalId, bool? hasGroup = null);
-
         DtoAuthComMetaData UpdateMetaData(DtoAuthComMetaData metaData);
 
         DtoAuthComGroupMetaData CreateGroupMetaData(DtoAuthComGroupMetaData groupMetaData);
