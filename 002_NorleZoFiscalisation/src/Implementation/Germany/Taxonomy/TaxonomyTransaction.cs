@@ -18,9 +18,6 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Taxonomy
         [JsonProperty("closing_cash_register", NullValueHandling = NullValueHandling.Ignore)]
         public ClosingCashRegister ClosingCashRegister { get; set; }
 
-        [JsonProperty("custom_fields", NullValueHandling = NullValueHandling.Ignore)]
-        public CustomFields CustomFields { get; set; }
-
         [JsonProperty("id")]
         [JsonConverter(typeof(PurpleMinMaxLengthCheckConverter))]
         public string Id { get; set; }

@@ -60,9 +60,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class GeneralLedgerEntries
     {
-        [XmlElement(DataType = "nonNegativeInteger")] public string NumberOfEntries { get; set; }
-        public decimal TotalDebit { get; set; }
-        public decimal TotalCredit { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
@@ -137,8 +134,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class CustomsDetails
     {
-        [XmlElement("CNCode")] public string[] CNCode { get; set; }
-        [XmlElement("UNNumber")] public string[] UNNumber { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
@@ -277,7 +272,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
         public ShippingPointStructure ShipFrom { get; set; }
         public DateTime MovementEndTime { get; set; }
         [XmlIgnore] public bool MovementEndTimeSpecified { get; set; }
-        public DateTime MovementStartTime { get; set; }
         public string ATDocCodeID { get; set; }
         [XmlElement("Line")] public SourceDocumentsMovementOfGoodsStockMovementLine[] Line { get; set; }
         public SourceDocumentsMovementOfGoodsStockMovementDocumentTotals DocumentTotals { get; set; }
@@ -525,12 +519,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class Settlement
     {
-        public string SettlementDiscount { get; set; }
-        public decimal SettlementAmount { get; set; }
-        [XmlIgnore] public bool SettlementAmountSpecified { get; set; }
-        [XmlElement(DataType = "date")] public DateTime SettlementDate { get; set; }
-        [XmlIgnore] public bool SettlementDateSpecified { get; set; }
-        public string PaymentTerms { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
@@ -562,25 +550,16 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class OrderReferences
     {
-        public string OriginatingON { get; set; }
-        [XmlElement(DataType = "date")] public DateTime OrderDate { get; set; }
-        [XmlIgnore] public bool OrderDateSpecified { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class WithholdingTax
     {
-        public string WithholdingTaxType { get; set; }
-        public string WithholdingTaxDescription { get; set; }
-        public decimal WithholdingTaxAmount { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class CustomsInformation
     {
-        [XmlElement("ARCNo")] public string[] ARCNo { get; set; }
-        public decimal IECAmount { get; set; }
-        [XmlIgnore] public bool IECAmountSpecified { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]

@@ -220,9 +220,6 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
         public string IdentificadorTBAI { get; set; }
 
         [XmlElement(Form = XmlSchemaForm.Unqualified)]
-        public string FechaRecepcion { get; set; }
-
-        [XmlElement(Form = XmlSchemaForm.Unqualified)]
         public string Estado { get; set; }
 
         [XmlArray(Form = XmlSchemaForm.Unqualified)]
