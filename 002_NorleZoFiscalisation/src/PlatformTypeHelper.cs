@@ -1,8 +1,10 @@
-// The platform the service runs on; the Lithuanian module matches it against the supported-hardware list of its country properties.
 using System;
 
 namespace NorleZo.Fiscalisation
 {
+    /// <summary>
+    /// The platform the service runs on; the Lithuanian module matches it against the supported-hardware list of its country properties.
+    /// </summary>
     public static class PlatformTypeHelper
     {
         public static PlatformType GetCurrentPlatformType()

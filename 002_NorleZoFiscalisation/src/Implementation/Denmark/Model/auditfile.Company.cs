@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-// Schema classes of the Danish SAF-T Cash Register file that the pieces beside this file lack: the root, the company
-// with its master data, the address interface the address classes share, and the code lists; members in schema order.
 namespace NorleZo.Fiscalisation.Implementation.Denmark.Model
 {
     [XmlType(AnonymousType = true, Namespace = "urn:StandardAuditFile-Taxation-CashRegister:DK")]

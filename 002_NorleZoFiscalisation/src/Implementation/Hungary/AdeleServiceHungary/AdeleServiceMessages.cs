@@ -1,5 +1,3 @@
-// Message contracts of the Adele SOAP service (http://service.adelehu.bbox.hu/), as svcutil generates them for
-// the operations of AdeleService; only the return values the code reads are declared on the responses.
 namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
     using System.ServiceModel;
     using System.Xml.Schema;

@@ -1,5 +1,3 @@
-// Data types of the Adele SOAP service (http://service.adelehu.bbox.hu/), as svcutil generates them; only the
-// members the code uses are declared.
 namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
     using System.Xml.Schema;
     using System.Xml.Serialization;

@@ -1,10 +1,11 @@
 using System;
 using System.Xml.Serialization;
 
-// SAF-T (PT) 1.04_01 audit file schema classes, written like xsd.exe output (type names, choice items with their
-// ItemChoiceType enums); members in schema order.
 namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
 {
+    /// <summary>
+    /// SAF-T (PT) 1.04_01 audit file; the schema classes below keep the schema's member order.
+    /// </summary>
     [XmlType(AnonymousType = true, Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     [XmlRoot(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01", IsNullable = false)]
     public class AuditFile

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 
-// Code lists of the SAF-T Cash Register schema (urn:StandardAuditFile-Taxation-CashRegister:NO).
 namespace NorleZo.Fiscalisation.Implementation.Norway.Saft.Model
 {
     /// <summary>Two-letter country code (ISO 3166-1 alpha-2).</summary>

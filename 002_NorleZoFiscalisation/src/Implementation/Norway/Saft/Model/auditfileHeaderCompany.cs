@@ -1,8 +1,6 @@
 using System;
 using System.Xml.Serialization;
 
-// Schema classes of the Norwegian SAF-T Cash Register file (header, company and its master data, code lists),
-// written like the xsd-generated classes beside them; members in schema order.
 namespace NorleZo.Fiscalisation.Implementation.Norway.Saft.Model
 {
     [XmlType(AnonymousType = true, Namespace = "urn:StandardAuditFile-Taxation-CashRegister:NO")]
