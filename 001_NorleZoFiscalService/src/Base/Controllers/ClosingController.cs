@@ -21,6 +21,9 @@ namespace NorleZo.FiscalService.Base.Controllers
         {
         }
 
+        /// <summary>
+        /// Gets the actual stock: the payments of the documents since the last closing, summed per payment.
+        /// </summary>
         [Route("{clientId}/actualStock")]
         [HttpGet]
         public List<Payment> GetActualStock([FromRoute] Guid clientId)
@@ -28,6 +31,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ClosingGetActualStock();
         }
 
+        /// <summary>
+        /// Books the opening stock of the cash point.
+        /// </summary>
         [Route("{clientId}/book/openingStock")]
         [HttpPost]
         public FiscalResponse BookOpeningStock([FromRoute] Guid clientId, [FromQuery] string userId, [FromQuery] string userCaption, [FromBody] List<Payment> openingStockPayment,
@@ -36,6 +42,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ClosingBookOpeningBalance(new User(userId, userCaption), openingStockPayment, documentNumber, documentGuid, documentId);
         }
 
+        /// <summary>
+        /// Books a cash difference with its reason.
+        /// </summary>
         [Route("{clientId}/book/cashDifference")]
         [HttpPut]
         public FiscalResponse BookCashDifference([FromRoute] Guid clientId, [FromQuery] string userId, [FromQuery] string userCaption, [FromBody] List<Payment> paymentToBook, [FromQuery] string reason = "",
@@ -44,6 +53,10 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ClosingBookCashDifference(new User(userId, userCaption), paymentToBook, reason, documentNumber, documentGuid, documentId);
         }
 
+        /// <summary>
+        /// Books a cash lift.
+        /// </summary>
+        /// <param name="isStockAmount">The payments are the counted stock, checked against the actual stock, not the amounts to book.</param>
         [Route("{clientId}/book/cashLift")]
         [HttpPut]
         public FiscalResponse BookCashLift([FromRoute] Guid clientId, [FromQuery] string userId, [FromQuery] string userCaption, [FromBody] List<Payment> payments, [FromQuery] bool isStockAmount,
@@ -52,6 +65,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ClosingBookCashLift(new User(userId, userCaption), payments, isStockAmount, documentNumber, documentGuid, documentId);
         }
 
+        /// <summary>
+        /// Compares the counted payments with the actual stock and returns the differences.
+        /// </summary>
         [Route("{clientId}/cashpointCheck")]
         [HttpPost]
         public List<Payment> CashPointCheck([FromRoute] Guid clientId, [FromBody] List<Payment> paymentsToCheck)
@@ -59,6 +75,10 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ClosingCashPointCheck(paymentsToCheck);
         }
 
+        /// <summary>
+        /// Closes the cash point (end of day document).
+        /// </summary>
+        /// <param name="raiseCashDifferenceException">The close is aborted when the counted payments show a cash difference.</param>
         [Route("{clientId}/cashpointClose")]
         [HttpPost]
         public FiscalResponse CashPointClose([FromRoute] Guid clientId, [FromQuery] string userId, [FromQuery] string userCaption, [FromBody] List<Payment> paymentsToCheck = null, [FromQuery] bool raiseCashDifferenceException = false)
@@ -66,6 +86,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ClosingCashPointClose(new User(userId, userCaption), paymentsToCheck, raiseCashDifferenceException);
         }
 
+        /// <summary>
+        /// Gets the end of day document of the documents booked since the last closing.
+        /// </summary>
         [Route("{clientId}/endofdayDocument")]
         [HttpGet]
         public Document GetEndOfDayDocument([FromRoute] Guid clientId)
@@ -74,6 +97,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return module.GetEndOfDayDocument(module.FiscalClient);
         }
 
+        /// <summary>
+        /// Gets the time of the last closing, null if there is none.
+        /// </summary>
         [Route("{clientId}/lastClosing")]
         [HttpGet]
         public DateTimeOffset? GetLastClosing([FromRoute] Guid clientId)
@@ -81,6 +107,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).GetLastClosingDateTime();
         }
 
+        /// <summary>
+        /// Returns whether a closing is due.
+        /// </summary>
         [Route("{clientId}/closingNecessary")]
         [HttpGet]
         public bool GetClosingNecessary([FromRoute] Guid clientId)

@@ -25,6 +25,9 @@ namespace NorleZo.FiscalService.Base.Controllers
         {
         }
 
+        /// <summary>
+        /// Creates a document of the given type for the client to fill and store.
+        /// </summary>
         [Route("createDocument")]
         [HttpPut]
         public FiscalResponse CreateDocument([FromQuery] Guid uniqueClientId, [FromQuery] DocumentType documentType)
@@ -32,6 +35,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(uniqueClientId).CreateDocument(documentType);
         }
 
+        /// <summary>
+        /// Stores (books) a document created by createDocument.
+        /// </summary>
         [Route("storeDocument")]
         [HttpPost]
         public FiscalResponse StoreDocument([FromBody] Document document)
@@ -42,6 +48,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(document.UniqueClientId).StoreDocument(document);
         }
 
+        /// <summary>
+        /// Validates a document against the client's country rules; an empty list when it is valid.
+        /// </summary>
         [Route("validateDocument")]
         [HttpPost]
         public List<DocumentValidationError> ValidateDocument([FromBody] Document document, [FromQuery] bool cancelledDocument = false, [FromQuery] bool reprintDocument = false, [FromQuery] ReprintType? reprintType = null)
@@ -65,6 +74,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return ValidateDocument(JsonConvert.DeserializeObject<Document>(documentString));
         }
 
+        /// <summary>
+        /// Cancels a document where the country allows it.
+        /// </summary>
         [Route("cancelDocument")]
         [HttpPost]
         public FiscalResponse CancelDocument([FromBody] Document document)
@@ -75,6 +87,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(document.UniqueClientId).CancelDocument(document);
         }
 
+        /// <summary>
+        /// Returns the document's cancellation: a copy with a new guid and every amount reverted, referring to the original.
+        /// </summary>
         [Route("revertDocument")]
         [HttpPost]
         public Document RevertDocument([FromBody] Document document)
@@ -85,6 +100,10 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(document.UniqueClientId).RevertDocument(document);
         }
 
+        /// <summary>
+        /// Reprints the stored document with the given guid.
+        /// </summary>
+        /// <param name="daysBack">Days of stored files searched, -1 for all.</param>
         [Route("reprintDocument/{clientId}/{documentGuid}")]
         [HttpPut]
         public FiscalResponse ReprintDocument([FromRoute] Guid clientId, [FromRoute] Guid documentGuid, [FromBody] User user, [FromQuery] string reason, [FromQuery] int daysBack = -1, [FromQuery] ReprintType? reprintType = null)
@@ -92,6 +111,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ReprintDocument(documentGuid, user, reason, daysBack, reprintType);
         }
 
+        /// <summary>
+        /// Reprints the given document.
+        /// </summary>
         [Route("reprintDocument")]
         [HttpPut]
         public FiscalResponse ReprintDocument([FromBody] Document document, [FromQuery] string reason, [FromQuery] ReprintType? reprintType = null)
@@ -102,6 +124,10 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(document.UniqueClientId).ReprintDocument(document, reason, reprintType);
         }
 
+        /// <summary>
+        /// Gets the start document of the client.
+        /// </summary>
+        /// <param name="bookDate">The book date to set, e.g. when the device was offline at the time.</param>
         [Route("document/{clientId}/start")]
         [HttpGet]
         public Document GetStartDocument([FromRoute] Guid clientId, [FromQuery] DateTime? bookDate = null)
@@ -109,6 +135,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).GetStartDocument(bookDate);
         }
 
+        /// <summary>
+        /// Gets the last stored document.
+        /// </summary>
         [Route("document/{clientId}/last")]
         [HttpGet]
         public Document GetLastDocument([FromRoute] Guid clientId)
@@ -116,6 +145,10 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.GetLastDocument();
         }
 
+        /// <summary>
+        /// Gets the stored document with the given guid, null if there is none.
+        /// </summary>
+        /// <param name="daysBack">Days of stored files searched, -1 for all.</param>
         [Route("document/{clientId}/{documentGuid}")]
         [HttpGet]
         public Document GetDocument([FromRoute] Guid clientId, [FromRoute] Guid documentGuid, [FromQuery] int daysBack = -1)
@@ -123,6 +156,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.GetDocument(documentGuid, daysBack);
         }
 
+        /// <summary>
+        /// Answers whether the document with the given guid is stored (200) or not (404).
+        /// </summary>
         [Route("document/{clientId}/{documentGuid}")]
         [HttpHead]
         public IActionResult DocumentExists([FromRoute] Guid clientId, [FromRoute] Guid documentGuid, [FromQuery] int daysBack = -1)
@@ -130,6 +166,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.DocumentExists(documentGuid, daysBack) ? Ok() : NotFound();
         }
 
+        /// <summary>
+        /// Gets the fiscal response of the stored document with the given guid.
+        /// </summary>
         [Route("document/{clientId}/{documentGuid}/response")]
         [HttpGet]
         public FiscalResponse GetDocumentResponse([FromRoute] Guid clientId, [FromRoute] Guid documentGuid, [FromQuery] int daysBack = -1)
@@ -137,6 +176,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.GetDocumentResponse(documentGuid, daysBack);
         }
 
+        /// <summary>
+        /// Gets the stored document with the given document id, null if there is none.
+        /// </summary>
         [Route("document/{clientId}/id/{documentId}")]
         [HttpGet]
         public Document GetDocument([FromRoute] Guid clientId, [FromRoute] string documentId, [FromQuery] int daysBack = -1)
@@ -144,6 +186,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.GetDocument(documentId, daysBack);
         }
 
+        /// <summary>
+        /// Answers whether the document with the given document id is stored (200) or not (404).
+        /// </summary>
         [Route("document/{clientId}/id/{documentId}")]
         [HttpHead]
         public IActionResult DocumentExists([FromRoute] Guid clientId, [FromRoute] string documentId, [FromQuery] int daysBack = -1)
@@ -151,6 +196,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.DocumentExists(documentId, daysBack) ? Ok() : NotFound();
         }
 
+        /// <summary>
+        /// Gets the fiscal response of the stored document with the given document id.
+        /// </summary>
         [Route("document/{clientId}/id/{documentId}/response")]
         [HttpGet]
         public FiscalResponse GetDocumentResponse([FromRoute] Guid clientId, [FromRoute] string documentId, [FromQuery] int daysBack = -1)
@@ -158,6 +206,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).FiscalStorageProvider.DocumentStorageProvider.GetDocumentResponse(documentId, daysBack);
         }
 
+        /// <summary>
+        /// Shows two lines of text on the customer display.
+        /// </summary>
         [Route("display/{clientId}")]
         [HttpPost]
         public void DisplayText([FromRoute] Guid clientId, [FromQuery] string line1, [FromQuery] string line2, [FromBody] User user = null)
@@ -165,6 +216,10 @@ namespace NorleZo.FiscalService.Base.Controllers
             GetTrustedFiscalModule(clientId).DisplayText(line1, line2, user);
         }
 
+        /// <summary>
+        /// Returns a QR code of the data as a base 64 image.
+        /// </summary>
+        /// <param name="size">Pixels per module.</param>
         [Route("getQrCodeBase64")]
         [HttpGet]
         public string GetQrCodeBase64([FromQuery] string data, [FromQuery] int size = 3)
@@ -172,6 +227,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return QrCode.GenerateQrCodeBase64(data, size);
         }
 
+        /// <summary>
+        /// Gets the printer's last paper state.
+        /// </summary>
         [Route("printer/{clientId}/paperState")]
         [HttpGet]
         public PaperState PrinterPaperState([FromRoute] Guid clientId)
@@ -179,6 +237,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(clientId).ModulImplementation.PrinterPaperState();
         }
 
+        /// <summary>
+        /// Adds an entry to the client's audit log.
+        /// </summary>
         [Route("auditlog")]
         [HttpPost]
         public FiscalResponse AddAuditLog([FromBody] AuditLogEntry auditLogEntry)
@@ -189,6 +250,9 @@ namespace NorleZo.FiscalService.Base.Controllers
             return GetTrustedFiscalModule(auditLogEntry.UniqueClientId).AddAuditLog(auditLogEntry, true, out _);
         }
 
+        /// <summary>
+        /// Gets the client's audit log entries in the date range.
+        /// </summary>
         [Route("auditlog/{clientId}")]
         [HttpGet]
         public List<AuditLogEntry> GetAuditLog([FromRoute] Guid clientId, [FromQuery] DateTime? fromDate = null, [FromQuery] DateTime? tillDate = null)
