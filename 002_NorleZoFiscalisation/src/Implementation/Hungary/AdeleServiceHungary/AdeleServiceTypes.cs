@@ -1,5 +1,3 @@
-// Data types of the Adele SOAP service (http://service.adelehu.bbox.hu/), as svcutil generates them; only the
-// members the code uses are declared.
 namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
     using System.Xml.Schema;
     using System.Xml.Serialization;
@@ -74,8 +72,6 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
         public payment[] Payments { get; set; }
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public System.DateTime DocumentOpen { get; set; }
-        [XmlElement(Form=XmlSchemaForm.Unqualified)]
-        public System.DateTime DocumentClose { get; set; }
         [XmlIgnore]
         public bool DocumentCloseSpecified { get; set; }
     }

@@ -1,10 +1,11 @@
 using System;
 using System.Xml.Serialization;
 
-// SAF-T (PT) 1.04_01 audit file schema classes, written like xsd.exe output (type names, choice items with their
-// ItemChoiceType enums); members in schema order.
 namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
 {
+    /// <summary>
+    /// SAF-T (PT) 1.04_01 audit file; the schema classes below keep the schema's member order.
+    /// </summary>
     [XmlType(AnonymousType = true, Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     [XmlRoot(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01", IsNullable = false)]
     public class AuditFile
@@ -60,9 +61,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class GeneralLedgerEntries
     {
-        [XmlElement(DataType = "nonNegativeInteger")] public string NumberOfEntries { get; set; }
-        public decimal TotalDebit { get; set; }
-        public decimal TotalCredit { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
@@ -137,8 +135,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class CustomsDetails
     {
-        [XmlElement("CNCode")] public string[] CNCode { get; set; }
-        [XmlElement("UNNumber")] public string[] UNNumber { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
@@ -277,7 +273,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
         public ShippingPointStructure ShipFrom { get; set; }
         public DateTime MovementEndTime { get; set; }
         [XmlIgnore] public bool MovementEndTimeSpecified { get; set; }
-        public DateTime MovementStartTime { get; set; }
         public string ATDocCodeID { get; set; }
         [XmlElement("Line")] public SourceDocumentsMovementOfGoodsStockMovementLine[] Line { get; set; }
         public SourceDocumentsMovementOfGoodsStockMovementDocumentTotals DocumentTotals { get; set; }
@@ -525,12 +520,6 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class Settlement
     {
-        public string SettlementDiscount { get; set; }
-        public decimal SettlementAmount { get; set; }
-        [XmlIgnore] public bool SettlementAmountSpecified { get; set; }
-        [XmlElement(DataType = "date")] public DateTime SettlementDate { get; set; }
-        [XmlIgnore] public bool SettlementDateSpecified { get; set; }
-        public string PaymentTerms { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
@@ -562,25 +551,16 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class OrderReferences
     {
-        public string OriginatingON { get; set; }
-        [XmlElement(DataType = "date")] public DateTime OrderDate { get; set; }
-        [XmlIgnore] public bool OrderDateSpecified { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class WithholdingTax
     {
-        public string WithholdingTaxType { get; set; }
-        public string WithholdingTaxDescription { get; set; }
-        public decimal WithholdingTaxAmount { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
     public class CustomsInformation
     {
-        [XmlElement("ARCNo")] public string[] ARCNo { get; set; }
-        public decimal IECAmount { get; set; }
-        [XmlIgnore] public bool IECAmountSpecified { get; set; }
     }
 
     [XmlType(Namespace = "urn:OECD:StandardAuditFile-Tax:PT_1.04_01")]
