@@ -72,6 +72,8 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary.AdeleServiceHungary {
         public payment[] Payments { get; set; }
         [XmlElement(Form=XmlSchemaForm.Unqualified)]
         public System.DateTime DocumentOpen { get; set; }
+        [XmlElement(Form=XmlSchemaForm.Unqualified)]
+        public System.DateTime DocumentClose { get; set; }
         [XmlIgnore]
         public bool DocumentCloseSpecified { get; set; }
     }
