@@ -142,6 +142,24 @@ public class SlovakiaTests : IClassFixture<EKasaStandIn>, IClassFixture<Swissbit
     }
 
     [Fact]
+    public void Receipts_after_an_eKasa_outage_get_their_own_receipt_id_online()
+    {
+        var module = NewSlovakia();
+        using (HostRouting.Unreachable(EKasaHost))
+        {
+            TestClients.Store(module, _clients.Receipt(module, 7.50m, 1, 23));
+        }
+
+        var after = TestClients.Store(module, _clients.Receipt(module, 5m, 1, 23));
+        var next = TestClients.Store(module, _clients.Receipt(module, 6m, 1, 23));
+
+        Assert.False(after.PrintingFields.ContainsKey("Np_OfflineFromAuthorities"));
+        Assert.False(next.PrintingFields.ContainsKey("Np_OfflineFromAuthorities"));
+        Assert.Equal("O-" + after.AssignedFiscalUniqueId, after.QrCode);
+        Assert.NotEqual(after.AssignedFiscalUniqueId, next.AssignedFiscalUniqueId);
+    }
+
+    [Fact]
     public void Fused_WORM_card_takes_only_records_authenticated_with_its_key()
     {
         var card = new WormHardwareDeviceDll();

@@ -124,8 +124,8 @@ internal class AuthorityCommunicationSlovakiaImplementation : AuthorityCommunica
 
         try
         {
-            // Only the first document identifier is sent; any other identifiers in the payload are
-            // ignored here.
+            // Only the first document in the payload is sent; OrderAndSplitQueue always builds
+            // single-document batches.
             var currentDocumentIdentifierFileContent = AuthorityCommunicationStorage.GetDocumentContent(payload.DocumentIdentifiers.First()).RawData;
             var eKasaReceipt = ParseXMLRegisterReceiptRequest1(currentDocumentIdentifierFileContent);
             // The sending count is the number of journal entries for the queued document plus one,
@@ -256,6 +256,14 @@ internal class AuthorityCommunicationSlovakiaImplementation : AuthorityCommunica
             var response = JsonConvert.SerializeObject(processResult);
             return new CommunicationsResponse(response, error);
         }
+    }
+
+    /// <inheritdoc />
+    public override IOrderedEnumerable<IOrderedEnumerable<Guid>> OrderAndSplitQueue(IDictionary<Guid, DateTimeOffset> documentList, Guid currentDocumentIdentifier)
+    {
+        // eKasa takes one receipt per request: each document is its own batch, oldest first
+        return documentList.OrderBy(x => x.Value)
+            .Select(x => new List<Guid>() { x.Key }.OrderBy(a => 0)).OrderBy(x => 0);
     }
 
     /// <summary>
