@@ -237,6 +237,17 @@ public class ServiceTests
     }
 
     [Fact]
+    public async Task DeletedClientTakesNoMoreReceipts()
+    {
+        var clientId = await _host.CreateClient();
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", ServiceHost.NewReceipt(clientId));
+
+        await _host.Get<string>(HttpMethod.Delete, $"management/clients/{clientId}");
+
+        Assert.Equal(HttpStatusCode.NotFound, (await _host.Send(HttpMethod.Post, "transactions/storeDocument", ServiceHost.NewReceipt(clientId))).StatusCode);
+    }
+
+    [Fact]
     public async Task DroppedDocumentIsStoredAndAnswered()
     {
         var clientId = await _host.CreateClient();

@@ -224,6 +224,7 @@ public abstract class ManagementController : BaseController
   public StatusCodeResult DeleteClient([FromRoute] Guid clientId)
   {
     FiscalModuleManagement.DeleteClient(clientId);
+    FiscalModuleCache.RestartFiscalModule(clientId); // its module leaves the cache and is disposed; without a configuration none is made again
 
     return StatusCode(200);
   }
