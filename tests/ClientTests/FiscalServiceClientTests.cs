@@ -4,6 +4,8 @@ using System.Net;
 using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Germany;
+using NorleZo.Fiscalisation.Implementation.Norway;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.Document;
@@ -92,6 +94,43 @@ namespace NorleZo.ClientTests
             var receipt = NewReceipt(_service.ClientId);
             _service.Client.StoreDocument(receipt);
             Assert.Contains(_service.Client.GetAuditLog(_service.ClientId), e => e.LogEntryType == LogEntryType.PositiveSale && e.DocumentGuid == receipt.DocumentGuid);
+        }
+
+        [Fact]
+        public void AGermanClientsStatusIsRead()
+        {
+            var address = new Address { Street = "Hauptstraße", StreetNumber = "1", PostalCode = "10115", City = "Berlin", CountryCode = "DEU" };
+            var client = new FiscalClient
+            {
+                UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Germany, TestClient = true, CompanyName = "Client tests",
+                CompanyAddress = address, StoreAddress = address, StoreName = "Filiale", StoreNumber = ServiceFixture.StoreNumber, TerminalNumber = "2",
+                CompanyIdentification = new[] { new CompanyIdentification { Type = CompanyIdentification.IdentificationType.TaxNumber, Identification = "1123456789" } },
+                CashRegister = new CashRegister { CurrencyIsoCode = "EUR", Brand = "NorleZo", Modelname = "Kasse 1" },
+                FiscalModulImplementationConfiguration = new ClientConfigurationGermany { PrimaryTse = new TseConfiguration { TseDriver = TseDriver.TestTse } }
+            };
+            _service.Client.CreateClient(client);
+            _service.Client.InitializeClient(_service.Client.GetStartDocument(client.UniqueClientId));
+
+            var status = _service.Client.GetClientStatus(client.UniqueClientId);
+            Assert.Equal(FiscalCountry.Germany, status.FiscalCountry);
+            Assert.Contains(status.SecurityDeviceStates, s => s.State == SecurityDeviceState.DocumentsProcessed);
+        }
+
+        [Fact]
+        public void TheClientListIsReadWithANorwayClientInIt()
+        {
+            var address = new Address { Street = "Karl Johans gate", StreetNumber = "1", PostalCode = "0154", City = "Oslo", CountryCode = "NOR" };
+            var client = new FiscalClient
+            {
+                UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Norway, TestClient = true, CompanyName = "Client tests",
+                CompanyAddress = address, StoreAddress = address, FiscalYearStartMonth = 1, StoreNumber = ServiceFixture.StoreNumber, TerminalNumber = "3",
+                CashRegister = new CashRegister { CurrencyIsoCode = "NOK", Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" } },
+                CompanyIdentification = new[] { new CompanyIdentification { Type = CompanyIdentification.IdentificationType.BusinessIdenticationNumber, Identification = "987654321" } },
+                FiscalModulImplementationConfiguration = new ClientConfigurationNorway()
+            };
+            _service.Client.CreateClient(client);
+
+            Assert.Equal(FiscalCountry.Norway, _service.Client.GetClients().Single(c => c.UniqueClientId == client.UniqueClientId).FiscalCountry);
         }
 
         [Fact]

@@ -117,6 +117,9 @@ namespace NorleZo.Fiscalisation.Configuration
                 case FiscalCountry.Greece:
                     target = new Implementation.Greece.ClientConfigurationGreece();
                     break;
+                case FiscalCountry.Norway:
+                    target = new Implementation.Norway.ClientConfigurationNorway();
+                    break;
                 // A parseable country that has no case here throws, so every new FiscalCountry
                 // value needs its own case.
                 default:
