@@ -2667,8 +2667,8 @@ namespace NorleZo.Fiscalisation.ServiceClient
         /// </summary>
         public string GetQrCodeBase64(string data, int size = 3)
         {
-            // data and size go into the query string as they are. size defaults to 3.
-            string str = DoRequest($"transactions/getQrCodeBase64?data={data}&size={size}",
+            // data is URL-encoded ("+" of Base64 would reach the service as a space). size defaults to 3.
+            string str = DoRequest($"transactions/getQrCodeBase64?data={HttpUtility.UrlEncode(data)}&size={size}",
                 "GET", null);
 
             LastServiceResponseString = str;

@@ -134,6 +134,17 @@ namespace NorleZo.ClientTests
         }
 
         [Fact]
+        public void TheQrCodeOfDataWithAPlusIsTheServicesOfTheSameData()
+        {
+            const string data = "V0;1-1;Kassenbeleg-V1;ecdsa-plain-SHA256;unixTime;MEUCIQD+x/y=;BKX+a/b==";
+            using (var web = new WebClient())
+            {
+                var expected = web.DownloadString(new Uri(_service.Url, "transactions/getQrCodeBase64?size=3&data=" + Uri.EscapeDataString(data)));
+                Assert.Equal(expected, _service.Client.GetQrCodeBase64(data));
+            }
+        }
+
+        [Fact]
         public void AnUnknownDocumentOrClientIsReportedAbsent()
         {
             Assert.False(_service.Client.DocumentExists(_service.ClientId, Guid.NewGuid()));

@@ -21,13 +21,14 @@ namespace NorleZo.ClientTests
         private readonly Process _service;
 
         public FiscalServiceClient Client { get; }
+        public Uri Url { get; }
         public Guid ClientId { get; } = Guid.NewGuid();
         public const string StoreNumber = "7";
         public const string TerminalNumber = "1";
 
         public ServiceFixture()
         {
-            var url = new Uri(Environment.GetEnvironmentVariable("FISCAL_SERVICE_URL") ?? "http://localhost:7678/api/v1/");
+            var url = Url = new Uri(Environment.GetEnvironmentVariable("FISCAL_SERVICE_URL") ?? "http://localhost:7678/api/v1/");
             Client = new FiscalServiceClient(url.ToString());
             if (!Answers(url))
             {
