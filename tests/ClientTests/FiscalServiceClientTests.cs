@@ -1,9 +1,10 @@
 using System;
 using System.Linq;
 using System.Net;
-using NorleZo.Common.Validation;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
+using NorleZo.Fiscalisation.Implementation.Germany;
+using NorleZo.Fiscalisation.Implementation.Norway;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.Document;
@@ -24,7 +25,7 @@ namespace NorleZo.ClientTests
             _service = service;
         }
 
-        private Document NewReceipt(Guid clientId, decimal paid = 3.5m)
+        private Document NewReceipt(Guid clientId)
         {
             // The transaction is started by CreateDocument; its start time goes into the document.
             var receipt = new Document(_service.Client.CreateDocument(clientId, DocumentType.Receipt))
@@ -44,7 +45,7 @@ namespace NorleZo.ClientTests
                 VatIdentification = 1, VatPercent = 20, NetValue = 2.92m, TaxValue = 0.58m, GrossValue = 3.5m,
                 BaseNetValue = 2.92m, BaseTaxValue = 0.58m, BaseGrossValue = 3.5m, BusinessTransactionType = BusinessTransactionType.Revenue
             });
-            receipt.Payments.Add(new DocumentPayment { Amount = paid, PaymentType = PaymentType.Cash, Caption = "Bar", CurrencyIsoCode = "EUR" });
+            receipt.Payments.Add(new DocumentPayment { Amount = 3.5m, PaymentType = PaymentType.Cash, Caption = "Bar", CurrencyIsoCode = "EUR" });
             return receipt;
         }
 
@@ -92,6 +93,54 @@ namespace NorleZo.ClientTests
             var receipt = NewReceipt(_service.ClientId);
             _service.Client.StoreDocument(receipt);
             Assert.Contains(_service.Client.GetAuditLog(_service.ClientId), e => e.LogEntryType == LogEntryType.PositiveSale && e.DocumentGuid == receipt.DocumentGuid);
+        }
+
+        [Fact]
+        public void AGermanClientsStatusIsRead()
+        {
+            var address = new Address { Street = "Hauptstraße", StreetNumber = "1", PostalCode = "10115", City = "Berlin", CountryCode = "DEU" };
+            var client = new FiscalClient
+            {
+                UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Germany, TestClient = true, CompanyName = "Client tests",
+                CompanyAddress = address, StoreAddress = address, StoreName = "Filiale", StoreNumber = ServiceFixture.StoreNumber, TerminalNumber = "2",
+                CompanyIdentification = new[] { new CompanyIdentification { Type = CompanyIdentification.IdentificationType.TaxNumber, Identification = "1123456789" } },
+                CashRegister = new CashRegister { CurrencyIsoCode = "EUR", Brand = "NorleZo", Modelname = "Kasse 1" },
+                FiscalModulImplementationConfiguration = new ClientConfigurationGermany { PrimaryTse = new TseConfiguration { TseDriver = TseDriver.TestTse } }
+            };
+            _service.Client.CreateClient(client);
+            _service.Client.InitializeClient(_service.Client.GetStartDocument(client.UniqueClientId));
+
+            var status = _service.Client.GetClientStatus(client.UniqueClientId);
+            Assert.Equal(FiscalCountry.Germany, status.FiscalCountry);
+            Assert.Contains(status.SecurityDeviceStates, s => s.State == SecurityDeviceState.DocumentsProcessed);
+        }
+
+        [Fact]
+        public void TheClientListIsReadWithANorwayClientInIt()
+        {
+            var address = new Address { Street = "Karl Johans gate", StreetNumber = "1", PostalCode = "0154", City = "Oslo", CountryCode = "NOR" };
+            var client = new FiscalClient
+            {
+                UniqueClientId = Guid.NewGuid(), LicenseConsumerId = Guid.NewGuid(), FiscalCountry = FiscalCountry.Norway, TestClient = true, CompanyName = "Client tests",
+                CompanyAddress = address, StoreAddress = address, FiscalYearStartMonth = 1, StoreNumber = ServiceFixture.StoreNumber, TerminalNumber = "3",
+                CashRegister = new CashRegister { CurrencyIsoCode = "NOK", Software = new Software { Brand = "TestPOS", Version = "1.0", SoftwareCompany = "Test Software" } },
+                CompanyIdentification = new[] { new CompanyIdentification { Type = CompanyIdentification.IdentificationType.BusinessIdenticationNumber, Identification = "987654321" } },
+                FiscalModulImplementationConfiguration = new ClientConfigurationNorway()
+            };
+            _service.Client.CreateClient(client);
+
+            Assert.Equal(FiscalCountry.Norway, _service.Client.GetClients().Single(c => c.UniqueClientId == client.UniqueClientId).FiscalCountry);
+        }
+
+        [Fact]
+        public void TheQrCodeOfDataWithAPlusIsTheServicesOfTheSameData()
+        {
+            const string data = "V0;1-1;Kassenbeleg-V1;ecdsa-plain-SHA256;unixTime;MEUCIQD+x/y=;BKX+a/b==";
+            using (var web = new WebClient())
+            {
+                var expected = web.DownloadString(new Uri(_service.Url, "transactions/getQrCodeBase64?size=3&data=" + Uri.EscapeDataString(data)));
+                Assert.Equal(expected, _service.Client.GetQrCodeBase64(data));
+            }
         }
 
         [Fact]

@@ -240,6 +240,19 @@ public class ServiceTests
         Assert.Equal(404, (int)JObject.Parse(await response.Content.ReadAsStringAsync())["StatusCode"]!);
     }
 
+    [Theory]
+    [InlineData("DELETE", "management/clients/{0}")]
+    [InlineData("GET", "management/clients/recovery/{0}/backup?removeClient=true&filename={1}")]
+    public async Task DeletedClientTakesNoMoreReceipts(string method, string route)
+    {
+        var clientId = await _host.CreateClient();
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", ServiceHost.NewReceipt(clientId));
+
+        Assert.True((await _host.Send(new HttpMethod(method), string.Format(route, clientId, Uri.EscapeDataString(Path.GetTempFileName())))).IsSuccessStatusCode);
+
+        Assert.Equal(HttpStatusCode.NotFound, (await _host.Send(HttpMethod.Post, "transactions/storeDocument", ServiceHost.NewReceipt(clientId))).StatusCode);
+    }
+
     [Fact]
     public async Task DroppedDocumentIsStoredAndAnswered()
     {

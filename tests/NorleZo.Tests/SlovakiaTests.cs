@@ -2,7 +2,6 @@ using System.IO.Compression;
 using System.Security.Cryptography;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
-using NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.DLLUsage;
 using NorleZo.Fiscalisation.Implementation.Slovakia;
 using NorleZo.Fiscalisation.Model;
 using Xunit;
@@ -139,5 +138,23 @@ public class SlovakiaTests : IClassFixture<EKasaStandIn>, IClassFixture<Swissbit
         Assert.Equal(Okp(response.Signature), response.AdditionalFields["Okp"]);
         Assert.Equal($"{Okp(response.Signature)}:{module.FiscalClient.GetParameter("DkpCode")}:{receipt.CreateDate:yyMMddHHmmss}:1:7.50", response.QrCode);
         Assert.True(string.IsNullOrEmpty(response.AssignedFiscalUniqueId));
+    }
+
+    [Fact]
+    public void Receipts_after_an_eKasa_outage_get_their_own_receipt_id_online()
+    {
+        var module = NewSlovakia();
+        using (HostRouting.Unreachable(EKasaHost))
+        {
+            TestClients.Store(module, _clients.Receipt(module, 7.50m, 1, 23));
+        }
+
+        var after = TestClients.Store(module, _clients.Receipt(module, 5m, 1, 23));
+        var next = TestClients.Store(module, _clients.Receipt(module, 6m, 1, 23));
+
+        Assert.False(after.PrintingFields.ContainsKey("Np_OfflineFromAuthorities"));
+        Assert.False(next.PrintingFields.ContainsKey("Np_OfflineFromAuthorities"));
+        Assert.Equal("O-" + after.AssignedFiscalUniqueId, after.QrCode);
+        Assert.NotEqual(after.AssignedFiscalUniqueId, next.AssignedFiscalUniqueId);
     }
 }

@@ -217,6 +217,10 @@ namespace NorleZo.FiscalService.Controllers
                 throw new ArgumentNullException(nameof(filename));
 
             FiscalModuleManagement.BackupClient(clientId, filename, CloudService, removeClient);
+            if (removeClient)
+            {
+                FiscalModuleCache.RestartFiscalModule(clientId);
+            }
         }
 
         /// <summary>
