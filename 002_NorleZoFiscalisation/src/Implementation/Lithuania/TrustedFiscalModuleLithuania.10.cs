@@ -183,11 +183,11 @@ namespace  NorleZo.Fiscalisation.Implementation.Lithuania
                 || p.BusinessTransactionType == BusinessTransactionType.LoanRepayment
                 || p.BusinessTransactionType == BusinessTransactionType.ServiceProvidedForClearing && p.GrossValue < 0);
 
-            if (document.DocumentType == DocumentType.InvoiceReceipt || document.DocumentType == DocumentType.CreditNote)
+            if (document.DocumentType == DocumentType.Receipt || document.DocumentType == DocumentType.Refund)
             {
                 // A cancellation, or a document whose positions are all income credit-note types,
-                // is signed as a non-fiscal document even if it is an invoice receipt or credit
-                // note. Only ordinary sales go through receipt signing.
+                // is signed as a non-fiscal document even if it is a receipt or refund. Only
+                // ordinary sales go through receipt signing.
                 if (!cancelDocument && !document.CancellationDocument && !IsIncomeCreditNote(document))
                 {
                     (becDocument, fiscalResponse) = _ConvertAndSignReceipt(document, null, cancelDocument);
@@ -212,7 +212,7 @@ namespace  NorleZo.Fiscalisation.Implementation.Lithuania
                 (becDocument, fiscalResponse, itemType) = _ConvertAndSignNonFiscalDocument(document, cancelDocument);
                 documentType = IekaDocumentType.NonFiscalDocument;
             }
-            else if (document.DocumentType == DocumentType.FiscalDayClosing)
+            else if (document.DocumentType == DocumentType.EndOfDay)
             {
                 (becDocument, fiscalResponse) = _ConvertAndSignZReport(document, cancelDocument);
                 documentType = IekaDocumentType.ZReport;

@@ -358,7 +358,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
           iekaItemType = IEkaItemType.NonFiscalDocument;
           break;
 
-        case DocumentType.NonFiscalFinancialDocument:
+        case DocumentType.Purchase:
           document2.Item = _getIekaNonFiscalFinancialDocument(document);
           iekaItemType = IEkaItemType.NonFiscalFinancialDocument;
           break;

@@ -403,7 +403,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
 
             switch (document.DocumentType)
             {
-                case DocumentType.Sale:
+                case DocumentType.Receipt:
                     // The return note is printed only for a cancelling sale that references an
                     // earlier document or position and whose item positions are all zero or
                     // negative.

@@ -179,16 +179,10 @@ public enum DocumentType
     CashInternBooking = 1152, // used by Lithuania
     [EnumMember(Value = "[1153] = CashWithdrawal")]
     CashWithdrawal = 1153, // used by Lithuania
-    [EnumMember(Value = "[1154] = CreditNote")]
-    CreditNote = 1154, // used by Lithuania
     [EnumMember(Value = "[1155] = FinalInvoice")]
     FinalInvoice = 1155, // used by Lithuania
-    [EnumMember(Value = "[1156] = FiscalDayClosing")]
-    FiscalDayClosing = 1156, // used by Lithuania
     [EnumMember(Value = "[1157] = FiscalRecordReprint")]
     FiscalRecordReprint = 1157, // used by Lithuania
-    [EnumMember(Value = "[1158] = InvoiceReceipt")]
-    InvoiceReceipt = 1158, // used by Lithuania
     [EnumMember(Value = "[1159] = Iveza")]
     Iveza = 1159, // used by Lithuania
     [EnumMember(Value = "[1160] = NonCashPosting")]
@@ -197,8 +191,6 @@ public enum DocumentType
     NonFiscal = 1161, // used by Italy
     [EnumMember(Value = "[1162] = NonFiscalDocument")]
     NonFiscalDocument = 1162, // used by Lithuania
-    [EnumMember(Value = "[1163] = NonFiscalFinancialDocument")]
-    NonFiscalFinancialDocument = 1163, // used by Lithuania
     [EnumMember(Value = "[1164] = Open")]
     Open = 1164, // used by Italy
     [EnumMember(Value = "[1165] = PartialInvoice")]
@@ -213,8 +205,6 @@ public enum DocumentType
     Report = 1169, // used by Lithuania
     [EnumMember(Value = "[1170] = ReverseOrderCreation")]
     ReverseOrderCreation = 1170, // used by Italy
-    [EnumMember(Value = "[1171] = Sale")]
-    Sale = 1171, // used by Lithuania
     [EnumMember(Value = "[1172] = Signing")]
     Signing = 1172, // used by Hungary
     [EnumMember(Value = "[1173] = SubsequentBill")]
