@@ -128,14 +128,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
     }
 
     /// <summary>
-    /// Document type of SignDocument/GetLastDocument; same numbers as Model.IekaDocumentType
-    /// (SignDocument casts one into the other).
+    /// Document type of SignDocument/GetLastDocument: the numbers the module signs with (receipt
+    /// 0x00, Z report 0x01, non-fiscal document IekaDocumentType.NonFiscalDocument).
     /// </summary>
     public enum DocumentTypeCode : uint
     {
-        Receipt = 1,
+        Receipt = 0,
         NonFiscalDocument = 2,
-        ZReport = 3,
+        ZReport = 1,
     }
 
     public enum InitParamCode : uint
