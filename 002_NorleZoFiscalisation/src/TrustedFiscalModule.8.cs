@@ -206,8 +206,8 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
     #region Initialization and migration
 
     /// <summary>
-    /// Initializes the client with its start document (a null receipt) and records the
-    /// initialization date.
+    /// Initializes the client with its start document (of the country's start document type, a
+    /// null receipt but for Lithuania's Z report) and records the initialization date.
     /// </summary>
     public FiscalResponse InitializeClient(Document startDocument)
     {
@@ -221,9 +221,9 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
             throw new ArgumentOutOfRangeException(nameof(UniqueClientId), "UniqueClientId doesn't match internal clientId!");
         }
 
-        if (startDocument.DocumentType != DocumentType.NullReceipt)
+        if (startDocument.DocumentType != GetFiscalCountryProperties().StartDocumentType)
         {
-            throw new ArgumentOutOfRangeException(nameof(startDocument), "Document type of startDocument must be NullReceipt.");
+            throw new ArgumentOutOfRangeException(nameof(startDocument), $"Document type of startDocument must be {GetFiscalCountryProperties().StartDocumentType}.");
         }
 
         _ValidateAlreadyDecommissioned();

@@ -261,12 +261,12 @@ public abstract class ManagementController : BaseController
     if (startDocument.UniqueClientId == Guid.Empty)
       throw new ArgumentException("UniqueClientId must not be empty");
 
-    if (startDocument.DocumentType != DocumentType.NullReceipt)
-      throw new ArgumentOutOfRangeException(nameof(startDocument), "Document type of startDocument must be NullReceipt.");
-
     var module = FiscalModuleCache.GetTrustedFiscalModule(startDocument.UniqueClientId, "", "");
     if (module == null)
       throw new InvalidOperationException($"Fiscal client with id {startDocument.UniqueClientId} does not exist.");
+
+    if (startDocument.DocumentType != module.GetFiscalCountryProperties().StartDocumentType)
+      throw new ArgumentOutOfRangeException(nameof(startDocument), $"Document type of startDocument must be {module.GetFiscalCountryProperties().StartDocumentType}.");
 
     return module.InitializeClient(startDocument);
   }
