@@ -123,7 +123,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                     {
                         totalSalesAmount = _RoundIeka(stickDocumentInfo.SalesAmount),
                         totalSalesTaxAmount = _RoundIeka(stickDocumentInfo.SalesTaxAmount),
-                        salesOperationTaxDetails = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Sales && !w.Caption.StartsWith("Returns")) || w.BusinessTransactionType == BusinessTransactionType.TippingSales)
+                        salesOperationTaxDetails = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.PositionBooking && !w.Caption.StartsWith("Returns")) || w.BusinessTransactionType == BusinessTransactionType.TippingSales)
                             .Select(pos => new
                             {
                                 pos.GrossValue,

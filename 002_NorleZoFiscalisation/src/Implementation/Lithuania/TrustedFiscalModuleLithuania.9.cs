@@ -383,7 +383,7 @@ public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleIm
         var fiscalResponse = FiscalResponseLithuania.GetFiscalResponseLithuania(
             receiptFiscalDocument.documentHeader.documentNumber,
             document.GetItemAndBookingPositions(p => p.BusinessTransactionType != BusinessTransactionType.MultiPurposeVoucher)
-                ?.GetTaxPositions(true, AutomaticVatCalculation.Taxed, true).ToList(),
+                ?.GetTaxPositions(true, AutomaticVatCalculation.NoCalculation, true).ToList(),
             new DateTimeOffset(receiptFiscalDocument.documentHeader.documentDateTime).ToUnixTimeSeconds(),
             Convert.ToBase64String(signResult.AnswerData.Signature),
             ClientConfiguration.CashRegisterRegistrationNo,

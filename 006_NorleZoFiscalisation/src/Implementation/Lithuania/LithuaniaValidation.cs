@@ -197,9 +197,9 @@ public class LithuaniaValidation
             // The total's rounding is subtracted again, so the comparison works on the unrounded
             // sum. For example, payments of 10.00 with rounding 0.02 give 9.98.
             decimal totalAmountToPay = cashPayments + (document.Positions?.FirstOrDefault(p => p.Type == DocumentPositionType.Total) is DocumentPositionTotal totalId ? (totalId.Rounding ?? 0) * decimal.MinusOne : 0);
-            // Returns are recognised only by a caption prefix on booking positions of type
-            // Undefined. Deposits, empties and vouchers are added to the expected amount.
-            payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Undefined && (w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties || w.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher || w.BusinessTransactionType == BusinessTransactionType.Deposit);
+            // Returns are recognised only by a caption prefix on the end-of-day document's revenue
+            // bookings (PositionBooking). Deposits, empties and vouchers are added to the expected amount.
+            payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.PositionBooking && (w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties || w.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher || w.BusinessTransactionType == BusinessTransactionType.Deposit);
             decimal calculatedAdditionalAmount = payInsAndOuts?.Sum(p => p.GrossValue) ?? decimal.Zero;
 
             // This check runs only when the end-of-day document has payments. A mismatch throws
@@ -210,9 +210,9 @@ public class LithuaniaValidation
             }
         }
 
-        // This is the complementary set: Undefined positions without the returns prefix, plus
-        // tips. Their gross sum must equal stickSalesAmount by itself.
-        payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.Undefined && (!w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.Tip);
+        // This is the complementary set: revenue bookings without the returns prefix, plus tips.
+        // Their gross sum must equal stickSalesAmount by itself.
+        payInsAndOuts = document.GetBookingPositions().Where(w => (w.BusinessTransactionType == BusinessTransactionType.PositionBooking && (!w.Caption.StartsWith(endOfDayCaptionReturns))) || w.BusinessTransactionType == BusinessTransactionType.Tip);
         if (payInsAndOuts != null && payInsAndOuts.Count() > 0)
         {
             decimal calculatedSumPayInsAndOuts = payInsAndOuts.Sum(detail => detail.GrossValue);
@@ -265,7 +265,8 @@ public class LithuaniaValidation
             {DocumentType.CashCheck, (_) => LithuaniaDocumentType.notImplemented.ToString()},
             {DocumentType.EndOfDay, (_) => LithuaniaDocumentType.fiscalDay.ToString()},
             {DocumentType.Purchase, (_) => LithuaniaDocumentType.nonFiscalFinancialDocument.ToString()},
-            {DocumentType.NullReceipt, (_) => LithuaniaDocumentType.receipt.ToString()}
+            {DocumentType.NullReceipt, (_) => LithuaniaDocumentType.receipt.ToString()},
+            {DocumentType.Report, (_) => LithuaniaDocumentType.nonFiscalDocument.ToString()}
         };
     public static string GetDocumentType(DocumentType documentType)
     {

@@ -9,5 +9,4 @@ public enum AutomaticVatCalculation
     NoCalculation = 0,
     NetValueCalculation = 1,
     GrossValueCalculation = 2,
-    Taxed = 3, // used by Lithuania
 }
