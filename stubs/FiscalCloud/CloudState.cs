@@ -1,6 +1,7 @@
 // Stands in for the vendor's fiscal cloud: what the cloud keeps, in memory for the life of the process
 // (terminals registered with their client configuration and licences, country configurations, stored files,
-// moves to the cloud, IoT devices, the certificates issued to the terminals, their FinanzOnline and i.EKA registrations).
+// moves to the cloud, IoT devices, the certificates issued to the terminals, their FinanzOnline and i.EKA registrations,
+// i.EKA's uploads).
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text.Json.Nodes;
@@ -27,6 +28,11 @@ public class CloudState
     public ConcurrentDictionary<string, string> CountryConfigurations { get; } = new();
 
     public List<StoredFile> Files { get; } = new();
+
+    /// <summary>
+    /// Lithuania: the uploads i.EKA received (Ieka.cs), by their request number.
+    /// </summary>
+    public ConcurrentDictionary<string, IekaRequest> IekaRequests { get; } = new();
 
     /// <summary>
     /// Issues the terminals' signing certificates.

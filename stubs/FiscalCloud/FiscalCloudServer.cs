@@ -1,7 +1,8 @@
 // Stands in for the vendor's fiscal cloud: the REST API (base /api/v1/) the service's CloudConnector, CloudClient
 // and CloudService call — authentication, terminal master data, licensing, client configuration, the clients'
 // signing certificates, client storage, move to cloud fiscalisation, cloud sync, Austria's FinanzOnline relay
-// (FinanzOnline.cs), Lithuania's i.EKA registration (Lithuania.cs) — and the cloud functions without authentication (/api/v1/functions/).
+// (FinanzOnline.cs), Lithuania's i.EKA registration (Lithuania.cs) — and the cloud functions without authentication (/api/v1/functions/);
+// besides, i.EKA's web services (Ieka.cs, /services/v1/) on the registrations the cloud relays.
 // Every answer comes from what the cloud was sent before (CloudState). The licence server issues no licence token.
 using System.Net;
 using System.Security.Cryptography;
@@ -57,6 +58,7 @@ public static class FiscalCloudServer
         _MapConfiguration(api, state);
         FinanzOnline.Map(api, state);
         Lithuania.Map(api, state);
+        Ieka.Map(app, state);
         _MapStorage(app, api, state);
         _MapMoveToCloud(api, state);
         IotHub.Map(app, state);

@@ -31,6 +31,28 @@ public class LithuaniaRegistration
     /// Serial numbers of the security module certificates issued.
     /// </summary>
     public List<string> SecurityModuleCertificates { get; } = new();
+
+    /// <summary>
+    /// The security module certificates registered with i.EKA (Ieka.cs), the current one last.
+    /// </summary>
+    public List<IekaCertificate> IekaCertificates { get; } = new();
+
+    /// <summary>
+    /// The documents i.EKA accepted from the cash register, by their document number.
+    /// </summary>
+    public Dictionary<int, IekaDocument> IekaDocuments { get; } = new();
+
+    /// <summary>
+    /// i.EKA's settings for the cash register's security module (sent in its settings cryptograms): how long (seconds)
+    /// and how many receipts, non-fiscal documents and Z reports it may sign without reaching i.EKA (0: no limit).
+    /// </summary>
+    public uint OfflineDuration { get; set; } = 72 * 3600;
+
+    public uint OfflineFiscalMaxQuantity { get; set; }
+
+    public uint OfflineNonFiscalMaxQuantity { get; set; }
+
+    public uint OfflineZMaxQuantity { get; set; }
 }
 
 public static class Lithuania

@@ -1,6 +1,8 @@
 // Stands in for the vendor's fiscal cloud and the Azure IoT Hub its clients connect to (neither can be had):
 // listens on 127.0.0.1 (port 7680, --port to change); cloud API keys are given as --account key:secret
-// (repeatable; without one the account cloud-key:cloud-secret is served).
+// (repeatable; without one the account cloud-key:cloud-secret is served). With --proxy <port> [--export-cert file.pem]
+// it also listens as the CONNECT proxy of i.EKA's hosts (Ieka.cs): HTTPS_PROXY=http://127.0.0.1:<port> with the
+// exported certificate in SSL_CERT_FILE.
 namespace FiscalCloud;
 
 public static class Program
@@ -8,6 +10,8 @@ public static class Program
     public static void Main(string[] args)
     {
         var port = 7680;
+        int? proxyPort = null;
+        string exportCertificate = null;
         var accounts = new Dictionary<string, string>();
         for (var i = 0; i + 1 < args.Length; i++)
         {
@@ -15,6 +19,12 @@ public static class Program
             {
                 case "--port":
                     port = int.Parse(args[++i]);
+                    break;
+                case "--proxy":
+                    proxyPort = int.Parse(args[++i]);
+                    break;
+                case "--export-cert":
+                    exportCertificate = args[++i];
                     break;
                 case "--account":
                     var account = args[++i].Split(':', 2);
@@ -28,6 +38,12 @@ public static class Program
             accounts["cloud-key"] = "cloud-secret";
         }
 
-        FiscalCloudServer.Create(port, accounts).Run();
+        var app = FiscalCloudServer.Create(port, accounts);
+        if (proxyPort != null)
+        {
+            Ieka.StartProxy(proxyPort.Value, port, exportCertificate);
+        }
+
+        app.Run();
     }
 }
