@@ -694,7 +694,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
                 using (var archive = new ZipArchive(File.OpenRead(sentFileInfo.Item1), ZipArchiveMode.Read, leaveOpen: false))
                 {
                     var entries = archive.Entries
-                        .Where(n => n.Name != "response.raw")
+                        // the journal entries of a document's failed attempts travel with it: only the document counts
+                        .Where(n => n.Name != "response.raw" && Path.GetExtension(n.Name) != FiscalStatusFileExtension.Journal)
                         .Select(x => (FileName: x.Name, FileTiming: _ExtractDateTimeAndGuidFromFileName(x.Name)))
                         .Where(x => x.FileTiming!.Item1 >= fromValue && x.FileTiming.Item1 <= toValue && !IsDocumentDeleted(x.FileTiming.Item2));
 
