@@ -196,7 +196,7 @@ public class GermanyTests : IDisposable
     /// TCP relay to the connector stand-in: Stop makes the connector unreachable (port closed, open connections cut)
     /// without restarting it, Start brings it back on the same port.
     /// </summary>
-    private sealed class Relay : IDisposable
+    internal sealed class Relay : IDisposable
     {
         private readonly int _target;
         private readonly List<TcpClient> _connections = new();
@@ -264,7 +264,7 @@ public class GermanyTests : IDisposable
 
     private static string SourceFolder([CallerFilePath] string path = "") => Path.GetDirectoryName(path);
 
-    private static void WaitForPort(int port, TimeSpan timeout)
+    internal static void WaitForPort(int port, TimeSpan timeout)
     {
         var watch = Stopwatch.StartNew();
         while (true)
