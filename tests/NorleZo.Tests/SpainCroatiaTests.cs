@@ -102,14 +102,33 @@ public class SpainCroatiaTests : IClassFixture<SpainCroatiaStandIn>, IDisposable
 
         var receipt = _clients.Receipt(module, 12.10m, 1, 21);
         var first = TestClients.Store(module, receipt);
-        TestClients.Store(module, _clients.Receipt(module, 5m, 2, 10));
+        var second = _clients.Receipt(module, 5m, 2, 10);
+        TestClients.Store(module, second);
 
         var nif = module.FiscalClient.CompanyTaxNumber;
         Assert.Equal($"VERIFACTU-{nif}-{DateTime.Now:ddMMyy}", first.Signature);
         Assert.Equal($"https://prewww2.aeat.es/wlpl/TIKE-CONT/ValidarQR?nif={nif}&numserie=A-{receipt.DocumentNumber}&fecha={DateTime.Now:dd-MM-yyyy}&importe=12.10", first.QrCode);
         Assert.Empty(spain.GetQueuedDocumentIdentifiers());
         var found = spain.SearchVerifactuReceipts(new VerifactuSearchViewModel { FiscalPeriod = "Item" + DateTime.Now.ToString("MM"), FiscalYear = DateTime.Now.ToString("yyyy"), IssueDateStart = DateTime.Today, IssueDateEnd = DateTime.Today });
-        Assert.Equal(2, found.RespuestaConsultaFactuSistemaFacturacion.RegistroRespuestaConsultaFactuSistemaFacturacion.Length);
+        var records = found.RespuestaConsultaFactuSistemaFacturacion.RegistroRespuestaConsultaFactuSistemaFacturacion;
+        Assert.Equal(new[] { receipt, second }.Select(r => ("A-" + r.DocumentNumber, SentFingerprint(spain, r.DocumentNumber))),
+            records.Select(r => (r.IDFactura.NumSerieFactura, r.Huella)));
+    }
+
+    /// <summary>
+    /// The record's own fingerprint (its last Huella) as sent for the document; its stored answer is the authority's
+    /// acceptance with the CSV.
+    /// </summary>
+    private static string SentFingerprint(TrustedFiscalModuleSpain spain, string documentNumber)
+    {
+        using var zip = new MemoryStream();
+        Assert.Equal(2, spain.GetFilesSentToAuthority(zip, documentNumber));
+        using var archive = new System.IO.Compression.ZipArchive(zip);
+        string Read(System.IO.Compression.ZipArchiveEntry entry) => new StreamReader(entry.Open()).ReadToEnd();
+        var answer = Read(archive.GetEntry("response.xml"));
+        Assert.Matches("<CSV[^>]*>[0-9A-F]+</CSV>", answer);
+        Assert.Contains("<EstadoRegistro>Correcto</EstadoRegistro>", answer);
+        return System.Text.RegularExpressions.Regex.Matches(Read(archive.Entries.Single(e => e.Name != "response.xml")), "<(\\w+:)?Huella>([^<]+)<").Last().Groups[2].Value;
     }
 
     [Fact]

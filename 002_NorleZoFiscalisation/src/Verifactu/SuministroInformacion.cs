@@ -247,6 +247,8 @@ namespace Verifactu
     [XmlType(Namespace = Ns.RespuestaSuministro)]
     public class RespuestaRegFactuSistemaFacturacionType
     {
+        public string CSV { get; set; }
+
         public EstadoEnvioType EstadoEnvio { get; set; }
 
         [XmlElement("RespuestaLinea")]
@@ -256,7 +258,13 @@ namespace Verifactu
     [XmlType(Namespace = Ns.RespuestaSuministro)]
     public class RespuestaExpedidaType
     {
+        public IDFacturaExpedidaType IDFactura { get; set; }
+
+        public string EstadoRegistro { get; set; }
+
         public string CodigoErrorRegistro { get; set; }
+
+        public string DescripcionErrorRegistro { get; set; }
     }
 
     // Query of the records sent (ConsultaFactuSistemaFacturacion).
@@ -345,6 +353,10 @@ namespace Verifactu
     [XmlType(Namespace = Ns.RespuestaConsultaLR)]
     public class RespuestaConsultaFactuSistemaFacturacionType
     {
+        public string IndicadorPaginacion { get; set; }
+
+        public string ResultadoConsulta { get; set; }
+
         [XmlElement("RegistroRespuestaConsultaFactuSistemaFacturacion")]
         public RegistroRespuestaConsultaFactuSistemaFacturacionType[] RegistroRespuestaConsultaFactuSistemaFacturacion { get; set; }
     }
@@ -352,6 +364,13 @@ namespace Verifactu
     [XmlType(Namespace = Ns.RespuestaConsultaLR)]
     public class RegistroRespuestaConsultaFactuSistemaFacturacionType
     {
+        public IDFacturaExpedidaType IDFactura { get; set; }
+
+        public string ImporteTotal { get; set; }
+
+        public string Huella { get; set; }
+
+        public string EstadoRegistro { get; set; }
     }
 
     [XmlType(Namespace = Ns.SuministroInformacion)]
