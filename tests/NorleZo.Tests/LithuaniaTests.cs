@@ -182,6 +182,21 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         return receipt;
     }
 
+    /// <summary>
+    /// A document of cash moved in or out of the drawer: one booking of the transaction type, paid in cash.
+    /// </summary>
+    private static Document CashMovement(Guid clientId, DocumentType type, BusinessTransactionType transaction, decimal gross)
+    {
+        var document = Receipt(clientId, gross, 10, 0);
+        document.DocumentType = type;
+        document.Positions = new List<DocumentPositionBase>
+        {
+            new DocumentPositionBooking { PositionNumber = 0, Caption = type.ToString(), BusinessTransactionType = transaction, VatIdentification = 10, GrossValue = gross, NetValue = gross }
+        };
+        document.Payments[0].UniqueReadablePaymentIdentifier = "CashMovement";
+        return document;
+    }
+
     private async Task<HttpResponseMessage> Store(Document document)
     {
         document.FiscalDocumentStartTime = (await _service.Get<FiscalResponse>(HttpMethod.Put, $"transactions/createDocument?uniqueClientId={document.UniqueClientId}&documentType={document.DocumentType}")).FiscalDocumentStartTime;
@@ -251,17 +266,20 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
 
         Assert.Equal(new[] { 2, 3 }, responses.Select(r => r.FiscalisationDocumentNumber));
         Assert.All(responses, r => Assert.StartsWith($"https://kvitas.vmi.lt?NR={r.FiscalisationDocumentNumber}&SM={registration.SecurityModuleRegistrationNo}&RS=", r.QrCode));
+        // cash paid in and out: signed by the stick as non-fiscal documents
+        responses.Add(await Stored(CashMovement(clientId, DocumentType.PayIn, BusinessTransactionType.PayIn, 50m)));
+        responses.Add(await Stored(CashMovement(clientId, DocumentType.PayOut, BusinessTransactionType.PayOut, -20m)));
 
         // sent and answered: i.EKA checked the stick's signatures and receipt codes; its answers read through the routes
         await Upload(clientId);
-        Assert.Equal(responses.Select(r => r.AdditionalFields["DocumentHash"].ToString()), new[] { 2, 3 }.Select(n => Convert.ToBase64String(registration.IekaDocuments[n].Hash)));
+        Assert.Equal(responses.Select(r => r.AdditionalFields["DocumentHash"].ToString()), new[] { 2, 3, 4, 5 }.Select(n => Convert.ToBase64String(registration.IekaDocuments[n].Hash)));
         var route = $"management/lithuania/{clientId}/";
         Assert.Equal("ok", (string)(await _service.Get<JObject>(HttpMethod.Get, route + $"check-document-status-by-document-number/{receipts[0].DocumentGuid}"))["documentState"]);
         Assert.Equal("ok", (string)(await _service.Get<JObject>(HttpMethod.Get, route + "check-document-status-by-ieka-document-number/3"))["documentState"]);
         var request = _service.Cloud.State.IekaRequests.Single(r => r.Value.CashRegisterRegistrationNo == registration.CashRegisterRegistrationNo && r.Value.Documents.Any(d => d.DocumentNumber == 2));
         var state = await _service.Get<JObject>(HttpMethod.Get, route + $"check-ieka-state-by-ieka-request-Nr/{request.Key}");
         Assert.Equal("accepted", (string)state["state"]);
-        Assert.Equal(new[] { 2, 3 }, state["documentsStatuses"]!.Select(d => (int)d["documentNumber"]!));
+        Assert.Equal(new[] { 2, 3, 4, 5 }, state["documentsStatuses"]!.Select(d => (int)d["documentNumber"]!));
     }
 
     [Fact]
@@ -272,13 +290,7 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         await Stored(Receipt(clientId, 12.10m));
         await Stored(Receipt(clientId, -3.50m));
         // a non-fiscal document: cash paid out for a purchase
-        var purchase = Receipt(clientId, -20m, 10, 0);
-        purchase.DocumentType = DocumentType.Purchase;
-        purchase.Positions = new List<DocumentPositionBase>
-        {
-            new DocumentPositionBooking { PositionNumber = 0, Caption = "Supirkimas", BusinessTransactionType = BusinessTransactionType.CashWithdrawal, VatIdentification = 10, GrossValue = -20m, NetValue = -20m }
-        };
-        purchase.Payments[0].UniqueReadablePaymentIdentifier = "CashMovement";
+        var purchase = CashMovement(clientId, DocumentType.Purchase, BusinessTransactionType.CashWithdrawal, -20m);
         Assert.Equal("1", (await Stored(purchase)).AdditionalFields["DayNonFiscalDocNr"].ToString());
         // certificates change only right after a Z report
         Assert.Contains("create report (Z) first", await (await _service.Send(HttpMethod.Post, route + "certificate-update")).Content.ReadAsStringAsync());

@@ -344,6 +344,8 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         case DocumentType.PartialInvoice:
         case DocumentType.FinalInvoice:
         case DocumentType.SubsequentBill:
+        case DocumentType.PayIn:
+        case DocumentType.PayOut:
           document2.Item = _getIekaNonFiscalCollectionDocument(document);
           iekaItemType = IEkaItemType.NonFiscalCollectionDocument;
           break;

@@ -267,12 +267,12 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         /// </summary>
         private static Direction _GetOperationDirection(BusinessTransactionType businessTransactionType, DocumentType documentType)
         {
-            if ( businessTransactionType == BusinessTransactionType.CashDeposit )
+            if ( businessTransactionType == BusinessTransactionType.PayIn )
             {
                 return Direction.IN;
             }
 
-            if ( businessTransactionType == BusinessTransactionType.CashWithdrawal )
+            if ( businessTransactionType == BusinessTransactionType.PayOut )
             {
                 return Direction.OUT;
             }
