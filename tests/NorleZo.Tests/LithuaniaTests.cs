@@ -303,6 +303,8 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
 
         var summary = await _service.Get<LithuaniaFiscalReportSummary>(HttpMethod.Get, route + "fiscal-report-summary/1/2");
         Assert.Equal(2, summary.AmountOfZReports);
+        // the Z reports' day counters: the two receipts and the closing Z report itself; the purchase
+        Assert.Equal((3L, 1L), (summary.NumberOfFiscalDocuments, summary.NumberOfNonFiscalDocuments));
         Assert.Equal(12.10m, summary.VatDetails.Single(v => decimal.Parse(v.VatRate, System.Globalization.CultureInfo.InvariantCulture) == 21m).AmountOfSales);
         var today = TimeZoneInfo.ConvertTime(DateTimeOffset.Now, Vilnius).Date;
         var detail = await _service.Get<LithuaniaFiscalReportDetailed>(HttpMethod.Get, route + $"fiscal-report-date-detail?fromDate={today.AddDays(-1):yyyy-MM-dd}&tillDate={today.AddDays(1):yyyy-MM-dd}");

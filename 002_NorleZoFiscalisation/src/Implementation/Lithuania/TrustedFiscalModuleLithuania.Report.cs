@@ -225,7 +225,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             report.GrandTotalOfPurchases = fiscalDayDocuments.Sum(f => f.fiscalDay.counters?.GTBuying ?? 0);
             // The range is only a prefilter for the storage query. The exact bounds are applied in
             // the next step.
-            var storedDocuments = FiscalStorageProvider.DocumentStorageProvider.FetchStoredDocuments(report.DateRangeFrom.DateTime, report.DateRangeTo.DateTime).Where(e => e.Document.DocumentType == DocumentType.Iveza).ToList();
+            var storedDocuments = FiscalStorageProvider.DocumentStorageProvider.FetchStoredDocuments(report.DateRangeFrom.DateTime, report.DateRangeTo.DateTime).Where(e => e.Document.DocumentType == DocumentType.EndOfDay).ToList();
             // The upper bound compares BookDate with its milliseconds removed. This lets a booking
             // in the same second as the last Z report's timestamp still count. The lower bound
             // compares the full value.

@@ -183,8 +183,6 @@ public enum DocumentType
     FinalInvoice = 1155, // used by Lithuania
     [EnumMember(Value = "[1157] = FiscalRecordReprint")]
     FiscalRecordReprint = 1157, // used by Lithuania
-    [EnumMember(Value = "[1159] = Iveza")]
-    Iveza = 1159, // used by Lithuania
     [EnumMember(Value = "[1160] = NonCashPosting")]
     NonCashPosting = 1160, // used by Lithuania
     [EnumMember(Value = "[1161] = NonFiscal")]
