@@ -85,7 +85,7 @@ public static class Lithuania
                     terminal.Lithuania = new LithuaniaRegistration
                     {
                         SecurityModuleSeriesNo = seriesNo, CashRegisterRegistrationNo = $"{number:D8}", CashRegisterRegistrationID = $"{100000 + number}",
-                        SecurityModuleRegistrationNo = $"SM{number:D8}"
+                        SecurityModuleRegistrationNo = $"SM-{number}"
                     };
                 }
 

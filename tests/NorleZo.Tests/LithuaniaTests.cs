@@ -320,11 +320,12 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
     [Fact]
     public async Task Stick_parameters_and_the_stick_and_registration_resets()
     {
-        var (clientId, _, _) = await CreateClient();
+        var (clientId, registration, _) = await CreateClient();
         var route = $"management/lithuania/{clientId}/";
-        var registrationNo = _service.Cloud.State.Terminals[clientId].Lithuania.CashRegisterRegistrationNo;
         var stick = await _service.Get<JObject>(HttpMethod.Get, route + "param-stick");
-        Assert.Equal(registrationNo, (string)stick["CashRegistrationNr"]);
+        Assert.Equal(registration.CashRegisterRegistrationNo, (string)stick["CashRegistrationNr"]);
+        // the security module number i.EKA registered (SM-<number>) is set on the stick, which signs it into every block
+        Assert.Equal(registration.SecurityModuleRegistrationNo, $"SM-{(uint)stick["SmRegistrationNr"]}");
         Assert.Equal(1, (int)stick["CurrentZDocDocNr"]);
 
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Delete, route + "reset-stick")).StatusCode);
