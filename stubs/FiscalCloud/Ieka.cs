@@ -81,9 +81,9 @@ public static class Ieka
     private const string Soap = "http://schemas.xmlsoap.org/soap/envelope/";
 
     /// <summary>
-    /// The demo hosts the connectors call.
+    /// The demo host the module's connectors call.
     /// </summary>
-    public static readonly string[] Hosts = { "ieka-cr-ws-demo.vmi.lt", "ieka-ws-demo.vmi.lt" };
+    public static readonly string[] Hosts = { "ieka-cr-ws-demo.vmi.lt" };
 
     private static int _lastCertificateId;
     private static int _lastTrackingNumber;

@@ -304,7 +304,7 @@ internal sealed class SecurityModule
     }
 
     /// <summary>
-    /// Checks the document against the stick's counters, signs it, counts it and writes it to the journal.
+    /// Checks the document against the stick's counters, signs it and counts it.
     /// </summary>
     private string _SignDocument(Parameters parameters, AnswerWriter answer)
     {
@@ -448,7 +448,6 @@ internal sealed class SecurityModule
 
         _state.GeneralDocNr = generalDocNr;
         _state.LastDocDateTime = dateTime;
-        _state.Journal.Add(entry);
 
         answer.Text(entry.CertificateSerialNr).Block(entry.Signature).Block(entry.InfoBlock);
         if (type == Receipt)

@@ -28,7 +28,7 @@ public class LastDocument
 }
 
 /// <summary>
-/// One signed document in the stick's journal.
+/// One document the stick signs.
 /// </summary>
 public class JournalEntry
 {
@@ -166,8 +166,6 @@ public class StickState
     public ulong GtSalesTaxAmount { get; set; }
 
     public ulong GtPayoutAmount { get; set; }
-
-    public List<JournalEntry> Journal { get; set; } = new();
 
     private static readonly JsonSerializerOptions _options = new() { WriteIndented = true };
 

@@ -2,9 +2,9 @@
 // the Lithuanian module runs in ClearScript's V8 (TrustedFiscalModuleLithuania._CallReceiptEngine): only the two members
 // called, receiptBridge.ping() and receiptBridge.generateSync(json, options). generateSync takes the stored document
 // (StoredDocumentFull as camel-cased JSON: document, fiscalResponse, fiscalClient) and the options (createEcj,
-// createTextReceipt, createHtmlReceipt, ...) and returns the ReceiptResult JSON (Model/ReceiptEngine): the receipt's text
-// (for the electronic journal) and HTML, both made from the document's positions and payments and the fiscal data of
-// its response, with metadata and the validation of what it was given.
+// createTextReceipt, ...) and returns the ReceiptResult JSON (Model/ReceiptEngine) with the one member the module reads:
+// the receipt's text (for the electronic journal), made from the document's positions and payments and the fiscal data
+// of its response.
 var receiptBridge = (function () {
     var width = 40;
 
@@ -26,11 +26,7 @@ var receiptBridge = (function () {
         return text.charAt(0).toUpperCase() + text.slice(1);
     }
 
-    function escapeHtml(text) {
-        return String(text).replace(/&/g, "&amp;").replace(/</g, "&lt;").replace(/>/g, "&gt;");
-    }
-
-    function receiptLines(stored, warnings) {
+    function receiptLines(stored) {
         var document = stored.document;
         var response = stored.fiscalResponse || {};
         var client = stored.fiscalClient || {};
@@ -69,9 +65,6 @@ var receiptBridge = (function () {
         });
         var sum = (document.positions || []).filter(function (p) { return p.type === "Item" || p.type === "Booking"; })
             .reduce(function (s, p) { return s + (Number(p.grossValue) || 0); }, 0);
-        if (total && Math.abs((Number(total.value) || 0) - sum) >= 0.005) {
-            warnings.push("The total position (" + money(total.value) + ") differs from the sum of the positions (" + money(sum) + ").");
-        }
         lines.push(rule);
         lines.push(line("IŠ VISO", money(total ? total.value : sum)));
         (document.payments || []).forEach(function (payment) {
@@ -105,39 +98,14 @@ var receiptBridge = (function () {
         },
 
         generateSync: function (json, options) {
-            var started = Date.now();
             var stored = JSON.parse(json);
             var settings = typeof options === "string" ? JSON.parse(options || "{}") : (options || {});
-            var errors = [];
-            var warnings = [];
-            var result = { html: "", text: null, escposBase64: null, warnings: null, metadata: null, validation: null };
+            var result = { text: null };
 
-            if (!stored || !stored.document) {
-                errors.push("No document.");
-            } else {
-                var response = stored.fiscalResponse || {};
-                if (!response.signature) {
-                    warnings.push("The document carries no signature.");
-                }
-                var lines = receiptLines(stored, warnings);
-                if (settings.createTextReceipt || settings.createEcj) {
-                    result.text = lines.join("\n") + "\n";
-                }
-                if (settings.createHtmlReceipt) {
-                    result.html = "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>" + escapeHtml(stored.document.documentId || "") +
-                        "</title></head><body><pre>" + lines.map(escapeHtml).join("\n") + "</pre></body></html>";
-                }
-                var client = stored.fiscalClient || {};
-                result.metadata = {
-                    countryCode: (client.companyAddress && client.companyAddress.countryCode) || response.fiscalCountry || "",
-                    documentCategory: stored.document.documentType || "",
-                    isFiscalDocument: !!response.signature,
-                    renderTimeMs: Date.now() - started
-                };
+            if (stored && stored.document && (settings.createTextReceipt || settings.createEcj)) {
+                result.text = receiptLines(stored).join("\n") + "\n";
             }
 
-            result.warnings = warnings;
-            result.validation = { valid: errors.length === 0, errors: errors, warnings: warnings };
             return JSON.stringify(result);
         }
     };

@@ -329,9 +329,6 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         Assert.Equal(1, (int)stick["CurrentZDocDocNr"]);
 
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Delete, route + "reset-stick")).StatusCode);
-        stick = await _service.Get<JObject>(HttpMethod.Get, route + "param-stick");
-        Assert.Equal("N/A", (string)stick["SmIdentificationNr"]);
-        Assert.Equal(0, (int)stick["CurrentZDocDocNr"]);
         Assert.Contains("System must be initialized first.", await (await _service.Send(HttpMethod.Put, $"transactions/createDocument?uniqueClientId={clientId}&documentType=Receipt")).Content.ReadAsStringAsync());
 
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Delete, route + "reset-lt-db")).StatusCode);

@@ -1,8 +1,7 @@
 namespace NorleZo.Fiscalisation.Implementation.Lithuania.Model
 {
     /// <summary>
-    /// Kind of document the security module signs and i.EKA receives; the numbers are those of
-    /// SecurityModule.Communication.RequestParams.DocumentTypeCode.
+    /// Kind of document the security module signs and i.EKA receives.
     /// </summary>
     public enum IekaDocumentType
     {
