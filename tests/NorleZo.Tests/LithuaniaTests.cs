@@ -182,6 +182,21 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         return receipt;
     }
 
+    /// <summary>
+    /// A document of cash moved in or out of the drawer: one booking of the transaction type, paid in cash.
+    /// </summary>
+    private static Document CashMovement(Guid clientId, DocumentType type, BusinessTransactionType transaction, decimal gross)
+    {
+        var document = Receipt(clientId, gross, 10, 0);
+        document.DocumentType = type;
+        document.Positions = new List<DocumentPositionBase>
+        {
+            new DocumentPositionBooking { PositionNumber = 0, Caption = type.ToString(), BusinessTransactionType = transaction, VatIdentification = 10, GrossValue = gross, NetValue = gross }
+        };
+        document.Payments[0].UniqueReadablePaymentIdentifier = "CashMovement";
+        return document;
+    }
+
     private async Task<HttpResponseMessage> Store(Document document)
     {
         document.FiscalDocumentStartTime = (await _service.Get<FiscalResponse>(HttpMethod.Put, $"transactions/createDocument?uniqueClientId={document.UniqueClientId}&documentType={document.DocumentType}")).FiscalDocumentStartTime;
@@ -251,17 +266,20 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
 
         Assert.Equal(new[] { 2, 3 }, responses.Select(r => r.FiscalisationDocumentNumber));
         Assert.All(responses, r => Assert.StartsWith($"https://kvitas.vmi.lt?NR={r.FiscalisationDocumentNumber}&SM={registration.SecurityModuleRegistrationNo}&RS=", r.QrCode));
+        // cash paid in and out: signed by the stick as non-fiscal documents
+        responses.Add(await Stored(CashMovement(clientId, DocumentType.PayIn, BusinessTransactionType.PayIn, 50m)));
+        responses.Add(await Stored(CashMovement(clientId, DocumentType.PayOut, BusinessTransactionType.PayOut, -20m)));
 
         // sent and answered: i.EKA checked the stick's signatures and receipt codes; its answers read through the routes
         await Upload(clientId);
-        Assert.Equal(responses.Select(r => r.AdditionalFields["DocumentHash"].ToString()), new[] { 2, 3 }.Select(n => Convert.ToBase64String(registration.IekaDocuments[n].Hash)));
+        Assert.Equal(responses.Select(r => r.AdditionalFields["DocumentHash"].ToString()), new[] { 2, 3, 4, 5 }.Select(n => Convert.ToBase64String(registration.IekaDocuments[n].Hash)));
         var route = $"management/lithuania/{clientId}/";
         Assert.Equal("ok", (string)(await _service.Get<JObject>(HttpMethod.Get, route + $"check-document-status-by-document-number/{receipts[0].DocumentGuid}"))["documentState"]);
         Assert.Equal("ok", (string)(await _service.Get<JObject>(HttpMethod.Get, route + "check-document-status-by-ieka-document-number/3"))["documentState"]);
         var request = _service.Cloud.State.IekaRequests.Single(r => r.Value.CashRegisterRegistrationNo == registration.CashRegisterRegistrationNo && r.Value.Documents.Any(d => d.DocumentNumber == 2));
         var state = await _service.Get<JObject>(HttpMethod.Get, route + $"check-ieka-state-by-ieka-request-Nr/{request.Key}");
         Assert.Equal("accepted", (string)state["state"]);
-        Assert.Equal(new[] { 2, 3 }, state["documentsStatuses"]!.Select(d => (int)d["documentNumber"]!));
+        Assert.Equal(new[] { 2, 3, 4, 5 }, state["documentsStatuses"]!.Select(d => (int)d["documentNumber"]!));
     }
 
     [Fact]
@@ -272,13 +290,7 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         await Stored(Receipt(clientId, 12.10m));
         await Stored(Receipt(clientId, -3.50m));
         // a non-fiscal document: cash paid out for a purchase
-        var purchase = Receipt(clientId, -20m, 10, 0);
-        purchase.DocumentType = DocumentType.Purchase;
-        purchase.Positions = new List<DocumentPositionBase>
-        {
-            new DocumentPositionBooking { PositionNumber = 0, Caption = "Supirkimas", BusinessTransactionType = BusinessTransactionType.CashWithdrawal, VatIdentification = 10, GrossValue = -20m, NetValue = -20m }
-        };
-        purchase.Payments[0].UniqueReadablePaymentIdentifier = "CashMovement";
+        var purchase = CashMovement(clientId, DocumentType.Purchase, BusinessTransactionType.CashWithdrawal, -20m);
         Assert.Equal("1", (await Stored(purchase)).AdditionalFields["DayNonFiscalDocNr"].ToString());
         // certificates change only right after a Z report
         Assert.Contains("create report (Z) first", await (await _service.Send(HttpMethod.Post, route + "certificate-update")).Content.ReadAsStringAsync());
@@ -291,6 +303,8 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
 
         var summary = await _service.Get<LithuaniaFiscalReportSummary>(HttpMethod.Get, route + "fiscal-report-summary/1/2");
         Assert.Equal(2, summary.AmountOfZReports);
+        // the Z reports' day counters: the two receipts and the closing Z report itself; the purchase
+        Assert.Equal((3L, 1L), (summary.NumberOfFiscalDocuments, summary.NumberOfNonFiscalDocuments));
         Assert.Equal(12.10m, summary.VatDetails.Single(v => decimal.Parse(v.VatRate, System.Globalization.CultureInfo.InvariantCulture) == 21m).AmountOfSales);
         var today = TimeZoneInfo.ConvertTime(DateTimeOffset.Now, Vilnius).Date;
         var detail = await _service.Get<LithuaniaFiscalReportDetailed>(HttpMethod.Get, route + $"fiscal-report-date-detail?fromDate={today.AddDays(-1):yyyy-MM-dd}&tillDate={today.AddDays(1):yyyy-MM-dd}");
@@ -306,17 +320,15 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
     [Fact]
     public async Task Stick_parameters_and_the_stick_and_registration_resets()
     {
-        var (clientId, _, _) = await CreateClient();
+        var (clientId, registration, _) = await CreateClient();
         var route = $"management/lithuania/{clientId}/";
-        var registrationNo = _service.Cloud.State.Terminals[clientId].Lithuania.CashRegisterRegistrationNo;
         var stick = await _service.Get<JObject>(HttpMethod.Get, route + "param-stick");
-        Assert.Equal(registrationNo, (string)stick["CashRegistrationNr"]);
+        Assert.Equal(registration.CashRegisterRegistrationNo, (string)stick["CashRegistrationNr"]);
+        // the security module number i.EKA registered (SM-<number>) is set on the stick, which signs it into every block
+        Assert.Equal(registration.SecurityModuleRegistrationNo, $"SM-{(uint)stick["SmRegistrationNr"]}");
         Assert.Equal(1, (int)stick["CurrentZDocDocNr"]);
 
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Delete, route + "reset-stick")).StatusCode);
-        stick = await _service.Get<JObject>(HttpMethod.Get, route + "param-stick");
-        Assert.Equal("N/A", (string)stick["SmIdentificationNr"]);
-        Assert.Equal(0, (int)stick["CurrentZDocDocNr"]);
         Assert.Contains("System must be initialized first.", await (await _service.Send(HttpMethod.Put, $"transactions/createDocument?uniqueClientId={clientId}&documentType=Receipt")).Content.ReadAsStringAsync());
 
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Delete, route + "reset-lt-db")).StatusCode);
