@@ -266,9 +266,7 @@ public abstract class ManagementController : BaseController
     if (module == null)
       throw new InvalidOperationException($"Fiscal client with id {startDocument.UniqueClientId} does not exist.");
 
-    if (startDocument.DocumentType != module.GetFiscalCountryProperties().StartDocumentType)
-      throw new ArgumentOutOfRangeException(nameof(startDocument), $"Document type of startDocument must be {module.GetFiscalCountryProperties().StartDocumentType}.");
-
+    // the module refuses a start document of another type than its country's
     return module.InitializeClient(startDocument);
   }
 
