@@ -30,13 +30,14 @@ namespace NorleZo.FiscalService.CertificateStore
                 throw new ArgumentNullException(nameof(filePath));
             }
 
-            // "CN=A, O=B" becomes {CN: A, O: B}. Parts without exactly one '=' are dropped, and a
-            // repeated attribute name makes ToDictionary throw.
+            // "CN=A, O=B" becomes {CN: A, O: B}. Parts without exactly one '=' are dropped, and for a
+            // repeated attribute name only the first value is kept.
             _subjectAttributes = subject.Split(',')
                 .Select(attrStr => new { attrStr, parts = attrStr.Split("=") })
                 .Where(a => a.parts.Length == 2)
                 .Select(a => new { attrName = a.parts[0].Trim(), attrValue = a.attrStr.Split("=")[1].Trim() })
-                .ToDictionary((k) => k.attrName, v => v.attrValue);
+                .GroupBy(a => a.attrName)
+                .ToDictionary((k) => k.Key, v => v.First().attrValue);
 
             // A subject with no parsable attribute is rejected, so every entry has at least one
             // attribute.
