@@ -87,6 +87,7 @@ namespace NorleZo.FiscalService
 
         private void _ProcessFiles()
         {
+            if (Interlocked.CompareExchange(ref _queueProcessing, 1, 0) != 0) return;
             _timer.Stop();
             try
             {
@@ -197,7 +198,15 @@ namespace NorleZo.FiscalService
                                         throw new NotImplementedException($"File type '{file.fileType}' not supported.");
                                 }
                                 FileOperation.WriteAllTextWithoutBuffering(Path.Combine(this._responsePath, Path.GetFileNameWithoutExtension(file.filename) + ".response"), response);
-                                File.Move(file.filename, Path.Combine(this._processedPath, Path.GetFileName(file.filename)));
+                                try
+                                {
+                                    File.Move(file.filename, Path.Combine(this._processedPath, Path.GetFileName(file.filename)));
+                                }
+                                catch (IOException moveException)
+                                {
+                                    _logger.LogWarning(moveException, $"File cannot be moved '{file.filename}', will be deleted.");
+                                    File.Delete(file.filename);
+                                }
                                 break;
                             }
                             catch (IOException ioex)
