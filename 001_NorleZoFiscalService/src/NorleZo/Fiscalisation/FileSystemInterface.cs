@@ -171,13 +171,19 @@ namespace NorleZo.Fiscalisation
 
 		private void _ProcessFiles()
 		{
+			// Only one run owns the queue at a time; a run started meanwhile returns at once.
+			if (Interlocked.CompareExchange(ref _queueProcessing, 1, 0) != 0)
+			{
+				return;
+			}
 			// Stops the timer while this run owns the queue; the finally block restarts it.
 			_timer.Stop();
 			try
 			{
 				// Rescans after each batch so files that arrive during processing are picked up
 				// before waiting for the timer.
-				for (IEnumerable<(string, string, string)> files = _GetFileList(); files.Any() && !StopQueueProcessing; files = _GetFileList())
+				HashSet<string> skipped = new HashSet<string>();
+				for (IEnumerable<(string, string, string)> files = _GetFileList().Where(o => !skipped.Contains(o.Item1)); files.Any() && !StopQueueProcessing; files = _GetFileList().Where(o => !skipped.Contains(o.Item1)))
 				{
 					foreach (var item in files)
 					{
@@ -189,13 +195,14 @@ namespace NorleZo.Fiscalisation
 						Directory.CreateDirectory(_processedPath);
 						Directory.CreateDirectory(_responsePath);
 						int i = 0;
+						string responseData = null;
 						// Up to four tries per file, meant for IO errors such as a file still
 						// locked by its writer.
 						while (i < 4)
 						{
 							try
 							{
-								string responseData;
+								if (responseData == null)
 								switch (item.Item3.ToLower())
 								{
 								case "document":
@@ -278,7 +285,15 @@ namespace NorleZo.Fiscalisation
 								// "20240101120000000.document.request" gives
 								// "20240101120000000.document.response".
 								File.WriteAllText(Path.Combine(_responsePath, Path.GetFileNameWithoutExtension(item.Item1) + ".response"), responseData);
-								File.Move(item.Item1, Path.Combine(_processedPath, Path.GetFileName(item.Item1)));
+								try
+								{
+									File.Move(item.Item1, Path.Combine(_processedPath, Path.GetFileName(item.Item1)));
+								}
+								catch (IOException ex4)
+								{
+									_logger.LogWarning(ex4, "File cannot be moved '" + item.Item1 + "', will be deleted.");
+									File.Delete(item.Item1);
+								}
 								break;
 							}
 							catch (IOException ex2)
@@ -286,6 +301,10 @@ namespace NorleZo.Fiscalisation
 								_logger.LogWarning(ex2, "Error processing file '" + item.Item1 + "'.");
 								Thread.Sleep(100);
 								i++;
+								if (i == 4)
+								{
+									skipped.Add(item.Item1);
+								}
 								continue;
 							}
 							catch (Exception ex3)
