@@ -27,6 +27,7 @@ namespace NorleZo.FiscalService
         private readonly IClientStatusReporter _clientStatusReporter;
         private readonly ICacheWithStatusReportInvoke _cacheWithStatusReportInvoke;
         private readonly IMonitoringClient _monitoringClient;
+        private readonly System.Collections.Concurrent.ConcurrentDictionary<Guid, object> _createLocks = new System.Collections.Concurrent.ConcurrentDictionary<Guid, object>();
         #endregion
 
         #region constructor
@@ -91,38 +92,47 @@ namespace NorleZo.FiscalService
                 return result;
             }
 
-            var logManager = new LocalAuditLogStorageProvider(
-                TrustedFiscalModule.GetStaticStandardLocalClientDataPath(uniqueClientId),
-                cloudApiKey,
-                cloudApiSecret,
-                uniqueClientId,
-                NullLogger.Instance);
-
-            var result2 = _creator.CreateFiscalModuleForClient(
-                uniqueClientId,
-                new LocalFiscalDataStorageProvider(_logger, uniqueClientId, _monitoringClient, TrustedFiscalModule.GetStaticStandardLocalStorePath()),
-                logManager,
-                cloudApiKey,
-                cloudApiSecret);
-
-            if (result2 != null)
+            lock (_createLocks.GetOrAdd(uniqueClientId, _ => new object()))
             {
-                if (result2.FiscalClient.MovedToCloud && !moveToCloud)
+                if (_cacheWithStatusReportInvoke.TryGetValue(uniqueClientId, out result))
                 {
-                    throw new InvalidOperationException("Client was moved to cloud, no operations possible!");
+                    return GetTrustedFiscalModule(uniqueClientId, cloudApiKey, cloudApiSecret, moveToCloud);
                 }
 
-                if (!(string.IsNullOrEmpty(cloudApiKey) || string.IsNullOrEmpty(cloudApiSecret)))
+                var logManager = new LocalAuditLogStorageProvider(
+                    TrustedFiscalModule.GetStaticStandardLocalClientDataPath(uniqueClientId),
+                    cloudApiKey,
+                    cloudApiSecret,
+                    uniqueClientId,
+                    NullLogger.Instance);
+
+                var result2 = _creator.CreateFiscalModuleForClient(
+                    uniqueClientId,
+                    new LocalFiscalDataStorageProvider(_logger, uniqueClientId, _monitoringClient, TrustedFiscalModule.GetStaticStandardLocalStorePath()),
+                    logManager,
+                    cloudApiKey,
+                    cloudApiSecret);
+
+                if (result2 != null)
                 {
-                    result2.ModulImplementation.SetCloudCredentials(cloudApiKey, cloudApiSecret);
-                    result2.CloudConnect(cloudApiKey, cloudApiSecret);
+                    if (result2.FiscalClient.MovedToCloud && !moveToCloud)
+                    {
+                        result2.Dispose();
+                        throw new InvalidOperationException("Client was moved to cloud, no operations possible!");
+                    }
+
+                    if (!(string.IsNullOrEmpty(cloudApiKey) || string.IsNullOrEmpty(cloudApiSecret)))
+                    {
+                        result2.ModulImplementation.SetCloudCredentials(cloudApiKey, cloudApiSecret);
+                        result2.CloudConnect(cloudApiKey, cloudApiSecret);
+                    }
+
+                    _cacheWithStatusReportInvoke.TryAdd(uniqueClientId, result2);
+                    return result2;
                 }
 
-                _cacheWithStatusReportInvoke.TryAdd(uniqueClientId, result2);
-                return result2;
+                return null;
             }
-
-            return null;
         }
 
         public void UpdateClient(FiscalClient client, string cloudApiKey = "", string cloudApiSecret = "")
