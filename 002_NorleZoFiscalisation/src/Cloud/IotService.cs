@@ -86,12 +86,12 @@ public class IotService : IDisposable
         iotClient.CallbackImageUpdateAction = callbackAction;
         iotClient.CloudApiKey = cloudApiKey;
         iotClient.CloudApiSecret = cloudApiSecret;
-        // exists is only set when AddOrUpdate runs its update delegate, that is when the key was
-        // already present. The initial image sync therefore runs only for a newly added client.
+        // exists is only set when AddOrUpdate replaces a different entry for the key. The initial
+        // image sync therefore runs whenever this listener is first attached to the client.
         bool exists = false;
         this._clients.AddOrUpdate(uniqueClientId, iotClient, (clientId, oldClient) =>
         {
-            exists = oldClient != null;
+            exists = oldClient != null && !ReferenceEquals(oldClient, iotClient);
             return iotClient;
          });
         if (!exists)
@@ -148,7 +148,7 @@ public class IotService : IDisposable
     }
     /// <summary>
     /// A client that is not registered gets a new device client created only for this send. It is
-    /// not stored or disposed here.
+    /// not stored, and is disposed after the send.
     /// </summary>
     public void SendMessage(Guid uniqueClientId, string accessKey, object message)
     {
@@ -157,6 +157,7 @@ public class IotService : IDisposable
             return;
         }
         DeviceClient deviceClient = null;
+        bool ownsClient = false;
         if (_clients.ContainsKey(uniqueClientId))
         {
             deviceClient = _clients[uniqueClientId].IotClient;
@@ -166,6 +167,7 @@ public class IotService : IDisposable
             string primaryAuthKey = PasswordEncryption.DecryptPasswordString(accessKey, TrustedFiscalModule.GetExternalCertificateKeySecHelper(uniqueClientId));
             var authenticationWithRegistrySymmetricKey = new DeviceAuthenticationWithRegistrySymmetricKey(uniqueClientId.ToString(), primaryAuthKey);
             deviceClient = DeviceClient.Create(NorleZoCloudUrl.IotHost, authenticationWithRegistrySymmetricKey, TransportType.Mqtt);
+            ownsClient = true;
         }
 
         var messageString = JsonConvert.SerializeObject(message);
@@ -180,6 +182,13 @@ public class IotService : IDisposable
         catch (Exception e)
         {
             _logger.LogError(e, $"{nameof(SendMessage)} for {uniqueClientId} Message: {messageString}");
+        }
+        finally
+        {
+            if (ownsClient)
+            {
+                deviceClient.Dispose();
+            }
         }
     }
 
