@@ -35,7 +35,7 @@ namespace NorleZo.Fiscalisation.Configuration
 
             // Only the directory must exist; a missing file is handled on load as an empty
             // configuration.
-            if (!Directory.Exists(Path.GetDirectoryName(configurationFile)))
+            if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(configurationFile))))
             {
                 throw new DirectoryNotFoundException($"Directory of configuration file '{configurationFile}' not found.");
             }
@@ -235,7 +235,7 @@ namespace NorleZo.Fiscalisation.Configuration
         {
             var checksumFilename = GetChecksumFilename();
             // Creates the configuration directory as a side effect of reading.
-            Directory.CreateDirectory(Path.GetDirectoryName(_configurationFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_configurationFile)));
             if (!File.Exists(checksumFilename))
             {
                 // An empty string never equals a Base64 MD5, so a missing check file always counts

@@ -26,9 +26,8 @@ namespace NorleZo.Fiscalisation.Configuration
         {
             if (string.IsNullOrEmpty(configurationFile)) throw new ArgumentNullException(nameof(configurationFile));
 
-            // Path.GetDirectoryName returns an empty string for a bare file name, and
-            // Directory.Exists of that is false, so the path must include a directory.
-            if (!Directory.Exists(Path.GetDirectoryName(configurationFile)))
+            // A bare file name is resolved against the working directory.
+            if (!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(configurationFile))))
                 throw new DirectoryNotFoundException($"Directory of configuration file '{configurationFile}' not found.");
 
             this._configurationFile = configurationFile;
@@ -130,7 +129,7 @@ namespace NorleZo.Fiscalisation.Configuration
         {
             string checksumFilename = GetChecksumFilename();
             // Creating the directory here does nothing if it already exists.
-            Directory.CreateDirectory(Path.GetDirectoryName(_configurationFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_configurationFile)));
 
             if (!File.Exists(checksumFilename))
             {
