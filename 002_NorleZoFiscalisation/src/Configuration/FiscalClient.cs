@@ -284,9 +284,9 @@ namespace NorleZo.Fiscalisation.Configuration
 
             Dictionary<string, string> result = new Dictionary<string, string>();
             result.AddOrUpdate(parameterName, DistributorParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
-            result.AddOrUpdate(parameterName, CompanyParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
-            result.AddOrUpdate(parameterName, StoreParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
-            result.AddOrUpdate(parameterName, TerminalParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
+            result.AddOrUpdate(parameterName, CompanyParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? result[parameterName]);
+            result.AddOrUpdate(parameterName, StoreParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? result[parameterName]);
+            result.AddOrUpdate(parameterName, TerminalParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? result[parameterName]);
 
             if (result.ContainsKey(parameterName))
                 return result[parameterName];
