@@ -21,8 +21,8 @@ namespace NorleZo.Fiscalisation.Entities
 
         public override string ToString()
         {
-            // hh is the 12-hour clock with no AM/PM marker, so 14:05 appears as 02:05.
-            return Timestamp.ToString("yyyy-MM-dd hh:mm") + " [" + Level.ToString() + "]: " + State?.ToString();
+            // HH is the 24-hour clock, so 14:05 appears as 14:05.
+            return Timestamp.ToString("yyyy-MM-dd HH:mm") + " [" + Level.ToString() + "]: " + State?.ToString();
         }
     }
 }
