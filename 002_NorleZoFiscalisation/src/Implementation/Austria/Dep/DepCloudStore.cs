@@ -118,6 +118,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
                     return filePath;
 
                 Task.Delay(1).Wait();
+                now = uploadType == "U" ? DateTime.Now.AddDays(-1) : DateTime.Now;
             }
         }
     }
