@@ -42,9 +42,9 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
 
                 turnOverCounter = 0;
                 // The revenue group is optional, so an empty capture still succeeds, and an empty
-                // Base64 string decodes to no bytes. The counter then stays 0 unless that empty
-                // text cannot be converted.
-                if (match.Groups["revenue"].Success)
+                // Base64 string decodes to no bytes. An empty capture is skipped, so the counter
+                // then stays 0.
+                if (match.Groups["revenue"].Success && match.Groups["revenue"].Length > 0)
                 {
                     string turnoverCounterValue = Encoding.UTF8.GetString(Convert.FromBase64String(match.Groups["revenue"].Value));
                     // de-AT uses ',' as decimal separator, matching the writer, so "1234,50"
@@ -223,13 +223,14 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
             // Read the lines starting from the last one until a signed line is found
             ReadLinesBackwards(depStoreStream, (line) =>
             {
-                // The variable is overwritten on every line visited, so if no signed line exists
-                // it holds the last line visited, the oldest one, not null.
-                lastSignedReceiptLine = new ReceiptLine(EvaluateDepLine(line, out decimal _, out string receiptFlag), receiptFlag, true);
+                // The variable is only set for a signed line, so if no signed line exists it
+                // stays null.
+                var currentLine = new ReceiptLine(EvaluateDepLine(line, out decimal _, out string receiptFlag), receiptFlag, true);
                 // Returning true stops the backward scan at the newest line with a valid
                 // signature.
-                if (lastSignedReceiptLine.SignatureValid)
+                if (currentLine.SignatureValid)
                 {
+                    lastSignedReceiptLine = currentLine;
                     return true;
                 }
                 return false;
@@ -267,9 +268,9 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Dep
                     return true;
                 }
             });
-            // If no signed line is found the callback never returns true, so null is returned even
-            // when unsigned lines exist.
-            return firstUnsignedReceiptLine;
+            // If no signed line is found the callback never returns true, so the oldest unsigned
+            // line visited is returned.
+            return firstUnsignedReceiptLine ?? lastLine;
         }
 
         /// <summary>
