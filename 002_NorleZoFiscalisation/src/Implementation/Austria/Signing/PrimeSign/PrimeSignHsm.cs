@@ -119,6 +119,10 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Signing.PrimeSign
                     sb.Append(str);
                 }
             }
+            if (sb.Length == 0)
+            {
+                throw new InvalidOperationException("The PEM certificate response is empty.");
+            }
             cert.SignatureCertificate = sb.ToString();//base 64 encoded without header and tailer
             this.Certificate = cert;
             return cert;
@@ -145,15 +149,15 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Signing.PrimeSign
             switch (urlTypeRequest)
             {
                 case UrlTypeRequest.Sign:
-                    uri = new Uri(new Uri(baseHsmUrl), $"/rs/rk/keys/{_keyId}/signatures/r1");
+                    uri = new Uri(new Uri(baseHsmUrl), $"rs/rk/keys/{_keyId}/signatures/r1");
                     break;
 
                 case UrlTypeRequest.Certificate:
-                    uri = new Uri(new Uri(baseHsmUrl), $"/rs/keys/{_keyId}/certificate");
+                    uri = new Uri(new Uri(baseHsmUrl), $"rs/keys/{_keyId}/certificate");
                     break;
 
                 case UrlTypeRequest.CertificatePem:
-                    uri = new Uri(new Uri(baseHsmUrl), $"/rs/keys/{_keyId}/certificate.pem");
+                    uri = new Uri(new Uri(baseHsmUrl), $"rs/keys/{_keyId}/certificate.pem");
                     break;
 
                 default:
