@@ -136,9 +136,9 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
                     // The status keeps the document queued, so it is resent with the next
                     // Transaction-type request.
                     if (
-                        error.CodRetour.EndsWith("0")
-                        || error.CodRetour.EndsWith("1")
-                        || error.CodRetour.EndsWith("5")
+                        (error.CodRetour ?? "0").EndsWith("0")
+                        || (error.CodRetour ?? "0").EndsWith("1")
+                        || (error.CodRetour ?? "0").EndsWith("5")
                     )
                     {
                         // see QuebecDocumentation section "1.7.3 Transaction processing logic" for more details
@@ -151,7 +151,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
                         // A NoTrans that matches none of the sent documents is skipped on this
                         // path. Without the ContainsKey check, the indexer would throw.
                         if (
-                            contentAndGuidLookup.ContainsKey(error.NoTrans)
+                            error.NoTrans != null && contentAndGuidLookup.ContainsKey(error.NoTrans)
                             && !statusMap.ContainsKey(contentAndGuidLookup[error.NoTrans])
                         )
                         {
@@ -169,7 +169,10 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
                     {
                         // Every other return code marks the document as finished with an error, so
                         // it is not sent again.
-                        if (!statusMap.ContainsKey(contentAndGuidLookup[error.NoTrans]))
+                        if (
+                            error.NoTrans != null && contentAndGuidLookup.ContainsKey(error.NoTrans)
+                            && !statusMap.ContainsKey(contentAndGuidLookup[error.NoTrans])
+                        )
                         {
                             statusMap.Add(
                                 contentAndGuidLookup[error.NoTrans],
