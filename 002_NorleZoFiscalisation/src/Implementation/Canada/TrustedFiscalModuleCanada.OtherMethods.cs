@@ -155,18 +155,18 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 skipPrintingFieldClient = true;
             }
 
-            // The last document refers to a previous document (revised document)
-            if (lastDocument != null && lastDocument.DocumentReference != null)
+            // The document refers to a previous document (revised document)
+            if (document != null && document.DocumentReference != null)
             {
-                if (lastDocument.GetBusinessTransactionTypePositions(BusinessTransactionType.Sales).Any())
+                if (document.GetBusinessTransactionTypePositions(BusinessTransactionType.Sales).Any())
                 {
-                    if (lastDocument.DocumentType == DocumentType.Receipt)
+                    if (document.DocumentType == DocumentType.Receipt)
                     {
                         printingFields.Add("Np_RevisedReceiptAccount01", "PORTÉ AU COMPTE");
                         printingFields.Add("Np_RevisedReceiptAccount02", "Facture corrigée");
                     }
 
-                    if (lastDocument.DocumentType == DocumentType.Bill)
+                    if (document.DocumentType == DocumentType.Bill)
                     {
                         printingFields.Add("Np_RevisedInvoiceAccount01", "PORTÉ AU COMPTE");
                         printingFields.Add("Np_RevisedInvoiceAccount02", "Facture corrigée");
@@ -174,13 +174,13 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 }
                 else
                 {
-                    if (lastDocument.DocumentType == DocumentType.Receipt)
+                    if (document.DocumentType == DocumentType.Receipt)
                     {
                         printingFields.Add("Np_RevisedReceiptPaid01", "PAIEMENT REÇU");
                         printingFields.Add("Np_RevisedReceiptPaid02", "Facture corrigée");
                     }
 
-                    if (lastDocument.DocumentType == DocumentType.Bill)
+                    if (document.DocumentType == DocumentType.Bill)
                     {
                         printingFields.Add("Np_RevisedInvoicePaid01", "PAIEMENT REÇU");
                         printingFields.Add("Np_RevisedInvoicePaid02", "Facture corrigée");
