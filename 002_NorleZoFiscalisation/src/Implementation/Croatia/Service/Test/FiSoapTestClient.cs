@@ -114,14 +114,14 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia.Service.Test
 
         [System.ServiceModel.OperationContractAttribute(
             Action =
-                "http://e-porezna.porezna-uprava.hr/fiskalizacija/2012/services/FiskalizacijaService/promijeniPodatkeRacuna",
+                "http://e-porezna.porezna-uprava.hr/fiskalizacija/2012/services/FiskalizacijaService/prijaviRadnoVrijeme",
             ReplyAction = "*")]
         [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults = true)]
         prijaviRadnoVrijemeResponse prijaviRadnoVrijeme(prijaviRadnoVrijemeRequest request);
 
         [System.ServiceModel.OperationContractAttribute(
             Action =
-                "http://e-porezna.porezna-uprava.hr/fiskalizacija/2012/services/FiskalizacijaService/promijeniPodatkeRacuna",
+                "http://e-porezna.porezna-uprava.hr/fiskalizacija/2012/services/FiskalizacijaService/prijaviRadnoVrijeme",
             ReplyAction = "*")]
         System.Threading.Tasks.Task<prijaviRadnoVrijemeResponse> prijaviRadnoVrijemeAsync(
             prijaviRadnoVrijemeRequest request);
