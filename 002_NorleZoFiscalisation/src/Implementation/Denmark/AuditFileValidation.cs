@@ -79,8 +79,8 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
             errors.ValidateIsNotNull(auditFile.company.basics, "auditFile.Company.Basics", filename);
             errors.ValidateIsNotNull(auditFile.company.articles, "auditFile.Company.Articles", filename);
             // Location is indexed at [0] below, so a null location ends validation. Basics,
-            // articles, periods and employees are only reported here, and they are used later
-            // without another guard.
+            // articles, periods and employees are only reported here; basics is checked again
+            // before use, the others are used later without another guard.
             if (!errors.ValidateIsNotNull(auditFile.company.location, "auditFile.Company.Location", filename))
                 return errors;
             errors.ValidateIsNotNull(auditFile.company.periods, "auditFile.Company.Periods", filename);
@@ -115,6 +115,9 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
                 }
             }
 
+            if (auditFile.company.basics == null)
+                return errors;
+
             // AuditFile.Company.Basics
             errors.ValidateIsTrue(auditFile.company.basics.Any(a => a.basicType == "01"), "any of auditFile.Company.Basics.BasicType == 01", filename);
             errors.ValidateIsTrue(auditFile.company.basics.Any(a => a.basicType == "03"), "any of auditFile.Company.Basics.BasicType == 03", filename);
@@ -147,10 +150,10 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
             // This passes when any line of any transaction has a quantity; it does not require one
             // on every line.
-            errors.ValidateIsTrue(auditFile.company.location[0].cashregister[0].cashtransaction.Any(a => a.ctLine.Any(c => c.qntSpecified)), "auditFile.Company.Location.CashRegister.CashTransaction.ctLine.qntSpecified", filename);
+            errors.ValidateIsTrue(auditFile.company.location[0].cashregister[0].cashtransaction.Any(a => a.ctLine != null && a.ctLine.Any(c => c.qntSpecified)), "auditFile.Company.Location.CashRegister.CashTransaction.ctLine.qntSpecified", filename);
 
             // AuditFile.Company.Location.CashRegister.Event
-            int eventsTypeClosing = auditFile.company.location[0].cashregister[0].@event.Count(w => w.eventType == "FiscalPeriodClosingDay");
+            int eventsTypeClosing = auditFile.company.location[0].cashregister[0].@event?.Count(w => w.eventType == "FiscalPeriodClosingDay") ?? 0;
 
             // The closing-day totals are worked out only when there is exactly one
             // FiscalPeriodClosingDay event. With none or several, this block is skipped.
@@ -168,6 +171,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
                 decimal salesNet = (from s in auditFile.company.location[0].cashregister[0].cashtransaction
                                     where (s.transType == "CashSale" || s.transType == "CashSaleAndReturn" || s.transType == "CreditSale" || s.transType == "CreditSaleAndReturn" || s.transType == "ReturnProducts") && s.trainingID == false
+                                    where s.ctLine != null
                                     from c in s.ctLine
                                     where c.lineAmntEx > 0
                                     select c)
@@ -175,6 +179,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
                 decimal returnAbsolute = (from s in auditFile.company.location[0].cashregister[0].cashtransaction
                                           where (s.transType == "CashSale" || s.transType == "CashSaleAndReturn" || s.transType == "CreditSale" || s.transType == "CreditSaleAndReturn" || s.transType == "ReturnProducts") && s.trainingID == false
+                                          where s.ctLine != null
                                           from c in s.ctLine
                                           where c.lineAmntIn < 0
                                           select c)
@@ -224,7 +229,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
                 }
 
                 // Sum up all sales
-                if (!string.IsNullOrEmpty(containsPayment) && containsPayment.In(new[] { "11001", "11002", "11004", "11005", "11006", "11009", "11012", "11013", "11015", "11016", "11017" }) && cashTransaction.payment != null)
+                if (!string.IsNullOrEmpty(containsPayment) && containsPayment.In(new[] { "11001", "11002", "11004", "11005", "11006", "11009", "11012", "11013", "11015", "11016", "11017" }) && cashTransaction.payment != null && cashTransaction.ctLine != null)
                     sumOfSales += cashTransaction.ctLine.Where(x => x.amntTp == Debitcredittype.C).Sum(x => x.lineAmntIn);
 
                 // -1 marks that no number has been read yet, and the first transaction's nr
@@ -286,7 +291,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
             }
 
             decimal reportTotalCashSales = 0;
-            foreach (auditfileCompanyLocationCashregisterEvent auditFileEvent in auditFile.company.location[0].cashregister[0].@event)
+            foreach (auditfileCompanyLocationCashregisterEvent auditFileEvent in auditFile.company.location[0].cashregister[0].@event ?? Enumerable.Empty<auditfileCompanyLocationCashregisterEvent>())
             {
                 // eventText must be 1 to 9999 characters long. eventID is used as the reference so
                 // each finding can be traced to its event.
@@ -362,9 +367,9 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
                 // Only the first closing-day event of each file adds to the grand totals. A file
                 // with no such event, or no report, adds zero.
-                grandTotals.GrandTotalSales += auditFile?.company?.location[0]?.cashregister[0]?.@event?.FirstOrDefault(w => w.eventType == "FiscalPeriodClosingDay")?.eventReport?.reportGrandTotalSales ?? 0;
-                grandTotals.GrandTotalSalesNet += auditFile?.company?.location[0]?.cashregister[0]?.@event?.FirstOrDefault(w => w.eventType == "FiscalPeriodClosingDay")?.eventReport?.reportGrandTotalSalesNet ?? 0;
-                grandTotals.GrandTotalReturn += auditFile?.company?.location[0]?.cashregister[0]?.@event?.FirstOrDefault(w => w.eventType == "FiscalPeriodClosingDay")?.eventReport?.reportGrandTotalReturn ?? 0;
+                grandTotals.GrandTotalSales += auditFile?.company?.location?[0]?.cashregister?[0]?.@event?.FirstOrDefault(w => w.eventType == "FiscalPeriodClosingDay")?.eventReport?.reportGrandTotalSales ?? 0;
+                grandTotals.GrandTotalSalesNet += auditFile?.company?.location?[0]?.cashregister?[0]?.@event?.FirstOrDefault(w => w.eventType == "FiscalPeriodClosingDay")?.eventReport?.reportGrandTotalSalesNet ?? 0;
+                grandTotals.GrandTotalReturn += auditFile?.company?.location?[0]?.cashregister?[0]?.@event?.FirstOrDefault(w => w.eventType == "FiscalPeriodClosingDay")?.eventReport?.reportGrandTotalReturn ?? 0;
             }
 
             return errors;
