@@ -92,7 +92,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
 
             // These transaction codes skip the placeholder payment; every other type always gets
             // at least one payment line, an "Other" line of zero when the document has none.
-            if (!cashTransaction.transType.In("11007", "11010", "11011", "11013", "11014"))
+            if (!Convert.ToInt32((CashTransactionType)Enum.Parse(typeof(CashTransactionType), cashTransaction.transType)).ToString().In("11007", "11010", "11011", "11013", "11014"))
             {
                 if (cashTransaction.payment == null || cashTransaction.payment.Length == 0)
                 {

@@ -662,7 +662,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
             // When the transaction type is not one of these codes, an empty payment list is
             // replaced by one "Other" payment of 0. This way each of those transactions carries at
             // least one payment element.
-            if (tran.transType.In(
+            if (Convert.ToInt32((CashTransactionType)Enum.Parse(typeof(CashTransactionType), tran.transType)).ToString().In(
                 "11007",
                 "11010",
                 "11011",
