@@ -151,10 +151,8 @@ public class SaftStorageConnector
                     keyStringNum = storedDocument.ClosingIdentifier;
                 }
 
-                // The document that starts a new closing is pushed before the closing change is
-                // detected, so with per-closing export it goes into the file of the previous
-                // closing.
-                saftGenerator.PushDocument(storedDocument);
+                // The document that starts a new closing is pushed after the closing change is
+                // handled, so with per-closing export it goes into the file of its own closing.
                 if (storedDocument.ClosingIdentifier != keyStringNum)
                 {
                     keyStringNum = storedDocument.ClosingIdentifier;
@@ -171,6 +169,8 @@ public class SaftStorageConnector
                             new SaftGenerator(_userId, _inCloud, _fiscalClient, _certificatePem, _exportRawData);
                     }
                 }
+
+                saftGenerator.PushDocument(storedDocument);
             }
 
             // Passing null pushes every remaining audit log entry into the last generator.
@@ -205,15 +205,16 @@ public class SaftStorageConnector
     private void _PushAuditlogs(SaftGenerator saftGenerator,
         IEnumerator<AuditLogEntry> enumerator, ref AuditLogEntry auditLogEntry, StoredDocument storedDocument)
     {
-        // auditLogEntry holds the entry that stopped the previous call. It is pushed when the next
-        // call advances past it.
+        // auditLogEntry holds the entry that stopped the previous call. It is pushed at the start
+        // of the next call.
+        if (auditLogEntry != null)
+        {
+            saftGenerator.PushAuditLog(auditLogEntry);
+            auditLogEntry = null;
+        }
+
         while (enumerator.MoveNext())
         {
-            if (auditLogEntry != null)
-            {
-                saftGenerator.PushAuditLog(auditLogEntry);
-            }
-
             auditLogEntry = enumerator.Current;
             
             // Stops at the first null entry or the first entry newer than the document's BookDate;
@@ -225,6 +226,7 @@ public class SaftStorageConnector
             }
 
             saftGenerator.PushAuditLog(auditLogEntry);
+            auditLogEntry = null;
         }
     }
 }

@@ -6,6 +6,7 @@ namespace NorleZo.Fiscalisation.Implementation.Saft.Implementation
     public abstract class BaseSaftGenerator<TResult> where TResult : new()
     {
         private readonly ISaftWorkflowManager _saftWorkflowManager;
+        private int _auditLogEntriesPushed;
 
         protected abstract void WriteReport(TResult report, int fileNum, int totalCount);
 
@@ -53,6 +54,7 @@ namespace NorleZo.Fiscalisation.Implementation.Saft.Implementation
         protected virtual void GenerateSaftReports()
         {
             var fileNum = 0;
+            _auditLogEntriesPushed = 0;
             var totalCount = DocumentRepository.GetClosingCount();
             var documents = DocumentRepository.FetchDocuments();
             foreach (var storedDocument in documents)
@@ -124,14 +126,10 @@ namespace NorleZo.Fiscalisation.Implementation.Saft.Implementation
         /// </summary>
         protected virtual void PushAuditLogs()
         {
-            var entries = LogRepository.GetAuditLog();
+            // Each call reads the log from its start again, so the entries pushed by earlier calls are skipped.
+            var entries = LogRepository.GetAuditLog().Skip(_auditLogEntriesPushed);
             foreach (var auditLogEntry in entries)
             {
-                // The remembered last entry is pushed again before each new entry, so the
-                // extractor's own handling decides whether this repeats it.
-                if(DataExtractor.LastLogEntry != null)
-                    DataExtractor.PushAuditLog(DataExtractor.LastLogEntry);
-
                 if (auditLogEntry == null) return;
                 if (DataExtractor.LastDocumentBookDate != null)
                 {
@@ -141,6 +139,7 @@ namespace NorleZo.Fiscalisation.Implementation.Saft.Implementation
                     }
                 }
                 DataExtractor.PushAuditLog(auditLogEntry);
+                _auditLogEntriesPushed++;
             }
         }
 
