@@ -341,13 +341,13 @@ namespace NorleZo.Fiscalisation.Implementation
             // Both patterns match a forbidden character. Any match at all is an error, so "A-1"
             // fails the default pattern because of the '-'.
             Regex validCharsRegex = new Regex(this.StoreNumberValidCharsRegex);
-            if (validCharsRegex.IsMatch(client.StoreNumber))
+            if (client.StoreNumber != null && validCharsRegex.IsMatch(client.StoreNumber))
             {
                 errorList.Add(new ValidationError(ErrorLevel.Error, "Store number has invalid characters."));
             }
 
             validCharsRegex = new Regex(this.TerminalNumberValidCharsRegex);
-            if (validCharsRegex.IsMatch(client.TerminalNumber))
+            if (client.TerminalNumber != null && validCharsRegex.IsMatch(client.TerminalNumber))
             {
                 errorList.Add(new ValidationError(ErrorLevel.Error, "Terminal number has invalid characters."));
             }

@@ -222,12 +222,12 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
         // Both number checks use a whole-string pattern, so an empty store or terminal number
         // fails with the default pattern.
         var tmp = new System.Text.RegularExpressions.Regex(StoreNumberValidCharsRegex);
-        if (!tmp.IsMatch(client.StoreNumber))
+        if (client.StoreNumber != null && !tmp.IsMatch(client.StoreNumber))
         {
             errorList.Add(new ValidationError(errorLevel, $"Store number has invalid characters.", nameof(client.StoreNumber)));
         }
         tmp = new System.Text.RegularExpressions.Regex(TerminalNumberValidCharsRegex);
-        if (!tmp.IsMatch(client.TerminalNumber))
+        if (client.TerminalNumber != null && !tmp.IsMatch(client.TerminalNumber))
         {
             errorList.Add(new ValidationError(errorLevel, $"Terminal number has invalid characters.", nameof(client.TerminalNumber)));
         }
