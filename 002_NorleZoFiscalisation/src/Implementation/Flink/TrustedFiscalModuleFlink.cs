@@ -370,7 +370,7 @@ namespace NorleZo.Fiscalisation.Implementation.Flink
             Document document, bool reprintDocument = false)
         {
             var list = new List<DocumentValidationError>();
-            _AddErrorsSecured(list, ValidateDocumentCountry(document));
+            _AddErrorsSecured(list, ValidateDocumentCountry(document, reprintDocument));
             _AddErrorsSecured(list, FlinkValidation.ValidateDocument(document));
             return list;
         }
