@@ -279,25 +279,24 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
 				if (clientConfiguration.PrimaryTse.TseDriver == TseDriver.Swissbit)
 				{
-					// TseParameter is dereferenced without a null check here, and a parameter with
-					// a null value throws on Length.
-					Parameter param = clientConfiguration.PrimaryTse.TseParameter.FirstOrDefault(f => f.ParameterName == "adminPin");
+					// A missing parameter list or a parameter without a value skips these checks.
+					Parameter param = clientConfiguration.PrimaryTse.TseParameter?.FirstOrDefault(f => f.ParameterName == "adminPin");
 
-					if (param != null && param.ParameterValue.Length > 5)
+					if (param != null && param.ParameterValue?.Length > 5)
 					{
 						errors.Add(new ValidationError(ErrorLevel.Error, "Admin Pin for swissbit tse must have maximum of 5 characters.", ""));
 					}
 
-					param = clientConfiguration.PrimaryTse.TseParameter.FirstOrDefault(f => f.ParameterName == "adminPuk");
+					param = clientConfiguration.PrimaryTse.TseParameter?.FirstOrDefault(f => f.ParameterName == "adminPuk");
 
-					if (param != null && param.ParameterValue.Length > 6)
+					if (param != null && param.ParameterValue?.Length > 6)
 					{
 						errors.Add(new ValidationError(ErrorLevel.Error, "Admin Pin for swissbit tse must have maximum of 6 characters.", ""));
 					}
 
-					param = clientConfiguration.PrimaryTse.TseParameter.FirstOrDefault(f => f.ParameterName == "timeAdminPin");
+					param = clientConfiguration.PrimaryTse.TseParameter?.FirstOrDefault(f => f.ParameterName == "timeAdminPin");
 
-					if (param != null && param.ParameterValue.Length > 5)
+					if (param != null && param.ParameterValue?.Length > 5)
 					{
 						errors.Add(new ValidationError(ErrorLevel.Error, "Admin Pin for swissbit tse must have maximum of 5 characters.", ""));
 					}
