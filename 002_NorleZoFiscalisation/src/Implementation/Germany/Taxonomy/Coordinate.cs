@@ -67,8 +67,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Taxonomy
                 }
             }
 
-            // Location is dereferenced without a null check here, unlike the address check above.
-            if (model?.Head?.Company?.Location.Address != null)
+            // Location is checked for null here, like the address check above.
+            if (model?.Head?.Company?.Location?.Address != null)
             {
                 var countryCode = ValidationHelper.GetCountryCode(model.Head.Company.Location.Address.CountryCode.ToString());
                 if (countryCode == null)
