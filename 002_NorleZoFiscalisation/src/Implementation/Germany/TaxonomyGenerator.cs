@@ -332,7 +332,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
         /// <summary>
         /// Replaces each per-VAT entry with a new object that keeps only the id and the gross
-        /// amount. Net and VAT are dropped from every line, item and sub-item entry.
+        /// amount. Net and VAT are dropped from every line and item entry, and sub-item entries
+        /// also keep their net amount.
         /// </summary>
         static void _RemoveVatValuesFromTransactions(List<Transaction> transactions)
         {
@@ -368,7 +369,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                             {
                                 if (subItem?.AmountPerVatId != null)
                                 {
-                                    subItem.AmountPerVatId = new VatAmountGrossOrNet { Id = subItem.AmountPerVatId.Id, InclVat = subItem.AmountPerVatId.InclVat};
+                                    subItem.AmountPerVatId = new VatAmountGrossOrNet { Id = subItem.AmountPerVatId.Id, InclVat = subItem.AmountPerVatId.InclVat, ExclVat = subItem.AmountPerVatId.ExclVat};
                                 }
                             }
                         }
@@ -907,7 +908,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                         Quantity = item.Quantity,
                         QuantityFactor = quantityFactor,
                         QuantityMeasure = item.QuantityUnit?.Id,
-                        PricePerUnit = Math.Round(item.GrossValue / item.Quantity, 2),
+                        PricePerUnit = item.Quantity != 0 ? Math.Round(item.GrossValue / item.Quantity, 2) : 0,
                         BaseAmountsPerVatId = vatAmounts,
                         DiscountsPerVatId = vatDiscountAmounts,
                         ExtraAmountsPerVatId = vatExtraAmounts,
