@@ -48,9 +48,8 @@ public sealed class FiskalyConnector : RestServiceClient<AuthenticationResponse,
 
     protected override AuthenticationResponse AuthenticateImplementation(string refreshToken)
     {
-        // Sends the stored token, not the refreshToken argument; a null AuthenticationResponse
-        // would throw here.
-        return Post<AuthenticationResponse>("auth", new { RefreshToken = AuthenticationResponse.RefreshToken });
+        // Sends the refreshToken argument in the body under the "refresh_token" name.
+        return Post<AuthenticationResponse>("auth", new { refresh_token = refreshToken });
     }
 
     /// <summary>
