@@ -509,15 +509,14 @@ public sealed class FiskalyCloud : TseBase
 
         try
         {
-            // If the admin login fails, this returns without closing and without throwing, so the
-            // caller cannot tell it apart from success.
+            // If the admin login fails, the unit is not closed and an exception is thrown.
             _fiskalyConnector.Post($"tss/{_tssId}/admin/auth",
                 new { admin_pin = _fiskalyAdminPin });
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, $"Admin login failed for client {_tssId}. Exception: " + ex.Message);
-            return;
+            throw new InvalidOperationException($"Cannot close Tss {_tssId}, admin login failed.", ex);
         }
 
         var closeTssData = new TssCloseRequest
@@ -560,9 +559,9 @@ public sealed class FiskalyCloud : TseBase
     private Fiskaly.Model.Tss _ConnectFiskaly(bool throwAuthenticationException = false,
         bool throwTssDeletedException = false)
     {
-        // A connector is kept only after a connection attempt that did not throw. After that,
-        // every call returns the cached _tss without asking the service for its state again.
-        if (_fiskalyConnector != null)
+        // A connector is kept only after a connection attempt that did not throw. Once a unit has
+        // been loaded, every call returns the cached _tss without asking the service for its state again.
+        if (_fiskalyConnector != null && _tss != null)
         {
             return _tss;
         }
