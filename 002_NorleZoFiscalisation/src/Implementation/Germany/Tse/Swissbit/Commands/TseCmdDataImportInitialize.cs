@@ -34,8 +34,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
             // A start transaction must carry transaction number 0.
             if (transactionType == TransactionType.TransactionStart && transactionNumber != 0)
                 throw new ArgumentException($"At transaction type {TransactionType.TransactionStart} transaction number must be set to 0.");
-            // Only non-start types check processType, but FormatCommandBytes encodes it for every
-            // type, so a null value throws when the block is built.
+            // Only non-start types check processType; FormatCommandBytes encodes it for every
+            // type, writing a null value as empty.
             if (transactionType != TransactionType.TransactionStart && string.IsNullOrEmpty(processType))
                 throw new ArgumentNullException(nameof(processType));
             // Matching is exact and case-sensitive against the three strings in the condition.
@@ -95,7 +95,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
             ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_transactionNumber, false));
             ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_processDataLength, false));
             ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(_processTypeLength, false));
-            ByteStore.AddRange(Encoding.ASCII.GetBytes(_processType));
+            ByteStore.AddRange(Encoding.ASCII.GetBytes(_processType ?? string.Empty));
             ByteStore.AddRange(ByteArrayConverterBase.GetByteArrayFromNumber(0UL, true));
         }
 
