@@ -47,11 +47,14 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
         }
 
         /// <summary>
-        /// BitConverter writes the int's 4 bytes in host byte order.
+        /// The int's 4 bytes are sent big-endian.
         /// </summary>
         protected override void FormatCommandBytes()
         {
-           ByteStore.AddRange(BitConverter.GetBytes(_clientOffset));
+           var offsetBytes = BitConverter.GetBytes(_clientOffset);
+           if (BitConverter.IsLittleEndian)
+               Array.Reverse(offsetBytes);
+           ByteStore.AddRange(offsetBytes);
         }
 
         public interface ITseCmdListRegisteredClientsResponse : ITseCommandResponse

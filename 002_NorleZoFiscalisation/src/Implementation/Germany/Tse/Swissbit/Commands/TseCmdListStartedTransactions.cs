@@ -58,12 +58,15 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Commands
         }
 
         /// <summary>
-        /// The order is the 4-byte offset (host byte order from BitConverter), then the length
+        /// The order is the 4-byte offset (big-endian), then the length
         /// byte, then the ASCII id.
         /// </summary>
         protected override void FormatCommandBytes()
         {
-            ByteStore.AddRange(BitConverter.GetBytes(_skipTransactionOffset));
+            var offsetBytes = BitConverter.GetBytes(_skipTransactionOffset);
+            if (BitConverter.IsLittleEndian)
+                Array.Reverse(offsetBytes);
+            ByteStore.AddRange(offsetBytes);
             ByteStore.Add(Convert.ToByte(_clientId.Length));
             ByteStore.AddRange(Encoding.ASCII.GetBytes(_clientId));
         }
