@@ -106,7 +106,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status
         public uint LastHeaderBlockIndex { get => GetIntFromByteArray(102, false); }
 
         /// <summary>
-        /// Capped at 100, so the key read from offset 107 ends by byte 206.
+        /// Capped at 100, so the key read from offset 108 ends by byte 207.
         /// </summary>
         public ushort TsePublicKeyLength { get => GetShortFromByteArray(106, true) <= 100 ? GetShortFromByteArray(106, true) : (ushort)100; }
 
@@ -115,7 +115,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status
             // Trailing zero bytes are stripped, so a key whose real last byte is 0x00 comes back
             // shorter.
             get =>
-                ByteArray.Skip(107).Take((int)TsePublicKeyLength).Reverse().SkipWhile(x => x == 0x00).Reverse().ToArray();
+                ByteArray.Skip(108).Take((int)TsePublicKeyLength).Reverse().SkipWhile(x => x == 0x00).Reverse().ToArray();
         }
 
         public string TsePublicKeyString { get => BitConverter.ToString(TsePublicKey, 0).Replace("-", string.Empty).ToLower(); }
