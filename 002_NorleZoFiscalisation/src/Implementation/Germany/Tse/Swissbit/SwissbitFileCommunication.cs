@@ -519,7 +519,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
             var partFileName = "tse_tar." + part.ToString().PadLeft(3, '0');
             var firmwareFile = Path.Combine(Path.GetDirectoryName(_communicationFile), partFileName);
             using var readFileStream = new FileStream(firmwareFile, FileMode.Open, FileAccess.Read, FileShare.None, 0x1000, FileOptions.WriteThrough | FileFlagNoBuffering);
-            for (var i = 0; i < (((part - 1) * (maxTarFileSize)) + (int)exportSize % (maxTarFileSize)) / 512; i++)
+            for (var i = 0; i < (part < parts || testSize % maxTarFileSize == 0 ? maxTarFileSize : testSize % maxTarFileSize) / 512; i++)
             {
                 var chunk = new byte[512];
                 var exportedPart = readFileStream.Read(chunk, 0, 512);
@@ -531,7 +531,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
                     break;
                 }
 
-                if (Convert.ToUInt64((part - 1) * (maxTarFileSize) + i) > exportSize)
+                if (Convert.ToUInt64((long)(part - 1) * (maxTarFileSize) + i) > exportSize)
                 {
                     break;
                 }
