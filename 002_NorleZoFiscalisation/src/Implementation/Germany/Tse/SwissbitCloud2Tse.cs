@@ -145,8 +145,15 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
             {
                 _tseApi.RegisterClient(new TseRegisterClientRequest(uniqueCashRegisterId));
                 // Updates the cached state directly, which avoids a second status request after
-                // registration.
-                _tseState.InitializationState = TseInitializationState.Initialized;
+                // registration; without a cached state the status is loaded instead.
+                if (_tseState != null)
+                {
+                    _tseState.InitializationState = TseInitializationState.Initialized;
+                }
+                else
+                {
+                    _CheckTseState();
+                }
             }
         }
 
@@ -278,6 +285,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
                 throw new ArgumentNullException(nameof(clientId));
             }
 
+            _EnsureTseState();
+
             var startTransactionResponse = _tseApi.StartTransaction(new StartTransactionRequest(UniqueCashRegisterId, "", processType));
 
             if (startTransactionResponse == null)
@@ -319,6 +328,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
             {
                 throw new ArgumentNullException(nameof(clientId));
             }
+
+            _EnsureTseState();
 
             // Process data is sent base64-encoded from its UTF-8 bytes; a null ProcessData makes
             // GetBytes throw.
@@ -375,6 +386,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
             {
                 throw new ArgumentNullException(nameof(clientId));
             }
+
+            _EnsureTseState();
 
             // A cancellation is sent as a finish of the same transaction number with empty process
             // data; lastRevision is not used.
@@ -461,6 +474,23 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
                 _logger.LogError(e, "Error connecting to swissbit.");
                 Status = TseStatus.Critical;
                 throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads the device state when it is not cached yet, so a transaction is only sent once
+        /// the state needed for the response is available.
+        /// </summary>
+        private void _EnsureTseState()
+        {
+            if (_tseState == null)
+            {
+                _CheckTseState();
+            }
+
+            if (_tseState == null)
+            {
+                throw new InvalidOperationException("TSE state could not be loaded.");
             }
         }
 
