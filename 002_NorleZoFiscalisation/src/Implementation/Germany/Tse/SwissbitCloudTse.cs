@@ -254,6 +254,11 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
                     this.TseSerial = this._configuredTseSerial;
                     this.Status = TseStatus.Disconnected;
                 }
+                catch (Exception ex) when (ex is InvalidOperationException || ex is NullReferenceException)
+                {
+                    this.TseSerial = this._configuredTseSerial;
+                    this.Status = TseStatus.Disconnected;
+                }
             }
             else
             {
