@@ -4,19 +4,19 @@ using Newtonsoft.Json;
 namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
 {
     /// <summary>
-    /// Get-only properties with no constructor, so every instance keeps the default values unless
+    /// Properties with private setters and no constructor, so every instance keeps the default values unless
     /// Newtonsoft.Json fills them during deserialization.
     /// </summary>
     public class TseInformation
     {
         //Amount of open transaction i.e. Transactions not finished for TSE yet.
-        public int MaxOpenTransactions { get; }
+        [JsonProperty] public int MaxOpenTransactions { get; private set; }
         //Amount of registered cash register for TSE
-        public int MaxRegisteredCashRegister { get; }
+        [JsonProperty] public int MaxRegisteredCashRegister { get; private set; }
 
-        public DateTime CertificateExpirationDate { get; }
+        [JsonProperty] public DateTime CertificateExpirationDate { get; private set; }
         //How many signature left.
-        public int RemainingSignatures { get; }
+        [JsonProperty] public int RemainingSignatures { get; private set; }
     }
 
 }
