@@ -3,8 +3,8 @@ using NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communicatio
 namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communication.AnswerData
 {
     /// <summary>
-    /// Reads the status reply without checking Error, so a failed reply whose body is missing may
-    /// run past the buffer. Per-period amounts are 32-bit, and the Gt totals are 64-bit.
+    /// Reads the status reply body only when bytes follow the error code, so a failed reply without
+    /// a body stops after the code. Per-period amounts are 32-bit, and the Gt totals are 64-bit.
     /// </summary>
     internal class GetStatusAnswerData : SimpleAnswerData
     {
@@ -27,6 +27,11 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
         public override void Parse(byte[] answerBytes, ref uint offset, ConditionalParsing conditionalParsing = null)
         {
             base.Parse(answerBytes, ref offset);
+
+            // answerBytes is the whole reply: a refused reply without a body holds after its error
+            // code only the status block (23 bytes), the protocol error and the CRC (28 bytes).
+            if (Error != LithuaniaSecurityModuleErrorCode.OK && answerBytes.Length - offset <= 28)
+                return;
 
             PositiveAmount      = ByteArrayHelper.ToUint(answerBytes, ref offset);
             VatPositiveAmount   = ByteArrayHelper.ToUint(answerBytes, ref offset);
