@@ -174,7 +174,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 {
                     fiscalDay.fiscalDay.documentFiscalAmounts.discountsAdditions = new DiscountsAdditions()
                     {
-                        totalSalesAmountWithoutDiscountAddition = _RoundIeka(fiscalDay.fiscalDay.documentFiscalAmounts.salesOperationData.totalSalesAmount + discountTotalAmount + additionsTotalAmount),
+                        totalSalesAmountWithoutDiscountAddition = _RoundIeka(fiscalDay.fiscalDay.documentFiscalAmounts.salesOperationData.totalSalesAmount + discountTotalAmount - additionsTotalAmount),
                     };
 
                     if (discountsNumber != 0)
