@@ -67,8 +67,8 @@ public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleIm
             fileVersion = "i.EKA SM 1.2.",
 
 
-            softwareCompanyName = client.CashRegister.Software.Brand,
-            softwareName = client.CashRegister.Software.SoftwareCompany,
+            softwareCompanyName = client.CashRegister.Software.SoftwareCompany,
+            softwareName = client.CashRegister.Software.Brand,
             softwareVersion = client.CashRegister.Software.Version,
 
 
