@@ -88,10 +88,10 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         }, false)
                                                select new OtherCashCollectionOperation
                                                {
-                                                 // The direction comes from the sign of the VAT
+                                                 // The direction comes from the sign of the gross
                                                  // amount, while the reported amount is always the
                                                  // absolute gross amount.
-                                                 collectionDirection = (p.VatAmount >= decimal.Zero)
+                                                 collectionDirection = (p.GrossAmount >= decimal.Zero)
                         ? Direction.IN
                         : Direction.OUT,
                                                  collectionType = "1",
