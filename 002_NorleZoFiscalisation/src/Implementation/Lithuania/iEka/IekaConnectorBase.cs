@@ -14,7 +14,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.iEka
         /// <summary>
         /// Each store holds the production URL first and the test URL second.
         /// </summary>
-        public static UrlStore ServiceCompanyService = new UrlStore("https://ieka-ws.vmi.lt/ieka-servic/services/v1/serviceCompanyWs", "https://ieka-ws-demo.vmi.lt/services/v1/serviceCompanyWs");
+        public static UrlStore ServiceCompanyService = new UrlStore("https://ieka-ws.vmi.lt/services/v1/serviceCompanyWs", "https://ieka-ws-demo.vmi.lt/services/v1/serviceCompanyWs");
         public static UrlStore CashRegisterRegistrationService = new UrlStore("https://ieka-ws.vmi.lt/services/v1/serviceCompanyCashRegisterWs", "https://ieka-ws-demo.vmi.lt/services/v1/serviceCompanyCashRegisterWs");
         public static UrlStore CashRegisterSecurityModuleService = new UrlStore("https://ieka-cr-ws.vmi.lt/services/v1/cashRegisterDataManagementSMWs", "https://ieka-cr-ws-demo.vmi.lt/services/v1/cashRegisterDataManagementSMWs");
         public static UrlStore DataSendService = new UrlStore("https://ieka-cr-ws.vmi.lt/services/v1/uploaderWs", "https://ieka-cr-ws-demo.vmi.lt/services/v1/uploaderWs");
