@@ -244,8 +244,8 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 cashRegisterRegistrationNo = clientConfig.CashRegisterRegistrationNo,
                 securityModuleRegistrationNo = clientConfig.SecurityModuleRegistrationNo,
                 fileVersion = "i.EKA SM 1.2.",
-                softwareCompanyName = client.CashRegister.Software.Brand,
-                softwareName = client.CashRegister.Software.SoftwareCompany,
+                softwareCompanyName = client.CashRegister.Software.SoftwareCompany,
+                softwareName = client.CashRegister.Software.Brand,
                 softwareVersion = client.CashRegister.Software.Version,
                 registrationNumber = client.CompanyBusinessIdenticationNumber,
                 VATRegistrationNumber = (client.CompanyVatNumber.ToUpper().StartsWith("LT") ? client.CompanyVatNumber : null)
