@@ -131,9 +131,9 @@ namespace NorleZo.Fiscalisation.Implementation.Poland
         {
             get
             {
-                // Payment types are taken from the Bulgarian mapping keys, not from
+                // Payment types are taken from the keys of
                 // PolandValidation.SupportedPaymentsMapping.
-                return BulgarianValidation.SupportedPaymentsMapping.Keys.ToList();
+                return PolandValidation.SupportedPaymentsMapping.Keys.ToList();
             }
         }
 
