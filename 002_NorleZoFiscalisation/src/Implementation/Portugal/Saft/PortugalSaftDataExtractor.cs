@@ -43,7 +43,7 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
             _saftDocument.GeneralInfo.SoftwareCertificateNumber = _clientConfiguration.SoftwareCertificateNumber;
             _saftDocument.GeneralInfo.CashVatSchema = _clientConfiguration.CashVatSchemaApplied;
             // Begin and end dates come from the tracked book dates, not the requested range,
-            // except when the extraction type is Undefined.
+            // except when the extraction type is Undefined or no document was pushed.
             _saftDocument.GeneralInfo.FromDate = GetBeginDate();
             _saftDocument.GeneralInfo.ToDate = GetEndDate();
             _saftDocument.GeneralInfo.BusinessSector = _fiscalClient.BusinessSector;
@@ -84,6 +84,11 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
 
         private DateTime GetBeginDate()
         {
+            if (_minDocDate == DateTimeOffset.MaxValue)
+            {
+                return FromDate.Date;
+            }
+
             var dateTime = _minDocDate.Date;
 
             if (DataExtractionType == SaftDataExtractionTypesEnum.Daily)
@@ -103,6 +108,11 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal.Saft
 
         private DateTime GetEndDate()
         {
+            if (_maxDocDate == DateTimeOffset.MinValue)
+            {
+                return ToDate.Date;
+            }
+
             var dateTime = _maxDocDate.Date;
 
             if (DataExtractionType == SaftDataExtractionTypesEnum.Daily)
