@@ -75,6 +75,7 @@ public class SaftStorageConnector
             ZipEntry entry;
             while ((entry = zip.GetNextEntry()) != null)
             {
+                if (!entry.IsFile || !entry.Name.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)) continue;
                 // The final true leaves the zip stream open, so disposing the reader does not
                 // close it before the next GetNextEntry.
                 using (var streamReader = new StreamReader(zip, Encoding.UTF8, true, 512, true))

@@ -29,6 +29,7 @@ namespace NorleZo.Fiscalisation.Implementation.Saft.Helpers
                 ZipEntry zipEntry;
                 while ((zipEntry = inputStream.GetNextEntry()) != null)
                 {
+                    if (!zipEntry.IsFile || !zipEntry.Name.EndsWith(".xml", StringComparison.OrdinalIgnoreCase)) continue;
                     // leaveOpen true keeps the zip stream usable for the next entry. UTF-8 is only
                     // the fallback when no byte order mark is found.
                     using (var streamReader = new StreamReader(inputStream, System.Text.Encoding.UTF8, true, 512, true))
