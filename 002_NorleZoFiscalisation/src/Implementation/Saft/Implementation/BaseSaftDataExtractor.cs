@@ -167,8 +167,11 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
         ResetPreProcess();
 
         _saftDocument = new SaftDocument();
+        _saftDocument.GeneralInfo.FromDate = FromDate;
+        _saftDocument.GeneralInfo.ToDate = ToDate;
         HasPushedDocument = false;
         LastDocumentBookDate = null;
+        LastLogEntry = null;
 
         ResetPostProcess();
     }
@@ -177,6 +180,11 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
     protected virtual void HandleEndOfDayDocument(StoredDocument storedDocument)
     {
         var cashReportIdentifier = storedDocument.ClosingIdentifier;
+
+        if (_saftDocument.ClosingsEvents.ContainsKey(cashReportIdentifier))
+        {
+            return;
+        }
 
         _saftDocument.GrandTotalSales.AddOnlyNew(cashReportIdentifier, new SaftGrandTotal());
 
@@ -249,6 +257,11 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
         if (!_saftDocument.ResponseAdditionalFields.ContainsKey(documentGuid))
         {
             _saftDocument.ResponseAdditionalFields.Add(documentGuid, new Dictionary<string, object>());
+        }
+
+        if (fiscalResponse == null)
+        {
+            return;
         }
 
         foreach (var additionalField in fiscalResponse.AdditionalFields)
