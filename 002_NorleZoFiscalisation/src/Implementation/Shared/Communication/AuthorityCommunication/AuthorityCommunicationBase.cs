@@ -275,8 +275,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCom
             // produces a result.
             T result = default;
 
-            // A fresh error object is used so a later chunk only overwrites it when the country
-            // implementation reports an error.
+            // A fresh error object is used so the error stays empty when there are no chunks;
+            // each chunk replaces it with its own outcome.
             error = new CommunicationsErrorResponse();
             foreach (var chunk in chunkedDocuments)
             {
@@ -291,10 +291,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCom
                     var requestIdentifier = Guid.NewGuid();
                     var responseToSend = _countrySpecificImplementation.SendData(new DocumentIdentifiersToSend(chunk), currentDocumentIdentifier, requestIdentifier);
                     response = responseToSend.Response;
-                    if (responseToSend.Error != null)
-                    {
-                        error = responseToSend.Error;
-                    }
+                    error = responseToSend.Error ?? new CommunicationsErrorResponse();
                     var errorResult = error.GetErrorType();
                     // Connection and server errors stop the whole loop: later chunks are not sent
                     // and all documents stay Queued for a retry.
