@@ -208,8 +208,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
 							new Dictionary<string, object>(), out _);
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					LogError(ex);
 				}
 
 				// The stop flag is checked only after this sleep, so stopping waits for it.
@@ -235,8 +236,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
 						_ = asynchronousCommunication.PollForResults(new Dictionary<string, object>(), out _);
 					}
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					LogError(ex);
 				}
 
 				Thread.Sleep(_authorityResponsePollInterval);
