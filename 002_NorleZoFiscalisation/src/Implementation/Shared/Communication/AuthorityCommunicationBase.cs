@@ -951,6 +951,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
 
                     _pollingServiceIsOffline = true;
                     specific.RespondToPollingConnectionError(additionalData);
+                    return result;
                 }
                 else if (error is {StatusCode: >= 500})
                 {
@@ -965,6 +966,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
                     _pollingServiceIsOffline = true;
 
                     specific.RespondToPollingConnectionError(additionalData);
+                    return result;
                 }
                 else
                 {
