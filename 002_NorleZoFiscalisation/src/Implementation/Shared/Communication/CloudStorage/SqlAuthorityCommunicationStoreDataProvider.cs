@@ -195,8 +195,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
         }
 
         /// <summary>
-        /// A batch is found only when at least one document of this till points to it. The INNER
-        /// JOIN is what ties the batch to the till.
+        /// A batch is found only when at least one document of this till points to it. The EXISTS
+        /// test is what ties the batch to the till.
         /// </summary>
         public DtoAuthComGroupMetaData GetGroupMetaData(Guid terminalId, long groupId)
         {
@@ -216,8 +216,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
                 return connection.QuerySingleOrDefault<DtoAuthComGroupMetaData>(
                     @"
                     SELECT g.* FROM DocumentStore.DocAuthComGroupMetaData g
-                    INNER JOIN DocumentStore.DocAuthComMetaData m ON m.DocAuthComGroupMetaDataId = g.DocAuthComGroupMetaDataId
-                    WHERE m.TerminalId = @TerminalId 
+                    WHERE EXISTS (SELECT 1 FROM DocumentStore.DocAuthComMetaData m WHERE m.DocAuthComGroupMetaDataId = g.DocAuthComGroupMetaDataId
+                    AND m.TerminalId = @TerminalId)
                     AND g.DocAuthComGroupMetaDataId = @DocAuthComGroupMetaDataId",
                     new { TerminalId = terminalId, DocAuthComGroupMetaDataId = groupId }
                 );
@@ -245,8 +245,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
                 return connection.QuerySingleOrDefault<DtoAuthComGroupMetaData>(
                     @"
                     SELECT g.* FROM DocumentStore.DocAuthComGroupMetaData g
-                    INNER JOIN DocumentStore.DocAuthComMetaData m ON m.DocAuthComGroupMetaDataId = g.DocAuthComGroupMetaDataId
-                    WHERE m.TerminalId = @TerminalId 
+                    WHERE EXISTS (SELECT 1 FROM DocumentStore.DocAuthComMetaData m WHERE m.DocAuthComGroupMetaDataId = g.DocAuthComGroupMetaDataId
+                    AND m.TerminalId = @TerminalId)
                     AND g.RequestGuid = @RequestGuid",
                     new { TerminalId = terminalId, RequestGuid = responseIdentifier }
                 );
