@@ -308,7 +308,7 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         Assert.Equal(12.10m, summary.VatDetails.Single(v => decimal.Parse(v.VatRate, System.Globalization.CultureInfo.InvariantCulture) == 21m).AmountOfSales);
         var today = TimeZoneInfo.ConvertTime(DateTimeOffset.Now, Vilnius).Date;
         var detail = await _service.Get<LithuaniaFiscalReportDetailed>(HttpMethod.Get, route + $"fiscal-report-date-detail?fromDate={today.AddDays(-1):yyyy-MM-dd}&tillDate={today.AddDays(1):yyyy-MM-dd}");
-        Assert.Equal(new[] { 1, 2 }, detail.ZReportDetails.Select(z => z.FiscalDayDocument.documentHeader.specificDocumentTypeNumber.fiscalDayNumber));
+        Assert.Equal(new[] { 2, 1 }, detail.ZReportDetails.Select(z => z.FiscalDayDocument.documentHeader.specificDocumentTypeNumber.fiscalDayNumber));
 
         // after the Z report the certificates may change: they are valid, so nothing new is registered with i.EKA
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Post, route + "certificate-update")).StatusCode);

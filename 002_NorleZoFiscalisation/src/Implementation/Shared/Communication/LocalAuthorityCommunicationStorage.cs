@@ -387,8 +387,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
             string destinationFileFullPath;
             // Without a request identifier the note is kept in the queue next to the document.
             // With one, it goes into a journal folder for the current year. When requestIdentifier
-            // is null, documentIdentifier is non-null and non-empty because of the check above.
-            if (requestIdentifier == null)
+            // is null or empty, documentIdentifier is non-null and non-empty because of the check above.
+            if (requestIdentifier == null || requestIdentifier == Guid.Empty)
             {
                 var destinationFileName = _GetFileNameWithUniqueTimestamp(_queueFolderPath, documentIdentifier.Value, DateTimeOffset.UtcNow, FiscalStatusFileExtension.Journal);
                 destinationFileFullPath = destinationFileName;
@@ -402,9 +402,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
                 destinationFileFullPath = destinationFileName;
             }
             FileOperation.WriteAllTextWithoutBuffering(destinationFileFullPath, content);
-            // Every journal note is uploaded as a queue-type note, whichever branch was taken
-            // above.
-            UploadFileToCloud(destinationFileFullPath, true);
+            // A note kept in the queue is uploaded as a queue-type note, any other as a journal
+            // note.
+            UploadFileToCloud(destinationFileFullPath, requestIdentifier == null || requestIdentifier == Guid.Empty);
         }
 
         public override IEnumerable<AuthorityJournalEntry> GetQueuedDocumentJournalContent(Guid documentIdentifier)
@@ -1092,9 +1092,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
 
             var dateString = fileParts[0];
             // The format has no offset part and the provider is null, so the value is parsed as
-            // local time with the current culture. The names are written from UtcNow, so the
-            // result can carry a local offset while its clock digits are UTC.
-            if (!DateTimeOffset.TryParseExact(dateString, "yyyyMMddHHmmssfff", null, System.Globalization.DateTimeStyles.None, out DateTimeOffset documentDateTimeUtc))
+            // UTC with the current culture, matching names written from UtcNow.
+            if (!DateTimeOffset.TryParseExact(dateString, "yyyyMMddHHmmssfff", null, System.Globalization.DateTimeStyles.AssumeUniversal, out DateTimeOffset documentDateTimeUtc))
             {
                 throw new InvalidCastException($"DateTime prefix '{dateString}' in file name '{deliveredFileName}' does not match expected format.");
             }

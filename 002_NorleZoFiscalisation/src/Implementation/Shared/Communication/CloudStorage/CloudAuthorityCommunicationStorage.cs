@@ -102,9 +102,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
                 throw new ArgumentException("Both document and response identifiers must not be empty.", nameof(documentIdentifier));
             }
 
-            // A request id that has a value but is Guid.Empty also takes the group branch, not
-            // this one.
-            if (!requestIdentifier.HasValue)
+            // A request id that is Guid.Empty counts as missing, as in the local storage.
+            if (!requestIdentifier.HasValue || requestIdentifier == Guid.Empty)
             {
                 // Only documents not yet grouped are looked up here, so a journal entry for an
                 // accepted document without a request id throws.
