@@ -184,7 +184,7 @@ public abstract class TrustedFiscalModuleFlink<TClientConfiguration, TRequiredAt
         var validationErrors = new List<DocumentValidationError>();
 
         // Country checks run first, then the shared Flink checks, so country errors lead the list.
-        _AddErrorsSecured(validationErrors, this.ValidateDocumentCountry(document));
+        _AddErrorsSecured(validationErrors, this.ValidateDocumentCountry(document, reprintDocument));
         _AddErrorsSecured(validationErrors, FlinkValidation.ValidateDocument(document));
 
         return validationErrors;
