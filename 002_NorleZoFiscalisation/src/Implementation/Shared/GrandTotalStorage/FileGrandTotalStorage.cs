@@ -49,6 +49,11 @@ public class FileGrandTotalStorage : GrandTotalStorageBase
         // Escaping keeps identifiers containing path characters inside _basePath; for example
         // "a/b" becomes "a%2Fb.json".
         var safeIdentifier = Uri.EscapeDataString(identifier) + ".json";
+        // A bare '%' followed by a non-hex letter is never produced by escaping, so this name is unique.
+        if (string.Equals(safeIdentifier, IDENTIFIERS_FILE_NAME, StringComparison.OrdinalIgnoreCase))
+        {
+            safeIdentifier = "%" + safeIdentifier;
+        }
         return Path.Combine(_basePath, safeIdentifier);
     }
 
