@@ -65,7 +65,7 @@ public class WormHardwareDeviceDll : WormStatus, IWormHardware, IWormStatus
 
     public int GetRemainingSpace()
     {
-        return GetRemainingBlocks() * DataBlockSize;
+        return (int)Math.Min((long)GetRemainingBlocks() * DataBlockSize, int.MaxValue);
     }
 
     public string GetVersion()

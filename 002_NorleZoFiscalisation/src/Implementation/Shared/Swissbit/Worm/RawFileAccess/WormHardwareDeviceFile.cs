@@ -158,8 +158,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.RawFileAcces
         public int GetRemainingSpace()
         {
             int blocks = this.GetRemainingBlocks();
-            // Overflows int when more than 4194303 blocks remain.
-            return blocks * DataBlockSize;
+            // Computed in long and capped at int.MaxValue when more than 4194303 blocks remain.
+            return (int)Math.Min((long)blocks * DataBlockSize, int.MaxValue);
         }
 
         public string GetVersion()
