@@ -129,9 +129,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.Status
         /// </summary>
         public CardStateProtectionFlag CardStateProtection
         {
-            // Byte 57 lies past the 56-byte minimum, so a 56- or 57-byte status would not reach
-            // it; RefreshStatus() with no arguments always supplies 512 bytes.
-            get { return (CardStateProtectionFlag)ByteArray[57]; }
+            // Byte 57 lies past the 56-byte minimum, so a 56- or 57-byte status reads as the
+            // default flag; RefreshStatus() with no arguments always supplies 512 bytes.
+            get { return ByteArray.Length > 57 ? (CardStateProtectionFlag)ByteArray[57] : default(CardStateProtectionFlag); }
         }
 
         /// <summary>
