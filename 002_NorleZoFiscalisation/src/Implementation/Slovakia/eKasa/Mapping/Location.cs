@@ -4,6 +4,7 @@ using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Slovakia.eKasa;
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
@@ -65,8 +66,8 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
             // GPS wins only when both axes are present and parse as decimals; if either one is
             // missing or unparsable, the store or company address is used instead.
             if (gpsAxisX != null && gpsAxisY != null &&
-                decimal.TryParse(gpsAxisX, out decimal longitude) &&
-                decimal.TryParse(gpsAxisY, out decimal latitude))
+                decimal.TryParse(gpsAxisX, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal longitude) &&
+                decimal.TryParse(gpsAxisY, NumberStyles.Float, CultureInfo.InvariantCulture, out decimal latitude))
             {
                 // GpsAxisX is stored as the longitude and GpsAxisY as the latitude.
                 return new GpsCType() {  AxisX = longitude, AxisY = latitude };
