@@ -79,20 +79,16 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
                 throw new ValidationException(exceptionMessage);
             }
 
-            // The blob name comes from the record time to the millisecond, e.g. 2024-03-05
-            // 14:07:09.123 gives chainingTrail/20240305140709123.dat; two records in the same
-            // millisecond get the same name.
-            var blobFileName = $"{BlobFolder}/{record.RecordDateTime:yyyyMMddHHmmssfff}.dat";
+            // The blob name comes from the record time to the millisecond plus a unique suffix,
+            // e.g. 2024-03-05 14:07:09.123 gives chainingTrail/20240305140709123_<guid>.dat; two
+            // records in the same millisecond get different names.
+            var blobFileName = $"{BlobFolder}/{record.RecordDateTime:yyyyMMddHHmmssfff}_{Guid.NewGuid():N}.dat";
 
             var chainingTrailModel = new ChainingTrailModel()
             {
                 TerminalId = _uniqueClientId,
                 BlobFileName = blobFileName
             };
-
-            // The index row is written before the blob, so if the upload fails, FetchLast points
-            // at a blob that may be missing or hold an older record.
-            _dataProvider.InsertChainTrailRecord(chainingTrailModel);
 
             StringBuilder sb = new StringBuilder();
             // The stored line is "<time>.<Base64Url of the UTF-8 data>", the form FetchLast parses
@@ -109,6 +105,10 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
 
                 sw.Flush();
             }
+
+            // The index row is written after the blob, so FetchLast only points at a blob that
+            // was uploaded.
+            _dataProvider.InsertChainTrailRecord(chainingTrailModel);
         }
 
         public void UpdateCloudCredentials(string cloudApiKey, string cloudApiSecret)
