@@ -105,9 +105,8 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
             foreach (string f in sortedFiles)
             {
                 string content = File.ReadAllText(f);
-                // documentIdentifier is used as a regex pattern, so characters such as '.' act as
-                // regex operators.
-                if (Regex.IsMatch(content, "<NumFactura>" + documentIdentifier + "</NumFactura>") || Regex.IsMatch(content, "<NumSerieFactura>" + documentIdentifier + "</NumSerieFactura>"))
+                // documentIdentifier is escaped, so characters such as '.' are matched literally.
+                if (Regex.IsMatch(content, "<NumFactura>" + Regex.Escape(documentIdentifier) + "</NumFactura>") || Regex.IsMatch(content, "<NumSerieFactura>" + Regex.Escape(documentIdentifier) + "</NumSerieFactura>"))
                 {
                     string fileNamePart = Path.GetFileName(f);
                     string[] fileParts = fileNamePart.Split('_');
