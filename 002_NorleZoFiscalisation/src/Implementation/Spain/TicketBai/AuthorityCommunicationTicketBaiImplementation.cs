@@ -179,8 +179,8 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                         foreach (var validationResult in response.Salida.ResultadosValidacion)
                         {
                             // Code "008" is logged but not counted, so a reply whose only
-                            // validation results are "008" falls through to the final return with
-                            // an empty identifier, not fatal and not registered.
+                            // validation results are "008" is treated as accepted and takes the
+                            // identifier from the reply.
                             if (validationResult.Codigo != "008")
                                 errors++;
                             Logger.LogInformation($"TicketBai result: {validationResult.Codigo}:{validationResult.Descripcion}.");
@@ -195,6 +195,12 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                             {
                                 throw new InvalidOperationException(errorText);
                             }
+                        }
+                        else
+                        {
+                            ticketBaiIdentifier = response.Salida?.IdentificadorTBAI;
+                            fatalError = false;
+                            documentRegistered = true;
                         }
                     }
                     else
@@ -339,6 +345,11 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                 request.AddParameter("Content-Length", contentLength, RestSharp.ParameterType.HttpHeader);
                 request.AddParameter("eus-bizkaia-n3-version", "1.0", RestSharp.ParameterType.HttpHeader);
                 request.AddParameter("eus-bizkaia-n3-content-type", "application/xml", RestSharp.ParameterType.HttpHeader);
+                int ejercicio;
+                if (!int.TryParse(TicketBaiHelpers.ExtractFechaExpedicionFactura(_GetTicketBaiFromIdentifier(AuthorityCommunicationStorage.GetDocumentContent(documentIdentifires.DocumentIdentifiers.First()).RawData), "yyyy"), out ejercicio))
+                {
+                    ejercicio = DateTimeOffset.Now.Year;
+                }
                 // The Bizkaia gateway expects this metadata as JSON in the eus-bizkaia-n3-data
                 // header. In test mode fixed NIF and name values replace the company's data.
                 var lroeHeaderMessage = new NorleZo.Fiscalisation.Implementation.Spain.TicketBai.Bizkaia.LroeBizkaia()
@@ -357,7 +368,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                     drs = new Bizkaia.LroeBizkaiaDrs()
                     {
                         mode = "240", // Fixed (old LROE model?)
-                        ejer = DateTime.Now.Year.ToString()
+                        ejer = ejercicio.ToString()
                     }
                 };
 
