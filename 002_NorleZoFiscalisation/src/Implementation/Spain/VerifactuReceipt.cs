@@ -536,8 +536,8 @@ public class VerifactuReceipt
         
         if (lastCreateDate != null && lastNumSeries != null)
         {
-            // The pagination date is checked in yyyy-MM-dd, which is also the form sent in
-            // ClavePaginacion.
+            // The pagination date is checked in yyyy-MM-dd and sent in ClavePaginacion as
+            // dd-MM-yyyy.
             if (!IsStringDateValid(lastCreateDate, "yyyy-MM-dd"))
             {
                 throw new Exception("lastCreateDate must be in format 'yyyy-MM-dd'");
@@ -545,7 +545,7 @@ public class VerifactuReceipt
             clavePaginacion = new IRCompliance.IDFacturaExpedidaBCType()
             {
                 IDEmisorFactura = client.CompanyTaxNumber, // required for every invoice
-                FechaExpedicionFactura = lastCreateDate,
+                FechaExpedicionFactura = DateTime.ParseExact(lastCreateDate, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture),
                 NumSerieFactura = lastNumSeries
             };
         }
@@ -599,8 +599,8 @@ public class VerifactuReceipt
                 {
                     Item = new IRCompliance.RangoFechaExpedicionType()
                     {
-                        Desde = IssueDateStart,
-                        Hasta = issueDateEnd
+                        Desde = DateTime.ParseExact(IssueDateStart, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture),
+                        Hasta = DateTime.ParseExact(issueDateEnd, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture)
                     }
                 },
                 NumSerieFactura = invoiceNumber, // not enough documentation on this
@@ -612,14 +612,13 @@ public class VerifactuReceipt
                 RefExterna = externalInvoiceNumber, // not enough documentation on this
                 SistemaInformatico = new IRCompliance.SistemaInformaticoType()
                 {
-                    NombreRazon = client.CompanyName, // Software company name
+                    NombreRazon = SpainFiscalProperties.SoftwareCompanyName, // Software company name
                     Item = new IRCompliance.IDOtroType() // Software company ID
                     {
                         CodigoPais =
-                            (IRCompliance.CountryType2)Enum.Parse(typeof(IRCompliance.CountryType2),
-                                FiscalCountryMapper.GetIsoAlpha2CountryCode(client.FiscalCountry).ToUpper()),
+                            (IRCompliance.CountryType2)SpainFiscalProperties.SoftwareCompanyCountry,
                         IDType = IRCompliance.PersonaFisicaJuridicaIDTypeType.Item02,
-                        ID = client.CompanyTaxNumber,
+                        ID = SpainFiscalProperties.SoftwareCompanyTaxNumber, // Software company tax number
                     },
                     NombreSistemaInformatico = client.CashRegister.Software.Brand, // Software company name
                     IdSistemaInformatico = SpainFiscalProperties.IdSistemaInformatico, // Software ID
