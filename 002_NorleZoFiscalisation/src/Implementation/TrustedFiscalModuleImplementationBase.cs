@@ -803,7 +803,7 @@ namespace NorleZo.Fiscalisation.Implementation
                     // The whole certificate file is turned back into Base64 because the PFX helper
                     // reads the same Base64 text that the cloud delivers and that
                     // DownloadSignatureCertificate writes to disk after decoding.
-                    certificateBase64 = Convert.ToBase64String(ms.GetBuffer());
+                    certificateBase64 = Convert.ToBase64String(ms.ToArray());
                 }
             }
 
@@ -864,12 +864,14 @@ namespace NorleZo.Fiscalisation.Implementation
 
         protected object GetLockObjectForClient(Guid clientId)
         {
-            // This uses a plain dictionary without a lock, so each client id gets one lock object
-            // only as long as calls do not overlap.
-            if (!LockObjects.ContainsKey(clientId))
-                LockObjects.Add(clientId, new object());
+            // Access to the dictionary is serialized, so each client id gets exactly one lock object.
+            lock (LockObjects)
+            {
+                if (!LockObjects.ContainsKey(clientId))
+                    LockObjects.Add(clientId, new object());
 
-            return LockObjects[clientId];
+                return LockObjects[clientId];
+            }
 
         }
 
@@ -1139,10 +1141,10 @@ namespace NorleZo.Fiscalisation.Implementation
                 if (document.DocumentReference != null)
                     referenceList.Add(document.DocumentReference);
 
-                // This assumes Positions is not null, unlike ValidateDocument, which checks for
-                // null first.
-                referenceList.AddRange(document.Positions.Where(w => w.PositionReference != null)
-                    .Select(s => s.PositionReference));
+                // Positions may be null, as in ValidateDocument, which checks for null first.
+                if (document.Positions != null)
+                    referenceList.AddRange(document.Positions.Where(w => w.PositionReference != null)
+                        .Select(s => s.PositionReference));
 
                 if (referenceList.Count > 1)
                 {
