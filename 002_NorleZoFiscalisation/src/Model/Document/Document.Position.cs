@@ -466,12 +466,13 @@ namespace NorleZo.Fiscalisation.Model.Document
         public string Caption { get; set; }
 
         /// <summary>
-        /// Negates only the values; discounts are left unchanged here.
+        /// Negates the values and reverts each discount; a null discount list is skipped.
         /// </summary>
         public override void Revert()
         {
             BaseValue *= -1;
             Value *= -1;
+            Discounts?.ForEach((f) => f.Revert());
         }
 
         public override string ToString()

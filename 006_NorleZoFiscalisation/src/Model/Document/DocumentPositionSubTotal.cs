@@ -40,7 +40,7 @@ namespace NorleZo.Fiscalisation.Model.Document
         public int? RoundingCount { get; set; }
 
         /// <summary>
-        /// Reverts the base value and the value of the subtotal.
+        /// Reverts the base value, the value and the discounts of the subtotal.
         /// </summary>
         public override void Revert()
         {
@@ -48,6 +48,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             // discount check after a revert.
             this.BaseValue = this.BaseValue * -1;
             this.Value = this.Value * -1;
+            this.Discounts?.ForEach(f => f.Revert());
         }
 
         public override string ToString()

@@ -31,13 +31,13 @@ namespace NorleZo.Fiscalisation.Model.Document
         public List<Discount> Discounts { get; set; } = new List<Discount>();
 
         /// <summary>
-        /// Negates both amounts, for example 12.50 becomes -12.50; the discounts are left
-        /// untouched.
+        /// Negates both amounts, for example 12.50 becomes -12.50, and reverts the discounts.
         /// </summary>
         public override void Revert()
         {
             this.BaseValue *= -1;
             this.Value *= -1;
+            this.Discounts?.ForEach(f => f.Revert());
         }
 
         public override String ToString()
