@@ -36,6 +36,11 @@ namespace NorleZo.Fiscalisation
                     {
                         foreach (var collectionInstance in enumerable)
                         {
+                            if (collectionInstance == null)
+                            {
+                                continue;
+                            }
+
                             // Each element is checked against its runtime type, so derived element
                             // types contribute their own required properties.
                             ProcessRequiredAttributes<RequiredAttributeType>(collectionInstance, collectionInstance.GetType(), action, recursive);
@@ -63,7 +68,7 @@ namespace NorleZo.Fiscalisation
 
         /// <summary>
         /// Type-only walk with no instance: every class-typed property is followed, including
-        /// strings, and there is no guard against a type that refers back to itself.
+        /// strings, and a type already on the current path is not followed again.
         /// </summary>
         public static void ProcessRequiredAttributes<RequiredAttributeType>(Type t, Action<PropertyInfo> action) where RequiredAttributeType : RequiredAttribute
         {
@@ -76,11 +81,18 @@ namespace NorleZo.Fiscalisation
                 throw new ArgumentNullException(nameof(action));
             }
 
+            _ProcessRequiredAttributesInType<RequiredAttributeType>(t, action, new HashSet<Type>());
+        }
+
+        private static void _ProcessRequiredAttributesInType<RequiredAttributeType>(Type t, Action<PropertyInfo> action, HashSet<Type> typesOnPath) where RequiredAttributeType : RequiredAttribute
+        {
+            typesOnPath.Add(t);
+
             foreach (var pInfo in t.GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (pInfo.PropertyType.IsClass)
+                if (pInfo.PropertyType.IsClass && !typesOnPath.Contains(pInfo.PropertyType))
                 {
-                    ProcessRequiredAttributes<RequiredAttributeType>(pInfo.PropertyType, action);
+                    _ProcessRequiredAttributesInType<RequiredAttributeType>(pInfo.PropertyType, action, typesOnPath);
                 }
 
                 var attribute = pInfo.GetCustomAttributes<RequiredAttributeType>().FirstOrDefault(a => a.GetType() == typeof(RequiredAttributeType));
@@ -90,6 +102,8 @@ namespace NorleZo.Fiscalisation
                     action.Invoke(pInfo);
                 }
             }
+
+            typesOnPath.Remove(t);
         }
 
         /// <summary>
