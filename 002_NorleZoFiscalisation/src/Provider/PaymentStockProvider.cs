@@ -60,11 +60,8 @@ namespace NorleZo.Fiscalisation.Provider
             if (!transactionId.HasValue || transactionId.Value == Guid.Empty)
                 throw new ArgumentNullException(nameof(transactionId));
 
-            // The id is recorded before the file check, so a failed begin still leaves it listed
-            // and Dispose will roll it back, deleting the transaction file that another open
-            // transaction owns.
-            _openTransactions.Add(transactionId.Value);
-            
+            // The id is recorded only after the file check, so a failed begin leaves it unlisted
+            // and Dispose does not delete the transaction file that another open transaction owns.
             string stockFilename = GetClientTransactionStockFilename(_fiscalClient.UniqueClientId);
             // Only one transaction per fiscal client can be open at a time, because the
             // transaction file name depends on the client id alone, not on the transaction id.
@@ -72,6 +69,8 @@ namespace NorleZo.Fiscalisation.Provider
             {
                 throw new TransactionException("Cannot start new Transaction, already a running transaction exists.");
             }
+
+            _openTransactions.Add(transactionId.Value);
 
             // The transaction works on a copy of the committed stock; if there is none, an empty
             // file is created, which ReadClientStockfile reads as null so StoreDocument starts a
@@ -138,6 +137,7 @@ namespace NorleZo.Fiscalisation.Provider
             if (!File.Exists(GetClientTransactionStockFilename(_fiscalClient.UniqueClientId)))
                 return;
             File.Delete(GetClientTransactionStockFilename(_fiscalClient.UniqueClientId));
+            File.Delete(GetClientTransactionStockFilename(_fiscalClient.UniqueClientId) + ".delete");
         }
 
         /// <summary>
