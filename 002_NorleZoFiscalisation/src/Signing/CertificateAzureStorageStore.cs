@@ -116,9 +116,8 @@ public class CertificateAzureStorageStore : ICertificateStore
 
             cert.PrivateKeySecretEncrypted =
                 PasswordEncryption.EncryptString(pfxPassword, TrustedFiscalModule.GetExternalCertificateKeySecHelper(_clientId));
-            // GetBuffer returns the whole internal buffer, which can be longer than the data
-            // written, so spare zero bytes may be encoded too.
-            cert.CertificatePfx = Convert.ToBase64String(ms.GetBuffer());
+            // ToArray returns only the bytes written, so no spare buffer capacity is encoded.
+            cert.CertificatePfx = Convert.ToBase64String(ms.ToArray());
         }
 
         // Insert or update follows the earlier existence check and is not atomic with it.
