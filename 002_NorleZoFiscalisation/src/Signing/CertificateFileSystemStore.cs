@@ -94,9 +94,8 @@ public class CertificateFileSystemStore : ICertificateStore
             var pfxStore = new Pkcs12Store(ms, pfxPassword.ToCharArray());
 
             cert.PrivateKeySecretEncrypted = PasswordEncryption.EncryptString(pfxPassword, TrustedFiscalModule.GetExternalCertificateKeySecHelper(_uniqueClientId));
-            // GetBuffer can return trailing spare bytes beyond the PFX length, and these are
-            // encoded as well.
-            cert.CertificatePfx = Convert.ToBase64String(ms.GetBuffer());
+            // Only the bytes up to the PFX length are encoded, not the spare buffer capacity.
+            cert.CertificatePfx = Convert.ToBase64String(ms.GetBuffer(), 0, (int)ms.Length);
         }
 
         FileOperation.WriteAllTextWithoutBuffering(certfilename, JsonConvert.SerializeObject(cert));
