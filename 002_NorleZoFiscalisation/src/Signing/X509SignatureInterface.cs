@@ -31,9 +31,8 @@ public class X509SignatureInterface : X509SignatureVerifyInterface, ISignatureIn
 
         using (input)
         {
-            // A null password throws here despite the doc comment; only string.Empty means no
-            // password.
-            pfxStore = new Pkcs12Store(input, password.ToCharArray());
+            // A null password is treated like string.Empty, meaning no password.
+            pfxStore = new Pkcs12Store(input, (password ?? string.Empty).ToCharArray());
         }
 
         var certificateAliasFound = false;
@@ -98,12 +97,12 @@ public class X509SignatureInterface : X509SignatureVerifyInterface, ISignatureIn
 
     public string SignDataPublic(byte[] data)
     {
-        // Signs using the certificate's public key as the signing key, with the certificate's
+        // Signs using the private key that belongs to the certificate, with the certificate's
         // algorithm.
-        var publicKey = SignCertificate.GetPublicKey();
+        var privateKey = PrivateKey;
 
         var signer = SignerUtilities.GetSigner(SignCertificate.SigAlgName);
-        signer.Init(true, publicKey);
+        signer.Init(true, privateKey);
 
         signer.BlockUpdate(data, 0, data.Length);
         return signer.GenerateSignature().ToBase64UrlString();
