@@ -388,13 +388,13 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
                         // its count.
                         bool isReversal = document.CancellationDocument || item.CancellationPosition;
 
-                        if (discount.DiscountValue > 0 || (isReversal && discount.DiscountValue < 0))
+                        if ((!isReversal && discount.DiscountValue > 0) || (isReversal && discount.DiscountValue < 0))
                         {
                             discountsSum += discount.DiscountValue;
                             discountsCount++;
                         }
 
-                        if (discount.DiscountValue < 0 || (isReversal && discount.DiscountValue > 0))
+                        if ((!isReversal && discount.DiscountValue < 0) || (isReversal && discount.DiscountValue > 0))
                         {
                             // Surcharges are stored as negative discounts and are reported as
                             // positive sums.
@@ -572,8 +572,8 @@ public abstract partial class DocumentStorageProviderBase(ILogger logger, Guid c
                 // SubItems carry their own VAT rates; this factor scales each sub item's gross by
                 // the item's discount or surcharge. Example: item BaseGrossValue 10.00 sold for
                 // 9.00 gives factor 0.9, so a 4.00 sub item counts as 3.60. A zero BaseGrossValue
-                // throws a DivideByZeroException.
-                decimal vatTraceCalculationFactor = itemPosition.GrossValue / itemPosition.BaseGrossValue;
+                // gives factor 1, as in the document's own tax positions.
+                decimal vatTraceCalculationFactor = itemPosition.BaseGrossValue == 0 ? 1 : itemPosition.GrossValue / itemPosition.BaseGrossValue;
 
                 foreach (DocumentPositionSubItem subItem in itemPosition.SubItems)
                 {
