@@ -86,7 +86,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
         public override Document GetDocument(Int32 fiscalDocumentNr, Int32 daysBack = -1)
         {
             return _GetDocument<Document>("FiscalisationDocumentNumber", fiscalDocumentNr.ToString(),
-                $"_{{FDocNr}}{fiscalDocumentNr}.", "document", daysBack);
+                $"_{{FDocNr}}{fiscalDocumentNr}_", "document", daysBack);
         }
 
         public override Document GetLastDocument(Boolean onlyActual = true)
@@ -132,7 +132,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
         public override FiscalResponse GetDocumentResponse(Int32 fiscalDocumentNr, Int32 daysBack = -1)
         {
             return _GetDocument<FiscalResponse>("FiscalisationDocumentNumber", fiscalDocumentNr.ToString(),
-                $"_{{FDocNr}}{fiscalDocumentNr}.", "response", daysBack);
+                $"_{{FDocNr}}{fiscalDocumentNr}_", "response", daysBack);
         }
 
         public override IEnumerable<StoredDocument> FetchStoredDocuments(DateTime fromDate, DateTime tillDate)
@@ -735,10 +735,13 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
         private TResponse _GetDocumentFromStorage<TResponse>(bool useRegex, string regexMatch, string attribute, string attributeValue, string documentType, int daysBack)
             where TResponse : class
         {
-            // The number of files in the folder caps the days scanned, so a huge daysBack never
-            // loops past what could exist. For example, daysBack 365 with 4 files scans today and
-            // the 4 days before.
-            var directoryDocuments = Directory.GetFiles(_GetDocumentPath()).Length;  //to prevent endless loop
+            // The age in days of the oldest archive date caps the days scanned, so a huge daysBack
+            // never loops past what could exist.
+            var oldestClosingDate = Directory.GetFiles(_GetDocumentPath(), "*.zip")
+                .SelectMany(f => Path.GetFileNameWithoutExtension(f).Split('_'))
+                .Select(p => DateTime.TryParseExact(p, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : DateTime.Now.Date)
+                .DefaultIfEmpty(DateTime.Now.Date).Min();
+            var directoryDocuments = (DateTime.Now.Date - oldestClosingDate).Days;  //to prevent endless loop
             for (int daysLoop = 0; daysLoop <= Math.Min(daysBack, directoryDocuments); daysLoop++)
             {
                 // Archives are matched by the closing date in their name, counted back from today,
@@ -772,10 +775,10 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
             {
                 var zip = ZipFileExtended.Open(storagePath, _logger);
                 var fileList = zip.GetEntries();
-                // The regex argument is a literal name fragment such as "_{Id}42.". Its braces and
-                // the dot are regex syntax, so a match depends on how the regex engine reads them.
+                // The regex argument is a literal name fragment such as "_{Id}42.". It is escaped,
+                // so its braces and the dot match only themselves.
                 var jsonFile =
-                    fileList.Where(w => w.EndsWith("." + documentType + ".json")).FirstOrDefault(f => Regex.IsMatch(f, regexMatch));
+                    fileList.Where(w => w.EndsWith("." + documentType + ".json")).FirstOrDefault(f => Regex.IsMatch(f, Regex.Escape(regexMatch)));
                 if (!string.IsNullOrEmpty(jsonFile))
                 {
                     return zip.GetJsonEntry<TResponse>(jsonFile);
@@ -1535,9 +1538,8 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
 
             var zips = new DirectoryInfo(_GetDocumentPath()).EnumerateFiles("*.zip");
 
-            // Sorting here is by plain name, unlike the numeric order elsewhere, so archive 10
-            // sorts before 9.
-            foreach (var zip in zips.OrderByDescending(o => o.Name))
+            // Archives are ordered numerically by the zip number, so archive 10 sorts after 9.
+            foreach (var zip in zips.OrderByDescending(o => _GetFileNumber(o.Name)))
             {
                 var currentZipFile = ZipFileExtended.Open(zip.FullName, _logger);
 
@@ -1561,7 +1563,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
             const String fileType = "document";
             var zips = new DirectoryInfo(_GetDocumentPath()).EnumerateFiles("*.zip");
 
-            foreach (var zip in zips.OrderBy(o => o.Name))
+            foreach (var zip in zips.OrderBy(o => _GetFileNumber(o.Name)))
             {
                 var currentZipFile = ZipFileExtended.Open(zip.FullName, _logger);
 
