@@ -32,7 +32,11 @@ namespace NorleZo.Fiscalisation.Storage
                     throw new FileNotFoundException($"File '{filename}' does not exist.", filename);
                 }
 
-                Directory.CreateDirectory(Path.GetDirectoryName(filename));
+                var directory = Path.GetDirectoryName(filename);
+                if (!string.IsNullOrEmpty(directory))
+                {
+                    Directory.CreateDirectory(directory);
+                }
                 using (var stream = File.Create(filename))
                 {
                     stream.Close();
