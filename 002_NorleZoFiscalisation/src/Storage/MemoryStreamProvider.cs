@@ -14,6 +14,7 @@ namespace NorleZo.Fiscalisation.Storage
             MemoryStream outputStream = new MemoryStream();
             _memoryStream.Seek(0, SeekOrigin.Begin);
             _memoryStream.CopyTo(outputStream);
+            outputStream.Seek(0, SeekOrigin.Begin);
             // Do not release memory stream here to allow the usage of .ToArray() in calling function 
             return outputStream;
         }
