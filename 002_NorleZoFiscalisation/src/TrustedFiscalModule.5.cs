@@ -57,17 +57,17 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
                 difference.Add(debitStockpayment);
                 continue;
             }
-            // Only Amount decides whether there is a difference. The value is counted minus
-            // expected, so expected 100 and counted 95 gives -5. ForeignAmount is subtracted the
+            // Only Amount decides whether there is a difference. The value is expected minus
+            // counted, so expected 100 and counted 95 gives 5. ForeignAmount is subtracted the
             // same way, but a difference in ForeignAmount alone is not reported.
             if (existingPayment.Amount != debitStockpayment.Amount)
             {
                 difference.Add(new Payment
                 {
                     UniqueReadablePaymentIdentifier = debitStockpayment.UniqueReadablePaymentIdentifier,
-                    Amount = existingPayment.Amount - debitStockpayment.Amount,
+                    Amount = debitStockpayment.Amount - existingPayment.Amount,
                     CurrencyIsoCode = debitStockpayment.CurrencyIsoCode,
-                    ForeignAmount = existingPayment.ForeignAmount - debitStockpayment.ForeignAmount,
+                    ForeignAmount = debitStockpayment.ForeignAmount - existingPayment.ForeignAmount,
                     ForeignAmountExchangeRate = debitStockpayment.ForeignAmountExchangeRate,
                     PaymentType = debitStockpayment.PaymentType,
                     Caption = debitStockpayment.Caption
@@ -112,9 +112,9 @@ public sealed partial class TrustedFiscalModule : TrustedFiscalModuleBase, IDisp
         if (raiseCashDifferenceException)
         {
             var difference = this.ClosingCashPointCheck(paymentsToCheck);
-            // Only a positive net sum aborts the close. Differences of +5 and -5 net to 0, so the
-            // close goes ahead.
-            if (difference.Sum(s => s.Amount) > 0)
+            // Any non-zero difference aborts the close, whatever its sign. Differences of +5 and
+            // -5 are not netted against each other.
+            if (difference.Any(s => s.Amount != 0))
             {
                 throw new DataException("Cash difference occured. Closing aborted.");
             }
