@@ -55,7 +55,7 @@ public abstract class TrustedFiscalModuleBase : LoggingBase
     /// </summary>
     public Document GetEndOfDayDocument(FiscalClient client, bool closeMonth = false, User user = null)
     {
-        return FiscalStorageProvider.DocumentStorageProvider.GetEndOfDayDocument(FiscalClient, closeMonth, user, GetItemsExcludedFromRevenue());
+        return FiscalStorageProvider.DocumentStorageProvider.GetEndOfDayDocument(client, closeMonth, user, GetItemsExcludedFromRevenue());
     }
 
     [Obsolete("Do not use anymore according to cloud fiscalisation.")]
