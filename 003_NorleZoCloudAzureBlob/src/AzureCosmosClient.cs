@@ -87,7 +87,7 @@ namespace NorleZo.Cloud.AzureBlob
         }
 
         /// <summary>
-        /// Reads a single page capped at one item; the first element found is returned through
+        /// Reads pages capped at one item until one holds an element; the first element found is returned through
         /// result, otherwise result is null.
         /// </summary>
         public bool ElementExists<TResult>(string containerName, string query, out TResult result) where TResult : class
@@ -95,7 +95,7 @@ namespace NorleZo.Cloud.AzureBlob
             Container container = _database.GetContainer(containerName);
             var queryResult = container.GetItemQueryIterator<TResult>(queryDefinition: new QueryDefinition(query), requestOptions: new QueryRequestOptions() { MaxItemCount = 1 });
 
-            if (queryResult.HasMoreResults)
+            while (queryResult.HasMoreResults)
             {
                 // Blocks on .Result, so a failing query throws AggregateException rather than the
                 // inner exception.
