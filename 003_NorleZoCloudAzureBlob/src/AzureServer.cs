@@ -228,9 +228,9 @@ namespace NorleZo.Cloud.AzureBlob
 
             try
             {
-                // Prefix match, so a blob whose name is a prefix of another (e.g. "a.txt" and
-                // "a.txt.bak") yields two results and is reported as not found.
-                var blobs = containerClient.GetBlobs(BlobTraits.Metadata, prefix: blobName);
+                // Prefix match narrowed to the exact name, so a blob whose name is a prefix of
+                // another (e.g. "a.txt" and "a.txt.bak") still yields one result.
+                var blobs = containerClient.GetBlobs(BlobTraits.Metadata, prefix: blobName).Where(b => b.Name == blobName);
                 // Count() and First() each enumerate the pageable result, so the listing is
                 // requested twice.
                 if (blobs != null && blobs.Count() == 1)
