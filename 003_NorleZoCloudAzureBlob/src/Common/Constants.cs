@@ -7,8 +7,8 @@ namespace NorleZo.Cloud.AzureBlob.Common
     /// </summary>
     public static class Constants
     {
-        public static string SERVICE_DATETIMEFORMATUTC = "yyyy-dd-MMTHH:mm:ss.fffZ";
-        public static string SERVICE_DATETIMEFORMAT = "yyyy-dd-MMTHH:mm:ss.fff";
+        public static string SERVICE_DATETIMEFORMATUTC = "yyyy-MM-ddTHH:mm:ss.fffZ";
+        public static string SERVICE_DATETIMEFORMAT = "yyyy-MM-ddTHH:mm:ss.fff";
 
         /// <summary>
         /// Header name carrying the request id between services.
