@@ -149,15 +149,15 @@ namespace NorleZo.Cloud.AzureBlob.Common
                     } while (bytesRead == numberOfWorkers);
                 }
                 // Committing makes the staged blocks, in list order, the blob content.
-                await blockBlobClient.CommitBlockListAsync(uploadedBlocks);
-                _SetBlobMetaData(blockBlobClient, metadata);
+                await blockBlobClient.CommitBlockListAsync(uploadedBlocks, new CommitBlockListOptions { Conditions = new BlobRequestConditions { IfNoneMatch = Azure.ETag.All } });
+                await _SetBlobMetaData(blockBlobClient, metadata);
             }
             else
             {
                 BlobClient blobClient = new BlobClient(new Uri(sasUrl), blobClientOptions);
                 _ValidateContainerName(blobClient, validateContainerName);
                 await blobClient.UploadAsync(path, overwrite);
-                _SetBlobMetaData(blobClient, metadata);
+                await _SetBlobMetaData(blobClient, metadata);
             }
         }
 
@@ -175,6 +175,7 @@ namespace NorleZo.Cloud.AzureBlob.Common
                 throw new ArgumentException("path does not exists!");
 
             AppendBlobClient appendBlobClient = new AppendBlobClient(new Uri(sasUrl), blobClientOptions);
+            _ValidateContainerName(appendBlobClient, validateContainerName);
             appendBlobClient.CreateIfNotExists();
             // Each append is capped by the service limit, so the buffer is sized to it.
             int maxBlockSize = appendBlobClient.AppendBlobMaxAppendBlockBytes;
@@ -224,7 +225,7 @@ namespace NorleZo.Cloud.AzureBlob.Common
             }
         }
 
-        private static async void _SetBlobMetaData(BlobBaseClient blobClient, IDictionary<string, string> metadata)
+        private static async Task _SetBlobMetaData(BlobBaseClient blobClient, IDictionary<string, string> metadata)
         {
             if (metadata != null && metadata.Count > 0)
             {
