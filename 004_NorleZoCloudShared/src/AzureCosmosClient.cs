@@ -148,9 +148,9 @@ namespace NorleZo.Cloud.Shared
             // MaxItemCount = 1 limits the page to one item, because only existence and the first
             // match matter here.
             var queryResultSetIterator = container.GetItemQueryIterator<TResult>(queryDef, requestOptions: new QueryRequestOptions { MaxItemCount = 1 });
-            // Only the first page is read. An empty first page counts as not found, even if the
-            // iterator could return more pages.
-            if (queryResultSetIterator.HasMoreResults)
+            // Pages are read until one holds a match or no pages remain, since a cross-partition
+            // query may return empty pages before a match.
+            while (queryResultSetIterator.HasMoreResults)
             {
                 // Blocks on the async read, because an out parameter cannot be used with an async
                 // method.
