@@ -47,11 +47,13 @@ namespace NorleZo.Cloud.Shared.Extensions
         {
             var builder = new StringBuilder();
             // PARSENAME counts parts from the right, so 4 is major and 1 is revision; a null
-            // column is treated as 0.0.0.0.
-            builder.Append($"CONCAT(RIGHT('{_paddingValue}' + PARSENAME(ISNULL({fieldName}, '0.0.0.0'), 4), {PADDING_NUMBER})");
-            builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME(ISNULL({fieldName}, '0.0.0.0'), 3), {PADDING_NUMBER})");
-            builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME(ISNULL({fieldName}, '0.0.0.0'), 2), {PADDING_NUMBER})");
-            builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME(ISNULL({fieldName}, '0.0.0.0'), 1), {PADDING_NUMBER}))");
+            // column is treated as 0.0.0.0, and missing trailing parts are filled with .0.
+            var value = $"ISNULL({fieldName}, '0.0.0.0')";
+            var normalized = $"({value} + REPLICATE('.0', 3 - (LEN({value}) - LEN(REPLACE({value}, '.', '')))))";
+            builder.Append($"CONCAT(RIGHT('{_paddingValue}' + PARSENAME({normalized}, 4), {PADDING_NUMBER})");
+            builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME({normalized}, 3), {PADDING_NUMBER})");
+            builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME({normalized}, 2), {PADDING_NUMBER})");
+            builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME({normalized}, 1), {PADDING_NUMBER}))");
             var result = builder.ToString();
             return result;
         }
