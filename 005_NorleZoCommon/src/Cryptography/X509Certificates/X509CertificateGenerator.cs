@@ -66,9 +66,8 @@ namespace NorleZo.Common.Cryptography.X509Certificates
 			{
 				store.Save(ms, password.ToCharArray(), new SecureRandom());
 
-				// GetBuffer returns the whole internal buffer, which can be longer than the
-				// written data. ToArray would trim it.
-				return Convert.ToBase64String(ms.GetBuffer());
+				// ToArray returns only the written data, without unused internal buffer bytes.
+				return Convert.ToBase64String(ms.ToArray());
 			}
 		}
 
