@@ -123,7 +123,8 @@ namespace NorleZo.Common.Diagnostics
 			#region Average
 			// Averages are only updated for a counter that was actually started. Clearing an
 			// unknown id just removes nothing.
-			if (AverageDataDictionary.ContainsKey(performanceCounterId)
+			if (!createNoAverageData
+				&& AverageDataDictionary.ContainsKey(performanceCounterId)
 				&& overallWatch is not null
 				&& counters is not null)
 			{
