@@ -20,9 +20,8 @@ namespace NorleZo.Common.Diagnostics
 			if (string.IsNullOrEmpty(label)) { return; }
 
 			//Check if progress information exists with the same label, if so update it
-			if (ProgressInformationDictionary.ContainsKey(label))
+			if (ProgressInformationDictionary.TryGetValue(label, out var oldProgressData))
 			{
-				var oldProgressData = ProgressInformationDictionary[label];
 				// TryUpdate fails silently if another thread changed the value between the read
 				// and the update.
 				ProgressInformationDictionary.TryUpdate(label, progress, oldProgressData);
@@ -46,9 +45,9 @@ namespace NorleZo.Common.Diagnostics
 		{
 			if (string.IsNullOrEmpty(label)) { return -1; }
 
-			if (ProgressInformationDictionary.ContainsKey(label))
+			if (ProgressInformationDictionary.TryGetValue(label, out var progress))
 			{
-				return ProgressInformationDictionary[label];
+				return progress;
 			}
 			return -1;
 		}
