@@ -19,6 +19,8 @@ public class ObjectComparerResult
 /// </summary>
 public static class ObjectComparer
 {
+    [ThreadStatic]
+    private static List<KeyValuePair<object, object>> _comparing;
     /// <summary>
     /// Returns true only when no difference was recorded; any exception yields false unless
     /// throwOnError is set, and compareResult then holds whatever was collected before the failure.
@@ -133,10 +135,20 @@ public static class ObjectComparer
             //if we reach this point, we know valueA and valueB are both classes
             else if (propertyInfo.PropertyType.IsClass || propertyInfo.PropertyType.IsInterface)
             {
-                if (!AreObjectsEqualInternal(propertyInfo.GetValue(objectA, null), propertyInfo.GetValue(objectB, null), ignoreList, truncateDateSeconds, mapper, compareResult))
+                if (IsBeingCompared(valueA, valueB))
+                    continue;
+                _comparing.Add(new KeyValuePair<object, object>(valueA, valueB));
+                try
                 {
-                    compareResult.Add(mapper.Map(objectType, propertyInfo, objectA, objectB));
-                    result = false;
+                    if (!AreObjectsEqualInternal(valueA, valueB, ignoreList, truncateDateSeconds, mapper, compareResult))
+                    {
+                        compareResult.Add(mapper.Map(objectType, propertyInfo, objectA, objectB));
+                        result = false;
+                    }
+                }
+                finally
+                {
+                    _comparing.RemoveAt(_comparing.Count - 1);
                 }
             }
             else
@@ -333,6 +345,12 @@ public static class ObjectComparer
     {
         var type = objectA.GetType();
         return typeof(IComparable).IsAssignableFrom(type) || type.IsPrimitive || type.IsValueType;
+    }
+
+    private static bool IsBeingCompared(object objectA, object objectB)
+    {
+        _comparing ??= new List<KeyValuePair<object, object>>();
+        return _comparing.Exists(p => ReferenceEquals(p.Key, objectA) && ReferenceEquals(p.Value, objectB));
     }
 
     /// <summary>
