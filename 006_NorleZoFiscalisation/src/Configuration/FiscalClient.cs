@@ -335,9 +335,9 @@ namespace NorleZo.Fiscalisation.Configuration
             var foundParameters = new Dictionary<string, string>();
 
             foundParameters.AddOrUpdate(parameterName, DistributorParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
-            foundParameters.AddOrUpdate(parameterName, CompanyParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
-            foundParameters.AddOrUpdate(parameterName, StoreParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
-            foundParameters.AddOrUpdate(parameterName, TerminalParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? defaultValue);
+            foundParameters.AddOrUpdate(parameterName, CompanyParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? foundParameters[parameterName]);
+            foundParameters.AddOrUpdate(parameterName, StoreParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? foundParameters[parameterName]);
+            foundParameters.AddOrUpdate(parameterName, TerminalParameter?.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue ?? foundParameters[parameterName]);
 
             if (foundParameters.ContainsKey(parameterName))
             {
