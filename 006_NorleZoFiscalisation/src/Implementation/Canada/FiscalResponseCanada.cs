@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Reflection;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Canada.Models;
@@ -152,7 +153,7 @@ public static class FiscalResponseCanada
 
    public static string ReprintType(this FiscalResponse fiscalResponse)
    {
-      return (string)fiscalResponse.AdditionalFields[nameof(ReprintType)];
+      return fiscalResponse.AdditionalFields[nameof(ReprintType)]?.ToString();
    }
 
    public static List<ResponseError> Errors(this FiscalResponse fiscalResponse)
@@ -162,7 +163,7 @@ public static class FiscalResponseCanada
 
    public static string LastPositionNetValueAdjustment(this FiscalResponse fiscalResponse)
    {
-      return (string)fiscalResponse.AdditionalFields[nameof(LastPositionNetValueAdjustment)];
+      return Convert.ToString(fiscalResponse.AdditionalFields[nameof(LastPositionNetValueAdjustment)], CultureInfo.InvariantCulture);
    }
 
    public static string ConcatenatedString(this FiscalResponse fiscalResponse)
