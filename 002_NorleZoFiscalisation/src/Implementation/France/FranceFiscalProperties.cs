@@ -149,8 +149,8 @@ namespace NorleZo.Fiscalisation.Implementation.France
             if (!CompanyIdentificationSet(client, CompanyIdentification.IdentificationType.StatisticalClassification)) result.Add(new ValidationError(ErrorLevel.Error, "Statistical classification (Nomenclature d'activités française) must be set for french fiscal client."));
             if (!CompanyIdentificationSet(client, CompanyIdentification.IdentificationType.CommercialRegisterNumber)) result.Add(new ValidationError(ErrorLevel.Error, "Commercial register number (Registre du commerce et des sociétés) must be set for french fiscal client."));
             if (!CompanyIdentificationSet(client, CompanyIdentification.IdentificationType.CommercialRegisterNumberOffice)) result.Add(new ValidationError(ErrorLevel.Error, "Commercial register number office (Office du registre du commerce et des sociétés) must be set for french fiscal client."));
-            // A null StoreNumber throws here, not a validation error.
-            if (client.StoreNumber.Length != 5) result.Add(new ValidationError(ErrorLevel.Error, "Store number must be 5 digits long."));
+            // A null StoreNumber gives a null length, which differs from 5 and so reports the error.
+            if (client.StoreNumber?.Length != 5) result.Add(new ValidationError(ErrorLevel.Error, "Store number must be 5 digits long."));
             // Both checks can fire for the same value; int.TryParse accepts a leading sign or
             // surrounding spaces, so "-1234" passes this one and fails only the length check.
             if (!int.TryParse(client.StoreNumber, out int x)) result.Add(new ValidationError(ErrorLevel.Error, "Store number must only contain numbers."));

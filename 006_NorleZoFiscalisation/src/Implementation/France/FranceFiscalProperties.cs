@@ -279,9 +279,9 @@ namespace NorleZo.Fiscalisation.Implementation.France
             }
             else
             {
-                // StoreNumber is dereferenced without a null check, so a null store number throws
-                // NullReferenceException rather than giving a validation error.
-                if (client.StoreNumber.Length != 5)
+                // A null store number gives a null length, which differs from 5 and so reports the
+                // error.
+                if (client.StoreNumber?.Length != 5)
                 {
                     errors.Add(new ValidationError(ErrorLevel.Error, "Store number must be 5 digits long."));
                 }
