@@ -462,20 +462,20 @@ public class GermanFiscalProperties : FiscalCountryPropertiesBase<GermanFiscalis
 
         if (tseConfiguration.TseDriver == TseDriver.Swissbit)
         {
-            var param = tseConfiguration.TseParameter.FirstOrDefault(f => f.ParameterName == "adminPin");
-            if (param != null && param.ParameterValue.Length > 5)
+            var param = tseConfiguration.TseParameter?.FirstOrDefault(f => f.ParameterName == "adminPin");
+            if (param != null && param.ParameterValue?.Length > 5)
             {
                 errorList.Add(new ValidationError(ErrorLevel.Error, "Admin Pin for swissbit tse must have maximum of 5 characters.", ""));   
             }
             
-            param = tseConfiguration.TseParameter.FirstOrDefault(f => f.ParameterName == "adminPuk");
-            if (param != null && param.ParameterValue.Length > 6)
+            param = tseConfiguration.TseParameter?.FirstOrDefault(f => f.ParameterName == "adminPuk");
+            if (param != null && param.ParameterValue?.Length > 6)
             {
                 errorList.Add(new ValidationError(ErrorLevel.Error, "Admin Pin for swissbit tse must have maximum of 6 characters.", ""));   
             }
             
-            param = tseConfiguration.TseParameter.FirstOrDefault(f => f.ParameterName == "timeAdminPin");
-            if (param != null && param.ParameterValue.Length > 5)
+            param = tseConfiguration.TseParameter?.FirstOrDefault(f => f.ParameterName == "timeAdminPin");
+            if (param != null && param.ParameterValue?.Length > 5)
             {
                 errorList.Add(new ValidationError(ErrorLevel.Error, "Admin Pin for swissbit tse must have maximum of 5 characters.", ""));   
             }
