@@ -23,6 +23,10 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
             var result = new List<ConfigurationParameter>();
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return result;
+            }
             if (reader.TokenType == JsonToken.StartArray)
             {
                 serializer.Populate(reader, result);
