@@ -202,14 +202,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
 
 		public static DateTimeOffset? CurrentClosingDateTime(this FiscalResponse fiscalResponse)
 		{
-			var currentClosingDateTime = (DateTime?)fiscalResponse.AdditionalFields["CurrentClosingDateTime"];
+			var currentClosingDateTime = (DateTimeOffset?)fiscalResponse.AdditionalFields["CurrentClosingDateTime"];
 
 			return currentClosingDateTime == null ? (DateTimeOffset?)null : (DateTimeOffset)currentClosingDateTime;
 		}
 
 		public static DateTimeOffset? PreviousClosingDateTime(this FiscalResponse fiscalResponse)
 		{
-			DateTime? previousClosingDateTime = (DateTime?)fiscalResponse.AdditionalFields["PreviousClosingDateTime"];
+			DateTimeOffset? previousClosingDateTime = (DateTimeOffset?)fiscalResponse.AdditionalFields["PreviousClosingDateTime"];
 
 			return previousClosingDateTime == null ? (DateTimeOffset?)null : (DateTimeOffset)previousClosingDateTime;
 		}
