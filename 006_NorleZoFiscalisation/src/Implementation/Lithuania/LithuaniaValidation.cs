@@ -329,8 +329,8 @@ public class LithuaniaValidation
         {
             var total = document?.Positions?.Where(p => p.Type == DocumentPositionType.Total).Cast<DocumentPositionTotal>()
                 .FirstOrDefault();
-            // A null Rounding also counts as a non-zero rounding here and is reported.
-            if (total != null && total.Rounding != 0)
+            // A null Rounding counts as no rounding here and is not reported.
+            if (total != null && (total.Rounding ?? 0) != 0)
             {
                 errorList.Add(new DocumentValidationError(
                     ErrorLevel.Error,
