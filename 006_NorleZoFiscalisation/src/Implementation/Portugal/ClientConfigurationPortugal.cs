@@ -41,7 +41,7 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
 		public bool SupportOnlySafTExport { get; set; } = false;
 
 		/// <summary>
-		/// Encryption, cloud update and sensitive-data removal do nothing for this configuration,
+		/// Encryption and cloud update do nothing for this configuration,
 		/// so WsePassword is kept exactly as it was set.
 		/// </summary>
 		public void Encrypt(Guid uniqueClientId)
@@ -60,6 +60,7 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
 
 		public void RemoveSensitiveData()
 		{
+			WsePassword = null;
 		}
 
 		public SecuredFields GetSecuredFields()
