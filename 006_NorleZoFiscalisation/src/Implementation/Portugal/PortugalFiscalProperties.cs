@@ -208,7 +208,7 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
 
             // A null tax number is treated as an empty string, which fails the match and adds the
             // error instead of throwing.
-            if (!Regex.IsMatch(client.CompanyTaxNumber ?? "", @"\d{9,9}")) errorList.Add(new ValidationError(ErrorLevel.Error, "Fiscal client tax number must be exact 9 digits.", ""));
+            if (!Regex.IsMatch(client.CompanyTaxNumber ?? "", @"\A\d{9,9}\z")) errorList.Add(new ValidationError(ErrorLevel.Error, "Fiscal client tax number must be exact 9 digits.", ""));
 
             // Months are counted from 1, so 0 and 13 are both rejected.
             if (client.FiscalYearStartMonth < 1 || client.FiscalYearStartMonth > 12) errorList.Add(new ValidationError(ErrorLevel.Error, "Fiscal year start month must be between 1 and 12.", ""));
