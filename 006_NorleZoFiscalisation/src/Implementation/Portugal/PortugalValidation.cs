@@ -456,6 +456,11 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
         /// </summary>
         private static void ValidatePayments(Document document, List<DocumentValidationError> errors)
         {
+            if (document.Payments == null)
+            {
+                return;
+            }
+
             // All payments should have the same currency
             int distinctItems = document.Payments
                 .Select(p => (p as DocumentPayment).CurrencyIsoCode)
