@@ -32,14 +32,13 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
                         continue;
                     }
 
-                    // Path.Combine uses the local OS separator, so on Windows the blob name
-                    // contains a backslash.
-                    string acqueueBlobName = Path.Combine("acqueue", entry.FullName + ".acqueue");
+                    // Blob names always use a forward slash, whatever the local OS separator is.
+                    string acqueueBlobName = "acqueue/" + entry.FullName + ".acqueue";
                     // If one delete fails, the error is logged and the loop moves on to the
                     // remaining entries.
                     try
                     {
-                        if (_cloudServer.ExistsBlob(acqueueBlobName, _uniqueClientId.ToString()))
+                        if (_cloudServer.ExistsBlob(_uniqueClientId.ToString(), acqueueBlobName))
                         {
                             _cloudServer.DeleteBlob(acqueueBlobName, _uniqueClientId.ToString());
                         }
