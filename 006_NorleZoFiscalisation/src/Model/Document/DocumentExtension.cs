@@ -233,7 +233,9 @@ public static class DocumentExtension
             // The parent's discount is spread over its sub-items by the ratio of discounted gross
             // to undiscounted gross. For example, gross 90 with base 100 gives 0.9, so a sub-item
             // with gross 50 becomes 45.
-            var rabattFactor = positionItem.GrossValue / positionItem.BaseGrossValue;
+            var rabattFactor = positionItem.BaseGrossValue == 0
+                ? 1m
+                : positionItem.GrossValue / positionItem.BaseGrossValue;
             return positionItem.SubItems.Select(subItem =>
             {
                 // Each sub-item keeps its own VAT rates, so one parent line can produce tax
@@ -570,12 +572,12 @@ public static class DocumentExtension
         netValue = Math.Round(grossValue / ((100m + subItem.VatPercent + (subItem.VatPercent2 ?? 0)) / 100m), 2,
             MidpointRounding.AwayFromZero);
         // For example, 45 at 20% gives 45 * 0.2 / 1.2 = 7.50.
-        taxValue = Math.Round(grossValue * (subItem.VatPercent / 100m) / ((100m + subItem.VatPercent) / 100m), 2,
+        taxValue = Math.Round(grossValue * (subItem.VatPercent / 100m) / ((100m + subItem.VatPercent + (subItem.VatPercent2 ?? 0)) / 100m), 2,
             MidpointRounding.AwayFromZero);
         // A missing secondary rate leaves the secondary tax null rather than 0.
         taxValue2 = subItem.VatPercent2 == null
             ? null
-            : Math.Round(grossValue * (subItem.VatPercent2.Value / 100m) / ((100m + subItem.VatPercent2.Value) / 100m), 2,
+            : Math.Round(grossValue * (subItem.VatPercent2.Value / 100m) / ((100m + subItem.VatPercent + subItem.VatPercent2.Value) / 100m), 2,
                 MidpointRounding.AwayFromZero);
 
         return (grossValue, netValue, taxValue, taxValue2);
