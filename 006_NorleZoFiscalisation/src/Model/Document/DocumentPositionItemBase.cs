@@ -85,11 +85,12 @@ namespace NorleZo.Fiscalisation.Model.Document
             base.Revert();
 
             // This negates the per-unit and quantity fields. Together with base.Revert(), all
-            // money values and the quantity change sign. BaseTaxValue2 is not negated.
+            // money values and the quantity change sign. BaseTaxValue2 is negated as well.
             Quantity = Quantity * -1;
             BaseGrossValue = BaseGrossValue * -1;
             BaseNetValue = BaseNetValue * -1;
             BaseTaxValue = BaseTaxValue * -1;
+            BaseTaxValue2 = BaseTaxValue2 * -1;
         }
 
         public override bool ValidateScale(uint scale)
