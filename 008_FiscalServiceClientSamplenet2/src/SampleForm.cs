@@ -24,6 +24,7 @@ namespace FiscalServiceClientSample.net2 {
         private const string _fiscalClientUrl = "http://localhost:7678/api/v1/";
         private readonly FiscalServiceClient _serviceClient = new FiscalServiceClient(_fiscalClientUrl);
         private FiscalClient _fiscalClient;
+        private FiscalClient _documentClient;
         private FiscalResponse _fiscalResponse;
 
         #endregion
@@ -68,6 +69,7 @@ namespace FiscalServiceClientSample.net2 {
 
         private void btnStartDocument_Click(object sender, EventArgs e) {
             _fiscalResponse = _serviceClient.CreateDocument(_fiscalClient.UniqueClientId, DocumentType.Receipt);
+            _documentClient = _fiscalClient;
             btnStoreDocument.Enabled = true;
             btnStartDocument.Enabled = false;
             txtFiscalResponse.Text = string.Empty;
@@ -78,7 +80,7 @@ namespace FiscalServiceClientSample.net2 {
         private void btnStoreDocument_Click(object sender, EventArgs e) {
             if (_fiscalResponse == null) return;
 
-            var supportedVats = _serviceClient.GetSupportedVatDefinitions(_fiscalClient.UniqueClientId);
+            var supportedVats = _serviceClient.GetSupportedVatDefinitions(_documentClient.UniqueClientId);
 
             var document = new Document(_fiscalResponse);
             document.CreateDate = DateTime.Now;
@@ -87,7 +89,7 @@ namespace FiscalServiceClientSample.net2 {
             document.DocumentGuid = Guid.NewGuid();
             document.DocumentId = DateTime.Now.ToString("O");
             document.IsTraining = false;
-            document.UniqueClientId = _fiscalClient.UniqueClientId;
+            document.UniqueClientId = _documentClient.UniqueClientId;
             document.User = new User {
                     Caption = "Verkäufer1",
                     Id = "1"
@@ -138,7 +140,9 @@ namespace FiscalServiceClientSample.net2 {
                     Image i;
                     byte[] imageArray = Convert.FromBase64String(qrCodeBase64);
                     using (var ms = new MemoryStream(imageArray)) {
-                        i = Image.FromStream(ms);
+                        using (var src = Image.FromStream(ms)) {
+                            i = new Bitmap(src);
+                        }
                     }
 
                     picQRCode.Image = i;
