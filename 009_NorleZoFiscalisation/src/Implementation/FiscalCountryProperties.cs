@@ -33,7 +33,7 @@ namespace NorleZo.Fiscalisation.Implementation
         public string SupportedLegislation { get; private set; }
 
         [JsonProperty]
-        public List<PlatformType> SupportedPlatformTypes { get; }
+        public List<PlatformType> SupportedPlatformTypes { get; private set; }
 
         [JsonProperty]
         public FiscalisationType FiscalisationType { get; private set; }
@@ -72,10 +72,10 @@ namespace NorleZo.Fiscalisation.Implementation
         public List<PayOutType> NotSupportedPayOutTypes { get; private set; }
 
         [JsonProperty]
-        public Dictionary<DocumentType, Dictionary<BusinessTransactionType, bool>> DocumentTypeBusinessTransactionTypeSupport { get; }
+        public Dictionary<DocumentType, Dictionary<BusinessTransactionType, bool>> DocumentTypeBusinessTransactionTypeSupport { get; private set; }
 
         [JsonProperty]
-        public Dictionary<CompanyIdentification.IdentificationType, CompanyIdentificationInformation> CompanyIdentification { get; }
+        public Dictionary<CompanyIdentification.IdentificationType, CompanyIdentificationInformation> CompanyIdentification { get; private set; }
 
         [JsonProperty]
         public ReadOnlyCollection<Vat> SupportedVatDefinitions { get; private set; }
@@ -148,19 +148,19 @@ namespace NorleZo.Fiscalisation.Implementation
         public bool TrainingModeAllowed { get; private set; }
 
         [JsonProperty]
-        public List<FiscalModuleEnvironment> SupportedEnvironments { get; }
+        public List<FiscalModuleEnvironment> SupportedEnvironments { get; private set; }
 
         [JsonProperty]
-        public List<EntityParameterInfo> EntityParameters { get; }
+        public List<EntityParameterInfo> EntityParameters { get; private set; }
 
         [JsonProperty]
-        public List<LegalForm> LegalForms { get; }
+        public List<LegalForm> LegalForms { get; private set; }
 
         [JsonProperty]
-        public bool FiscalModuleCalculatesTaxRates { get; }
+        public bool FiscalModuleCalculatesTaxRates { get; private set; }
 
         [JsonProperty]
-        public int AmountDecimalPlaces { get; }
+        public int AmountDecimalPlaces { get; private set; }
 
         /// <summary>
         /// The VAT definition with these rates that is valid on the request date.
