@@ -101,6 +101,7 @@ namespace NorleZo.Fiscalisation.Model.Document
             this.BaseGrossValue *= -1;
             this.BaseNetValue *= -1;
             this.BaseTaxValue *= -1;
+            this.BaseTaxValue2 *= -1;
         }
 
         /// <summary>
