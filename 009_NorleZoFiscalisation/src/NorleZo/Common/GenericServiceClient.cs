@@ -72,7 +72,7 @@ namespace NorleZo.Common
 
                     }, body, parameter);
                 }
-                catch(System.Net.Sockets.SocketException)
+                catch(WebException ex) when (ex.InnerException is System.Net.Sockets.SocketException)
                 {
                     i++;
                     continue;
@@ -108,7 +108,7 @@ namespace NorleZo.Common
 
                     }, body, parameter);
                 }
-                catch (System.Net.Sockets.SocketException)
+                catch (WebException ex) when (ex.InnerException is System.Net.Sockets.SocketException)
                 {
                     i++;
                     continue;
