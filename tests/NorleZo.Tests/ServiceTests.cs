@@ -272,4 +272,23 @@ public class ServiceTests
         Assert.True(File.Exists(processed));
         Assert.Equal(receipt.DocumentId, (await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{clientId}/{receipt.DocumentGuid}")).DocumentId);
     }
+
+    [Fact]
+    public async Task DroppedDocumentWithAnAlreadyProcessedNameIsAnsweredOnce()
+    {
+        var clientId = await _host.CreateClient();
+        var receipt = ServiceHost.NewReceipt(clientId);
+        var name = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+        File.WriteAllText(Path.Combine(_host.DropFolder, "processed", name + ".document.request"), "{}");
+        File.WriteAllText(Path.Combine(_host.DropFolder, name + ".document.tmp"), JsonConvert.SerializeObject(receipt));
+        File.Move(Path.Combine(_host.DropFolder, name + ".document.tmp"), Path.Combine(_host.DropFolder, name + ".document.request"));
+
+        var request = Path.Combine(_host.DropFolder, name + ".document.request");
+        for (var i = 0; i < 100 && File.Exists(request); i++)
+            await Task.Delay(100);
+
+        Assert.False(File.Exists(request));
+        Assert.True(File.Exists(Path.Combine(_host.DropFolder, "response", name + ".document.response")));
+        Assert.False(File.Exists(Path.Combine(_host.DropFolder, "response", name + ".document.error")));
+    }
 }
