@@ -7,7 +7,9 @@ using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NorleZo.FiscalService;
+using NorleZo.FiscalService.Base;
 using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.ClientStatus;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.NoFiscalisation;
 using NorleZo.Fiscalisation.Model;
@@ -290,5 +292,23 @@ public class ServiceTests
         Assert.False(File.Exists(request));
         Assert.True(File.Exists(Path.Combine(_host.DropFolder, "response", name + ".document.response")));
         Assert.False(File.Exists(Path.Combine(_host.DropFolder, "response", name + ".document.error")));
+    }
+
+    [Fact]
+    public async Task ConcurrentFirstRequestsOfAClientShareOneModule()
+    {
+        var clientId = await _host.CreateClient();
+        var service = _host.Server.Services.GetRequiredService<ITrustedFiscalModuleService>();
+        _host.Server.Services.GetRequiredService<ICacheWithStatusReportInvoke>().TryRemove(clientId, out var previous);
+        previous?.Dispose();
+
+        using var start = new Barrier(8);
+        var modules = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Task.Factory.StartNew(() =>
+        {
+            start.SignalAndWait();
+            return service.GetTrustedFiscalModule(clientId);
+        }, TaskCreationOptions.LongRunning)));
+
+        Assert.Single(modules.Distinct());
     }
 }
