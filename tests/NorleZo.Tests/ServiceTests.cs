@@ -1,13 +1,18 @@
 using System.Net;
 using System.Text;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NorleZo.FiscalService;
 using NorleZo.FiscalService.Base;
+using NorleZo.FiscalService.CertificateStore;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.ClientStatus;
 using NorleZo.Fiscalisation.Configuration;
@@ -310,5 +315,25 @@ public class ServiceTests
         }, TaskCreationOptions.LongRunning)));
 
         Assert.Single(modules.Distinct());
+    }
+
+    [Fact]
+    public void CertificateWithARepeatedSubjectAttributeIsStoredAndFound()
+    {
+        var folder = Directory.CreateTempSubdirectory("certificates-").FullName;
+        try
+        {
+            var store = new ProtectedCertificateStore(NullLogger<ProtectedCertificateStore>.Instance, folder, new EphemeralDataProtectionProvider());
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var certificate = new CertificateRequest("CN=Till 1, OU=Shop, OU=Fiscal", key, HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+
+            store.StoreCertificate(certificate.Export(X509ContentType.Pfx, ""), "");
+
+            Assert.Single(store.GetCertificateByThumbprint(certificate.Thumbprint));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 }
