@@ -148,4 +148,17 @@ public class CanadaTests : IClassFixture<WebSrmCanadaStandIn>, IClassFixture<Fis
         Assert.Empty(response.QrCode ?? "");
         Assert.Contains(module.GetAuditLog(DateTime.Today, DateTime.Now.AddMinutes(1)), e => e.LogEntryType == LogEntryType.CanadaWebSRMErrorPart && e.Message == "noTax|93");
     }
+
+    [Fact]
+    public void A_revised_receipt_prints_the_correction_note_and_the_next_receipt_does_not()
+    {
+        var module = NewCanada();
+        var first = Receipt(module, "1");
+        TestClients.Store(module, first);
+        var revised = Receipt(module, "2");
+        revised.DocumentReference = new DocumentReference { DocumentGuid = first.DocumentGuid, DocumentNumber = first.DocumentNumber, DocumentBookDate = first.BookDate, DocumentType = DocumentType.Receipt, ReferenceType = ReferenceType.Predecessor };
+
+        Assert.Equal("Facture corrigée", TestClients.Store(module, revised).PrintingFields["Np_RevisedReceiptPaid02"]);
+        Assert.False(TestClients.Store(module, Receipt(module, "3")).PrintingFields.ContainsKey("Np_RevisedReceiptPaid02"));
+    }
 }
