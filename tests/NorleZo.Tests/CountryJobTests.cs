@@ -51,6 +51,25 @@ public class CountryJobTests : IClassFixture<FiscalCloudStandIn>
     }
 
     [Fact]
+    public async Task Denmark_saft_route_holds_each_audit_log_entry_once()
+    {
+        var (client, _) = await CountryJobs.CreateWithCloud(_host, _cloud, FiscalCountry.Denmark, new ClientConfigurationDenmark(), "DKK", "DNK",
+            (IdentificationType.BusinessIdenticationNumber, "12345678"), (IdentificationType.VatNumber, "DK12345678"), (IdentificationType.FID, "12345678"));
+        var module = _host.Server.Services.GetRequiredService<ITrustedFiscalModuleService>().GetTrustedFiscalModule(client.UniqueClientId);
+        module.AddAuditLog(NorleZo.Fiscalisation.Model.AuditLog.LogEntryType.UserLogin, DateTime.Now, true, out _, "login 1", null, new User("1", "Cashier"));
+        module.AddAuditLog(NorleZo.Fiscalisation.Model.AuditLog.LogEntryType.UserLogin, DateTime.Now, true, out _, "login 2", null, new User("1", "Cashier"));
+        await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, CountryJobs.WithCashier);
+        var endOfDay = await _host.Get<Document>(HttpMethod.Get, $"closing/{client.UniqueClientId}/endofdayDocument");
+        CountryJobs.WithCashier(endOfDay);
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", endOfDay);
+
+        var saft = XDocument.Parse(await _host.Get<string>(HttpMethod.Get, $"management/denmark/{client.UniqueClientId}/saft?userId=1&fromDate={DateTime.Today.AddDays(-1):yyyy-MM-dd}&tillDate={DateTime.Today.AddDays(1):yyyy-MM-dd}"));
+
+        var logins = saft.Descendants().Where(e => e.Name.LocalName == "event" && e.Elements().Any(x => x.Name.LocalName == "eventType" && x.Value == "UserLogin"));
+        Assert.Equal(new[] { "login 1", "login 2" }, logins.Select(e => e.Elements().Single(x => x.Name.LocalName == "eventText").Value));
+    }
+
+    [Fact]
     public async Task Portugal_saft_pt_export_holds_the_receipts_with_their_hash()
     {
         var client = CountryJobs.Portugal();
