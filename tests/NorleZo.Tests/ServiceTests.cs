@@ -213,6 +213,8 @@ public class ServiceTests
         var invalid = ServiceHost.NewClient();
         invalid.StoreNumber = "";
         Assert.NotEmpty(await _host.Get<List<JObject>>(HttpMethod.Post, "management/clients/validate", invalid));
+        invalid.StoreNumber = null;
+        Assert.NotEmpty(await _host.Get<List<JObject>>(HttpMethod.Post, "management/clients/validate", invalid));
 
         var clientId = await _host.CreateClient();
         var receipt = ServiceHost.NewReceipt(clientId);
