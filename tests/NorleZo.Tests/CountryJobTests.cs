@@ -57,9 +57,13 @@ public class CountryJobTests : IClassFixture<FiscalCloudStandIn>
             (IdentificationType.BusinessIdenticationNumber, "12345678"), (IdentificationType.VatNumber, "DK12345678"), (IdentificationType.FID, "12345678"));
         var module = _host.Server.Services.GetRequiredService<ITrustedFiscalModuleService>().GetTrustedFiscalModule(client.UniqueClientId);
         module.AddAuditLog(NorleZo.Fiscalisation.Model.AuditLog.LogEntryType.UserLogin, DateTime.Now, true, out _, "login 1", null, new User("1", "Cashier"));
-        module.AddAuditLog(NorleZo.Fiscalisation.Model.AuditLog.LogEntryType.UserLogin, DateTime.Now, true, out _, "login 2", null, new User("1", "Cashier"));
         await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, CountryJobs.WithCashier);
         var endOfDay = await _host.Get<Document>(HttpMethod.Get, $"closing/{client.UniqueClientId}/endofdayDocument");
+        CountryJobs.WithCashier(endOfDay);
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", endOfDay);
+        module.AddAuditLog(NorleZo.Fiscalisation.Model.AuditLog.LogEntryType.UserLogin, DateTime.Now, true, out _, "login 2", null, new User("1", "Cashier"));
+        await CountryJobs.Store(_host, client.UniqueClientId, 125m, 100m, 1, 25, CountryJobs.WithCashier);
+        endOfDay = await _host.Get<Document>(HttpMethod.Get, $"closing/{client.UniqueClientId}/endofdayDocument");
         CountryJobs.WithCashier(endOfDay);
         await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", endOfDay);
 
