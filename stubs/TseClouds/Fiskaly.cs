@@ -92,7 +92,7 @@ namespace TseClouds
         {
             var key = (string)body?["api_key"];
             var secret = (string)body?["api_secret"];
-            var refresh = (string)body?["RefreshToken"];
+            var refresh = (string)body?["refresh_token"];
             if (refresh != null ? !_tokens.Contains(refresh) : string.IsNullOrEmpty(key) || string.IsNullOrEmpty(secret) || (_apiKeys.TryGetValue(key, out var known) && known != secret))
             {
                 return Error(401, "E_UNAUTHORIZED", "Invalid credentials.");
