@@ -2,12 +2,14 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using Microsoft.Extensions.Logging.Abstractions;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Germany;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using Xunit;
+using Tx = NorleZo.Fiscalisation.Implementation.Germany.Taxonomy;
 
 namespace NorleZo.Tests;
 
@@ -97,6 +99,23 @@ public class GermanyTests : IDisposable
         var invalid = NewReceipt(module, vatPercent: 12);
 
         Assert.Contains(module.ValidateDocument(invalid), e => e.Level == DocumentLevel.Position && e.ToString().Contains("Regelsteuersatz"));
+    }
+
+    [Fact]
+    public void SubItemKeepsItsNetAmountInTheEndOfDayClosing()
+    {
+        // Sub-item amounts carry net and VAT only (DvSSCD-100); the closing keeps the net one.
+        var subItem = new Tx.SubItem { AmountPerVatId = new Tx.VatAmountGrossOrNet { Id = 1, ExclVat = 2.94m, Vat = 0.56m } };
+        var transaction = new Tx.Transaction
+        {
+            Head = new Tx.TransactionHead { Id = "1", Number = 1, TimestampEnd = DateTimeOffset.Now },
+            Data = new Tx.Data { Lines = new List<Tx.Line> { new Tx.Line { Item = new Tx.Item { SubItems = new List<Tx.SubItem> { subItem } } } } }
+        };
+        var head = new Tx.CashPointClosingHead { Company = new Tx.Company { Location = new Tx.Location { CashRegister = new Tx.CashRegister() } } };
+
+        var closing = TaxonomyGenerator.CreateEndOfDayCashPointClosing(NullLogger.Instance, head, null, new List<Tx.Transaction> { transaction }, 1);
+
+        Assert.Equal(2.94m, closing.Transactions[0].Data.Lines[0].Item.SubItems[0].AmountPerVatId.ExclVat);
     }
 
     [Fact]
