@@ -283,6 +283,16 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
     }
 
     [Fact]
+    public void A_card_receipt_whose_total_has_no_rounding_is_not_refused_for_rounding()
+    {
+        var receipt = Receipt(Guid.NewGuid(), 3.50m);
+        receipt.Payments[0].PaymentType = PaymentType.CreditCard;
+        receipt.Positions.Add(new DocumentPositionTotal { PositionNumber = 1, Value = 3.50m, BaseValue = 3.50m });
+        var errors = LithuaniaValidation.ValidateDocument(receipt, new LithuaniaFiscalProperties(), null, 0m, "Returns");
+        Assert.DoesNotContain(errors, e => e.ErrorText.Contains("rounding"));
+    }
+
+    [Fact]
     public async Task Closing_signs_the_Z_report_that_the_fiscal_reports_read()
     {
         var (clientId, registration, _) = await CreateClient();
