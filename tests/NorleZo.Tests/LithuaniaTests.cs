@@ -328,6 +328,25 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
     }
 
     [Fact]
+    public async Task The_Z_report_states_the_day_sales_without_their_surcharges()
+    {
+        var (clientId, _, _) = await CreateClient();
+        // 10.00 sold: 9.00 and a surcharge of 1.00 (a negative discount)
+        var receipt = Receipt(clientId, 10m);
+        var item = (DocumentPositionItem)receipt.Positions[0];
+        (item.BaseGrossValue, item.BaseNetValue) = (9m, 7.44m);
+        item.Discounts = new List<Discount> { new Discount { DiscountValue = -1m, TypeValue = -1m, Type = DiscountType.Allowance, Caption = "Surcharge" } };
+        await Stored(receipt);
+        var endOfDay = await _service.Get<Document>(HttpMethod.Get, $"closing/{clientId}/endofdayDocument");
+        (endOfDay.ApplicationVersion, endOfDay.User) = ("1.0", new User("1", "Cashier"));
+        await _service.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", endOfDay);
+
+        var detail = await _service.Get<LithuaniaFiscalReportDetailed>(HttpMethod.Get, $"management/lithuania/{clientId}/fiscal-report-detail/2/2");
+        var amounts = detail.ZReportDetails.Single().FiscalDayDocument.fiscalDay.documentFiscalAmounts;
+        Assert.Equal((10m, 9m), (amounts.salesOperationData.totalSalesAmount, amounts.discountsAdditions.totalSalesAmountWithoutDiscountAddition));
+    }
+
+    [Fact]
     public async Task Stick_parameters_and_the_stick_and_registration_resets()
     {
         var (clientId, registration, _) = await CreateClient();
