@@ -23,6 +23,21 @@ public class NorwaySaftTests : IDisposable
     public void Dispose() => _clients.Dispose();
 
     [Fact]
+    public void Grand_total_identifier_named_identifiers_keeps_the_identifier_list()
+    {
+        var folder = Directory.CreateTempSubdirectory().FullName;
+        var logger = Microsoft.Extensions.Logging.Abstractions.NullLogger<NorleZo.Fiscalisation.Implementation.Shared.GrandTotalStorage.GrandTotalStorageBase>.Instance;
+        var storage = new NorleZo.Fiscalisation.Implementation.Shared.GrandTotalStorage.FileGrandTotalStorage(folder, logger);
+        storage.CreateIdentifier("R1", new(false));
+        storage.CreateIdentifier("identifiers", new(false));
+
+        var reopened = new NorleZo.Fiscalisation.Implementation.Shared.GrandTotalStorage.FileGrandTotalStorage(folder, logger);
+        Assert.Equal(new[] { "R1", "identifiers" }, reopened.GetStoredIdentifiers().OrderBy(i => i, StringComparer.Ordinal));
+        Assert.Equal(0m, reopened.GetIdentifierGrandTotal("identifiers"));
+        Directory.Delete(folder, true);
+    }
+
+    [Fact]
     public void SAFT_export_holds_the_signed_receipts_and_passes_the_schema()
     {
         var address = new Address { Street = "Karl Johans gate", StreetNumber = "1", PostalCode = "0154", City = "Oslo", CountryCode = "NOR" };
