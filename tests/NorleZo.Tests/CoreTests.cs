@@ -1,6 +1,8 @@
+using System.Data;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Entities;
+using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.Document;
 using Xunit;
 
@@ -26,5 +28,15 @@ public class CoreTests : IDisposable
         var auditDocument = ServiceHost.NewReceipt(_client.UniqueClientId);
         auditDocument.DocumentType = DocumentType.AuditLog;
         Assert.Throws<LicenseException>(() => _module.StoreDocument(auditDocument));
+    }
+
+    [Fact]
+    public void ClosingIsRefusedWhenLessCashIsCountedThanExpected()
+    {
+        _module.StoreDocument(ServiceHost.NewReceipt(_client.UniqueClientId));
+        var counted = new List<Payment> { new Payment { Amount = 3m, PaymentType = PaymentType.Cash, Caption = "Cash", CurrencyIsoCode = "EUR", UniqueReadablePaymentIdentifier = "CASH" } };
+
+        Assert.Equal(0.5m, Assert.Single(_module.ClosingCashPointCheck(counted)).Amount);
+        Assert.Throws<DataException>(() => _module.ClosingCashPointClose(_clients.User, counted, true));
     }
 }
