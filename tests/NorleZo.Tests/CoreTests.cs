@@ -39,4 +39,18 @@ public class CoreTests : IDisposable
         Assert.Equal(0.5m, Assert.Single(_module.ClosingCashPointCheck(counted)).Amount);
         Assert.Throws<DataException>(() => _module.ClosingCashPointClose(_clients.User, counted, true));
     }
+
+    [Fact]
+    public void ArchivedDocumentIsFoundByItsOwnId()
+    {
+        var longerId = ServiceHost.NewReceipt(_client.UniqueClientId);
+        longerId.DocumentId = "R-10";
+        var shorterId = ServiceHost.NewReceipt(_client.UniqueClientId);
+        shorterId.DocumentId = "R-1";
+        _module.StoreDocument(longerId);
+        _module.StoreDocument(shorterId);
+        _module.ClosingCashPointClose(_clients.User);
+
+        Assert.Equal(shorterId.DocumentGuid, _module.FiscalStorageProvider.DocumentStorageProvider.GetDocument("R-1", 1).DocumentGuid);
+    }
 }
