@@ -53,4 +53,21 @@ public class CoreTests : IDisposable
 
         Assert.Equal(shorterId.DocumentGuid, _module.FiscalStorageProvider.DocumentStorageProvider.GetDocument("R-1", 1).DocumentGuid);
     }
+
+    [Fact]
+    public void EndOfDayDocumentTakesAFreeItemWithSubItems()
+    {
+        var receipt = ServiceHost.NewReceipt(_client.UniqueClientId);
+        var menu = (DocumentPositionItem)receipt.Positions[0];
+        menu.GrossValue = menu.BaseGrossValue = menu.NetValue = menu.BaseNetValue = 0;
+        menu.SubItems = new List<DocumentPositionSubItem>
+        {
+            new DocumentPositionSubItem { ItemId = "4712", ItemCaption = "Side", Quantity = 1, QuantityUnit = new QuantityUnit("pcs"), VatIdentification = 1, VatPercent = 20,
+                BusinessTransactionType = BusinessTransactionType.Revenue }
+        };
+        receipt.Payments[0].Amount = 0;
+        _module.StoreDocument(receipt);
+
+        Assert.NotNull(_module.GetEndOfDayDocument(_module.FiscalClient));
+    }
 }
