@@ -70,4 +70,28 @@ public class CoreTests : IDisposable
 
         Assert.NotNull(_module.GetEndOfDayDocument(_module.FiscalClient));
     }
+
+    [Fact]
+    public void ParameterSetForTheCompanyIsFoundWhenTheTerminalHasNone()
+    {
+        var client = new FiscalClient { CompanyParameter = new() { new ConfigurationParameter("printLogo", "yes", false) }, TerminalParameter = new() };
+        Assert.Equal("yes", client.GetParameter("printLogo", "no"));
+    }
+
+    [Fact]
+    public void SubItemTaxesOfTwoRatesAddUpToTheDiscountedGross()
+    {
+        var parent = new DocumentPositionItem { GrossValue = 90m, BaseGrossValue = 100m };
+        var (gross, net, tax, tax2) = new DocumentPositionSubItem { GrossValue = 50m, VatPercent = 20m, VatPercent2 = 5m }.CalculateDiscountedValues(parent);
+        Assert.Equal((45m, 36m, 7.2m, 1.8m), (gross, net, tax, tax2!.Value));
+    }
+
+    [Fact]
+    public void SubItemTaxPositionsOfAnItemWithoutBaseGrossAreComputed()
+    {
+        var item = new DocumentPositionItem { VatIdentification = 1, VatPercent = 20m, GrossValue = 12m, BaseGrossValue = 0m,
+            SubItems = new() { new DocumentPositionSubItem { VatIdentification = 1, VatPercent = 20m, GrossValue = 12m } } };
+        var tax = new[] { item }.GetTaxPositions(true, AutomaticVatCalculation.NoCalculation, false).Single();
+        Assert.Equal((12m, 2m), (tax.GrossAmount, tax.VatAmount));
+    }
 }
