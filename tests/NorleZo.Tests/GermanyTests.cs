@@ -93,6 +93,14 @@ public class GermanyTests : IDisposable
     }
 
     [Fact]
+    public void ConfigurationWithoutTseParametersIsReadAndEncrypted()
+    {
+        var configuration = Newtonsoft.Json.JsonConvert.DeserializeObject<ClientConfigurationGermany>("{\"FiscalCountry\":\"Germany\",\"PrimaryTse\":{\"TseDriver\":3,\"TseParameter\":null}}")!;
+        configuration.Encrypt(Guid.NewGuid());
+        Assert.Empty(configuration.PrimaryTse.TseParameter);
+    }
+
+    [Fact]
     public void ReceiptWithAVatRateGermanyDoesNotKnowIsRefused()
     {
         var module = CreateModule(new TseConfiguration { TseDriver = TseDriver.TestTse });
