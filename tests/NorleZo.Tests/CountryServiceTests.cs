@@ -200,6 +200,14 @@ public class PortugalServiceTests
         Assert.Equal("ABCD1234-1", response.AdditionalFields[PortugalDocumentAdditionalFields.ATCUD]);
         Assert.Equal($"1-{client.TerminalNumber}", response.CashRegisterId);
     }
+
+    [Fact]
+    public void Portugal_tax_number_of_ten_digits_is_refused()
+    {
+        var client = CountryJobs.Portugal();
+        client.CompanyIdentification.Single(c => c.Type == IdentificationType.TaxNumber).Identification = "5019648431";
+        Assert.Contains(TrustedFiscalModule.GetFiscalCountryProperties(FiscalCountry.Portugal).ValidateClient(client), e => e.ErrorText.Contains("exact 9 digits"));
+    }
 }
 
 /// <summary>
