@@ -73,6 +73,14 @@ public class AustriaFranceTests : IClassFixture<SignatureDevicesAustriaStandIn>,
         return module;
     }
 
+    [Fact]
+    public void France_client_without_store_number_gets_a_validation_error()
+    {
+        var client = CountryJobs.France();
+        client.StoreNumber = null;
+        Assert.Contains(TrustedFiscalModule.GetFiscalCountryProperties(FiscalCountry.France).ValidateClient(client), e => e.ErrorText.Contains("Store number must be 5 digits"));
+    }
+
     private TrustedFiscalModule NewFrance(bool storeCertificate = true)
     {
         var module = _clients.Build(new FiscalClient
