@@ -447,5 +447,37 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
         Assert.Equal("Stolen", registered.Value.DropoutReason);
     }
 
+    [Fact]
+    public void QueueBlobsOfTheArchivedDocumentsAreDeleted()
+    {
+        var clientId = Guid.NewGuid();
+        var server = System.Reflection.DispatchProxy.Create<NorleZo.Cloud.AzureBlob.ICloudServer, BlobContainers>();
+        var containers = (BlobContainers)(object)server;
+        using (var zip = new System.IO.Compression.ZipArchive(containers.Archive, System.IO.Compression.ZipArchiveMode.Create, true))
+        {
+            zip.CreateEntry("20240305102030123_doc.raw");
+        }
+        containers.Blobs.Add(clientId + "|acqueue/20240305102030123_doc.raw.acqueue");
+
+        NorleZo.Fiscalisation.Implementation.Shared.Communication.SharedCommuncation.DeleteDocumentFilesFromCloudStorage(server, clientId, "acdata/group.zip", NullLogger.Instance);
+
+        Assert.Empty(containers.Blobs);
+    }
+
     private static StringContent Json(object value) => new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
+}
+
+/// <summary>The blob calls of ICloudServer on blobs kept as "container|blob": the archive to read, existence and delete.</summary>
+public class BlobContainers : System.Reflection.DispatchProxy
+{
+    public MemoryStream Archive { get; } = new();
+    public HashSet<string> Blobs { get; } = new();
+
+    protected override object Invoke(System.Reflection.MethodInfo method, object[] args) => method.Name switch
+    {
+        "CreateDownloadStream" => new MemoryStream(Archive.ToArray()),
+        "ExistsBlob" => Blobs.Contains(args[0] + "|" + args[1]),
+        "DeleteBlob" => Blobs.Remove(args[1] + "|" + args[0]) ? null : null,
+        _ => throw new NotSupportedException(method.Name)
+    };
 }
