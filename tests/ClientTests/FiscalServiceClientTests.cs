@@ -96,6 +96,15 @@ namespace NorleZo.ClientTests
         }
 
         [Fact]
+        public void TheServersCountryPropertiesCarryTheirPlatformsAndDecimalPlaces()
+        {
+            var properties = _service.Client.GetFiscalCountryProperties(FiscalCountry.Germany);
+            Assert.NotEmpty(properties.SupportedPlatformTypes);
+            Assert.NotEmpty(properties.CompanyIdentification);
+            Assert.Equal(2, properties.AmountDecimalPlaces);
+        }
+
+        [Fact]
         public void AGermanClientsStatusIsRead()
         {
             var address = new Address { Street = "Hauptstraße", StreetNumber = "1", PostalCode = "10115", City = "Berlin", CountryCode = "DEU" };
