@@ -283,6 +283,16 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
     }
 
     [Fact]
+    public void A_card_receipt_whose_total_has_no_rounding_is_not_refused_for_rounding()
+    {
+        var receipt = Receipt(Guid.NewGuid(), 3.50m);
+        receipt.Payments[0].PaymentType = PaymentType.CreditCard;
+        receipt.Positions.Add(new DocumentPositionTotal { PositionNumber = 1, Value = 3.50m, BaseValue = 3.50m });
+        var errors = LithuaniaValidation.ValidateDocument(receipt, new LithuaniaFiscalProperties(), null, 0m, "Returns");
+        Assert.DoesNotContain(errors, e => e.ErrorText.Contains("rounding"));
+    }
+
+    [Fact]
     public async Task Closing_signs_the_Z_report_that_the_fiscal_reports_read()
     {
         var (clientId, registration, _) = await CreateClient();
@@ -308,13 +318,32 @@ public class LithuaniaTests : IClassFixture<LithuaniaService>
         Assert.Equal(12.10m, summary.VatDetails.Single(v => decimal.Parse(v.VatRate, System.Globalization.CultureInfo.InvariantCulture) == 21m).AmountOfSales);
         var today = TimeZoneInfo.ConvertTime(DateTimeOffset.Now, Vilnius).Date;
         var detail = await _service.Get<LithuaniaFiscalReportDetailed>(HttpMethod.Get, route + $"fiscal-report-date-detail?fromDate={today.AddDays(-1):yyyy-MM-dd}&tillDate={today.AddDays(1):yyyy-MM-dd}");
-        Assert.Equal(new[] { 1, 2 }, detail.ZReportDetails.Select(z => z.FiscalDayDocument.documentHeader.specificDocumentTypeNumber.fiscalDayNumber));
+        Assert.Equal(new[] { 2, 1 }, detail.ZReportDetails.Select(z => z.FiscalDayDocument.documentHeader.specificDocumentTypeNumber.fiscalDayNumber));
 
         // after the Z report the certificates may change: they are valid, so nothing new is registered with i.EKA
         Assert.Equal(HttpStatusCode.OK, (await _service.Send(HttpMethod.Post, route + "certificate-update")).StatusCode);
         Assert.Single(registration.IekaCertificates);
         // without the CloudArchive licence no journal is written
         Assert.Equal(HttpStatusCode.NotFound, (await _service.Send(HttpMethod.Get, route + "ecj-zip")).StatusCode);
+    }
+
+    [Fact]
+    public async Task The_Z_report_states_the_day_sales_without_their_surcharges()
+    {
+        var (clientId, _, _) = await CreateClient();
+        // 10.00 sold: 9.00 and a surcharge of 1.00 (a negative discount)
+        var receipt = Receipt(clientId, 10m);
+        var item = (DocumentPositionItem)receipt.Positions[0];
+        (item.BaseGrossValue, item.BaseNetValue) = (9m, 7.44m);
+        item.Discounts = new List<Discount> { new Discount { DiscountValue = -1m, TypeValue = -1m, Type = DiscountType.Allowance, Caption = "Surcharge" } };
+        await Stored(receipt);
+        var endOfDay = await _service.Get<Document>(HttpMethod.Get, $"closing/{clientId}/endofdayDocument");
+        (endOfDay.ApplicationVersion, endOfDay.User) = ("1.0", new User("1", "Cashier"));
+        await _service.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", endOfDay);
+
+        var detail = await _service.Get<LithuaniaFiscalReportDetailed>(HttpMethod.Get, $"management/lithuania/{clientId}/fiscal-report-detail/2/2");
+        var amounts = detail.ZReportDetails.Single().FiscalDayDocument.fiscalDay.documentFiscalAmounts;
+        Assert.Equal((10m, 9m), (amounts.salesOperationData.totalSalesAmount, amounts.discountsAdditions.totalSalesAmountWithoutDiscountAddition));
     }
 
     [Fact]

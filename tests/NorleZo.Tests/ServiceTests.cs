@@ -1,13 +1,20 @@
 using System.Net;
 using System.Text;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NorleZo.FiscalService;
+using NorleZo.FiscalService.Base;
+using NorleZo.FiscalService.CertificateStore;
 using NorleZo.Fiscalisation;
+using NorleZo.Fiscalisation.ClientStatus;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.NoFiscalisation;
 using NorleZo.Fiscalisation.Model;
@@ -206,6 +213,8 @@ public class ServiceTests
         var invalid = ServiceHost.NewClient();
         invalid.StoreNumber = "";
         Assert.NotEmpty(await _host.Get<List<JObject>>(HttpMethod.Post, "management/clients/validate", invalid));
+        invalid.StoreNumber = null;
+        Assert.NotEmpty(await _host.Get<List<JObject>>(HttpMethod.Post, "management/clients/validate", invalid));
 
         var clientId = await _host.CreateClient();
         var receipt = ServiceHost.NewReceipt(clientId);
@@ -271,5 +280,62 @@ public class ServiceTests
         Assert.NotNull(JsonConvert.DeserializeObject<FiscalResponse>(File.ReadAllText(answer)));
         Assert.True(File.Exists(processed));
         Assert.Equal(receipt.DocumentId, (await _host.Get<Document>(HttpMethod.Get, $"transactions/document/{clientId}/{receipt.DocumentGuid}")).DocumentId);
+    }
+
+    [Fact]
+    public async Task DroppedDocumentWithAnAlreadyProcessedNameIsAnsweredOnce()
+    {
+        var clientId = await _host.CreateClient();
+        var receipt = ServiceHost.NewReceipt(clientId);
+        var name = DateTime.Now.ToString("yyyyMMddHHmmssfff");
+        File.WriteAllText(Path.Combine(_host.DropFolder, "processed", name + ".document.request"), "{}");
+        File.WriteAllText(Path.Combine(_host.DropFolder, name + ".document.tmp"), JsonConvert.SerializeObject(receipt));
+        File.Move(Path.Combine(_host.DropFolder, name + ".document.tmp"), Path.Combine(_host.DropFolder, name + ".document.request"));
+
+        var request = Path.Combine(_host.DropFolder, name + ".document.request");
+        for (var i = 0; i < 100 && File.Exists(request); i++)
+            await Task.Delay(100);
+
+        Assert.False(File.Exists(request));
+        Assert.True(File.Exists(Path.Combine(_host.DropFolder, "response", name + ".document.response")));
+        Assert.False(File.Exists(Path.Combine(_host.DropFolder, "response", name + ".document.error")));
+    }
+
+    [Fact]
+    public async Task ConcurrentFirstRequestsOfAClientShareOneModule()
+    {
+        var clientId = await _host.CreateClient();
+        var service = _host.Server.Services.GetRequiredService<ITrustedFiscalModuleService>();
+        _host.Server.Services.GetRequiredService<ICacheWithStatusReportInvoke>().TryRemove(clientId, out var previous);
+        previous?.Dispose();
+
+        using var start = new Barrier(8);
+        var modules = await Task.WhenAll(Enumerable.Range(0, 8).Select(_ => Task.Factory.StartNew(() =>
+        {
+            start.SignalAndWait();
+            return service.GetTrustedFiscalModule(clientId);
+        }, TaskCreationOptions.LongRunning)));
+
+        Assert.Single(modules.Distinct());
+    }
+
+    [Fact]
+    public void CertificateWithARepeatedSubjectAttributeIsStoredAndFound()
+    {
+        var folder = Directory.CreateTempSubdirectory("certificates-").FullName;
+        try
+        {
+            var store = new ProtectedCertificateStore(NullLogger<ProtectedCertificateStore>.Instance, folder, new EphemeralDataProtectionProvider());
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
+            using var certificate = new CertificateRequest("CN=Till 1, OU=Shop, OU=Fiscal", key, HashAlgorithmName.SHA256).CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+
+            store.StoreCertificate(certificate.Export(X509ContentType.Pfx, ""), "");
+
+            Assert.Single(store.GetCertificateByThumbprint(certificate.Thumbprint));
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+        }
     }
 }
