@@ -504,10 +504,10 @@ internal class WebSrmConnector
 
     private int GetConnectionTimeoutMs()
     {
-        if (!_connectionTimeoutMs.HasValue) return 10000;
+        if (!_connectionTimeoutMs.HasValue) return Constants.Constants.DefaultConnectionTimeoutMs;
         // Configured timeouts are raised to at least 5000 ms, so 3000 becomes 5000 while 8000
         // stays 8000; with no value set, 10000 ms is used.
-        return _connectionTimeoutMs >= 5000 ? _connectionTimeoutMs.Value : 5000; 
+        return _connectionTimeoutMs >= Constants.Constants.MinConnectionTimeoutMs ? _connectionTimeoutMs.Value : Constants.Constants.MinConnectionTimeoutMs; 
     }
 
     private string GetCertificateSubject(ClientConfigurationCanada clientConfigurationCanada,
