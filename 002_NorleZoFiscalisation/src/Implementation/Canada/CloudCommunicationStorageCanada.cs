@@ -37,10 +37,10 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         /// The client id must not be Guid.Empty, because it is used both as the blob container name
         /// and as the metadata filter.
         /// </summary>
-        public CloudCommunicationStorageCanada(string blobFolder, ILogger logger, Guid uniqueClientId, IStoreDataProvider storeDataProvider, ICloudServer spainStoreCloudServer)
+        public CloudCommunicationStorageCanada(string blobFolder, ILogger logger, Guid uniqueClientId, IStoreDataProvider storeDataProvider, ICloudServer storeCloudServer)
         {
             _dataProvider = storeDataProvider ?? throw new ArgumentNullException(nameof(storeDataProvider));
-            _storageServer = spainStoreCloudServer ?? throw new ArgumentNullException(nameof(spainStoreCloudServer));
+            _storageServer = storeCloudServer ?? throw new ArgumentNullException(nameof(storeCloudServer));
             if (uniqueClientId == Guid.Empty)
             {
                 throw new ArgumentNullException(nameof(uniqueClientId));
@@ -49,7 +49,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             _uniqueClientId = uniqueClientId;
             // The shared storage gets the same folder, client id, provider and server, so both
             // objects see the same blobs and metadata rows.
-            CommunicationStorage = new CloudCommunicationStorage(blobFolder,logger, _uniqueClientId, storeDataProvider, spainStoreCloudServer);
+            CommunicationStorage = new CloudCommunicationStorage(blobFolder,logger, _uniqueClientId, storeDataProvider, storeCloudServer);
             BlobFolder = blobFolder;
         }
 
@@ -105,34 +105,34 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             // entries.
             var documentsWithNumber = _dataProvider.GetMetaDataByDocumentNumber(_uniqueClientId, documentNumber).Select(x => (FiscalFileMetadataModel)x).ToList();
 
-            var cnt = 0;
+            var fileCount = 0;
 
             foreach (var document in documentsWithNumber)
             {
                 _AddFileToZip(document.BlobFileName, zipOutputStream);
-                cnt++;
+                fileCount++;
                 if (document.SentDate.HasValue)
                 {
                     var blobResultFileName = CloudCommunicationStorage.GetBlobResultFileName(document.BlobFileName, BlobFolder, document.HasError.Value ? CommunicationStorage.FileMoveReason.OnAnswerFailure : CommunicationStorage.FileMoveReason.OnAnswerSuccess, document.SentAsync.Value);
                     _AddFileToZip(blobResultFileName, zipOutputStream);
-                    cnt++;
+                    fileCount++;
                 }
             }
             // Close writes the zip central directory. Without it the archive on the stream is
             // unreadable.
             zipOutputStream.Flush();
             zipOutputStream.Close();
-            return cnt;
+            return fileCount;
         }
 
-        public Stream OpenRead(string ticketBaiFile)
+        public Stream OpenRead(string file)
         {
-            return _storageServer.CreateDownloadStream(ticketBaiFile, _uniqueClientId.ToString());
+            return _storageServer.CreateDownloadStream(file, _uniqueClientId.ToString());
         }
 
-        public byte[] ReadAllBytes(string ticketBaiFile)
+        public byte[] ReadAllBytes(string file)
         {
-            using var inputStream = _storageServer.CreateDownloadStream(ticketBaiFile, _uniqueClientId.ToString());
+            using var inputStream = _storageServer.CreateDownloadStream(file, _uniqueClientId.ToString());
             using var readStream = new MemoryStream();
             inputStream.CopyTo(readStream);
             // Flushing the input has no effect on what is returned; the bytes are already copied.
@@ -140,9 +140,9 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             return readStream.ToArray();
         }
 
-        public string ReadAllText(string ticketBaiFile, out long contentLength)
+        public string ReadAllText(string file, out long contentLength)
         {
-            using var sr = new StreamReader(_storageServer.CreateDownloadStream(ticketBaiFile, _uniqueClientId.ToString()));
+            using var sr = new StreamReader(_storageServer.CreateDownloadStream(file, _uniqueClientId.ToString()));
             var content = sr.ReadToEnd();
             // This is a character count, not a byte count. For non-ASCII text it differs from the
             // blob size.

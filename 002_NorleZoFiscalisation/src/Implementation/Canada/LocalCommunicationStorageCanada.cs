@@ -59,15 +59,15 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             var path = _GetFileStoragePath();
             var filesInFolder = Directory.GetFiles(path, "*.*", SearchOption.AllDirectories).ToList();
 
-            var asyncAsync = onlyAsync ? "_async" : string.Empty;
+            var asyncSuffix = onlyAsync ? "_async" : string.Empty;
 
-            var errorFiles = filesInFolder.Where(w => w.Contains("_error" + asyncAsync)).ToList();
+            var errorFiles = filesInFolder.Where(w => w.Contains("_error" + asyncSuffix)).ToList();
             return errorFiles.Select(s =>
             {
                 // The guid is taken as the run of hex digits and dashes between an underscore and
                 // "_error". For "x_1a2b-..._error.xml" that gives "1a2b-...". Guid.Parse throws if
                 // the name does not fit this pattern.
-                var match = Regex.Match(s, "(?<=_)[0-9a-f-]*(?=_error" + asyncAsync + ")");
+                var match = Regex.Match(s, "(?<=_)[0-9a-f-]*(?=_error" + asyncSuffix + ")");
                 return Guid.Parse(match.Value);
             }).ToList();
         }
@@ -110,7 +110,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             // Answer and error files are excluded here, because only request content is searched
             // for the number. They are then picked up again by the wildcard below.
             var candidateFiles = filesInFolder.Where(w => !w.Contains("answer") && !w.Contains("error")).OrderByDescending(Path.GetFileNameWithoutExtension);
-            var cnt = 0;
+            var fileCount = 0;
             foreach (var fileName in candidateFiles)
             {
                 var content = File.ReadAllText(fileName);
@@ -137,7 +137,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                         {
                             StreamUtils.Copy(fs, zipOutputStream, new byte[4096]);
                             zipOutputStream.CloseEntry();
-                            cnt++;
+                            fileCount++;
                         }
                     }
                     break;
@@ -145,7 +145,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             }
             zipOutputStream.Flush();
             zipOutputStream.Close();
-            return cnt;
+            return fileCount;
         }
 
         public Stream OpenRead(string file)
