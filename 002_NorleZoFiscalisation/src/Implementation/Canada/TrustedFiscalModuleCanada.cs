@@ -195,7 +195,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
 
                 string newQuNoci = _GetNewFiscalDocumentNumber(this.TrustedFiscalModule);
 
-                decimal lastPositionnedValueAdjustment = _CalculateAmounts(document).Item1;
+                decimal lastPositionNetValueAdjustment = _CalculateAmounts(document).Item1;
 
                 // The reference is stored after sending, so later documents can refer to this one.
                 // Validation rejects references to documents this store does not know.
@@ -225,7 +225,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                     transaction.SrsCertificateThumbprint,
                     null,
                     newFiscalDocumentNumber,
-                    lastPositionnedValueAdjustment,
+                    lastPositionNetValueAdjustment,
                     responseProcessResult.Errors
                 );
 
@@ -293,7 +293,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                         document.User
                     ), true, out bool addLogResult);
 
-                decimal lastPositionnedValueAdjustment = _CalculateAmounts(document).Item1;
+                decimal lastPositionNetValueAdjustment = _CalculateAmounts(document).Item1;
 
                 _GetDocumentStore().StoreDocumentReference(document);
 
@@ -321,7 +321,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                     transaction.SrsCertificateThumbprint,
                     reprintType,
                     newFiscalDocumentNumber,
-                    lastPositionnedValueAdjustment,
+                    lastPositionNetValueAdjustment,
                     responseProcessResult.Errors
                 );
 
@@ -1101,7 +1101,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             string thumbprint = "",
             ReprintType? reprintType = null,
             string fiscalDocumentNumber = "",
-            decimal lastPositionnedValueAdjustment = 0.00M,
+            decimal lastPositionNetValueAdjustment = 0.00M,
             List<ResponseError> errors = null
         )
         {
@@ -1132,7 +1132,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 thumbprint: thumbprint,
                 reprintType: reprintType,
                 fiscalDocumentNumber: fiscalDocumentNumber,
-                lastPositionNetValueAdjustment: lastPositionnedValueAdjustment,
+                lastPositionNetValueAdjustment: lastPositionNetValueAdjustment,
                 errors: errors
             );
         }
@@ -1654,15 +1654,15 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 }
             }
             // With discounts the main item carries the value before discount; the discounts are listed as sub items.
-            decimal _totalPrice = (!isSubItem && hasDiscounts) 
+            decimal totalPrice = (!isSubItem && hasDiscounts) 
                 ? itemPosition.BaseNetValue
                 : itemPosition.NetValue;
 
-            transactionItem.TotalPrice = _totalPrice.ToQuebecDecimalString(9,2);
+            transactionItem.TotalPrice = totalPrice.ToQuebecDecimalString(9,2);
             // A zero-value line replaces the configured activity subsector with "SOB". For a
             // discounted item the main line carries the pre-discount value, so only lines whose
             // own value is 0.00 are affected.
-            if (_totalPrice == 0.0M)
+            if (totalPrice == 0.0M)
             {
                 transactionItem.ActivitySubsector = "SOB";
             }
@@ -1915,13 +1915,13 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         /// <param name="padZeros">Whether to left pad zeros. Defaults to true.</param>
         private static string RqNumber(int? input, int length, bool padZeros = true)
         {
-            int _input = input ?? 0;
+            int number = input ?? 0;
 
-            string noZero = _input.ToString();
+            string noZero = number.ToString();
 
             if (noZero.Length > length)
             {
-                throw new ArgumentException($"Input '{_input}' exceeds max length {length}.");
+                throw new ArgumentException($"Input '{number}' exceeds max length {length}.");
             }
 
             if (!padZeros)
