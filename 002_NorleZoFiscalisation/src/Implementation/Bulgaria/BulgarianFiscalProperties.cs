@@ -244,8 +244,7 @@ namespace NorleZo.Fiscalisation.Implementation.Bulgaria
         /// </summary>
         protected override List<ValidationError> ValidateClientImplementation(Configuration.FiscalClient client)
         {
-            var validationErrors = new List<ValidationError>();
-            return validationErrors;
+            return new List<ValidationError>();
         }
 
         public override Model.Vat TaxFreeVat

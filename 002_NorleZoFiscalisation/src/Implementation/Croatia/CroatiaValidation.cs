@@ -12,8 +12,7 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia
         /// </summary>
         public static List<DocumentValidationError> ValidateDocument(Document document)
         {
-            var validationErrors = new List<DocumentValidationError>();
-            return validationErrors;
+            return new List<DocumentValidationError>();
         }
 
         /// <summary>

@@ -138,8 +138,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
 
         public static List<DocumentValidationError> ValidateDocument(Document document)
         {
-            var validationErrors = new List<DocumentValidationError>();
-            return validationErrors;
+            return new List<DocumentValidationError>();
         }
     }
 }

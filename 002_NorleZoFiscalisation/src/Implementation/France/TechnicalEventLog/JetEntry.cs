@@ -184,8 +184,7 @@ namespace NorleZo.Fiscalisation.Implementation.France.TechnicalEventLog
             {
                 return input;
             }
-            var result = input.Replace("|", "").Replace(",", "");
-            return result;
+            return input.Replace("|", "").Replace(",", "");
         }
     }
 }
