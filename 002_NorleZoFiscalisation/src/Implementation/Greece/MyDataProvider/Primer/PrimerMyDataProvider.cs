@@ -109,11 +109,11 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Primer
                         if (details.StatusCode.ToUpper() == "SUCCESS")
                         {
                             string qrCode = $"https://www.primer.gr/mydatasearch/{details.InvoiceUid}";
-                            var addData = GetDocumentPrintingFields(details);
+                            var printingFields = GetDocumentPrintingFields(details);
 
                             // Tax positions are computed from the local document, not taken from
                             // the provider response.
-                            return _getFiscalResponse(details.InvoiceMark, document.GetTaxPositions(true, null, CountryProperties.NetValuePositionCalculation).ToList(), qrCode, details.InvoiceUid, details.AuthenticationCode, addData);
+                            return _getFiscalResponse(details.InvoiceMark, document.GetTaxPositions(true, null, CountryProperties.NetValuePositionCalculation).ToList(), qrCode, details.InvoiceUid, details.AuthenticationCode, printingFields);
                         }
                     }
                 }
@@ -130,11 +130,11 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider.Primer
         /// </summary>
         private Dictionary<string, string> GetDocumentPrintingFields(InvoiceResponseDetails details)
         {
-            Dictionary<string, string> descdata = new Dictionary<string, string>();
-            descdata.Add("MARK", details.InvoiceMark);
-            descdata.Add("Σ/Α", details.AuthenticationCode);
-            descdata.Add("Μοναδικός Κωδικός", details.InvoiceUid);
-            return descdata;
+            Dictionary<string, string> printingFields = new Dictionary<string, string>();
+            printingFields.Add("MARK", details.InvoiceMark);
+            printingFields.Add("Σ/Α", details.AuthenticationCode);
+            printingFields.Add("Μοναδικός Κωδικός", details.InvoiceUid);
+            return printingFields;
         }
 
         private RestClient _GetRestClient()
