@@ -1238,19 +1238,19 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
             StringBuilder stringBuilder = new StringBuilder();
             if (!string.IsNullOrEmpty(address?.StreetNumber))
             {
-                stringBuilder.Append(address.StreetNumber.ToString() + ", ");
+                stringBuilder.Append(address.StreetNumber + ", ");
             }
             if (!string.IsNullOrEmpty(address?.Street))
             {
-                stringBuilder.Append(address.Street.ToString() + ", ");
+                stringBuilder.Append(address.Street + ", ");
             }
             if (!string.IsNullOrEmpty(address?.City))
             {
-                stringBuilder.Append(address.City.ToString() + ", ");
+                stringBuilder.Append(address.City + ", ");
             }
             if (!string.IsNullOrEmpty(address?.PostalCode))
             {
-                stringBuilder.Append(address.PostalCode.ToString());
+                stringBuilder.Append(address.PostalCode);
             }
 
             return stringBuilder.ToString();
