@@ -18,7 +18,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.FonService
         private readonly string _cloudApiKey;
         private readonly string _cloudApiSecret;
         private bool _isAuthenticated;
-        private bool _connectionSuccessFul;
+        private bool _connectionSuccessful;
         public FonServiceClient(Guid uniqueClientId, CloudConnector cloudConnector, string cloudApiKey = "", string cloudApiSecret = "", bool isTest = false)
         {
             // An empty Guid is rejected like null, since every URL carries the id.
@@ -57,9 +57,9 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.FonService
                     return false;
                 }
 
-                // _connectionSuccessFul is never set in this class, so the cloud is asked on each
+                // _connectionSuccessful is never set in this class, so the cloud is asked on each
                 // read.
-                if (_connectionSuccessFul)
+                if (_connectionSuccessful)
                 {
                     return true;
                 }

@@ -228,9 +228,9 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Migration
         private void _DoRequest(string url, Action<HttpWebResponse> responseAction, int? requestTimeout = null, string contentType = null)
         {
             var getRequestUrl = _serviceUrl + url;
-            var getCacheUri = new Uri(getRequestUrl);
+            var requestUri = new Uri(getRequestUrl);
 
-            var request = System.Net.WebRequest.CreateHttp(getCacheUri);
+            var request = System.Net.WebRequest.CreateHttp(requestUri);
             request.Method = "GET";
             if (requestTimeout.HasValue)
             {

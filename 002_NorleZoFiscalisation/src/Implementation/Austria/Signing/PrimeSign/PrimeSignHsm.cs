@@ -110,13 +110,13 @@ namespace NorleZo.Fiscalisation.Implementation.Austria.Signing.PrimeSign
             StringBuilder sb = new StringBuilder();
             // Line-by-line stripping drops the BEGIN and END marker lines and the newlines,
             // leaving one base64 string.
-            var splitted = webResponse.Split('\n');
-            foreach (var s in splitted)
+            var pemLines = webResponse.Split('\n');
+            foreach (var pemLine in pemLines)
             {
-                var str = s.Trim();
-                if (!str.StartsWith("-----"))
+                var trimmedLine = pemLine.Trim();
+                if (!trimmedLine.StartsWith("-----"))
                 {
-                    sb.Append(str);
+                    sb.Append(trimmedLine);
                 }
             }
             if (sb.Length == 0)
