@@ -157,7 +157,7 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
         {
             // The blob name is "<BlobFolder>/<shortFileName>". With folder "tb" and file "a.xml"
             // it is "tb/a.xml".
-            var longFilenameFile = $"{BlobFolder}/{shortFileName}";
+            var blobFileName = $"{BlobFolder}/{shortFileName}";
             _dataProvider.InsertMetaData(new FiscalFileMetadataModel
             {
                 TerminalId = _uniqueClientId,
@@ -165,14 +165,14 @@ namespace NorleZo.Fiscalisation.Implementation.Canada
                 DocumentGuid = document.DocumentGuid,
                 DocumentNumber = document.DocumentNumber,
                 DocumentType = document.DocumentType.ToString(),
-                BlobFileName = longFilenameFile,
+                BlobFileName = blobFileName,
             });
-            using (var stream = _storageServer.CreateUploadStream(longFilenameFile, _uniqueClientId.ToString()))
+            using (var stream = _storageServer.CreateUploadStream(blobFileName, _uniqueClientId.ToString()))
             using (var sw = new StreamWriter(stream))
             {
                 sw.Write(content);
                 sw.Flush();
-                return longFilenameFile;
+                return blobFileName;
             }
         }
 
