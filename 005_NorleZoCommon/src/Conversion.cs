@@ -13,8 +13,7 @@ namespace NorleZo.Common
         /// </summary>
         public static string DecimalFromHex(string hexString)
         {
-            BigInteger num = new BigInteger(hexString, 16);
-            return num.ToString();
+            return new BigInteger(hexString, 16).ToString();
         }
 
         [Obsolete("Obsolete with .net 5")]

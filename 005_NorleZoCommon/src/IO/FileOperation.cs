@@ -37,7 +37,7 @@ namespace NorleZo.Common.IO
 
             // A one-byte FileStream buffer together with WriteThrough sends writes straight
             // through to the device instead of caching them.
-            using (Stream stream = (Stream)new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read, 1, FileOptions.WriteThrough))
+            using (Stream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read, 1, FileOptions.WriteThrough))
             {
                 using (StreamWriter streamWriter = new StreamWriter(stream, encoding, num, false))
                 {

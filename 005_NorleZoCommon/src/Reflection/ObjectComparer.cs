@@ -363,8 +363,7 @@ public static class ObjectComparer
         var dateA = new DateTime(valueA.Year, valueA.Month, valueA.Day, valueA.Hour, valueA.Minute, 0);
         var dateB = new DateTime(valueB.Year, valueB.Month, valueB.Day, valueB.Hour, valueB.Minute, 0);
 
-        var equal = dateA.Equals(dateB);
-        return equal;
+        return dateA.Equals(dateB);
     }
 
     /// <summary>
@@ -377,8 +376,7 @@ public static class ObjectComparer
         var dateA = new DateTimeOffset(valueA.Year, valueA.Month, valueA.Day, valueA.Hour, valueA.Minute, 0, valueA.Offset);
         var dateB = new DateTimeOffset(valueB.Year, valueB.Month, valueB.Day, valueB.Hour, valueB.Minute, 0, valueB.Offset);
 
-        var equal = dateA.Equals(dateB);
-        return equal;
+        return dateA.Equals(dateB);
     }
 
 
@@ -427,14 +425,12 @@ public static class ObjectComparer
             var message = $"Mismatch with property '{objectType.FullName}.{propertyInfo.Name}'{FormatAdditionalPropertyName(property)} found." +
                           $"{GetObjectValueOrNullString(valueA)} - {GetObjectValueOrNullString(valueB)}";
 
-            var result = new ValidationError(ErrorLevel.Error, message, "");
-            return result;
+            return new ValidationError(ErrorLevel.Error, message, "");
         }
 
         public ValidationError MapNullObjects(Type objectType, object valueA, object valueB)
         {
-            var result = new ValidationError(ErrorLevel.Error, $"One of object '{objectType.FullName}' is NULL. {GetObjectValueOrNullString(valueA)} - {GetObjectValueOrNullString(valueB)}", "");
-            return result;
+            return new ValidationError(ErrorLevel.Error, $"One of object '{objectType.FullName}' is NULL. {GetObjectValueOrNullString(valueA)} - {GetObjectValueOrNullString(valueB)}", "");
         }
     }
 
@@ -442,26 +438,24 @@ public static class ObjectComparer
     {
         public ObjectComparerResult Map(Type objectType, PropertyInfo propertyInfo, object valueA, object valueB, string property = null)
         {
-            var result = new ObjectComparerResult
+            return new ObjectComparerResult
             {
                 ObjectType = objectType.FullName,
                 FirstValue = GetObjectValueOrNullString(valueA),
                 PropertyName = propertyInfo.Name + FormatAdditionalPropertyName(property),
                 SecondValue = GetObjectValueOrNullString(valueB)
             };
-            return result;
         }
 
         public ObjectComparerResult MapNullObjects(Type objectType, object valueA, object valueB)
         {
-            var result = new ObjectComparerResult
+            return new ObjectComparerResult
             {
                 ObjectType = objectType.FullName,
                 FirstValue = GetObjectValueOrNullString(valueA),
                 PropertyName = "One of objects is null",
                 SecondValue = GetObjectValueOrNullString(valueB)
             };
-            return result;
         }
     }
 }

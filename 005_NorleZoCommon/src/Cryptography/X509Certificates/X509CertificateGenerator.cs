@@ -215,8 +215,7 @@ namespace NorleZo.Common.Cryptography.X509Certificates
 			KeyGenerationParameters? keyGenerationParameters = new KeyGenerationParameters(secureRandom, keySize);
 			RsaKeyPairGenerator? keyPairGenerator = new Org.BouncyCastle.Crypto.Generators.RsaKeyPairGenerator();
 			keyPairGenerator.Init(keyGenerationParameters);
-			var result = keyPairGenerator.GenerateKeyPair();
-			return result;
+			return keyPairGenerator.GenerateKeyPair();
 		}
 
 		#endregion Methods
