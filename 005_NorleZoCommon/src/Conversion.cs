@@ -28,13 +28,13 @@ namespace NorleZo.Common
 
 
             byte[] output = new byte[hexString.Length / 2];
-            int x = 0;
+            int outputIndex = 0;
 
             for (int i = 0; i < hexString.Length; i += 2)
             {
                 // Each pair of characters becomes one byte, e.g. "0A1F" gives {0x0A, 0x1F}.
-                output[x] = (byte)int.Parse(hexString.Substring(i, 2), NumberStyles.HexNumber);
-                x++;
+                output[outputIndex] = (byte)int.Parse(hexString.Substring(i, 2), NumberStyles.HexNumber);
+                outputIndex++;
             }
 
             return output;

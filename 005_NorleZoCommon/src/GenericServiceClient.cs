@@ -56,11 +56,11 @@ namespace NorleZo.Common
 
         protected TType DoTypedRequest<TType>(string url, string method, string body = null, params QueryParameter[] parameter)
         {
-            string text = DoRequest(url, method, body, parameter);
+            string response = DoRequest(url, method, body, parameter);
             // An empty body gives default(TType) instead of a deserialisation error.
-            if (!string.IsNullOrEmpty(text))
+            if (!string.IsNullOrEmpty(response))
             {
-                return JsonConvert.DeserializeObject<TType>(text);
+                return JsonConvert.DeserializeObject<TType>(response);
             }
             return default(TType);
         }

@@ -193,8 +193,7 @@ namespace NorleZo.Common.Diagnostics
 
 			if (!Stopwatches.ContainsKey(performanceCounterId)) { return; }
 
-			// The value is in ticks despite the variable name.
-			var elapsedMilliseconds = Stopwatches[performanceCounterId].ElapsedTicks;
+			var elapsedTicks = Stopwatches[performanceCounterId].ElapsedTicks;
 
 			//If the performance counter id does not exist, only restart the counter
 			if (!PerformanceCounters.ContainsKey(performanceCounterId))
@@ -204,7 +203,7 @@ namespace NorleZo.Common.Diagnostics
 			}
 
 			//If the label does not exist, add the label and the performance counter
-			PerformanceCounters[performanceCounterId].TryAdd(label, elapsedMilliseconds);
+			PerformanceCounters[performanceCounterId].TryAdd(label, elapsedTicks);
 
 			//Restart performance counter
 			Stopwatches[performanceCounterId].Restart();
@@ -222,7 +221,7 @@ namespace NorleZo.Common.Diagnostics
 
 			if (!Stopwatches.ContainsKey(performanceCounterId)) { return; }
 
-			var elapsedMilliseconds = Stopwatches[performanceCounterId].ElapsedTicks;
+			var elapsedTicks = Stopwatches[performanceCounterId].ElapsedTicks;
 
 			//If the performance counter id does not exist, only restart the counter
 			if (!PerformanceCounters.ContainsKey(performanceCounterId))
@@ -237,11 +236,11 @@ namespace NorleZo.Common.Diagnostics
 				// This read-modify-write is not atomic, so concurrent Adds on the same label can
 				// lose time.
 				var value = PerformanceCounters[performanceCounterId][label];
-				PerformanceCounters[performanceCounterId][label] = value + (elapsedMilliseconds);
+				PerformanceCounters[performanceCounterId][label] = value + (elapsedTicks);
 			}
 			else
 			{
-				PerformanceCounters[performanceCounterId].TryAdd(label, elapsedMilliseconds);
+				PerformanceCounters[performanceCounterId].TryAdd(label, elapsedTicks);
 			}
 
 			//Restart performance counter

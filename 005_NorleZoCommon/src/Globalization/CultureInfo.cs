@@ -92,53 +92,53 @@ namespace NorleZo.Common.Globalization
         private static Dictionary<string, string> _getIsoMapAlpha2Dictionary()
         {
             // Lookups ignore case, so "de" and "DE" map the same.
-            Dictionary<string, string> d = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+            Dictionary<string, string> dictionary = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
 
-            foreach (var ri in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
+            foreach (var regionInfo in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
                 .Select(s => new System.Globalization.RegionInfo(s.Name)))
             {
                 // Many cultures share one region; only the first culture seen for a code is kept.
-                if (!d.ContainsKey(ri.TwoLetterISORegionName) && !string.IsNullOrEmpty(ri.TwoLetterISORegionName))
+                if (!dictionary.ContainsKey(regionInfo.TwoLetterISORegionName) && !string.IsNullOrEmpty(regionInfo.TwoLetterISORegionName))
                 {
-                    d.Add(ri.TwoLetterISORegionName, ri.ThreeLetterISORegionName);
+                    dictionary.Add(regionInfo.TwoLetterISORegionName, regionInfo.ThreeLetterISORegionName);
                 }
             }
 
-            return d;
+            return dictionary;
         }
 
         private static Dictionary<string, string> _getIsoMapAlpha3Dictionary()
         {
-            Dictionary<string, string> d = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+            Dictionary<string, string> dictionary = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
 
-            foreach (var ri in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
+            foreach (var regionInfo in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
                 .Select(s => new System.Globalization.RegionInfo(s.Name)))
             {
-                if (!d.ContainsKey(ri.ThreeLetterISORegionName) && !string.IsNullOrEmpty(ri.ThreeLetterISORegionName))
+                if (!dictionary.ContainsKey(regionInfo.ThreeLetterISORegionName) && !string.IsNullOrEmpty(regionInfo.ThreeLetterISORegionName))
                 {
-                    d.Add(ri.ThreeLetterISORegionName, ri.TwoLetterISORegionName);
+                    dictionary.Add(regionInfo.ThreeLetterISORegionName, regionInfo.TwoLetterISORegionName);
                 }
             }
 
-            return d;
+            return dictionary;
         }
 
         private static Dictionary<string, string> _getCountryNameDictionary()
         {
-            Dictionary<string, string> d = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+            Dictionary<string, string> dictionary = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
 
-            foreach (var ri in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
+            foreach (var regionInfo in System.Globalization.CultureInfo.GetCultures(System.Globalization.CultureTypes.SpecificCultures)
                 .Select(s => new System.Globalization.RegionInfo(s.Name)))
             {
-                if (!d.ContainsKey(ri.ThreeLetterISORegionName) && !string.IsNullOrEmpty(ri.ThreeLetterISORegionName))
+                if (!dictionary.ContainsKey(regionInfo.ThreeLetterISORegionName) && !string.IsNullOrEmpty(regionInfo.ThreeLetterISORegionName))
                 {
                     // The name comes from the first culture seen for the region; later cultures
                     // for the same region do not change it.
-                    d.Add(ri.ThreeLetterISORegionName, ri.EnglishName);
+                    dictionary.Add(regionInfo.ThreeLetterISORegionName, regionInfo.EnglishName);
                 }
             }
 
-            return d;
+            return dictionary;
         }
     }
 }

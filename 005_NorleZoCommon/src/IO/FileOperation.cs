@@ -28,18 +28,18 @@ namespace NorleZo.Common.IO
             if (encoding == null)
                 throw new ArgumentNullException(nameof(encoding));
 
-            int num = -1;
+            int bufferSize = -1;
 
             // A buffer size of -1 selects the StreamWriter default; .NET Framework rejects -1, so
             // 1 is used there instead.
             if (RuntimeInformation.FrameworkDescription.Contains("Framework"))
-                num = 1;
+                bufferSize = 1;
 
             // A one-byte FileStream buffer together with WriteThrough sends writes straight
             // through to the device instead of caching them.
             using (Stream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.Read, 1, FileOptions.WriteThrough))
             {
-                using (StreamWriter streamWriter = new StreamWriter(stream, encoding, num, false))
+                using (StreamWriter streamWriter = new StreamWriter(stream, encoding, bufferSize, false))
                 {
                     // A null contents still truncates the file to empty because of
                     // FileMode.Create.

@@ -27,12 +27,12 @@ namespace NorleZo.Common.Inheritance
             {
                 if (prop.CanWrite && prop.CanRead)
                 {
-                    object val = prop.GetValue(source);
+                    object value = prop.GetValue(source);
                     // Null values are skipped, so the source only overrides what it sets;
                     // value-type properties always copy, even at their default.
-                    if (val != null)
+                    if (value != null)
                     {
-                        prop.SetValue(this, val);
+                        prop.SetValue(this, value);
                     }
                 }
             }

@@ -179,10 +179,10 @@ public static class ObjectComparer
         {
             // Cast is lazy, so Count and every ElementAt enumerate the source again; a sequence of
             // n items costs about n squared steps for lists that are not indexable.
-            var enumeratorA = ((IEnumerable)valueA).Cast<object>();
-            var enumeratorB = ((IEnumerable)valueB).Cast<object>();
-            var countA = enumeratorA.Count();
-            var countB = enumeratorB.Count();
+            var sequenceA = ((IEnumerable)valueA).Cast<object>();
+            var sequenceB = ((IEnumerable)valueB).Cast<object>();
+            var countA = sequenceA.Count();
+            var countB = sequenceB.Count();
 
             //first compare counts
             if (countA != countB)
@@ -194,8 +194,8 @@ public static class ObjectComparer
             {
                 for (var index = 0; index < countA; index++)
                 {
-                    var valueAElement = enumeratorA.ElementAt(index);
-                    var valueBElement = enumeratorB.ElementAt(index);
+                    var valueAElement = sequenceA.ElementAt(index);
+                    var valueBElement = sequenceB.ElementAt(index);
 
                     if (valueAElement == null || valueBElement == null)
                     {
@@ -243,10 +243,10 @@ public static class ObjectComparer
         }
         else
         {
-            var enumeratorA = (IDictionary)valueA;
-            var enumeratorB = (IDictionary)valueB;
-            var countA = enumeratorA.Count;
-            var countB = enumeratorB.Count;
+            var dictionaryA = (IDictionary)valueA;
+            var dictionaryB = (IDictionary)valueB;
+            var countA = dictionaryA.Count;
+            var countB = dictionaryB.Count;
 
             //first compare counts
             if (countA != countB)
@@ -258,9 +258,9 @@ public static class ObjectComparer
             {
                 // Counts are equal, so every key of A found in B means the key sets are the same;
                 // keys only in B show up as missing A keys.
-                foreach (var key in enumeratorA.Keys)
+                foreach (var key in dictionaryA.Keys)
                 {
-                    if (!enumeratorB.Contains(key))
+                    if (!dictionaryB.Contains(key))
                     {
                         // The missing key is reported as the first value, with an empty second
                         // value and a " Not Exists" suffix.
@@ -269,8 +269,8 @@ public static class ObjectComparer
                     }
                     else
                     {
-                        var valueAElement = enumeratorA[key];
-                        var valueBElement = enumeratorB[key];
+                        var valueAElement = dictionaryA[key];
+                        var valueBElement = dictionaryB[key];
 
                         if (valueAElement == null || valueBElement == null)
                         {

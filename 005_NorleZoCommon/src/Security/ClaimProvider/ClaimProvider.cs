@@ -8,11 +8,11 @@ namespace NorleZo.Common.Security.ClaimProvider
     /// </summary>
     public abstract class ClaimProvider : IClaimProvider
     {
-        protected IClaimDataProvider _securityProvider;
+        protected IClaimDataProvider _claimDataProvider;
 
         public ClaimProvider(IClaimDataProvider claimDataProvider)
         {
-            _securityProvider = claimDataProvider ?? throw new ArgumentNullException(nameof(claimDataProvider));
+            _claimDataProvider = claimDataProvider ?? throw new ArgumentNullException(nameof(claimDataProvider));
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace NorleZo.Common.Security.ClaimProvider
             if (string.IsNullOrEmpty(claimValue))
                 throw new ArgumentNullException(nameof(claimValue));
 
-            _securityProvider.StoreClaimMapping(ClaimProviderName, principal.PrincipalId, claimType, claimValue, validFrom, validTo);
+            _claimDataProvider.StoreClaimMapping(ClaimProviderName, principal.PrincipalId, claimType, claimValue, validFrom, validTo);
         }
 
         public ClaimMapping? ReadClaimMapping(Principal principal, string claimType)
@@ -46,7 +46,7 @@ namespace NorleZo.Common.Security.ClaimProvider
             if (string.IsNullOrEmpty(claimType))
                 throw new ArgumentNullException(nameof(claimType));
 
-            return _securityProvider.ReadClaimMapping(this.ClaimProviderName, principal.PrincipalId, claimType);
+            return _claimDataProvider.ReadClaimMapping(this.ClaimProviderName, principal.PrincipalId, claimType);
         }
 
         public void DeleteClaimMapping(Guid principalId, string claimType)
@@ -57,7 +57,7 @@ namespace NorleZo.Common.Security.ClaimProvider
             if (string.IsNullOrEmpty(claimType))
                 throw new ArgumentNullException(nameof(claimType));
 
-            _securityProvider.DeleteClaimMapping(this.ClaimProviderName, principalId, claimType);
+            _claimDataProvider.DeleteClaimMapping(this.ClaimProviderName, principalId, claimType);
         }
 
         public Guid? GetPrincipalFromClaimMapping(string claimType, string claimValue)
@@ -70,7 +70,7 @@ namespace NorleZo.Common.Security.ClaimProvider
 
             // Uses local time, DateTime.Now, so the validity check depends on the server's time
             // zone.
-            return _securityProvider.GetPrincipalIdFromClaimMapping(this.ClaimProviderName, claimType, claimValue, DateTime.Now);
+            return _claimDataProvider.GetPrincipalIdFromClaimMapping(this.ClaimProviderName, claimType, claimValue, DateTime.Now);
         }
     }
 }
