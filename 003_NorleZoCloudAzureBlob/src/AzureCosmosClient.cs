@@ -81,9 +81,7 @@ namespace NorleZo.Cloud.AzureBlob
 
             // The creation response is ignored and a plain reference is returned, the same for new
             // and existing containers.
-            Container container = _database.GetContainer(containerName);
-
-            return container;
+            return _database.GetContainer(containerName);
         }
 
         /// <summary>

@@ -99,8 +99,7 @@ namespace NorleZo.Cloud.AzureBlob.Common
                 {
                     // Blocks staged but not yet committed by an earlier attempt are read back so
                     // they are not sent again.
-                    List<string> existingBlobs = (await blockBlobClient.GetBlockListAsync(BlockListTypes.Uncommitted))?.Value?.UncommittedBlocks?.Select(s => s.Name)?.ToList();
-                    uploadedBlocks = existingBlobs;
+                    uploadedBlocks = (await blockBlobClient.GetBlockListAsync(BlockListTypes.Uncommitted))?.Value?.UncommittedBlocks?.Select(s => s.Name)?.ToList();
                 }
                 catch (Azure.RequestFailedException e)
                 {
