@@ -122,16 +122,16 @@ namespace NorleZo.Cloud.AzureBlob
         /// Costs one existence request per call; read access is only granted when the blob does not
         /// yet exist.
         /// </summary>
-        public string GetSasUploadLink(string blobName, string containerName = null, int? expiresInSecounds = null)
+        public string GetSasUploadLink(string blobName, string containerName = null, int? expiresInSeconds = null)
         {
             var containerClient = this._GetContainerClient(containerName);
             var grantedPermission = BlobContainerSasPermissions.Create | BlobContainerSasPermissions.Write;
-            var cloudBlob = containerClient.GetBlobClient(blobName);
+            var blobClient = containerClient.GetBlobClient(blobName);
             // When the blob already exists, the link can overwrite it but not read it back.
-            if (!cloudBlob.Exists())
+            if (!blobClient.Exists())
                 grantedPermission = BlobContainerSasPermissions.Read | BlobContainerSasPermissions.Create | BlobContainerSasPermissions.Write;
 
-            return _GetBlobSasUrl(containerClient, blobName, grantedPermission, expiresInSecounds);
+            return _GetBlobSasUrl(containerClient, blobName, grantedPermission, expiresInSeconds);
         }
 
         /// <summary>
@@ -140,8 +140,8 @@ namespace NorleZo.Cloud.AzureBlob
         /// <param name="container">A instance of the container you wan't to grant a permission</param>
         /// <param name="blobName">The blob name in the container you wan't to grant access to</param>
         /// <param name="sasPermissions">The permissions to grant</param>
-        /// <param name="expiresInSecounds">Until when this call should have a valid permission</param>
-        private string _GetBlobSasUrl(BlobContainerClient container, string blobName, BlobContainerSasPermissions sasPermissions, int? expiresInSecounds = null)
+        /// <param name="expiresInSeconds">Until when this call should have a valid permission</param>
+        private string _GetBlobSasUrl(BlobContainerClient container, string blobName, BlobContainerSasPermissions sasPermissions, int? expiresInSeconds = null)
         {
 
 
@@ -157,7 +157,7 @@ namespace NorleZo.Cloud.AzureBlob
             sasBuilder.StartsOn = DateTimeOffset.UtcNow.AddSeconds(_configuration.SasTimeStartsOnOffsetSeconds);
             // With the defaults, a link made at 12:00:00 is valid from 11:55:00 to 12:10:00; a
             // custom expiry overrides only the end, never the backdated start.
-            sasBuilder.ExpiresOn = DateTimeOffset.UtcNow.AddSeconds(expiresInSecounds ?? _configuration.SasTimeExpiresOnOffsetSeconds);
+            sasBuilder.ExpiresOn = DateTimeOffset.UtcNow.AddSeconds(expiresInSeconds ?? _configuration.SasTimeExpiresOnOffsetSeconds);
 
             // Give the requested permissions
             sasBuilder.SetPermissions(sasPermissions);
@@ -382,14 +382,14 @@ namespace NorleZo.Cloud.AzureBlob
 
             using (FileStream fileStream = File.OpenRead(filePath))
             {
-                var blName = blobName;
-                if (string.IsNullOrEmpty(blName))
+                var resolvedBlobName = blobName;
+                if (string.IsNullOrEmpty(resolvedBlobName))
                 {
                     // An empty blob name falls back to the local file name without its directory.
-                    blName = Path.GetFileName(filePath);
+                    resolvedBlobName = Path.GetFileName(filePath);
                 }
 
-                var blobClient = containerClient.GetBlobClient(blName);
+                var blobClient = containerClient.GetBlobClient(resolvedBlobName);
                 // Uses the default upload, which fails if the blob already exists rather than
                 // overwriting it.
                 blobClient.Upload(fileStream);
@@ -419,13 +419,13 @@ namespace NorleZo.Cloud.AzureBlob
 
             using (FileStream fileStream = File.OpenRead(filePath))
             {
-                var blName = blobName;
-                if (string.IsNullOrEmpty(blName))
+                var resolvedBlobName = blobName;
+                if (string.IsNullOrEmpty(resolvedBlobName))
                 {
-                    blName = Path.GetFileName(filePath);
+                    resolvedBlobName = Path.GetFileName(filePath);
                 }
 
-                var blobClient = containerClient.GetBlobClient(blName);
+                var blobClient = containerClient.GetBlobClient(resolvedBlobName);
                 // Headers and metadata follow as separate requests, so a failure leaves the
                 // uploaded content without them.
                 await blobClient.UploadAsync(fileStream);
@@ -468,16 +468,16 @@ namespace NorleZo.Cloud.AzureBlob
 
             // Unlike the file overloads, no fallback name exists here; a null blob name goes
             // straight to the client.
-            BlobClient cloudBlockBlob = containerClient.GetBlobClient(blobName);
+            BlobClient blobClient = containerClient.GetBlobClient(blobName);
 
-            await cloudBlockBlob.UploadAsync(stream, overWrite);
+            await blobClient.UploadAsync(stream, overWrite);
 
             if (!string.IsNullOrEmpty(contentType))
-                await cloudBlockBlob.SetHttpHeadersAsync(new BlobHttpHeaders() { ContentType = contentType });
+                await blobClient.SetHttpHeadersAsync(new BlobHttpHeaders() { ContentType = contentType });
 
             if (metadata != null && metadata.Count > 0)
             {
-                await cloudBlockBlob.SetMetadataAsync(metadata);
+                await blobClient.SetMetadataAsync(metadata);
             }
         }
 
@@ -496,23 +496,23 @@ namespace NorleZo.Cloud.AzureBlob
 
             using (FileStream fileStream = File.OpenRead(filePath))
             {
-                var blName = blobName;
-                if (string.IsNullOrEmpty(blName))
+                var resolvedBlobName = blobName;
+                if (string.IsNullOrEmpty(resolvedBlobName))
                 {
-                    blName = Path.GetFileName(filePath);
+                    resolvedBlobName = Path.GetFileName(filePath);
                 }
 
-                var appnedBlobClient = containerClient.GetAppendBlobClient(blName);
+                var appendBlobClient = containerClient.GetAppendBlobClient(resolvedBlobName);
                 // Create-if-missing keeps existing content, so repeated calls extend the same
                 // blob.
-                appnedBlobClient.CreateIfNotExists();
+                appendBlobClient.CreateIfNotExists();
 
                 // A single append block has a service size limit, so large files may be rejected
                 // here.
-                appnedBlobClient.AppendBlock(fileStream);
+                appendBlobClient.AppendBlock(fileStream);
                 if (metadata != null && metadata.Count > 0)
                 {
-                    appnedBlobClient.SetMetadata(metadata);
+                    appendBlobClient.SetMetadata(metadata);
                 }
             }
         }
@@ -617,11 +617,11 @@ namespace NorleZo.Cloud.AzureBlob
 
             var containerClient = this._GetContainerClient(containerName);
 
-            var cloudBlockBlob = containerClient.GetBlockBlobClient(blobName);
+            var blockBlobClient = containerClient.GetBlockBlobClient(blobName);
 
             // The blob content is replaced (or created) when the returned stream is flushed and
             // disposed, so callers must dispose it.
-            return cloudBlockBlob.OpenWrite(overwrite);
+            return blockBlobClient.OpenWrite(overwrite);
         }
 
         /// <summary>
@@ -638,10 +638,10 @@ namespace NorleZo.Cloud.AzureBlob
 
             var containerClient =  this._GetContainerClient(containerName);
 
-            var cloudBlockBlob = containerClient.GetAppendBlobClient(blobName);
+            var appendBlobClient = containerClient.GetAppendBlobClient(blobName);
 
             // Passing false appends to existing content instead of replacing it.
-            return cloudBlockBlob.OpenWrite(false);
+            return appendBlobClient.OpenWrite(false);
         }
 
         /// <summary>
@@ -657,11 +657,11 @@ namespace NorleZo.Cloud.AzureBlob
 
             var containerClient = this._GetContainerClient(containerName);
 
-            var cloudBlockBlob = containerClient.GetBlockBlobClient(blobName);
+            var blockBlobClient = containerClient.GetBlockBlobClient(blobName);
 
             // Passing false disables the ETag lock, so a concurrent overwrite can mix old and new
             // content in one read.
-            return cloudBlockBlob.OpenRead(false);
+            return blockBlobClient.OpenRead(false);
         }
 
         /// <summary>
@@ -675,23 +675,23 @@ namespace NorleZo.Cloud.AzureBlob
             // Every public operation that uses this pays one extra existence request for the
             // container.
             BlobContainerClient containerClient;
-            var cName = containerName;
+            var resolvedContainerName = containerName;
             if (string.IsNullOrEmpty(containerName))
             {
                 if (string.IsNullOrEmpty(_configuration.DefaultContainerName))
                     throw new ArgumentException("containerName", "containerName or DefaultContainerName have to be set!");
 
-                cName = _configuration.DefaultContainerName;
+                resolvedContainerName = _configuration.DefaultContainerName;
             }
 
             try
             {
                 var serviceClient = this._GetServiceClient();
-                containerClient = serviceClient.GetBlobContainerClient(cName);
+                containerClient = serviceClient.GetBlobContainerClient(resolvedContainerName);
 
                 if (!containerClient.Exists())
                 {
-                    _logger.LogError($"Container '{cName}' on '{serviceClient.Uri}' does not exist!");
+                    _logger.LogError($"Container '{resolvedContainerName}' on '{serviceClient.Uri}' does not exist!");
                     // Thrown inside the try so it is logged a second time by the catch below
                     // before being rethrown.
                     throw new Exception("Container does not exist!");

@@ -17,7 +17,7 @@ namespace NorleZo.Cloud.AzureBlob
         /// <summary>
         /// Not synchronised; concurrent registration and lookup need external locking.
         /// </summary>
-        private Dictionary<string, ICosmosDbClient> _cloudServers = new Dictionary<string, ICosmosDbClient>();
+        private Dictionary<string, ICosmosDbClient> _cosmosClients = new Dictionary<string, ICosmosDbClient>();
         private readonly ILogger _logger;
 
         /// <summary>
@@ -38,12 +38,12 @@ namespace NorleZo.Cloud.AzureBlob
         /// <param name="databaseName">database name to connect to</param>
         public ICosmosDbClient CreateAndAddAzureCosmosClient(string name, string accountEndPoint, string accountKey, string databaseName)
         {
-            var cloudServer = CreateAzureCosmosClient(accountEndPoint: accountEndPoint, accountKey: accountKey, databaseName: databaseName);
+            var cosmosClient = CreateAzureCosmosClient(accountEndPoint: accountEndPoint, accountKey: accountKey, databaseName: databaseName);
 
             // Throws on duplicate or null names, so a name cannot be re-registered with a new
             // client.
-            _cloudServers.Add(name, cloudServer);
-            return cloudServer;
+            _cosmosClients.Add(name, cosmosClient);
+            return cosmosClient;
         }
 
         /// <summary>
@@ -72,12 +72,12 @@ namespace NorleZo.Cloud.AzureBlob
                 }
 
                 // Unknown names raise ArgumentOutOfRangeException instead of returning null.
-                if (!this._cloudServers.ContainsKey(name))
+                if (!this._cosmosClients.ContainsKey(name))
                 {
                     throw new ArgumentOutOfRangeException(nameof(name), $"The server with the given name ({name}) doesn't exists.");
                 }
 
-                return this._cloudServers[name];
+                return this._cosmosClients[name];
             }
         }
 
@@ -88,7 +88,7 @@ namespace NorleZo.Cloud.AzureBlob
         public bool ContainsKey(string name)
         {
             // Throws for a null name, as Dictionary.ContainsKey does.
-            return this._cloudServers.ContainsKey(name);
+            return this._cosmosClients.ContainsKey(name);
         }
     }
 }

@@ -44,9 +44,9 @@ namespace NorleZo.Cloud.AzureBlob
         /// </summary>
         /// <param name="blobName">The blob you want to have the link</param>
         /// <param name="containerName">The container where the blob is stored <optional></param>
-        /// <param name="expiresInSecounds">No TTL by default</param>
+        /// <param name="expiresInSeconds">No TTL by default</param>
         /// <returns></returns>
-        string GetSasUploadLink(string blobName, string containerName = null, int? expiresInSecounds = null);
+        string GetSasUploadLink(string blobName, string containerName = null, int? expiresInSeconds = null);
 
         #endregion
 

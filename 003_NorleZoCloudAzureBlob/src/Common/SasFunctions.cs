@@ -27,9 +27,9 @@ namespace NorleZo.Cloud.AzureBlob.Common
                 throw new ArgumentNullException(nameof(stream));
 
             // The container and blob name are read from the SAS URL itself.
-            BlobClient blobclient = new BlobClient(new Uri(sasUrl), blobClientOptions);
-            string blobName = blobclient.Name;
-            var response = await blobclient.DownloadToAsync(stream);
+            BlobClient blobClient = new BlobClient(new Uri(sasUrl), blobClientOptions);
+            string blobName = blobClient.Name;
+            var response = await blobClient.DownloadToAsync(stream);
 
             int statusCode = response.Status;
             // Any status outside 2xx is turned into a generic exception.
@@ -50,15 +50,15 @@ namespace NorleZo.Cloud.AzureBlob.Common
             if (string.IsNullOrEmpty(sasUrl))
                 throw new ArgumentOutOfRangeException(nameof(sasUrl));
 
-            BlobClient blobclient = new BlobClient(new Uri(sasUrl), blobClientOptions);
+            BlobClient blobClient = new BlobClient(new Uri(sasUrl), blobClientOptions);
             string filePath = path ?? "";
 
-            string blobName = Path.GetFileName(blobclient.Name);
+            string blobName = Path.GetFileName(blobClient.Name);
             // E.g. path "C:\tmp\" and blob "a/b.txt" give "C:\tmp\b.txt"; a null or empty path
             // gives "b.txt" in the working directory.
             if (String.IsNullOrEmpty(Path.GetFileName(filePath))) filePath += blobName;
 
-            var response = await blobclient.DownloadToAsync(filePath);
+            var response = await blobClient.DownloadToAsync(filePath);
 
             int statusCode = response.Status;
             if (statusCode < 200 || statusCode > 299)
@@ -90,9 +90,9 @@ namespace NorleZo.Cloud.AzureBlob.Common
                 BlockBlobClient blockBlobClient = new BlockBlobClient(new Uri(sasUrl), blobClientOptions);
                 _ValidateContainerName(blockBlobClient, validateContainerName);
 
-                // Chunk size in bytes per block, not a worker count. Changing it between an
+                // Chunk size in bytes per block. Changing it between an
                 // interrupted upload and its resume would make the skipped offsets wrong.
-                int numberOfWorkers = 100000;
+                int blockSize = 100000;
                 List<string> uploadedBlocks = null;
 
                 try
@@ -121,31 +121,31 @@ namespace NorleZo.Cloud.AzureBlob.Common
                         blockId++;
                         // IDs must have equal length within one blob, hence the seven-digit
                         // padding: block 1 is "0000001", Base64 "MDAwMDAwMQ==".
-                        string blockBlobName = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0:0000000}", blockId)));
+                        string base64BlockId = Convert.ToBase64String(Encoding.UTF8.GetBytes(string.Format("{0:0000000}", blockId)));
 
                         // Only blocks not already staged are read and sent; the list keeps file
                         // order for the commit.
-                        if (!uploadedBlocks.Contains(blockBlobName))
+                        if (!uploadedBlocks.Contains(base64BlockId))
                         {
-                            byte[] buffer = new byte[numberOfWorkers];
-                            bytesRead = await fileStream.ReadAsync(buffer, 0, numberOfWorkers);
-                            await blockBlobClient.StageBlockAsync(blockBlobName, new MemoryStream(buffer, 0, bytesRead));
-                            uploadedBlocks.Add(blockBlobName);
+                            byte[] buffer = new byte[blockSize];
+                            bytesRead = await fileStream.ReadAsync(buffer, 0, blockSize);
+                            await blockBlobClient.StageBlockAsync(base64BlockId, new MemoryStream(buffer, 0, bytesRead));
+                            uploadedBlocks.Add(base64BlockId);
                         }
                         else
                         {
                             // already read -- just go ahead
-                            if (fileStream.Position + numberOfWorkers < fileStream.Length)
+                            if (fileStream.Position + blockSize < fileStream.Length)
                             {
-                                fileStream.Position += numberOfWorkers;
-                                bytesRead = numberOfWorkers;
+                                fileStream.Position += blockSize;
+                                bytesRead = blockSize;
                             }
                             else
                             {
                                 bytesRead = 0;
                             }
                         }
-                    } while (bytesRead == numberOfWorkers);
+                    } while (bytesRead == blockSize);
                 }
                 // Committing makes the staged blocks, in list order, the blob content.
                 await blockBlobClient.CommitBlockListAsync(uploadedBlocks, new CommitBlockListOptions { Conditions = new BlobRequestConditions { IfNoneMatch = Azure.ETag.All } });
@@ -188,8 +188,8 @@ namespace NorleZo.Cloud.AzureBlob.Common
                 {
                     // Copies just the bytes read, so a short last read does not send stale buffer
                     // content.
-                    byte[] tmpBlock = buffer.AsSpan(0, bytesRead).ToArray();
-                    Stream stream = new MemoryStream(tmpBlock);
+                    byte[] block = buffer.AsSpan(0, bytesRead).ToArray();
+                    Stream stream = new MemoryStream(block);
                     stream.Position = 0;
                     await appendBlobClient.AppendBlockAsync(stream);
                 }
