@@ -128,9 +128,7 @@ namespace NorleZo.Cloud.Shared
             }
             // The container is created if missing, then fetched again by name instead of taking it
             // from the create response. Either way the result is the same reference.
-            var container = _database.GetContainer(containerName);
-
-            return container;
+            return _database.GetContainer(containerName);
         }
 
         /// <summary>

@@ -121,9 +121,7 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
             // Underscores in the identifier become '^' so the name still splits into exactly three
             // parts on '_'.
             identifier = NormalizeIdentifier(identifier);
-            var result = string.Format(_blobNamePattern, now.Ticks, identifier, now.ToString(_dateTimeFormat, CultureInfo.InvariantCulture), extension);
-
-            return result;
+            return string.Format(_blobNamePattern, now.Ticks, identifier, now.ToString(_dateTimeFormat, CultureInfo.InvariantCulture), extension);
         }
         
         /// <summary>

@@ -30,8 +30,7 @@ namespace NorleZo.Cloud.Shared.Extensions
             compareBuilder.Append("." + minor.ToString().PadLeft(PADDING_NUMBER, PADDING_CHAR));
             compareBuilder.Append("." + build.ToString().PadLeft(PADDING_NUMBER, PADDING_CHAR));
             compareBuilder.Append("." + revision.ToString().PadLeft(PADDING_NUMBER, PADDING_CHAR));
-            var result = compareBuilder.ToString();
-            return result;
+            return compareBuilder.ToString();
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace NorleZo.Cloud.Shared.Extensions
             builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME({normalized}, 3), {PADDING_NUMBER})");
             builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME({normalized}, 2), {PADDING_NUMBER})");
             builder.Append($", '.', RIGHT('{_paddingValue}' + PARSENAME({normalized}, 1), {PADDING_NUMBER}))");
-            var result = builder.ToString();
-            return result;
+            return builder.ToString();
         }
     }
 }

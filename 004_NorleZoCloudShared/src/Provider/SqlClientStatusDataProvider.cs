@@ -47,8 +47,7 @@ namespace NorleZo.Cloud.Shared.Provider
             using (SqlConnection con = new SqlConnection(_connectionString))
             {
                 con.Open();
-                var result = con.QueryFirstOrDefault<ClientStatusDto>(query, new { ClientId = clientId });
-                return result;
+                return con.QueryFirstOrDefault<ClientStatusDto>(query, new { ClientId = clientId });
             }
         }
 
