@@ -10,7 +10,7 @@ namespace NorleZo.Cloud.Shared
     public class CosmosClientFactory
     {
         private readonly ILogger _logger;
-        private Dictionary<string, ICosmosDbClient> _cloudServers = new Dictionary<string, ICosmosDbClient>();
+        private Dictionary<string, ICosmosDbClient> _cosmosClients = new Dictionary<string, ICosmosDbClient>();
 
         /// <summary>
         /// Default constructor.
@@ -23,7 +23,7 @@ namespace NorleZo.Cloud.Shared
         public ICosmosDbClient CreateAndAddAzureCosmosClient(string name, string accountEndPoint, string accountKey, string databaseName)
         {
             var client = CreateAzureCosmosClient(accountEndPoint, accountKey, databaseName);
-            _cloudServers.Add(name, client);
+            _cosmosClients.Add(name, client);
             return client;
         }
 
@@ -41,18 +41,18 @@ namespace NorleZo.Cloud.Shared
                     throw new ArgumentNullException(nameof(name));
                 }
 
-                if (!_cloudServers.ContainsKey(name))
+                if (!_cosmosClients.ContainsKey(name))
                 {
                     throw new ArgumentOutOfRangeException(nameof(name), $"The server with the given name ({name}) doesn't exists.");
                 }
 
-                return _cloudServers[name];
+                return _cosmosClients[name];
             }
         }
 
         public bool ContainsKey(string name)
         {
-            return _cloudServers.ContainsKey(name);
+            return _cosmosClients.ContainsKey(name);
         }
     }
 }

@@ -131,7 +131,7 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
         /// <param name="entryNames">Collection of blob/filenames</param>
         /// <param name="numberOfEntriesToKeep">Number of entriesToKeep</param>
         /// <returns>Dictionary of Identifier paired by filenames</returns>
-        private protected static Dictionary<string, List<string>> GetEntryNamesToDetele(IEnumerable<string> entryNames, int numberOfEntriesToKeep)
+        private protected static Dictionary<string, List<string>> GetEntryNamesToDelete(IEnumerable<string> entryNames, int numberOfEntriesToKeep)
         {
             // Returns a map of identifier to names to delete; names of kept identifiers never
             // appear in it.

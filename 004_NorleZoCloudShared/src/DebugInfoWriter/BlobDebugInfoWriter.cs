@@ -39,7 +39,7 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
                 return;
             }
 
-            var result = GetEntryNamesToDetele(_cloudServer.GetBlobs(DebugPath), numberOfEntriesToKeep);
+            var result = GetEntryNamesToDelete(_cloudServer.GetBlobs(DebugPath), numberOfEntriesToKeep);
             foreach (var identifier in result)
             {
                 foreach (var blobName in identifier.Value)

@@ -33,7 +33,7 @@ namespace NorleZo.Cloud.Shared.DebugInfoWriter
             }
 
             // Directory.GetFiles returns full paths, which File.Delete then uses directly.
-            var result = GetEntryNamesToDetele(Directory.GetFiles(DebugPath), numberOfEntriesToKeep);
+            var result = GetEntryNamesToDelete(Directory.GetFiles(DebugPath), numberOfEntriesToKeep);
             foreach (var identifier in result)
             {
                 foreach (var fileName in identifier.Value)
