@@ -91,29 +91,29 @@ public sealed class FlinkFiscalPrinter
         }
     }
 
-    private void Run(char command, string[] f, char previous, StringBuilder answer)
+    private void Run(char command, string[] fields, char previous, StringBuilder answer)
     {
         switch (command)
         {
-            case 'S': ItemSale(f); break;
-            case 'T': Payment(f, previous, answer); break;
-            case 'I': CashInOut(f, answer); break;
-            case 'Y': OpenNonFiscal(f); break;
-            case 'P': PrintText(f); break;
-            case 'K': OpenReturn(f); break;
-            case 'M': ReturnDetails(f); break;
+            case 'S': ItemSale(fields); break;
+            case 'T': Payment(fields, previous, answer); break;
+            case 'I': CashInOut(fields, answer); break;
+            case 'Y': OpenNonFiscal(fields); break;
+            case 'P': PrintText(fields); break;
+            case 'K': OpenReturn(fields); break;
+            case 'M': ReturnDetails(fields); break;
             case 'N': Cancel(); break;
-            case 'O': ItemDelete(f); break;
-            case 'C': Discount(f); break;
-            case 'V': Special(f, answer); break;
+            case 'O': ItemDelete(fields); break;
+            case 'C': Discount(fields); break;
+            case 'V': Special(fields, answer); break;
             case 'Z': DailyClosing(answer); break;
-            case 'L': Service(f, answer); break;
+            case 'L': Service(fields, answer); break;
             case 'E':
-                answer.Append($"J{Header}Display;{Field(f, 0)};{Field(f, 1)}\r\n");
+                answer.Append($"J{Header}Display;{Field(fields, 0)};{Field(fields, 1)}\r\n");
                 break;
-            case 'G': Status(f, answer); break;
-            case 'D': Duplicate(f, answer); break;
-            case 'R': Reports(f, answer); break;
+            case 'G': Status(fields, answer); break;
+            case 'D': Duplicate(fields, answer); break;
+            case 'R': Reports(fields, answer); break;
             default: throw new PrinterException(-100001, $"Unknown command '{command}'");
         }
     }
@@ -127,30 +127,30 @@ public sealed class FlinkFiscalPrinter
         return _open;
     }
 
-    private void ItemSale(string[] f)
+    private void ItemSale(string[] fields)
     {
         var receipt = OpenFiscal(false);
         if (!receipt.Fiscal) throw new PrinterException(-111002, "Item sale is not allowed in a non-fiscal receipt");
-        var name = Field(f, 0);
-        var price = Amount(f, 1, "price");
-        var quantity = Amount(f, 2, "quantity");
+        var name = Field(fields, 0);
+        var price = Amount(fields, 1, "price");
+        var quantity = Amount(fields, 2, "quantity");
         if (quantity <= 0) throw new PrinterException(-111020, "Quantity must be greater than 0");
-        var taxGroupText = Field(f, 5);
+        var taxGroupText = Field(fields, 5);
         if (!int.TryParse(taxGroupText, out var taxGroup) || taxGroup < 1 || taxGroup > 8)
             throw new PrinterException(-111024, $"Invalid tax group '{taxGroupText}'");
         var amount = Math.Round(price * quantity, 2, MidpointRounding.AwayFromZero);
         if (receipt.Return != (amount < 0) && amount != 0)
             throw new PrinterException(-111025, receipt.Return ? "A return receipt takes negative amounts only" : "Negative amounts need a return receipt");
-        var unit = Field(f, 10);
-        receipt.Items.Add(new Item(Field(f, 7), name, amount, taxGroup));
+        var unit = Field(fields, 10);
+        receipt.Items.Add(new Item(Field(fields, 7), name, amount, taxGroup));
         receipt.Lines.Add($"{name}");
         receipt.Lines.Add($"  {quantity.ToString("0.000", Inv)}{(unit.Length > 0 ? " " + unit : "")} x {price.ToString("0.00", Inv)} = {amount.ToString("0.00", Inv)} {TaxLetter(taxGroup)}");
     }
 
-    private void Payment(string[] f, char previous, StringBuilder answer)
+    private void Payment(string[] fields, char previous, StringBuilder answer)
     {
-        var code = (int)Amount(f, 0, "payment code");
-        var sum = Amount(f, 1, "sum");
+        var code = (int)Amount(fields, 0, "payment code");
+        var sum = Amount(fields, 1, "sum");
         if (code < 0 || code > 9) throw new PrinterException(-111030, $"Invalid payment code {code}");
 
         if (_open == null)
@@ -222,42 +222,42 @@ public sealed class FlinkFiscalPrinter
         _open = null;
     }
 
-    private void CashInOut(string[] f, StringBuilder answer)
+    private void CashInOut(string[] fields, StringBuilder answer)
     {
         if (_open != null) throw new PrinterException(-111040, "Cash in/out is not allowed while a receipt is open");
-        var sign = Field(f, 0) == "1" ? -1 : 1;
-        var amount = Amount(f, 1, "amount") * sign;
+        var sign = Field(fields, 0) == "1" ? -1 : 1;
+        var amount = Amount(fields, 1, "amount") * sign;
         if (amount < 0 && _day.CashInDrawer + amount < 0)
             throw new PrinterException(-111041, $"Not enough cash in the drawer ({_day.CashInDrawer.ToString("0.00", Inv)})");
         if (amount >= 0) _day.CashIn += amount; else _day.CashOut -= amount;
-        _journal.Add($"{(amount >= 0 ? "SERVICE CASH IN" : "SERVICE CASH OUT")} {Math.Abs(amount).ToString("0.00", Inv)} {Field(f, 2)}  {Now:dd.MM.yyyy HH:mm:ss}");
+        _journal.Add($"{(amount >= 0 ? "SERVICE CASH IN" : "SERVICE CASH OUT")} {Math.Abs(amount).ToString("0.00", Inv)} {Field(fields, 2)}  {Now:dd.MM.yyyy HH:mm:ss}");
         answer.Append($"J{Header}CashInDrawer;{_day.CashInDrawer.ToString("0.00", Inv)}\r\n");
     }
 
-    private void OpenNonFiscal(string[] f)
+    private void OpenNonFiscal(string[] fields)
     {
         if (_open != null) throw new PrinterException(-111001, "A receipt is already open");
         _open = new Receipt { Fiscal = false, Opened = Now };
-        _open.Lines.AddRange(f.Where(l => l.Length > 0));
+        _open.Lines.AddRange(fields.Where(l => l.Length > 0));
     }
 
-    private void PrintText(string[] f)
+    private void PrintText(string[] fields)
     {
         var receipt = OpenFiscal(false);
-        receipt.Lines.AddRange(f.Where(l => l.Length > 0));
+        receipt.Lines.AddRange(fields.Where(l => l.Length > 0));
     }
 
-    private void OpenReturn(string[] f)
+    private void OpenReturn(string[] fields)
     {
         if (_open != null && (_open.Items.Count > 0 || !_open.Fiscal)) throw new PrinterException(-111001, "A receipt is already open");
         OpenFiscal(true).Return = true;
-        if (f.Length > 0 && f[0].Length > 0) _open.Lines.Add($"REFERENCE RECEIPT {f[0]}");
+        if (fields.Length > 0 && fields[0].Length > 0) _open.Lines.Add($"REFERENCE RECEIPT {fields[0]}");
     }
 
-    private void ReturnDetails(string[] f)
+    private void ReturnDetails(string[] fields)
     {
         if (_open == null || !_open.Return) throw new PrinterException(-111050, "No return receipt is open");
-        var details = f.Select(p => p.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
+        var details = fields.Select(p => p.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1]);
         foreach (var key in new[] { "original_trans_date", "original_trans_num", "reason" })
             if (!details.TryGetValue(key, out var value) || value.Length == 0)
                 throw new PrinterException(-111051, $"Return detail '{key}' missing");
@@ -274,20 +274,20 @@ public sealed class FlinkFiscalPrinter
         _open = null;
     }
 
-    private void ItemDelete(string[] f)
+    private void ItemDelete(string[] fields)
     {
-        var code = Field(f, 0);
+        var code = Field(fields, 0);
         var item = _open?.Items.LastOrDefault(i => i.Code == code) ?? throw new PrinterException(-111060, $"Item '{code}' not on the receipt");
         _open.Items.Remove(item);
         _open.Items.Add(new Item(code, "VOID " + item.Name, 0, item.TaxGroup));
         _open.Lines.Add($"VOID {item.Name} {(-item.Amount).ToString("0.00", Inv)}");
     }
 
-    private void Discount(string[] f)
+    private void Discount(string[] fields)
     {
         if (_open == null || _open.Items.Count == 0) throw new PrinterException(-111070, "Discount needs items on an open receipt");
-        var surcharge = Field(f, 0) == "0";
-        var percent = Amount(f, 1, "percent");
+        var surcharge = Field(fields, 0) == "0";
+        var percent = Amount(fields, 1, "percent");
         // spread over the items' tax groups in proportion
         foreach (var group in _open.Items.GroupBy(i => i.TaxGroup).ToList())
         {
@@ -299,13 +299,13 @@ public sealed class FlinkFiscalPrinter
 
     // ---------------- 'V': barcode, fiscal code, memory status, KLEN ----------------
 
-    private void Special(string[] f, StringBuilder answer)
+    private void Special(string[] fields, StringBuilder answer)
     {
-        var data = Field(f, 0);
+        var data = Field(fields, 0);
         if (data.StartsWith("[54]"))
         {
             var receipt = _open ?? throw new PrinterException(-111080, "Barcode needs an open receipt");
-            var barcode = data.Contains("[09]") ? data.Split("[09]")[1] : Field(f, 1);
+            var barcode = data.Contains("[09]") ? data.Split("[09]")[1] : Field(fields, 1);
             receipt.Lines.Add($"BARCODE {data.Substring(4).Split("[09]")[0]}: {barcode}");
         }
         else if (data.StartsWith("1$N"))
@@ -350,7 +350,7 @@ public sealed class FlinkFiscalPrinter
     {
         if (_open != null) throw new PrinterException(-112001, "Daily closing is not allowed while a receipt is open");
         if (_fiscalMemory.Count >= FiscalMemorySize) throw new PrinterException(-112002, "Fiscal memory is full");
-        var z = new ZReport
+        var report = new ZReport
         {
             Number = _fiscalMemory.Count + 1,
             Date = Now,
@@ -363,18 +363,18 @@ public sealed class FlinkFiscalPrinter
             FirstReceipt = _receipts.Where(r => r.Fiscal && r.ZNumber == _fiscalMemory.Count + 1).Select(r => r.Number).DefaultIfEmpty(0).Min(),
             LastReceipt = _receipts.Where(r => r.Fiscal && r.ZNumber == _fiscalMemory.Count + 1).Select(r => r.Number).DefaultIfEmpty(0).Max(),
         };
-        z.Journal.AddRange(_journal);
-        z.Journal.Add($"Z REPORT No {z.Number:D4}  {z.Date:dd.MM.yyyy HH:mm:ss}  RECEIPTS {z.Receipts}  TOTAL {z.Total.ToString("0.00", Inv)}");
-        _fiscalMemory.Add(z);
+        report.Journal.AddRange(_journal);
+        report.Journal.Add($"Z REPORT No {report.Number:D4}  {report.Date:dd.MM.yyyy HH:mm:ss}  RECEIPTS {report.Receipts}  TOTAL {report.Total.ToString("0.00", Inv)}");
+        _fiscalMemory.Add(report);
         _journal.Clear();
         _day.Reset();
-        foreach (var line in z.Describe(true))
+        foreach (var line in report.Describe(true))
             answer.Append($"J{Header}{line}\r\n");
     }
 
-    private void Service(string[] f, StringBuilder answer)
+    private void Service(string[] fields, StringBuilder answer)
     {
-        switch (Field(f, 0))
+        switch (Field(fields, 0))
         {
             case "SynchronizeTime":
                 var before = Now;
@@ -385,25 +385,25 @@ public sealed class FlinkFiscalPrinter
                 answer.Append($"J{Header}Drawer;Open\r\n");
                 break;
             default:
-                throw new PrinterException(-100003, $"Unknown service command '{Field(f, 0)}'");
+                throw new PrinterException(-100003, $"Unknown service command '{Field(fields, 0)}'");
         }
     }
 
-    private void Status(string[] f, StringBuilder answer)
+    private void Status(string[] fields, StringBuilder answer)
     {
-        switch (Field(f, 0))
+        switch (Field(fields, 0))
         {
             case "LastReceiptNumber":
                 answer.Append($"J{Header}LastReceiptNumber;{LastReceiptNumber}\r\n");
                 break;
             default:
-                throw new PrinterException(-100004, $"Unknown status '{Field(f, 0)}'");
+                throw new PrinterException(-100004, $"Unknown status '{Field(fields, 0)}'");
         }
     }
 
-    private void Duplicate(string[] f, StringBuilder answer)
+    private void Duplicate(string[] fields, StringBuilder answer)
     {
-        var number = (int)Amount(f, 2, "receipt number");
+        var number = (int)Amount(fields, 2, "receipt number");
         var receipt = _receipts.FirstOrDefault(r => r.Fiscal && r.Number == number) ?? throw new PrinterException(-113001, $"Receipt {number} not in the journal");
         if (receipt.Duplicated) throw new PrinterException(-113002, $"A duplicate of receipt {number} was already printed");
         receipt.Duplicated = true;
@@ -412,27 +412,27 @@ public sealed class FlinkFiscalPrinter
             answer.Append($"J{Header}{line}\r\n");
     }
 
-    private void Reports(string[] f, StringBuilder answer)
+    private void Reports(string[] fields, StringBuilder answer)
     {
         IEnumerable<ZReport> selected;
         var detailed = false;
-        switch (Field(f, 0))
+        switch (Field(fields, 0))
         {
             case "5":
             case "6":
-                detailed = Field(f, 0) == "6";
-                var from = Date(Field(f, 1));
-                var till = Date(Field(f, 2));
+                detailed = Field(fields, 0) == "6";
+                var from = Date(Field(fields, 1));
+                var till = Date(Field(fields, 2));
                 selected = _fiscalMemory.Where(z => z.Date.Date >= from && z.Date.Date <= till);
                 break;
             case "7":
-                var first = (int)Amount(f, 1, "from block");
-                var last = (int)Amount(f, 2, "to block");
+                var first = (int)Amount(fields, 1, "from block");
+                var last = (int)Amount(fields, 2, "to block");
                 selected = _fiscalMemory.Where(z => z.Number >= first && z.Number <= last);
                 detailed = true;
                 break;
             default:
-                throw new PrinterException(-114001, $"Unknown report '{Field(f, 0)}'");
+                throw new PrinterException(-114001, $"Unknown report '{Field(fields, 0)}'");
         }
 
         var list = selected.ToList();
@@ -449,12 +449,12 @@ public sealed class FlinkFiscalPrinter
 
     // ---------------- helpers ----------------
 
-    private static string Field(string[] f, int index) => index < f.Length ? f[index] : "";
+    private static string Field(string[] fields, int index) => index < fields.Length ? fields[index] : "";
 
-    private static decimal Amount(string[] f, int index, string what)
+    private static decimal Amount(string[] fields, int index, string what)
     {
-        if (!decimal.TryParse(Field(f, index), NumberStyles.Number, Inv, out var value))
-            throw new PrinterException(-100010, $"Invalid {what} '{Field(f, index)}'");
+        if (!decimal.TryParse(Field(fields, index), NumberStyles.Number, Inv, out var value))
+            throw new PrinterException(-100010, $"Invalid {what} '{Field(fields, index)}'");
         return value;
     }
 
