@@ -84,8 +84,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // throws, the caller can still inspect what the service sent.
             LastServiceResponseString = str;
 
-            List<ValidationError> ret = JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
         }
         /// <summary>
         /// Only for internal use
@@ -489,8 +488,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // response that fails that parse gives null instead of an exception.
             try
             {
-                Guid clientId = new Guid(str);
-                return clientId;
+                return new Guid(str);
             }
             catch
             {
@@ -1051,8 +1049,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<ValidationError> ret = JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
         }
         /// <summary>
         /// Get ClientId.
@@ -1089,8 +1086,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // parse error from an unknown client.
             try
             {
-                Guid clientId = new Guid(JsonConvert.DeserializeObject<string>(str));
-                return clientId;
+                return new Guid(JsonConvert.DeserializeObject<string>(str));
             }
             catch
             {
@@ -1119,8 +1115,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // Same rule as GetClientId: an unreadable answer is reported as KeyNotFoundException.
             try
             {
-                Guid clientId = new Guid(JsonConvert.DeserializeObject<string>(str));
-                return clientId;
+                return new Guid(JsonConvert.DeserializeObject<string>(str));
             }
             catch
             {
@@ -1215,8 +1210,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1347,8 +1341,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1485,8 +1478,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<string> ret = JsonConvert.DeserializeObject<List<string>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<string>>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1510,8 +1502,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            Dep ret = JsonConvert.DeserializeObject<Dep>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<Dep>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1784,8 +1775,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<long> ret = JsonConvert.DeserializeObject<List<long>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<long>>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1807,8 +1797,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<FiscalResponse> ret = JsonConvert.DeserializeObject<List<FiscalResponse>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<FiscalResponse>>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1899,8 +1888,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            int ret = JsonConvert.DeserializeObject<int>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<int>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -1916,8 +1904,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<long> ret = JsonConvert.DeserializeObject<List<long>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<long>>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2096,8 +2083,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<JetEntry> ret = JsonConvert.DeserializeObject<List<JetEntry>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<JetEntry>>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2396,8 +2382,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            LotteryStatus ret = JsonConvert.DeserializeObject<LotteryStatus>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<LotteryStatus>(str, _jsonSettings);
         }
         #endregion
 
@@ -2421,8 +2406,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2443,8 +2427,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2465,10 +2448,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            NorleZo.Fiscalisation.Model.Document.Document ret =
-                JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);
-
-            return ret;
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2489,8 +2469,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2529,8 +2508,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2561,8 +2539,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            FiscalResponse ret = JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
         }
 
         /// <summary>
@@ -2608,8 +2585,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             LastServiceResponseString = str;
 
-            List<ValidationError> ret = JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
-            return ret;
+            return JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
         }
 
         /// <summary>
