@@ -75,16 +75,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // The document string is serialized again, so the body is a single quoted JSON string
             // with the document escaped inside it, not the document object itself.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"transactions/validateDocumentString",
                 "POST",
                 JsonConvert.SerializeObject(documentString));
 
             // Each call stores the raw response here before parsing. If deserialization then
             // throws, the caller can still inspect what the service sent.
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<ValidationError>>(response, _jsonSettings);
         }
         /// <summary>
         /// Only for internal use
@@ -125,13 +125,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/actualStock",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<Payment>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<Payment>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -188,15 +188,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // The payments list is the request body and the user data travels in the query string.
             // An empty list passes the null check and is sent as "[]".
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/book/openingStock",
                 "POST",
                 JsonConvert.SerializeObject(openingStockPayment),
                 queryParameters.ToArray());
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);            
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);            
         }
 
         /// <summary>
@@ -244,15 +244,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (documentId != null)
                 queryParameters.Add(new QueryParameter("documentId", documentId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/book/cashDifference",
                 "PUT",
                 JsonConvert.SerializeObject(paymentToBook),
                 queryParameters.ToArray());
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -304,15 +304,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // A cash lift is sent as PUT, while the opening stock is sent as POST on the same
             // closing route.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/book/cashLift",
                 "PUT",
                 JsonConvert.SerializeObject(payments),
                 queryParameters.ToArray());
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -330,14 +330,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (paymentsToCheck == null)
                 throw new ArgumentNullException(nameof(paymentsToCheck));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/cashpointCheck",
                 "POST",
                 JsonConvert.SerializeObject(paymentsToCheck));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<Payment>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<Payment>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -376,15 +376,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 new QueryParameter("raiseCashDifferenceException", JsonConvert.SerializeObject(raiseCashDifferenceException))
             };
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/cashpointClose",
                 "POST",
                 JsonConvert.SerializeObject(paymentsToCheck),
                 queryParameters.ToArray());
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -397,13 +397,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/endofdayDocument",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<Document>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<Document>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -416,15 +416,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/lastClosing",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
             // The value is read as a nullable DateTime, so a JSON null response gives null rather
             // than MinValue.
-            DateTime? dt = JsonConvert.DeserializeObject<DateTime?>(str, _jsonSettings);
+            DateTime? dt = JsonConvert.DeserializeObject<DateTime?>(response, _jsonSettings);
             // The implicit DateTime to DateTimeOffset conversion uses the Kind of the value. A Utc
             // value gets offset zero, while a Local or Unspecified value gets the machine's local
             // offset.
@@ -441,15 +441,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"closing/{clientId}/closingNecessary",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
             // A response of "true" or "false" becomes a bool. An empty or non-boolean body throws
             // from the deserializer.
-            return JsonConvert.DeserializeObject<bool>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<bool>(response, _jsonSettings);
         }
         #endregion
 
@@ -476,19 +476,19 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // storeNumber and terminalNumber are interpolated straight into the path's query
             // string, while the company identification goes in the body.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/clientId" +
                 $"?storeNumber={storeNumber}&terminalNumber={terminalNumber}",
                 "POST",
                 JsonConvert.SerializeObject(companyIdentification));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
             // The raw response text is parsed with new Guid, not first deserialized from JSON. Any
             // response that fails that parse gives null instead of an exception.
             try
             {
-                return new Guid(str);
+                return new Guid(response);
             }
             catch
             {
@@ -508,13 +508,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/status",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.FiscalClientStatus>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.FiscalClientStatus>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -525,14 +525,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
         public FiscalCountryProperties GetFiscalCountryProperties(FiscalCountry fiscalCountry)
         {
             // FiscalCountry is sent by its enum name, because enum ToString gives the member name.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/countryProperties",
                 "GET", null,
                 new QueryParameter("fiscalCountry", fiscalCountry.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalCountryProperties>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalCountryProperties>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -545,13 +545,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/countryProperties",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalCountryProperties>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalCountryProperties>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -569,15 +569,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (countryCode.Length != 3)
                 throw new ArgumentException("Country code must be iso 3601 alpha 3. Therefore country code must be 3 characters.");
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/{countryCode}/getVatIdentification",
                 "GET", null,
                 new QueryParameter("vatPercent", vatPercent.ToString()),
                 new QueryParameter("requestDate", requestDate));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<int?>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<int?>(response, _jsonSettings);
         }
 
 
@@ -591,13 +591,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/supportedVatDefinitions",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<Vat[]>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<Vat[]>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -610,12 +610,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/storeErrorDocumentsToDisk",
                 "POST", null,
                 new QueryParameter("storeErrorDocumentsToDisk", storeErrorDocumentsToDisk.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -627,13 +627,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/storeErrorDocumentsToDisk",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<bool>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -651,15 +651,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/getVatIdentification",
                 "GET", null,
                 new QueryParameter("vatPercent", vatPercent.ToString()),
                 new QueryParameter("requestDate", requestDate));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<int?>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<int?>(response, _jsonSettings);
         }
         /// <summary>
         /// Only in Bulgaria.
@@ -677,13 +677,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"information/client/{clientId}/getTaxFreeVat",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<Vat>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<Vat>(response, _jsonSettings);
         }
         /// <summary>
         /// Executes a restore client on a cash register. In addition it is
@@ -713,13 +713,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(filename))
                 throw new ArgumentNullException(nameof(filename));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/recovery/restore",
                 "POST", null,
                 new QueryParameter("filename", filename),
                 new QueryParameter("overWrite", overWrite.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -735,16 +735,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(accessLicenseId))
                 throw new ArgumentNullException(nameof(accessLicenseId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/{clientId}/licenses/accessLicense",
                 "GET", null,
                 new QueryParameter("accessLicenseId", accessLicenseId)
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
             // These bool calls deserialize without _jsonSettings and use the Json.NET defaults,
             // which gives the same result for a plain true or false.
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -760,14 +760,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(licenseId))
                 throw new ArgumentNullException(nameof(licenseId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/{clientId}/licenses/license",
                 "GET", null,
                 new QueryParameter("licenseId", licenseId)
                 );
 
-            LastServiceResponseString = str;
-            return JsonConvert.DeserializeObject<bool>(str);
+            LastServiceResponseString = response;
+            return JsonConvert.DeserializeObject<bool>(response);
         }
         #endregion
 
@@ -780,12 +780,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
         public void CreateClient(FiscalClient client)
         {
             // No null check here. A null client is serialized as "null" and sent as a PUT body.
-            string str = DoRequest(
+            string response = DoRequest(
                 "management/clients",
                 "PUT",
                 JsonConvert.SerializeObject(client));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
         /// <summary>
         /// Updates the client asynchronous.
@@ -809,12 +809,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 CloudApiSecret = cloudApiSecret
             };
 
-            string str = DoRequest(
+            string response = DoRequest(
                 "management/clients",
                 "POST",
                 JsonConvert.SerializeObject(createClientWithCloudData));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
         /// <summary>
         /// Updates the client by cloud asynchronous.
@@ -835,11 +835,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // The key travels in the query string and the secret in the body as a quoted JSON
             // string. The same split is used by every byCloud, connect and updateLicense call.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/byCloud/{clientId}?cloudApiKey={cloudApiKey}",
                 "PUT",
                 JsonConvert.SerializeObject(cloudApiSecret));
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
         /// <summary>
         /// Create a client for all countries by cloud data.
@@ -871,19 +871,19 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // Type and Identification are interpolated as they are. An enum Type appears by its
             // member name.
-            string str = DoRequest(
+            string response = DoRequest(
                 "management/clients/byCloud" +
                 $"?Type={companyIdentification.Type}&identification={companyIdentification.Identification}" +
                 $"&storeNumber={storeNumber}&terminalNumber={terminalNumber}&cloudApiKey={cloudApiKey}",
                 "PUT",
                 JsonConvert.SerializeObject(cloudApiSecret));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
             // The response is expected as a JSON string holding a Guid. Anything else throws,
             // either from the deserializer or as FormatException from new Guid, and is not caught
             // here.
-            return new Guid(JsonConvert.DeserializeObject<string>(str));
+            return new Guid(JsonConvert.DeserializeObject<string>(response));
         }
         /// <summary>
         /// 
@@ -913,16 +913,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(cloudApiSecret))
                 throw new ArgumentNullException(nameof(cloudApiSecret));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/byCloud/Id" +
                 $"?licenseConsumerId={licenseConsumerId}" +
                 $"&storeNumber={storeNumber}&terminalNumber={terminalNumber}&cloudApiKey={cloudApiKey}",
                 "PUT",
                 JsonConvert.SerializeObject(cloudApiSecret));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return new Guid(JsonConvert.DeserializeObject<string>(str));
+            return new Guid(JsonConvert.DeserializeObject<string>(response));
         }
 
         /// <summary>
@@ -953,16 +953,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(cloudApiSecret))
                 throw new ArgumentNullException(nameof(cloudApiSecret));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 "management/clients/recovery/restoreByCloud" +
                 $"?Type={companyIdentification.Type}&identification={companyIdentification.Identification}" +
                 $"&storeNumber={storeNumber}&terminalNumber={terminalNumber}&cloudApiKey={cloudApiKey}",
                 "POST",
                 JsonConvert.SerializeObject(cloudApiSecret));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return new Guid(JsonConvert.DeserializeObject<string>(str));
+            return new Guid(JsonConvert.DeserializeObject<string>(response));
         }
 
         /// <summary>
@@ -990,7 +990,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(cloudApiSecret))
                 throw new ArgumentNullException(nameof(cloudApiSecret));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 "management/clients/withCloud",
                 "POST",
                 JsonConvert.SerializeObject(new
@@ -1001,9 +1001,9 @@ namespace NorleZo.Fiscalisation.ServiceClient
                     cloudApiSecret = cloudApiSecret
                 }));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return new Guid(JsonConvert.DeserializeObject<string>(str));
+            return new Guid(JsonConvert.DeserializeObject<string>(response));
         }
 
         /// <summary>
@@ -1012,13 +1012,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
         /// <returns></returns>
         public FiscalClient[] GetClients()
         {
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalClient[]>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalClient[]>(response, _jsonSettings);
         }
         /// <summary>
         /// Get a client by guid asynchronous.
@@ -1028,13 +1028,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
         public FiscalClient GetClient(Guid clientId)
         {
             // clientId is not checked here. Guid.Empty goes into the path as all zeros.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/{clientId}",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalClient>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalClient>(response, _jsonSettings);
         }
         /// <summary>
         /// Validate a client if it contains all necessary configurations.
@@ -1042,14 +1042,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
         /// <param name="client">The client.</param>
         public List<ValidationError> ValidateClient(FiscalClient client)
         {
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/validate",
                 "POST",
                 JsonConvert.SerializeObject(client));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<ValidationError>>(response, _jsonSettings);
         }
         /// <summary>
         /// Get ClientId.
@@ -1074,19 +1074,19 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(terminalNumber))
                 throw new ArgumentException("Value cannot be null or empty.", nameof(terminalNumber));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/id" +
                 $"?licenseConsumerId={licenseConsumerId}&storeNumber={storeNumber}&terminalNumber={terminalNumber}",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
             // The response is first unwrapped from its JSON string quotes and then parsed. Any
             // failure in either step becomes KeyNotFoundException, so the caller cannot tell a
             // parse error from an unknown client.
             try
             {
-                return new Guid(JsonConvert.DeserializeObject<string>(str));
+                return new Guid(JsonConvert.DeserializeObject<string>(response));
             }
             catch
             {
@@ -1105,17 +1105,17 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (companyIdentification == null)
                 throw new ArgumentNullException(nameof(companyIdentification));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/licenseConsumerId" +
                 $"?type={companyIdentification.Type}&identification={companyIdentification.Identification}",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
             // Same rule as GetClientId: an unreadable answer is reported as KeyNotFoundException.
             try
             {
-                return new Guid(JsonConvert.DeserializeObject<string>(str));
+                return new Guid(JsonConvert.DeserializeObject<string>(response));
             }
             catch
             {
@@ -1203,14 +1203,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentOutOfRangeException(nameof(startDocument),
                     "Document type of startDocument must be NullReceipt.");
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/initialize",
                 "POST",
                 JsonConvert.SerializeObject(startDocument));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1239,12 +1239,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // Temporarily set timeout what depends on the import file size.
             TimeOut = timeOut;
 
-            string str = null;
+            string response = null;
             // On failure the timeout is reset to null and the exception is rethrown with its stack
             // intact. On success the value set above stays in effect.
             try
             {
-                str = DoRequest(
+                response = DoRequest(
                     $"management/clients/migrate/{clientId}",
                     "POST", null,
                     new QueryParameter("serviceUrl", serviceUrl),
@@ -1261,7 +1261,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw;
             }
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -1293,10 +1293,10 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // Temporarily set timeout what depends on the import file size.
             TimeOut = timeOut;
 
-            string str = null;
+            string response = null;
             try
             {
-                str = DoRequest(
+                response = DoRequest(
                     $"management/clients/migrate/{clientId}/file",
                     "POST", null,
                     new QueryParameter("importFile", importFile),
@@ -1313,7 +1313,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw;
             }
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -1334,14 +1334,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentOutOfRangeException(nameof(endDocument), 
                     "Document type of startDocument must be NullReceipt.");
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/decommission",
                 "POST",
                 JsonConvert.SerializeObject(endDocument));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1353,11 +1353,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/{clientId}/supportPackage",
                 "PUT");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -1374,13 +1374,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // The raw response text is returned as it is, without JSON unwrapping, so any quotes
             // from the service stay in the string.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/clients/{clientId}/globalShortId",
                 "POST");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return str;
+            return response;
         }
 
         /// <summary>
@@ -1398,13 +1398,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (command.ToUpper() != "START" && command.ToUpper() != "STOP")
                 throw new ArgumentOutOfRangeException(nameof(command), "Command must be 'start' or 'stop'.");
 
-            // HEAD returns no body, so str is expected to be empty.
-            string str = DoRequest($"management/cloud/queue",
+            // HEAD returns no body, so response is expected to be empty.
+            string response = DoRequest($"management/cloud/queue",
                 "HEAD", null,
                 new QueryParameter("command", command)
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -1422,14 +1422,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentNullException(nameof(filename));
 
             // A backup with removeClient "True" also removes the client, yet it is sent as a GET.
-            string str = DoRequest(
+            string response = DoRequest(
                  $"management/clients/recovery/{clientId}/backup",
                 "GET", null,
                 new QueryParameter("filename", filename),
                 new QueryParameter("removeClient", removeClient.ToString())
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         #endregion
@@ -1445,13 +1445,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/austria/{clientId}/dep/startReceipt",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
             // The Base64 tax mark is returned as the raw response text, without JSON unwrapping.
-            return str;
+            return response;
         }
 
 
@@ -1469,16 +1469,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // A missing date is passed as a null entry in the parameter array rather than left
             // out. How that null is handled is up to DoRequest.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/austria/{clientId}/dep/monthReceipts",
                 "GET", null,
                     fromDate != null ? new QueryParameter("fromDate", fromDate) : null,
                     tillDate != null ? new QueryParameter("tillDate", tillDate) : null
                     );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<string>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<string>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1493,16 +1493,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/austria/{clientId}/dep",
                 "GET", null,
                     new QueryParameter("fromDate", fromDate),
                     new QueryParameter("tillDate", tillDate)
                     );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<Dep>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<Dep>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1534,16 +1534,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/certificate",
                 "GET", null,
                 new QueryParameter("registerIfNot", registerIfNot.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<SignatureDeviceActivated>>(str);
+            return JsonConvert.DeserializeObject<List<SignatureDeviceActivated>>(response);
         }
 
         /// <summary>
@@ -1555,16 +1555,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/certificate",
                 "POST", null,
                 new QueryParameter("certificateSerial", certificateSerial));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1578,18 +1578,18 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/certificate",
                 "PUT", null,
                 new QueryParameter("recommissionDate", recommissionDate),
                 new QueryParameter("certificateSerial", certificateSerial),
                 new QueryParameter("useConfiguration", useConfiguration.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1601,17 +1601,17 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/certificate",
                 "DELETE", null,
                 new QueryParameter("reason", reason.ToString()),
                 new QueryParameter("certificateSerial", certificateSerial));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1625,16 +1625,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/cashregister",
                 "GET", null,
                 new QueryParameter("expectedResponse", expectedResponse.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1646,15 +1646,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/cashregister",
                 "POST");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1668,17 +1668,17 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
 
-            str = DoRequest(
+            response = DoRequest(
                 $"management/austria/{clientId}/fon/cashregister",
                 "PUT",
                 null,
                 new QueryParameter("recommissionDate", recommissionDate));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1691,7 +1691,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str;
+            string response;
             List<QueryParameter> queryParameters = new List<QueryParameter>();
             if (reason != null)
                 queryParameters.Add(new QueryParameter("reason", reason.ToString()));
@@ -1701,18 +1701,18 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // The DELETE is sent without query parameters when neither reason nor fromDate is
             // given.
             if (queryParameters.Count > 0)
-                str = DoRequest(
+                response = DoRequest(
                     $"management/austria/{clientId}/fon/cashregister",
                     "DELETE", null,
                     queryParameters.ToArray());
             else
-                str = DoRequest(
+                response = DoRequest(
                 $"management/austria/{clientId}/fon/cashregister",
                 "DELETE");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1724,13 +1724,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/austria/{clientId}/fon/document",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
 
         /// <summary>
@@ -1747,13 +1747,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // text as one segment.
             depDocument = HttpUtility.UrlEncode(depDocument);
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/austria/{clientId}/fon/document/{depDocument}",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<bool>(str);
+            return JsonConvert.DeserializeObject<bool>(response);
         }
         #endregion
 
@@ -1769,13 +1769,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/germany/{clientId}/tse/listTransactions",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<long>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<long>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1791,13 +1791,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // The same route as TseListStartedTransactions, but DELETE cancels the transactions
             // instead of listing them.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/germany/{clientId}/tse/listTransactions",
                 "DELETE");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<FiscalResponse>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<FiscalResponse>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1815,12 +1815,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentNullException(nameof(version));
 
             // The firmware version is not checked against the "0.x.yyyy" format here.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/germany/{clientId}/tse/updateFirmware",
                 "POST", null, new QueryParameter("version", version));
 
-            LastServiceResponseString = str;
-            return str;
+            LastServiceResponseString = response;
+            return response;
         }
 
         /// <summary>
@@ -1883,12 +1883,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest($"management/germany/{clientId}/tse/openOfflineSignatures/count",
+            string response = DoRequest($"management/germany/{clientId}/tse/openOfflineSignatures/count",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<int>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<int>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1899,12 +1899,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest($"management/germany/{clientId}/tse/openOfflineSignatures",
+            string response = DoRequest($"management/germany/{clientId}/tse/openOfflineSignatures",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<long>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<long>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -1917,12 +1917,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest($"management/germany/{clientId}/tse/openOfflineSignatures",
+            string response = DoRequest($"management/germany/{clientId}/tse/openOfflineSignatures",
                 "PUT",
                 null,
                 new QueryParameter("count", count.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
         #endregion
 
@@ -1944,12 +1944,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (uploadFolders.Count == 0)
                 throw new ArgumentException($"{nameof(uploadFolders)} must contain at least one {nameof(UploadInfo)}.", nameof(uploadFolders));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"archive/de/{clientId}",
                 "POST",
                 JsonConvert.SerializeObject(uploadFolders));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -1969,14 +1969,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentNullException(nameof(destinationFolder));
 
             // destinationFolder is a path on the service machine and is not checked locally.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"archive/de/{clientId}",
                 "GET", null,
                 new QueryParameter("fromDate", fromDate),
                 new QueryParameter("tillDate", tillDate),
                 new QueryParameter("destinationFolder", destinationFolder));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2077,13 +2077,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             queryParameters.Add(new QueryParameter("fromDate", fromDate));
             queryParameters.Add(new QueryParameter("tillDate", tillDate));
 
-            string str = DoRequest($"management/france/eventlog/{clientId}",
+            string response = DoRequest($"management/france/eventlog/{clientId}",
                         "GET", null,
                         queryParameters.ToArray());
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<JetEntry>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<JetEntry>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2132,11 +2132,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/hungary/{clientId}/commands/ping",
                 "POST");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2149,11 +2149,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/hungary/{clientId}/commands/enableUsb",
                 "POST");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2166,11 +2166,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/hungary/{clientId}/commands/disableUsb",
                 "POST");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2185,11 +2185,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // fiscalDay is placed into the path, so a negative value appears as, for example,
             // "-1".
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/hungary/{clientId}/commands/printDocumentList/{fiscalDay}",
                 "POST");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2202,14 +2202,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/hungary/{clientId}/lastClosingNumber",
                 "GET");
 
             // Convert.ToInt32 parses the raw text in the current culture. An empty or non-numeric
             // response throws FormatException, and the response is not stored in
             // LastServiceResponseString.
-            return Convert.ToInt32(str);
+            return Convert.ToInt32(response);
         }
         #endregion
 
@@ -2376,13 +2376,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(clientId));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"management/italy/{clientId}/lotteryStatus",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<LotteryStatus>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<LotteryStatus>(response, _jsonSettings);
         }
         #endregion
 
@@ -2399,14 +2399,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
         {
             // No Guid.Empty check here. The id and the enum name are concatenated straight into
             // the query.
-            string str = DoRequest(
+            string response = DoRequest(
                 "transactions/createDocument?uniqueClientId=" + clientId.ToString() +
                 "&documentType=" + documentType.ToString(),
                 "PUT");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2420,14 +2420,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (document == null)
                 throw new ArgumentNullException(nameof(document));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 "transactions/storeDocument",
                 "POST",
                 JsonConvert.SerializeObject(document));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2441,14 +2441,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (document == null)
                 throw new ArgumentNullException(nameof(document));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 "transactions/revertDocument",
                 "POST",
                 JsonConvert.SerializeObject(document));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2462,14 +2462,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (document == null)
                 throw new ArgumentNullException(nameof(document));
 
-            string str = DoRequest(
+            string response = DoRequest(
                 "transactions/cancelDocument",
                 "POST",
                 JsonConvert.SerializeObject(document));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2498,7 +2498,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // A null reprintType gives "" from Nullable.ToString(), so the parameter is still
             // sent, only empty. Per the docs the service then applies its default.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"transactions/reprintDocument/{clientId}/{documentGuid}",
                 "PUT", JsonConvert.SerializeObject(user),
                 new QueryParameter("daysBack", daysBack.ToString()),
@@ -2506,9 +2506,9 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 new QueryParameter("reprintType", reprintType.ToString())
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2530,16 +2530,16 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (document.UniqueClientId == Guid.Empty)
                 throw new ArgumentException("UniqueClientId must not be empty");
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"transactions/reprintDocument",
                 "PUT", JsonConvert.SerializeObject(document),
                 new QueryParameter("reason", reason),
                 new QueryParameter("reprintType", reprintType.ToString())
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2564,7 +2564,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (cancelledDocument & reprintDocument)
                 throw new ArgumentException("It is not allowed to use cancelledDocument and reprintDocument = true at the same call.");
 
-            string str = string.Empty;
+            string response = string.Empty;
 
             List<QueryParameter> queryParameters = new List<QueryParameter>();
             // Flags are added only when true, so an ordinary validation sends no query parameters
@@ -2577,15 +2577,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (reprintType != null)
                 queryParameters.Add(new QueryParameter("reprintType", reprintType.Value.ToString()));
 
-            str = DoRequest(
+            response = DoRequest(
                 $"transactions/validateDocument",
                 "POST",
                 JsonConvert.SerializeObject(document),
                 queryParameters.ToArray());
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<ValidationError>>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<List<ValidationError>>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2602,15 +2602,15 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // A null bookDate is still passed as a parameter. Per the docs the service then uses
             // the current time.
-            string str = DoRequest($"transactions/document/{clientId}/start",
+            string response = DoRequest($"transactions/document/{clientId}/start",
                 "GET", 
                 null,
                 new QueryParameter("bookDate", bookDate)
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);           
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(response, _jsonSettings);           
         }
 
         /// <summary>
@@ -2629,13 +2629,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // Without a user no body is sent, and only the two lines travel in the query.
             string json = user != null ? JsonConvert.SerializeObject(user) : null;
 
-            string str = DoRequest($"transactions/display/{clientId}",
+            string response = DoRequest($"transactions/display/{clientId}",
                 "POST", json,
                 new QueryParameter("line1", line1),
                 new QueryParameter("line2", line2)
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2644,12 +2644,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
         public string GetQrCodeBase64(string data, int size = 3)
         {
             // data is URL-encoded ("+" of Base64 would reach the service as a space). size defaults to 3.
-            string str = DoRequest($"transactions/getQrCodeBase64?data={HttpUtility.UrlEncode(data)}&size={size}",
+            string response = DoRequest($"transactions/getQrCodeBase64?data={HttpUtility.UrlEncode(data)}&size={size}",
                 "GET", null);
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return str;
+            return response;
         }
 
         /// <summary>
@@ -2668,14 +2668,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentNullException(nameof(documentGuid));
 
             // daysBack -1 means search all days, so the default lookup is not limited in time.
-            string str = DoRequest($"transactions/document/{uniqueClientId}/{documentGuid}",
+            string response = DoRequest($"transactions/document/{uniqueClientId}/{documentGuid}",
                 "GET", null,
                 new QueryParameter("daysBack", daysBack.ToString())
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2695,13 +2695,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // documentId is placed into the path without encoding, so it must be valid as a path
             // segment.
-            string str = DoRequest($"transactions/document/{uniqueClientId}/id/{documentId}",
+            string response = DoRequest($"transactions/document/{uniqueClientId}/id/{documentId}",
                 "GET", null,
                 new QueryParameter("daysBack", daysBack.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2714,12 +2714,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (uniqueClientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(uniqueClientId));
 
-            string str = DoRequest($"transactions/document/{uniqueClientId}/last",
+            string response = DoRequest($"transactions/document/{uniqueClientId}/last",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Model.Document.Document>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2737,13 +2737,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (documentGuid == Guid.Empty)
                 throw new ArgumentNullException(nameof(documentGuid));
 
-            string str = DoRequest($"transactions/document/{uniqueClientId}/{documentGuid}/response",
+            string response = DoRequest($"transactions/document/{uniqueClientId}/{documentGuid}/response",
                 "GET", null,
                 new QueryParameter("daysBack", daysBack.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2761,13 +2761,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (string.IsNullOrEmpty(documentId))
                 throw new ArgumentNullException(nameof(documentId));
 
-            string str = DoRequest($"transactions/document/{uniqueClientId}/id/{documentId}/response",
+            string response = DoRequest($"transactions/document/{uniqueClientId}/id/{documentId}/response",
                 "GET", null,
                 new QueryParameter("daysBack", daysBack.ToString()));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<FiscalResponse>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<FiscalResponse>(response, _jsonSettings);
         }
 
         /// <summary>
@@ -2841,12 +2841,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
         public PaperState PrinterPaperState(Guid uniqueClientId)
         {
             // uniqueClientId is not checked, so Guid.Empty is placed into the path.
-            string str = DoRequest($"transactions/printer/{uniqueClientId}/paperState",
+            string response = DoRequest($"transactions/printer/{uniqueClientId}/paperState",
                 "GET");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<PaperState>(str, _jsonSettings);
+            return JsonConvert.DeserializeObject<PaperState>(response, _jsonSettings);
         }
         #endregion
         #region Audit Log
@@ -2864,11 +2864,11 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (!string.IsNullOrEmpty(auditLogEntry.Signature))
                     throw new ArgumentException("It is not allowed to set signature when adding audit log.");
 
-            string str = DoRequest(
+            string response = DoRequest(
                 $"transactions/auditlog",
                 "POST", JsonConvert.SerializeObject(auditLogEntry));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -2883,7 +2883,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentNullException(nameof(clientId));
 
             // Null dates are passed as they are, leaving the range open on that side.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"transactions/auditlog/{clientId}",
                 "GET",
                 null,
@@ -2891,9 +2891,9 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 new QueryParameter("tillDate", tillDate)
                 );
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
 
-            return JsonConvert.DeserializeObject<List<AuditLogEntry>>(str);
+            return JsonConvert.DeserializeObject<List<AuditLogEntry>>(response);
         }
         #endregion
 
@@ -2924,14 +2924,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 };
 
             // Filename with which to store the file
-            string ret = DoMultiPartFormDataRequest(
+            string response = DoMultiPartFormDataRequest(
                 $"receipts/{uniqueClientId}",
                 "POST",
                 $"{Guid.NewGuid()}.pdf", file, nameValueCollection, Array.Empty<QueryParameter>());
 
-            LastServiceResponseString = ret;
+            LastServiceResponseString = response;
 
-            return ret;
+            return response;
         }
 
         /// <summary>
@@ -2956,14 +2956,14 @@ namespace NorleZo.Fiscalisation.ServiceClient
                 throw new ArgumentNullException(nameof(documentGuid));
 
             // Filename with which to store the file
-            string ret = DoMultiPartFormDataRequest(
+            string response = DoMultiPartFormDataRequest(
                 $"receipts/{uniqueClientId}/{documentGuid}",
                 "POST",
                 $"{Guid.NewGuid()}.pdf", file, null, Array.Empty<QueryParameter>());
 
-            LastServiceResponseString = ret;
+            LastServiceResponseString = response;
 
-            return ret;
+            return response;
         }
 
         /// <summary>
@@ -3042,12 +3042,12 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // Only the path is sent, as a JSON string. The file must exist locally and the service
             // must be able to read the same path.
-            string str = DoRequest(
+            string response = DoRequest(
                 $"backup/{uniqueClientId}",
                 "POST",
                 JsonConvert.SerializeObject(backupFile));
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -3060,20 +3060,20 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (uniqueClientId == Guid.Empty)
                 throw new ArgumentNullException(nameof(uniqueClientId));
 
-            string str;
+            string response;
             // The date is passed as a non-null DateTime only when given. Otherwise DELETE goes out
             // without parameters and covers the service's default backup.
             if (backupDate != null)
-                str = DoRequest(
+                response = DoRequest(
                     $"backup/{uniqueClientId}",
                     "DELETE", null,
                     new QueryParameter("backupDate", (DateTime)backupDate));
             else
-                str = DoRequest(
+                response = DoRequest(
                     $"backup/{uniqueClientId}",
                     "DELETE");
 
-            LastServiceResponseString = str;
+            LastServiceResponseString = response;
         }
 
         /// <summary>
@@ -3097,22 +3097,22 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             if (backupDate == null)
             {
-                string str = DoRequest(
+                string response = DoRequest(
                     $"backup/{uniqueClientId}/restore",
                     "POST",
                     JsonConvert.SerializeObject(destinationPath));
 
-                LastServiceResponseString = str;
+                LastServiceResponseString = response;
             }
             else
             {
-                string str = DoRequest(
+                string response = DoRequest(
                     $"backup/{uniqueClientId}/restore",
                     "POST",
                     JsonConvert.SerializeObject(destinationPath),
                     new QueryParameter("backupDate", (DateTime)backupDate));
 
-                LastServiceResponseString = str;
+                LastServiceResponseString = response;
             }
         }
 
@@ -3130,24 +3130,24 @@ namespace NorleZo.Fiscalisation.ServiceClient
             // text, without JSON unwrapping.
             if (backupDate == null)
             {
-                string str = DoRequest(
+                string response = DoRequest(
                     $"backup/{uniqueClientId}/restore",
                     "GET");
 
-                LastServiceResponseString = str;
+                LastServiceResponseString = response;
 
-                return str;
+                return response;
             }
             else
             {
-                string str = DoRequest(
+                string response = DoRequest(
                     $"backup/{uniqueClientId}/restore",
                     "GET", null,
                     new QueryParameter("backupDate", (DateTime)backupDate));
 
-                LastServiceResponseString = str;
+                LastServiceResponseString = response;
 
-                return str;
+                return response;
             }
         }
 
