@@ -99,36 +99,36 @@ namespace NorleZo.FiscalService
                     return GetTrustedFiscalModule(uniqueClientId, cloudApiKey, cloudApiSecret, moveToCloud);
                 }
 
-                var logManager = new LocalAuditLogStorageProvider(
+                var auditLogStorageProvider = new LocalAuditLogStorageProvider(
                     TrustedFiscalModule.GetStaticStandardLocalClientDataPath(uniqueClientId),
                     cloudApiKey,
                     cloudApiSecret,
                     uniqueClientId,
                     NullLogger.Instance);
 
-                var result2 = _creator.CreateFiscalModuleForClient(
+                var createdModule = _creator.CreateFiscalModuleForClient(
                     uniqueClientId,
                     new LocalFiscalDataStorageProvider(_logger, uniqueClientId, _monitoringClient, TrustedFiscalModule.GetStaticStandardLocalStorePath()),
-                    logManager,
+                    auditLogStorageProvider,
                     cloudApiKey,
                     cloudApiSecret);
 
-                if (result2 != null)
+                if (createdModule != null)
                 {
-                    if (result2.FiscalClient.MovedToCloud && !moveToCloud)
+                    if (createdModule.FiscalClient.MovedToCloud && !moveToCloud)
                     {
-                        result2.Dispose();
+                        createdModule.Dispose();
                         throw new InvalidOperationException("Client was moved to cloud, no operations possible!");
                     }
 
                     if (!(string.IsNullOrEmpty(cloudApiKey) || string.IsNullOrEmpty(cloudApiSecret)))
                     {
-                        result2.ModulImplementation.SetCloudCredentials(cloudApiKey, cloudApiSecret);
-                        result2.CloudConnect(cloudApiKey, cloudApiSecret);
+                        createdModule.ModulImplementation.SetCloudCredentials(cloudApiKey, cloudApiSecret);
+                        createdModule.CloudConnect(cloudApiKey, cloudApiSecret);
                     }
 
-                    _cacheWithStatusReportInvoke.TryAdd(uniqueClientId, result2);
-                    return result2;
+                    _cacheWithStatusReportInvoke.TryAdd(uniqueClientId, createdModule);
+                    return createdModule;
                 }
 
                 return null;
@@ -142,7 +142,7 @@ namespace NorleZo.FiscalService
                 throw new ArgumentNullException(nameof(client));
             }
 
-            var @mgr = new FiscalModuleManagement(
+            var mgr = new FiscalModuleManagement(
                 _logger,
                 _configurationProvider,
                 _clientStatusReporter,
