@@ -223,9 +223,9 @@ namespace NorleZo.FiscalService
                                     {
                                         File.Move(file.filename, Path.Combine(this._processedPath, Path.GetFileName(file.filename)));
                                     }
-                                    catch (IOException ioex2)
+                                    catch (IOException moveException)
                                     {
-                                        _logger.LogWarning(ioex2, $"File cannot be moved '{file.filename}', will be deleted.");
+                                        _logger.LogWarning(moveException, $"File cannot be moved '{file.filename}', will be deleted.");
                                         File.Delete(file.filename);
                                     }
                                     break;
@@ -240,9 +240,9 @@ namespace NorleZo.FiscalService
                                 {
                                     File.Move(file.filename, Path.Combine(this._processedPath, Path.GetFileName(file.filename)));
                                 }
-                                catch (IOException ioex3)
+                                catch (IOException moveException)
                                 {
-                                    _logger.LogWarning(ioex3, $"File cannot be moved '{file.filename}', will be deleted.");
+                                    _logger.LogWarning(moveException, $"File cannot be moved '{file.filename}', will be deleted.");
                                     File.Delete(file.filename);
                                 }
                                 break;
