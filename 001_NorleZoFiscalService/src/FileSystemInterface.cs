@@ -161,7 +161,7 @@ namespace NorleZo.FiscalService
                                                 var data = JsonConvert.SerializeObject(cloudConnectData);
                                                 FileOperation.WriteAllTextWithoutBuffering(Path.Combine(_path, cloudConnectData.UniqueClientId + ".cloudConnect"), PasswordEncryption.EncryptString(data, CloudConnectPassword + cloudConnectData.UniqueClientId.ToString().ToLower(), ""));
                                             }
-                                            var tfm = _fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
+                                            _fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
                                             return "OK";
                                         }, 
                                         null);
@@ -299,7 +299,7 @@ namespace NorleZo.FiscalService
                                     var cloudConnectData = JsonConvert.DeserializeObject<CloudConnectData>(PasswordEncryption.DecryptPasswordString(encryptedCloudConnect, CloudConnectPassword + uniqueClientId.ToString().ToLower(), ""));
                                     if (cloudConnectData != null)
                                     {
-                                        var tfm = _fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
+                                        _fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
                                     }
                                 }
                             }
