@@ -81,19 +81,19 @@ namespace NorleZo.FiscalService.Base.Controllers
 			{
 				// The stream is handed to FileStreamResult and disposed by the framework after the
 				// response, so it is not wrapped in using.
-				var memory_stream = new MemoryStream();
+				var memoryStream = new MemoryStream();
 				// Passing null here is kept as is; the returned value identifies what was exported
 				// and is needed for the commit.
-				var transactionNumbers_exportguid = fiscalModuleGermany.Tse.ExportFullTar(memory_stream, null);
+				var exportId = fiscalModuleGermany.Tse.ExportFullTar(memoryStream, null);
 				// The commit runs after the export has fully written into memory, so with
 				// deleteData true the device data is removed only once the archive exists, though
 				// before the client has received it.
-				fiscalModuleGermany.Tse.CommitTarExport(transactionNumbers_exportguid, deleteData);
+				fiscalModuleGermany.Tse.CommitTarExport(exportId, deleteData);
 
 				// Rewind before returning, otherwise the response would start at the end and send
 				// nothing.
-				memory_stream.Seek(0, SeekOrigin.Begin);
-				return new FileStreamResult(memory_stream, "application/octet-stream");
+				memoryStream.Seek(0, SeekOrigin.Begin);
+				return new FileStreamResult(memoryStream, "application/octet-stream");
 			}
 
 			throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
@@ -112,11 +112,11 @@ namespace NorleZo.FiscalService.Base.Controllers
 
 			if (GetFiscalModuleImplementation(clientId, out TrustedFiscalModuleGermany fiscalModuleGermany))
 			{
-				var memory_stream = new MemoryStream();
-				fiscalModuleGermany.ExportTaxonomy(memory_stream, fromDate, tillDate, type);
+				var memoryStream = new MemoryStream();
+				fiscalModuleGermany.ExportTaxonomy(memoryStream, fromDate, tillDate, type);
 
-				memory_stream.Seek(0, SeekOrigin.Begin);
-				return new FileStreamResult(memory_stream, "application/octet-stream");
+				memoryStream.Seek(0, SeekOrigin.Begin);
+				return new FileStreamResult(memoryStream, "application/octet-stream");
 			}
 
 			throw new KeyNotFoundException($"Client with id '{clientId}' not found.");
