@@ -18,13 +18,13 @@ namespace NorleZo.FiscalService.Swagger
 		{
 			// Gathers the marked properties of every action parameter type, so form-bound models
 			// lose those fields.
-			var parameters = from p in context.MethodInfo.GetParameters()
+			var ignoredProperties = from p in context.MethodInfo.GetParameters()
 							 from prop in p.ParameterType.GetProperties()
 							 where prop.GetCustomAttribute<JsonIgnoreAttribute>() != null || prop.GetCustomAttribute<SwaggerExcludeAttribute>() != null
 							 select prop;
-			if (parameters.Any())
+			if (ignoredProperties.Any())
 			{
-				foreach (PropertyInfo property in parameters)
+				foreach (PropertyInfo property in ignoredProperties)
 				{
 					// Parameter names are matched exactly, case included, unlike the schema
 					// filter.
