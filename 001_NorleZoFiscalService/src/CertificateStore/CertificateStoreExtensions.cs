@@ -45,9 +45,7 @@ namespace NorleZo.FiscalService.CertificateStore
                 logger = new NullLogger<ProtectedCertificateStore>();
             }
 
-            ProtectedCertificateStore store = new ProtectedCertificateStore(logger, certificateStorageDirectory, provider);
-
-            return store;
+            return new ProtectedCertificateStore(logger, certificateStorageDirectory, provider);
         }
 
         /// <summary>
@@ -95,9 +93,7 @@ namespace NorleZo.FiscalService.CertificateStore
 
         public static WindowsCertificateStore CreateWindowsCertificateStore(StoreLocation storeLocation)
         {
-            WindowsCertificateStore store = new WindowsCertificateStore(storeLocation);
-
-            return store;
+            return new WindowsCertificateStore(storeLocation);
         }
 
         public static IServiceCollection AddWindowsCertificateStore(this IServiceCollection services, StoreLocation storeLocation)

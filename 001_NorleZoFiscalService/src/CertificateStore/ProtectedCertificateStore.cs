@@ -73,9 +73,7 @@ namespace NorleZo.FiscalService.CertificateStore
                                where cert != null
                                select cert;
 
-            X509Certificate2Collection result = new X509Certificate2Collection(certificates.ToArray());
-
-            return result;
+            return new X509Certificate2Collection(certificates.ToArray());
         }
 
         public X509Certificate2Collection GetCertificateByThumbprint(string thumbprint, bool validOnly = false)
@@ -89,9 +87,7 @@ namespace NorleZo.FiscalService.CertificateStore
                                where cert != null
                                select cert;
 
-            X509Certificate2Collection result = new X509Certificate2Collection(certificates.ToArray());
-
-            return result;
+            return new X509Certificate2Collection(certificates.ToArray());
         }
 
         public X509Certificate2Collection GetCertificates(string subjectName, bool validOnly = false)
@@ -105,9 +101,7 @@ namespace NorleZo.FiscalService.CertificateStore
                                where cert != null
                                select cert;
 
-            X509Certificate2Collection result = new X509Certificate2Collection(certificates.ToArray());
-
-            return result;
+            return new X509Certificate2Collection(certificates.ToArray());
         }
 
         public X509Certificate2Collection GetCertificates(Dictionary<string, string> subjectFilter, bool validOnly = false)
@@ -121,9 +115,7 @@ namespace NorleZo.FiscalService.CertificateStore
                                where cert != null
                                select cert;
 
-            X509Certificate2Collection result = new X509Certificate2Collection(certificates.ToArray());
-
-            return result;
+            return new X509Certificate2Collection(certificates.ToArray());
         }
 
         public void RemoveCertificate(X509Certificate2 certificate)
