@@ -81,12 +81,10 @@ namespace NorleZo.FiscalService.Controllers
                 // Without an organization identification number, the file name keeps an empty
                 // segment, such as "SAF-T Cash Register__20240101120000.zip".
                 string identification = fiscalModule.FiscalClient.CompanyIdentification.FirstOrDefault(f => f.Type == CompanyIdentification.IdentificationType.OrganizationIdentificationNumber)?.Identification ?? "";
-                FileStreamResult result = new FileStreamResult(memoryStream, "application/zip")
+                return new FileStreamResult(memoryStream, "application/zip")
                 {
                     FileDownloadName = $"SAF-T Cash Register_{identification}_{DateTime.Now:yyyyMMddHHmmss}.zip"
                 };
-
-                return result;
             }
 
             throw new KeyNotFoundException($"Client with id '{clientId}' not found.");

@@ -99,12 +99,10 @@ namespace NorleZo.FiscalService.Controllers
             // The stream is rewound after writing so that the response streams from the start. The
             // download name is always "eKasa.zip", whatever the date range.
             memoryStream.Seek(0, SeekOrigin.Begin);
-            FileStreamResult result = new FileStreamResult(memoryStream, "application/zip")
+            return new FileStreamResult(memoryStream, "application/zip")
             {
                 FileDownloadName = "eKasa.zip"
             };
-
-            return result;
         }
     }
 }

@@ -202,12 +202,10 @@ namespace NorleZo.FiscalService.Controllers
             // The stream is rewound after writing. Every download is named "ticketBai.zip", even
             // on the verifactu routes.
             memoryStream.Seek(0, SeekOrigin.Begin);
-            FileStreamResult result = new FileStreamResult(memoryStream, "application/zip")
+            return new FileStreamResult(memoryStream, "application/zip")
             {
                 FileDownloadName = "ticketBai.zip"
             };
-
-            return result;
         }
     }
 }
