@@ -226,7 +226,7 @@ public abstract class ManagementController : BaseController
     FiscalModuleManagement.DeleteClient(clientId);
     FiscalModuleCache.RestartFiscalModule(clientId); // its module leaves the cache and is disposed; without a configuration none is made again
 
-    return StatusCode(200);
+    return StatusCode(StatusCodes.Status200OK);
   }
 
   /// <summary>
