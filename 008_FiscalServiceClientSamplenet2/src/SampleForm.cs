@@ -137,15 +137,15 @@ namespace FiscalServiceClientSample.net2 {
                 var qrCodeDataString = FiscalResponseGermany.QrCodeDataString(fiscalResponse);
                 var qrCodeBase64 = _serviceClient.GetQrCodeBase64(qrCodeDataString, 1);
                 if (!string.IsNullOrEmpty(qrCodeBase64)) {
-                    Image i;
+                    Image qrCodeImage;
                     byte[] imageArray = Convert.FromBase64String(qrCodeBase64);
                     using (var ms = new MemoryStream(imageArray)) {
                         using (var src = Image.FromStream(ms)) {
-                            i = new Bitmap(src);
+                            qrCodeImage = new Bitmap(src);
                         }
                     }
 
-                    picQRCode.Image = i;
+                    picQRCode.Image = qrCodeImage;
                 }
 
                 _fiscalResponse = null;
