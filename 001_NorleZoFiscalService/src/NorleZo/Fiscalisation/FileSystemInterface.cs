@@ -194,11 +194,11 @@ namespace NorleZo.Fiscalisation
 						// Recreated per file in case the folders were deleted while running.
 						Directory.CreateDirectory(_processedPath);
 						Directory.CreateDirectory(_responsePath);
-						int i = 0;
+						int retryCount = 0;
 						string responseData = null;
 						// Up to four tries per file, meant for IO errors such as a file still
 						// locked by its writer.
-						while (i < 4)
+						while (retryCount < 4)
 						{
 							try
 							{
@@ -237,8 +237,8 @@ namespace NorleZo.Fiscalisation
 									{
 										if (cloudConnectData.PersistDays.HasValue)
 										{
-											string contents2 = JsonConvert.SerializeObject(cloudConnectData);
-											File.WriteAllText(Path.Combine(_path, cloudConnectData.UniqueClientId.ToString() + ".cloudConnect"), PasswordEncryption.EncryptString(contents2, "CLOUD_CONNECT_KEY_PLACEHOLDER-" + cloudConnectData.UniqueClientId.ToString().ToLower(), ""));
+											string data = JsonConvert.SerializeObject(cloudConnectData);
+											File.WriteAllText(Path.Combine(_path, cloudConnectData.UniqueClientId.ToString() + ".cloudConnect"), PasswordEncryption.EncryptString(data, "CLOUD_CONNECT_KEY_PLACEHOLDER-" + cloudConnectData.UniqueClientId.ToString().ToLower(), ""));
 										}
 										// The returned module is discarded; the call only
 										// registers the cloud credentials with the service.
@@ -249,8 +249,8 @@ namespace NorleZo.Fiscalisation
 								case "auditlog":
 									responseData = _ProcessInternal(item.Item1, item.Item3, delegate(AuditLogEntry auditLogEntry)
 									{
-										TrustedFiscalModule trustedFiscalModule3 = _fiscalModuleService.GetTrustedFiscalModule(auditLogEntry.UniqueClientId, "", "");
-										AuditLogEntry lastAuditLogEntry = trustedFiscalModule3.GetLastAuditLogEntry();
+										TrustedFiscalModule trustedFiscalModule = _fiscalModuleService.GetTrustedFiscalModule(auditLogEntry.UniqueClientId, "", "");
+										AuditLogEntry lastAuditLogEntry = trustedFiscalModule.GetLastAuditLogEntry();
 										// Keeps audit log times strictly rising: an entry older
 										// than the last one is moved to one second after it, and
 										// its original time is kept in the message.
@@ -259,7 +259,7 @@ namespace NorleZo.Fiscalisation
 											auditLogEntry.Message += $" (original record time: {auditLogEntry.RecordDateTime:O})";
 											auditLogEntry.RecordDateTime = lastAuditLogEntry.RecordDateTime.AddSeconds(1.0);
 										}
-										return trustedFiscalModule3.AddAuditLog(auditLogEntry, out var _);
+										return trustedFiscalModule.AddAuditLog(auditLogEntry, out var _);
 									}, (AuditLogEntry auditLog) => auditLog.UniqueClientId);
 									break;
 								case "digitalreceipt":
@@ -269,13 +269,13 @@ namespace NorleZo.Fiscalisation
 										{
 											throw new InvalidOperationException("Pdf data string is empty.");
 										}
-										TrustedFiscalModule trustedFiscalModule2 = _fiscalModuleService.GetTrustedFiscalModule(digitalReceipt.UniqueClientId, "", "");
-										MemoryStream memoryStream2 = new MemoryStream(Convert.FromBase64String(digitalReceipt.PdfDataBase64));
+										TrustedFiscalModule trustedFiscalModule = _fiscalModuleService.GetTrustedFiscalModule(digitalReceipt.UniqueClientId, "", "");
+										MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(digitalReceipt.PdfDataBase64));
 										// The stream is built from the byte array with position
 										// already 0; the seek makes the start position explicit
 										// for the upload.
-										memoryStream2.Seek(0L, SeekOrigin.Begin);
-										return trustedFiscalModule2.UploadDigitalReceipt(memoryStream2, digitalReceipt.ReceiptMetaData);
+										memoryStream.Seek(0L, SeekOrigin.Begin);
+										return trustedFiscalModule.UploadDigitalReceipt(memoryStream, digitalReceipt.ReceiptMetaData);
 									}, (DigitalReceiptData receiptData) => receiptData.UniqueClientId);
 									break;
 								default:
@@ -289,28 +289,28 @@ namespace NorleZo.Fiscalisation
 								{
 									File.Move(item.Item1, Path.Combine(_processedPath, Path.GetFileName(item.Item1)));
 								}
-								catch (IOException ex4)
+								catch (IOException moveException)
 								{
-									_logger.LogWarning(ex4, "File cannot be moved '" + item.Item1 + "', will be deleted.");
+									_logger.LogWarning(moveException, "File cannot be moved '" + item.Item1 + "', will be deleted.");
 									File.Delete(item.Item1);
 								}
 								break;
 							}
-							catch (IOException ex2)
+							catch (IOException ioException)
 							{
-								_logger.LogWarning(ex2, "Error processing file '" + item.Item1 + "'.");
+								_logger.LogWarning(ioException, "Error processing file '" + item.Item1 + "'.");
 								Thread.Sleep(100);
-								i++;
-								if (i == 4)
+								retryCount++;
+								if (retryCount == 4)
 								{
 									skipped.Add(item.Item1);
 								}
 								continue;
 							}
-							catch (Exception ex3)
+							catch (Exception exception)
 							{
-								_logger.LogError(ex3, "Error processing file '" + item.Item1 + "'.");
-								File.WriteAllText(Path.Combine(_responsePath, Path.GetFileNameWithoutExtension(item.Item1) + ".error"), ex3.ToString());
+								_logger.LogError(exception, "Error processing file '" + item.Item1 + "'.");
+								File.WriteAllText(Path.Combine(_responsePath, Path.GetFileNameWithoutExtension(item.Item1) + ".error"), exception.ToString());
 								File.Move(item.Item1, Path.Combine(_processedPath, Path.GetFileName(item.Item1)));
 								break;
 							}
@@ -337,10 +337,10 @@ namespace NorleZo.Fiscalisation
 		{
 			try
 			{
-				TType val = JsonConvert.DeserializeObject<TType>(File.ReadAllText(filename));
+				TType item = JsonConvert.DeserializeObject<TType>(File.ReadAllText(filename));
 				// Null means the file held JSON null or could not be parsed into an object; this
 				// ends up as an ".error" response.
-				if (val == null)
+				if (item == null)
 				{
 					throw new NullReferenceException("Error parsing data of type '" + type + "'.");
 				}
@@ -350,13 +350,13 @@ namespace NorleZo.Fiscalisation
 					// itself still runs.
 					if (getUniqueClientId != null)
 					{
-						Guid id = getUniqueClientId(val);
+						Guid id = getUniqueClientId(item);
 						if (File.Exists(Path.Combine(_path, $"{id}.cloudConnect")))
 						{
-							string text = File.ReadAllText(Path.Combine(_path, $"{id}.cloudConnect"));
-							if (!string.IsNullOrEmpty(text) && PasswordEncryption.IsEncryptedPasswordString(text))
+							string encryptedCloudConnect = File.ReadAllText(Path.Combine(_path, $"{id}.cloudConnect"));
+							if (!string.IsNullOrEmpty(encryptedCloudConnect) && PasswordEncryption.IsEncryptedPasswordString(encryptedCloudConnect))
 							{
-								CloudConnectData cloudConnectData = JsonConvert.DeserializeObject<CloudConnectData>(PasswordEncryption.DecryptPasswordString(text, "CLOUD_CONNECT_KEY_PLACEHOLDER-" + id.ToString().ToLower(), ""));
+								CloudConnectData cloudConnectData = JsonConvert.DeserializeObject<CloudConnectData>(PasswordEncryption.DecryptPasswordString(encryptedCloudConnect, "CLOUD_CONNECT_KEY_PLACEHOLDER-" + id.ToString().ToLower(), ""));
 								if (cloudConnectData != null)
 								{
 									TrustedFiscalModule trustedFiscalModule = _fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
@@ -369,11 +369,11 @@ namespace NorleZo.Fiscalisation
 				{
 					_logger.LogError(ex, "Error using stored cloudConnect data.");
 				}
-				return JsonConvert.SerializeObject(processFunction(val));
+				return JsonConvert.SerializeObject(processFunction(item));
 			}
-			catch (Exception ex2)
+			catch (Exception exception)
 			{
-				_logger.LogError(ex2, "Error processing '" + type + "'.");
+				_logger.LogError(exception, "Error processing '" + type + "'.");
 				throw;
 			}
 		}
