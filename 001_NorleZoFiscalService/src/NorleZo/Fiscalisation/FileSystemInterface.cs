@@ -359,7 +359,7 @@ namespace NorleZo.Fiscalisation
 								CloudConnectData cloudConnectData = JsonConvert.DeserializeObject<CloudConnectData>(PasswordEncryption.DecryptPasswordString(encryptedCloudConnect, "CLOUD_CONNECT_KEY_PLACEHOLDER-" + id.ToString().ToLower(), ""));
 								if (cloudConnectData != null)
 								{
-									TrustedFiscalModule trustedFiscalModule = _fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
+									_fiscalModuleService.GetTrustedFiscalModule(cloudConnectData.UniqueClientId, cloudConnectData.ApiKey, cloudConnectData.ApiSecret);
 								}
 							}
 						}
