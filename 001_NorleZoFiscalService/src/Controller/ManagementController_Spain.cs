@@ -68,11 +68,11 @@ namespace NorleZo.FiscalService.Controller
 			if (streamAction == null)
 				throw new ArgumentNullException(nameof(streamAction));
 
-			var memory_stream = new MemoryStream();
-			streamAction(memory_stream);
-			memory_stream.Seek(0, SeekOrigin.Begin);
+			var memoryStream = new MemoryStream();
+			streamAction(memoryStream);
+			memoryStream.Seek(0, SeekOrigin.Begin);
 
-			FileStreamResult fileStreamResult = new FileStreamResult(memory_stream, "application/zip")
+			FileStreamResult fileStreamResult = new FileStreamResult(memoryStream, "application/zip")
 			{
 				FileDownloadName = "ticketBai.zip"
 			};
