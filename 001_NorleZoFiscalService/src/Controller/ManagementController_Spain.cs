@@ -72,11 +72,10 @@ namespace NorleZo.FiscalService.Controller
 			streamAction(memoryStream);
 			memoryStream.Seek(0, SeekOrigin.Begin);
 
-			FileStreamResult fileStreamResult = new FileStreamResult(memoryStream, "application/zip")
+			return new FileStreamResult(memoryStream, "application/zip")
 			{
 				FileDownloadName = "ticketBai.zip"
 			};
-			return fileStreamResult;
 		}
 	}
 }
