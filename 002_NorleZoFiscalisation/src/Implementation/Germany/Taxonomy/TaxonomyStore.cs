@@ -21,14 +21,12 @@ public abstract class TaxonomyStore<T> : LoggingBase
     {
         // A null configuration is rejected before any field is assigned, so Configuration is never
         // null in derived stores.
-        var temp = configuration;
-
         if (configuration == null)
         {
             throw new ArgumentNullException("configuration");
         }
 
-        Configuration = temp;
+        Configuration = configuration;
     }
 
     /// <summary>

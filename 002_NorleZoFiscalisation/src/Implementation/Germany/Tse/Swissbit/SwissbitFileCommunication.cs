@@ -114,8 +114,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
     /// <returns></returns>
     public ITseCommandResponse CommandLogin(int userId, string pin, bool raiseException = false)
     {
-        var result = Command(new TseCmdLogin(userId, pin), raiseException);
-        return result;
+        return Command(new TseCmdLogin(userId, pin), raiseException);
     }
 
     /// <summary>

@@ -51,8 +51,7 @@ public abstract class SwissbitCloud2ApiBase : RestServiceBasicClient<ApiErrorMod
 
     protected sealed override RestRequest CreateRequest(string url, Method method, params Parameter[] parameters)
     {
-        var request = base.CreateRequest(url, method, parameters);
-        return request;
+        return base.CreateRequest(url, method, parameters);
     }
 
     protected override void ProcessResponseError(string errorMessage, IRestResponse response)
