@@ -402,23 +402,23 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                                     // identification 2, a date of 15-03-2021 matches only the
                                     // 01-01-2021 to 30-06-2021 entry, which accepts either 5 or 7
                                     // percent.
-                                    var fv = SupportedVatDefinitions.FirstOrDefault(f =>
+                                    var vatDefinition = SupportedVatDefinitions.FirstOrDefault(f =>
                                         f.VatIdentification == payment.VatIdentification &&
                                         dateToValidate >= f.ValidFrom && dateToValidate <= f.ValidTo);
 
-                                    if (fv == null)
+                                    if (vatDefinition == null)
                                         retVal.Add(_GetPaymentError(
                                             string.Format("Vat identification with number {0} and percentage {1:0.00} is not supported at date {2}.",
                                                 payment.VatIdentification, payment.VatPercent, dateToValidate),
                                             payment.Caption,
                                             payment.Amount));
                                     else
-                                    if (!fv.SkipVatPercentageValidation && !fv.VatPercents.Contains(payment.VatPercent.Value))
+                                    if (!vatDefinition.SkipVatPercentageValidation && !vatDefinition.VatPercents.Contains(payment.VatPercent.Value))
                                         retVal.Add(_GetPaymentError(
                                             string.Format("VatIdentification with number {0} has incorrect percentage of {1}. Correct percentage are {2}",
                                                 payment.VatIdentification, payment.VatPercent,
                                                 string.Join(",",
-                                                    fv.VatPercents.Select(d => d.ToString()))),
+                                                    vatDefinition.VatPercents.Select(d => d.ToString()))),
                                             payment.Caption,
                                             payment.Amount));
                                 }
@@ -580,25 +580,25 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
                 if (generalPosition is IBusinessTransactionTypePosition)
                 {
-                    var t = (IBusinessTransactionTypePosition) generalPosition;
+                    var businessTransactionPosition = (IBusinessTransactionTypePosition) generalPosition;
 
                     // Deposit on empties is allowed only on items and sub-items. On any other
                     // position carrying a business transaction type it is an error.
-                    if (t.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties &&
+                    if (businessTransactionPosition.BusinessTransactionType == BusinessTransactionType.DepositOnEmpties &&
                         (!(position is DocumentPositionItem) && !(position is DocumentPositionSubItem)))
                         errorList.Add(_GetPositionError(
                             $"Business transaction type {BusinessTransactionType.DepositOnEmpties} only allowed on {nameof(DocumentPositionType.Item)} or SubItem.",
                             position.PositionNumber));
 
                     // Voucher sales are allowed only on item or booking positions.
-                    if (t.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher &&
-                        !t.Type.In(DocumentPositionType.Item, DocumentPositionType.Booking))
+                    if (businessTransactionPosition.BusinessTransactionType == BusinessTransactionType.MultiPurposeVoucher &&
+                        !businessTransactionPosition.Type.In(DocumentPositionType.Item, DocumentPositionType.Booking))
                         errorList.Add(_GetPositionError(
                             $"Business transaction type {BusinessTransactionType.MultiPurposeVoucher} only allowed on {nameof(DocumentPositionType.Item)} or {nameof(DocumentPositionType.Booking)}.",
                             position.PositionNumber));
 
-                    if (t.BusinessTransactionType == BusinessTransactionType.SinglePurposeVoucher &&
-                        !t.Type.In(DocumentPositionType.Item, DocumentPositionType.Booking))
+                    if (businessTransactionPosition.BusinessTransactionType == BusinessTransactionType.SinglePurposeVoucher &&
+                        !businessTransactionPosition.Type.In(DocumentPositionType.Item, DocumentPositionType.Booking))
                         errorList.Add(_GetPositionError(
                             $"Business transaction type {BusinessTransactionType.SinglePurposeVoucher} only allowed on {nameof(DocumentPositionType.Item)} or {nameof(DocumentPositionType.Booking)}.",
                             position.PositionNumber));
