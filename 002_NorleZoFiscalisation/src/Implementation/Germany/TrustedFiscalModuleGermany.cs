@@ -792,7 +792,7 @@ public sealed class TrustedFiscalModuleGermany
             return string.Empty;
         }
 
-        if (_tse is not SwissbitHardware sbc)
+        if (_tse is not SwissbitHardware swissbitHardware)
         {
             _logger.LogWarning("Replace tse method only supported for swissbit tse.");
             return string.Empty;
@@ -806,13 +806,13 @@ public sealed class TrustedFiscalModuleGermany
             throw new DirectoryNotFoundException($"Firmware update path '{directoryPath}' not found.");
         }
 
-        if (sbc.TseStatus.FirmwareType == "RLS")
+        if (swissbitHardware.TseStatus.FirmwareType == "RLS")
         {
             fileName = Path.Combine(directoryPath, $"RLS_{fileVersion}.ucp_swissbit_tse_usb.bin");
         }
-        else if (sbc.TseStatus.FirmwareType == "DEV")
+        else if (swissbitHardware.TseStatus.FirmwareType == "DEV")
         {
-            if (sbc.TseStatus.TseSoftwareVersion == new Version(1, 1, 100))
+            if (swissbitHardware.TseStatus.TseSoftwareVersion == new Version(1, 1, 100))
             {
                 fileName = Path.Combine(directoryPath, "DEV_1_1_200.ucp_swissbit_tse_usb.bin");
                 targetVersion = new Version(1, 1, 200);
@@ -825,10 +825,10 @@ public sealed class TrustedFiscalModuleGermany
         }
         else
         {
-            throw new NotSupportedException($"Firmware type of '{sbc.TseStatus.FirmwareType}' not supported.");
+            throw new NotSupportedException($"Firmware type of '{swissbitHardware.TseStatus.FirmwareType}' not supported.");
         }
 
-        if (!sbc.Status.In(TseStatus.Connected, TseStatus.ConnectedWarning))
+        if (!swissbitHardware.Status.In(TseStatus.Connected, TseStatus.ConnectedWarning))
         {
             throw new InvalidOperationException("Tse is not in status connected, please try again later.");
         }
@@ -838,19 +838,19 @@ public sealed class TrustedFiscalModuleGermany
             //Need to create tar file, because after firmware update software version and other related informations changing; so you need to have one archive with old software version
             var currentCashPointClosingNumber = _taxonomyFileStore.GetOpenCashPointClosingNumber(Client.UniqueClientId);
             _ExportTarAndArchive(currentCashPointClosingNumber, false, false);
-            if (sbc.FirmwareUpdate(fileName, targetVersion))
+            if (swissbitHardware.FirmwareUpdate(fileName, targetVersion))
             {
                 CallBufferedCloudFunction(new CloudFunctionCall
                 {
                     FunctionRelativeUrl = $"configuration/de/clientConfiguration/{Client.UniqueClientId}/tseVersion",
                     Method = Method.POST,
-                    Parameters = new List<CloudFunctionCallParameter> { new("tseVersionInformation", $"SWISSBIT:{sbc.TseStatus.TseFormFactor}:{sbc.TseStatus.TseSoftwareVersion}", ParameterType.QueryString) }
+                    Parameters = new List<CloudFunctionCallParameter> { new("tseVersionInformation", $"SWISSBIT:{swissbitHardware.TseStatus.TseFormFactor}:{swissbitHardware.TseStatus.TseSoftwareVersion}", ParameterType.QueryString) }
                 });
             }
 
             // Returns the version the device reports after the update attempt, whether or not it
             // succeeded.
-            return sbc.TseStatus.TseSoftwareVersion.ToString(3);
+            return swissbitHardware.TseStatus.TseSoftwareVersion.ToString(3);
         }
 
         throw new FileNotFoundException($"Firmware update file '{fileName}' not found.");
