@@ -516,8 +516,8 @@ public class SwissbitFileCommunication : ISwissbitCommunication
         for (var part = 1; part <= parts; part++)
         {
             var partFileName = "tse_tar." + part.ToString().PadLeft(3, '0');
-            var firmwareFile = Path.Combine(Path.GetDirectoryName(_communicationFile), partFileName);
-            using var readFileStream = new FileStream(firmwareFile, FileMode.Open, FileAccess.Read, FileShare.None, 0x1000, FileOptions.WriteThrough | FileFlagNoBuffering);
+            var tarFile = Path.Combine(Path.GetDirectoryName(_communicationFile), partFileName);
+            using var readFileStream = new FileStream(tarFile, FileMode.Open, FileAccess.Read, FileShare.None, 0x1000, FileOptions.WriteThrough | FileFlagNoBuffering);
             for (var i = 0; i < (part < parts || testSize % maxTarFileSize == 0 ? maxTarFileSize : testSize % maxTarFileSize) / 512; i++)
             {
                 var chunk = new byte[512];
@@ -895,8 +895,8 @@ public class SwissbitFileCommunication : ISwissbitCommunication
 
     private TseCommandStatusResponse _CommandDataImportRollback()
     {
-        var cmrResponse = Command(new TseCmdDataImportRollback());
-        return cmrResponse.CommandResponse;
+        var cmdResponse = Command(new TseCmdDataImportRollback());
+        return cmdResponse.CommandResponse;
     }
 
     private void _WriteTarData(TseCmdDataImportInitialize.Response commandResponse, TseRequest request)

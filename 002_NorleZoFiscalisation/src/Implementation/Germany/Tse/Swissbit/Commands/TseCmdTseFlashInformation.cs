@@ -51,18 +51,18 @@ public class TseCmdTseFlashInformation : TseCmdBase
         {
             get
             {
-                var toReturn = ByteArray.Skip(46).Take(6).ToList();
+                var blockEraseBytes = ByteArray.Skip(46).Take(6).ToList();
                 // Two leading zero bytes pad the 6 bytes to 8 so ToUInt64 can read them; bytes 01
                 // 02 03 04 05 06 become 0x010203040506.
-                toReturn.Insert(0, 0x00);
-                toReturn.Insert(0, 0x00);
+                blockEraseBytes.Insert(0, 0x00);
+                blockEraseBytes.Insert(0, 0x00);
 
                 // The device sends big-endian, so on little-endian hosts the bytes are reversed
                 // before conversion.
                 if (BitConverter.IsLittleEndian)
-                    return BitConverter.ToUInt64(toReturn.ToArray().Reverse().ToArray(), 0);
+                    return BitConverter.ToUInt64(blockEraseBytes.ToArray().Reverse().ToArray(), 0);
 
-                return BitConverter.ToUInt64(toReturn.ToArray(), 0);
+                return BitConverter.ToUInt64(blockEraseBytes.ToArray(), 0);
             }
         }
 
