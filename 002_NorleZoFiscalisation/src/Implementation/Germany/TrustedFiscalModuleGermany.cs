@@ -2888,7 +2888,7 @@ public sealed class TrustedFiscalModuleGermany
     /// </summary>
     /// <param name="timeout">Maximum milliseconds to wait for the lock. 0 means non-blocking.</param>
     /// <returns>True if the lock is currently held by another thread (replacement in progress); false if free.</returns>
-    private bool _CheckIfTseReplaceIsInProgress(int timeout = 50)
+    private bool _CheckIfTseReplaceIsInProgress(int timeout = DEFAULT_REPLACEMENT_WAIT)
     {
         // Re-entrant case: the thread already inside a replacement must not block on its own lock,
         // so it reports "not in progress" and can call the guarded public methods.
