@@ -185,7 +185,7 @@ public sealed class FiskalyCloud : TseBase
         {
             if (!string.IsNullOrEmpty(_tss?.id))
             {
-                return Guid.Parse(_tss.id);
+                return Guid.Parse(_tss.id.ToString());
             }
 
             return null;
@@ -569,7 +569,7 @@ public sealed class FiskalyCloud : TseBase
         FiskalyConnector conn = null;
         try
         {
-            conn = new FiskalyConnector(_fiskalyApiKey, _fiskalyApiSecret, _logger, "https://kassensichv-middleware.fiskaly.com/api/v2", _connectionTimeout, _proxyConfiguration)
+            conn = new FiskalyConnector(_fiskalyApiKey, _fiskalyApiSecret, _logger, Fiskaly.Constants.BaseAddress, _connectionTimeout, _proxyConfiguration)
             {
                 RequestIdParameter = "RequestId"
             };
@@ -785,7 +785,7 @@ public sealed class FiskalyCloud : TseBase
     internal static bool TseExists(string apiKey, string apiSecret, Guid clientId, out string tseId,
         int? connectionTimeout = null)
     {
-        var conn = new FiskalyConnector(apiKey, apiSecret, NullLogger.Instance, "https://kassensichv-middleware.fiskaly.com/api/v2", connectionTimeout ?? 5000, null);
+        var conn = new FiskalyConnector(apiKey, apiSecret, NullLogger.Instance, Fiskaly.Constants.BaseAddress, connectionTimeout ?? 5000, null);
         var data = conn.Get<FiskalyDataResponse<Fiskaly.Model.Tss>>("tss");
 
         // Skip old TESTTSS
@@ -811,7 +811,7 @@ public sealed class FiskalyCloud : TseBase
     {
         // Create Fiskaly-Connector
         var fiskalyConnector = new FiskalyConnector(apiKey, apiSecret,
-            NullLogger.Instance, "https://kassensichv-middleware.fiskaly.com/api/v2", connectionTimeout ?? 15000, null);
+            NullLogger.Instance, Fiskaly.Constants.BaseAddress, connectionTimeout ?? 15000, null);
         
         //Search for free tse
         var data = fiskalyConnector.Get<FiskalyDataResponse<Fiskaly.Model.Tss>>("tss");
