@@ -185,7 +185,7 @@ public sealed class FiskalyCloud : TseBase
         {
             if (!string.IsNullOrEmpty(_tss?.id))
             {
-                return Guid.Parse(_tss.id.ToString());
+                return Guid.Parse(_tss.id);
             }
 
             return null;
@@ -798,7 +798,7 @@ public sealed class FiskalyCloud : TseBase
 
         if (tss != null)
         {
-            tseId = tss.id.ToString();
+            tseId = tss.id;
             return true;
         }
 
@@ -828,9 +828,9 @@ public sealed class FiskalyCloud : TseBase
         {
             // Reused and newly created units are set up with the fixed serial "TEST001" and the
             // pin "123456", together with the PUK the service returned.
-            _InitializeTse(clientId, "TEST001", tss.id.ToString(), "123456",
+            _InitializeTse(clientId, "TEST001", tss.id, "123456",
                 tss.AdminPuk, fiskalyConnector, NullLogger.Instance, out var client);
-            return tss.id.ToString();
+            return tss.id;
         }
 
         //Create a new tse
@@ -844,9 +844,9 @@ public sealed class FiskalyCloud : TseBase
         tss = fiskalyConnector.Put<Fiskaly.Model.Tss>($"tss/{Guid.NewGuid()}", createTssData);
         if (tss != null)
         {
-            _InitializeTse(clientId, "TEST001", tss.id.ToString(), "123456",
+            _InitializeTse(clientId, "TEST001", tss.id, "123456",
                 tss.AdminPuk, fiskalyConnector, NullLogger.Instance, out var client);
-            return tss.id.ToString();
+            return tss.id;
         }
 
         throw new InvalidOperationException("Error creating tse.");
