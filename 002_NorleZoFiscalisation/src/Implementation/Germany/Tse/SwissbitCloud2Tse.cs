@@ -91,7 +91,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse
         /// </summary>
         public override DateTime? TseCertificateDate =>
             _tseState != null && _tseState.CertificateExpirationDate > 0
-                ? DateTimeOffset.FromUnixTimeSeconds((long)_tseState.CertificateExpirationDate).UtcDateTime
+                ? DateTimeOffset.FromUnixTimeSeconds(_tseState.CertificateExpirationDate).UtcDateTime
                 : DateTime.MaxValue;
 
         public override string BsiCertificationId => "0000-0000"; // Not known

@@ -115,7 +115,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit.Status
             // Trailing zero bytes are stripped, so a key whose real last byte is 0x00 comes back
             // shorter.
             get =>
-                ByteArray.Skip(108).Take((int)TsePublicKeyLength).Reverse().SkipWhile(x => x == 0x00).Reverse().ToArray();
+                ByteArray.Skip(108).Take(TsePublicKeyLength).Reverse().SkipWhile(x => x == 0x00).Reverse().ToArray();
         }
 
         public string TsePublicKeyString { get => BitConverter.ToString(TsePublicKey, 0).Replace("-", string.Empty).ToLower(); }
