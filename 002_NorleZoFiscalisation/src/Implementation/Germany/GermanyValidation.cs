@@ -296,11 +296,11 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                     // Partner validations
                     if ((document.Partner == null) &&
                         System.Math.Abs(document.Positions.Where(w => w.Type.In(DocumentPositionType.Item, DocumentPositionType.Booking))
-                            .Cast<DocumentPositionVatPosition>().Sum(s => s.GrossValue)) > 250M &&
+                            .Cast<DocumentPositionVatPosition>().Sum(s => s.GrossValue)) > Document.SmallAmountInvoiceMaxAmount &&
                         document.DocumentType.In(DocumentType.Invoice, DocumentType.Receipt))
                         retVal.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header,
                             string.Format("{0} should be set when total amount is greater than {1} EUR.",
-                                nameof(document.Partner), 250)));
+                                nameof(document.Partner), Document.SmallAmountInvoiceMaxAmount)));
 
                     if (document.Partner != null)
                     {

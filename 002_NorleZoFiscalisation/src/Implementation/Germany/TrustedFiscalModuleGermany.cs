@@ -1248,10 +1248,10 @@ public sealed class TrustedFiscalModuleGermany
                 {
                     // Item and discount lines must be VAT positions, or Cast throws. Above 250 EUR
                     // absolute gross, receipts and invoices get only a warning without a partner.
-                    if (Math.Abs(document.Positions.Where(w => w.Type.In(DocumentPositionType.Item, DocumentPositionType.DiscountOrSurcharge)).Cast<DocumentPositionVatPosition>().Sum(s => s.GrossValue)) > 250 &&
+                    if (Math.Abs(document.Positions.Where(w => w.Type.In(DocumentPositionType.Item, DocumentPositionType.DiscountOrSurcharge)).Cast<DocumentPositionVatPosition>().Sum(s => s.GrossValue)) > Document.SmallAmountInvoiceMaxAmount &&
                         document.DocumentType.In(DocumentType.Invoice, DocumentType.Receipt))
                     {
-                        validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header, $"Partner should be set when total amount is greater than {250} EUR."));
+                        validationResults.Add(new DocumentValidationError(ErrorLevel.Warning, DocumentLevel.Header, $"Partner should be set when total amount is greater than {Document.SmallAmountInvoiceMaxAmount} EUR."));
                     }
                 }
 
