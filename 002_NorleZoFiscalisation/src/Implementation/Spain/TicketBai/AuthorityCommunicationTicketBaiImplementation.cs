@@ -461,10 +461,10 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
             switch (Client.FiscalRegion.ToUpper())
             {
                 case "ARABA":
-                    contentLength = (long)Encoding.UTF8.GetByteCount(documentXML);
+                    contentLength = Encoding.UTF8.GetByteCount(documentXML);
                     return documentXML;
                 case "GIPUZKOA":
-                    contentLength = (long)Encoding.UTF8.GetByteCount(documentXML);
+                    contentLength = Encoding.UTF8.GetByteCount(documentXML);
                     return documentXML;
                 case "BIZKAIA":
                     // try to extract the year from the ticketBai document
