@@ -1024,8 +1024,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
     {
         if (ClientConfiguration.LastMaintenanceAt != null)
         {
-            var isDue = ((DateTimeOffset)ClientConfiguration.LastMaintenanceAt).AddYears(5) <= DateTime.Now;
-            return isDue;
+            return ((DateTimeOffset)ClientConfiguration.LastMaintenanceAt).AddYears(5) <= DateTime.Now;
         }
         else
         {

@@ -22,8 +22,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
         protected override string GetData()
         {
             // The whole record is serialised as JSON, with every public property included.
-            var toReturn = JsonConvert.SerializeObject(this, Formatting.None);
-            return toReturn;
+            return JsonConvert.SerializeObject(this, Formatting.None);
         }
 
         protected override void SetData(string data)

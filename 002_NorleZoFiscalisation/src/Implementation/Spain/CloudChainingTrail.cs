@@ -53,9 +53,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
                     // Trim strips the line break that Push writes after the data.
                     var trailString = reader.ReadToEnd().Trim();
 
-                    var result = StorageRecord.ResolveDataStorageRecord<ChainingTrailRecord>(trailString, false, false, true);
-
-                    return result;
+                    return StorageRecord.ResolveDataStorageRecord<ChainingTrailRecord>(trailString, false, false, true);
                 }
             }
 

@@ -119,8 +119,7 @@ public class VerifactuReceipt
         {
             // A new object is deserialized from the signed XML, so the receipt passed in is not
             // the one returned.
-            var facturaFirmada = (IRCompliance.RegistroFacturaType)serializer.Deserialize(sr);
-            return facturaFirmada;
+            return (IRCompliance.RegistroFacturaType)serializer.Deserialize(sr);
         }
     }
 
@@ -488,8 +487,7 @@ public class VerifactuReceipt
         using (StringWriter writer = new StringWriter())
         {
             serializer.Serialize(writer, verifactuDocument, ns);
-            string verifactuXml = writer.ToString();
-            return verifactuXml;
+            return writer.ToString();
         }
     }
 
@@ -504,8 +502,7 @@ public class VerifactuReceipt
         var serializer = new XmlSerializer(typeof(IRCompliance.RegFactuSistemaFacturacion));
         using (StringReader reader = new StringReader(xml))
         {
-            var verifactuDocument = (IRCompliance.RegFactuSistemaFacturacion)serializer.Deserialize(reader);
-            return verifactuDocument;
+            return (IRCompliance.RegFactuSistemaFacturacion)serializer.Deserialize(reader);
         }
     }
     

@@ -44,7 +44,6 @@ public class SwedishValidation
 	/// </summary>
 	public static List<DocumentValidationError> ValidateDocument(Document document)
 	{
-		List<DocumentValidationError> list = new List<DocumentValidationError>();
-		return list;
+		return new List<DocumentValidationError>();
 	}
 }

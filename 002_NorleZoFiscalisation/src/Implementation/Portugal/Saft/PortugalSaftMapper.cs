@@ -1380,12 +1380,10 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
             return null;
         }
 
-        var result = addresses
+        return addresses
             .Where(a => a.AddressType == AddressType.DeliveryAddress)
             .Select(a => MapAddress(a))
             .ToArray();
-
-        return result;
     }
 
     private static AddressStructure MapAddress(SaftAddress address, bool hardcodePT = false)
@@ -1436,12 +1434,10 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
     private static CustomerAddressStructure[] MapCustomerShipToAddresses(List<SaftAddress> addresses)
     {
-        var result = addresses
+        return addresses
             .Where(a => a.AddressType == AddressType.DeliveryAddress)
             .Select(a => MapCustomerAddress(a))
             .ToArray();
-
-        return result;
     }
 
     private static CustomerAddressStructure MapCustomerAddress(SaftAddress address)
@@ -1531,9 +1527,8 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
     private static bool IsUserMistakeReturn(SaftCashTransaction cashTransaction)
     {
-        var isUserMistakeReturn = cashTransaction.DocumentReferenceReturnReasonType.HasValue
+        return cashTransaction.DocumentReferenceReturnReasonType.HasValue
                                   && cashTransaction.DocumentReferenceReturnReasonType.Value == ReturnReasonType.UserMistake;
-        return isUserMistakeReturn;
     }
 
     private static string GetTaxCode(int vatIdentification)
@@ -1555,13 +1550,11 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
     private static string GetAdditionalProperty(SaftDocument saftDocument, Guid documentGuid, string key)
     {
         // First throws when the document has no field with this key.
-        var result = saftDocument
+        return saftDocument
             .ResponseAdditionalFields[documentGuid]
             .Where(af => af.Key == key)
             .Select(af => af.Value.ToString())
             .First();
-
-        return result;
     }
 
     private static Customer CreateUnknownCustomer()
@@ -1616,8 +1609,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
         // Takes the absolute value and rounds midpoints away from zero, so -2.345 with 2 places
         // gives 2.35. Multiplying by 1.0000000000m raises the scale so that Math.Round pads to the
         // requested places, for example 5 gives 5.00 rather than 5.
-        var result = Math.Round(Math.Abs(value) * 1.0000000000m, amountDecimalPlaces, MidpointRounding.AwayFromZero);
-        return result;
+        return Math.Round(Math.Abs(value) * 1.0000000000m, amountDecimalPlaces, MidpointRounding.AwayFromZero);
     }
 
     private static string GetAddressDetails(SaftAddress address)

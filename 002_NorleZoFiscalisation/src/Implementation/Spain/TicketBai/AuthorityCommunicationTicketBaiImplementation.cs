@@ -253,8 +253,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
             XmlSerializer respSerializer = new XmlSerializer(typeof(TicketBai));
             using (StringReader sr = new StringReader(documentXML))
             {
-                TicketBai ticketBai = (TicketBai)respSerializer.Deserialize(sr);
-                return ticketBai;
+                return (TicketBai)respSerializer.Deserialize(sr);
             }
         }
 

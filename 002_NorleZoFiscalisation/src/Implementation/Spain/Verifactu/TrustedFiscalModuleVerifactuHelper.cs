@@ -399,8 +399,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
             {
                 // The asynchronous SOAP call is blocked on, so the caller's thread waits for the
                 // authority.
-                var result = client.ConsultaFactuSistemaFacturacionAsync(searchObject).GetAwaiter().GetResult();
-                return result;
+                return client.ConsultaFactuSistemaFacturacionAsync(searchObject).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {

@@ -120,8 +120,7 @@ public class AxenaCentralControlUnit : RestServiceBasicClient<ApiErrorModel>, IC
         // Code page 28591 is ISO-8859-1, so only characters up to U+00FF are encoded faithfully
         // before Base64.
         var stringToBytes = System.Text.Encoding.GetEncoding(28591).GetBytes(toEncode);
-        var bytesToBase64 = Convert.ToBase64String(stringToBytes);
-        return bytesToBase64;
+        return Convert.ToBase64String(stringToBytes);
     }
 
     protected override RestClient CreateClient()

@@ -97,8 +97,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
             using (var stringWriter = new StringWriter())
             {
                 serializer.Serialize(stringWriter, eKasaLocation, nameSpace);
-                string result = stringWriter.ToString();
-                return result;
+                return stringWriter.ToString();
             }
         }
     }

@@ -292,9 +292,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
             XmlSerializer serializer = new XmlSerializer(typeof(RegisterReceiptRequest1));
             using (var stringWriter = new StringWriter()) {
                 serializer.Serialize(stringWriter, eKasaDocument, nameSpace);
-                string result = stringWriter.ToString();
-
-                return result;
+                return stringWriter.ToString();
             }
         }
 
@@ -368,8 +366,7 @@ namespace NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping {
             decimal baseAmount = 0.05m;
             // Rounds to the nearest 0.05, and exact midpoints go to the even multiple, so 0.025
             // becomes 0.00 and 0.075 becomes 0.10.
-            decimal result = Math.Round((amount / baseAmount), MidpointRounding.ToEven) * baseAmount;
-            return result;
+            return Math.Round((amount / baseAmount), MidpointRounding.ToEven) * baseAmount;
         }
     }
 
