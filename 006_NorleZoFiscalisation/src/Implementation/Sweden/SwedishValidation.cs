@@ -24,8 +24,7 @@ namespace NorleZo.Fiscalisation.Implementation.Sweden
         /// </summary>
         public static List<DocumentValidationError> ValidateDocument(Document document)
         {
-            var errors = new List<DocumentValidationError>();
-            return errors;
+            return new List<DocumentValidationError>();
         }
     }
 }

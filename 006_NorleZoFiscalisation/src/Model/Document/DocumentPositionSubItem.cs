@@ -17,8 +17,7 @@ namespace NorleZo.Fiscalisation.Model.Document
 
         protected override List<DocumentValidationError> ValidateElement()
         {
-            var result = new List<DocumentValidationError>();
-            return result;
+            return new List<DocumentValidationError>();
         }
     }
 }
