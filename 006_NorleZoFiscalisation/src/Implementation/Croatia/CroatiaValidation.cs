@@ -329,9 +329,8 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia
         {
             // Positions without an extra tax or its type are excluded. A missing percent is
             // grouped under 0.
-            var result = positions.Where(w => w.AdditionalTax?.AdditionalTaxType?.In(types) ?? false)
+            return positions.Where(w => w.AdditionalTax?.AdditionalTaxType?.In(types) ?? false)
                 .GroupBy(g => g.AdditionalTax?.TaxPercent ?? 0);
-            return result;
         }
     }
 }

@@ -70,13 +70,11 @@ namespace NorleZo.Fiscalisation.Implementation.Croatia
 
             // The document number is passed both as an int and as its string form, so both always
             // carry the same value.
-            var fiscalResponse =
+            return
                 new FiscalResponse(FiscalCountry.Croatia, fiscalisationDocumentNumber,
                                    fiscalisationDocumentNumber.ToString(), taxPositions, fiscalDocumentStartTime,
                                    signature, cashRegisterId, printMessage, signingProperties, additionalFields,
                                    errorDescription: errorDescription, qrCode: qrCode);
-
-            return fiscalResponse;
         }
 
         /// <summary>

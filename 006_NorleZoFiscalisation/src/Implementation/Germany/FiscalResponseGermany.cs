@@ -113,12 +113,10 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
 
             // The document number is passed both as an int and as its decimal string, for example
             // 42 and "42"; the transaction start time is also passed on.
-            var response = new FiscalResponse(FiscalCountry.Germany, fiscalDocumentNumber,
+            return new FiscalResponse(FiscalCountry.Germany, fiscalDocumentNumber,
                 fiscalDocumentNumber.ToString(), taxPositions, transactionStartTime,
                 signature, cashRegisterId, printMessage, null, additionalFields, null,
                 errorDescription, null, qrCodeDataString, null);
-
-            return response;
         }
 
         /// <summary>

@@ -370,9 +370,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
                 throw new ArgumentException("Client is not a hungarian client.");
             }
 
-            var errors = new List<ValidationError>();
-
-            return errors;
+            return new List<ValidationError>();
         }
 
         /// <summary>

@@ -581,12 +581,10 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
                 return true;
             }
 
-            bool anyValueSet = String.IsNullOrWhiteSpace(address.PostalCode)
+            return String.IsNullOrWhiteSpace(address.PostalCode)
                 && String.IsNullOrWhiteSpace(address.Street)
                 && String.IsNullOrWhiteSpace(address.City)
                 && String.IsNullOrWhiteSpace(address.CountryCode);
-
-            return anyValueSet;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
             // CheckCountryAdditionalFields find it; the value may be null.
             additionalFields.Add(nameof(QrCode), qrCode);
 
-            var result = new FiscalResponse(
+            return new FiscalResponse(
                                         FiscalCountry.Spain,
                                         fiscalisationDocumentNumber,
                                         fiscalisationDocumentNumber.ToString(),
@@ -68,8 +68,6 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
                                         additionalFields: additionalFields,
                                         errorDescription: errorDescription,
                                         qrCode: qrCode);
-
-            return result;
         }
 
         [Obsolete("Use QrCode property of agnostic fiscal response instead.")]

@@ -83,9 +83,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                 // A new wrapper is built on every read. It reflects the current internal
                 // dictionary, or an empty one when that dictionary is null, so callers never
                 // receive null. The wrapper shares the internal dictionary and does not copy it.
-                var FiscalAdditionalFields = new ReadOnlyDictionary<string, object>(FiscalAdditionalFieldsInternal ?? new Dictionary<string, object>());
-
-                return FiscalAdditionalFields;
+                return new ReadOnlyDictionary<string, object>(FiscalAdditionalFieldsInternal ?? new Dictionary<string, object>());
             }
         }
 

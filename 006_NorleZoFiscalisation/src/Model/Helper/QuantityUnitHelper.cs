@@ -1026,10 +1026,9 @@ namespace NorleZo.Fiscalisation.Model.Helper
             // items cannot change the table. The list includes the Undefined entry with its null
             // codes. Dictionary enumeration order is not guaranteed, so callers needing a fixed
             // order must sort.
-            var quantityUnits = new List<QuantityUnitIso>(_quantityUnitsByIso.Values);
             // Each call allocates a fresh list of all entries, so cache the result when it is
             // needed repeatedly.
-            return quantityUnits;
+            return new List<QuantityUnitIso>(_quantityUnitsByIso.Values);
         }
     }
 }
