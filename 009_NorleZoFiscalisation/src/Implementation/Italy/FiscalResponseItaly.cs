@@ -47,7 +47,7 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
                 {nameof(ZReportNumber), zReportNumber},
             };
 
-            var response = new FiscalResponse(
+            return new FiscalResponse(
                 fiscalCountry: Configuration.FiscalCountry.Italy,
                 fiscalisationDocumentNumber: fiscalisationDocumentNumber,
                 fiscalDocumentNumber: $"{fiscalisationDocumentNumber}",
@@ -60,8 +60,6 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
                 additionalFields: additionalFields,
                 errorDescription : errorDescription
             );
-
-            return response;
         }
 
         /// <summary>
