@@ -44,17 +44,17 @@ namespace NorleZo.Fiscalisation.Configuration
         {
             get
             {
-                string s = string.Empty;
+                string result = string.Empty;
                 if (!string.IsNullOrEmpty(this.Street))
                 {
-                    s = this.Street;
+                    result = this.Street;
                 }
                 if (!string.IsNullOrEmpty(this.StreetNumber))
                 {
-                    s += " " + this.StreetNumber;
+                    result += " " + this.StreetNumber;
                 }
                 // Trim removes the leading space left when only the street number is set.
-                return s.Trim();
+                return result.Trim();
             }
         }
 

@@ -30,21 +30,21 @@ namespace NorleZo.Fiscalisation.Configuration
         /// </summary>
         protected override List<ValidationError> ValidateElement()
         {
-            List<ValidationError> l = new List<ValidationError>();
+            List<ValidationError> result = new List<ValidationError>();
 
-            var t = this.GetType();
-            var properties = t.GetProperties(BindingFlags.Instance | BindingFlags.Public);
+            var type = this.GetType();
+            var properties = type.GetProperties(BindingFlags.Instance | BindingFlags.Public);
             foreach (var p in properties)
             {
                 if (p.PropertyType.IsSubclassOf(typeof(ConfigurationValidationBase)))
                 {
-                    var pVal = p.GetValue(this, null);
-                    if (pVal != null)
-                        l.AddRange(((ConfigurationValidationBase)pVal).Validate());
+                    var propertyValue = p.GetValue(this, null);
+                    if (propertyValue != null)
+                        result.AddRange(((ConfigurationValidationBase)propertyValue).Validate());
                 }
             }
 
-            return l;
+            return result;
         }
     }
 }

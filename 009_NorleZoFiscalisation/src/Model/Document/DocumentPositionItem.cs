@@ -156,14 +156,14 @@ namespace NorleZo.Fiscalisation.Model.Document
                         errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Warning, DocumentLevel.Position, "If UseSubItemVatCalculation is true the VatIdentification should be 0", VALIDATION_ERROR_SOURCE));
                     }
 
-                    decimal gv = 0;
-                    decimal nv = 0;
-                    decimal tv = 0;
+                    decimal grossValue = 0;
+                    decimal netValue = 0;
+                    decimal taxValue = 0;
                     foreach (var item in SubItems)
                     {
-                        gv += item.GrossValue;
-                        nv += item.NetValue;
-                        tv += item.TaxValue;
+                        grossValue += item.GrossValue;
+                        netValue += item.NetValue;
+                        taxValue += item.TaxValue;
 
                         // Each sub-item has to carry its own VAT id because the parent's id is
                         // expected to be 0.
@@ -183,17 +183,17 @@ namespace NorleZo.Fiscalisation.Model.Document
 
                     // The sums must match exactly with no rounding tolerance, so 3.30 against 3.3
                     // passes, but a 0.01 cent gap fails.
-                    if (!object.Equals(gv, this.BaseGrossValue))
+                    if (!object.Equals(grossValue, this.BaseGrossValue))
                     {
                         errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "If UseSubItemVatCalculation is true the sum of GrossValue from the subitems have to match the position  GrossValue ", VALIDATION_ERROR_SOURCE));
                     }
 
-                    if (!object.Equals(nv, this.BaseNetValue))
+                    if (!object.Equals(netValue, this.BaseNetValue))
                     {
                         errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "If UseSubItemVatCalculation is true the sum of NetValue from the subitems have to match the position  NetValue ", VALIDATION_ERROR_SOURCE));
                     }
 
-                    if (!object.Equals(tv, this.BaseTaxValue))
+                    if (!object.Equals(taxValue, this.BaseTaxValue))
                     {
                         errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "If UseSubItemVatCalculation is true the sum of TaxValue from the subitems have to match the position  TaxValue ", VALIDATION_ERROR_SOURCE));
                     }
@@ -240,7 +240,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                 // The discounts form a chain: each percent applies to what is left after the ones
                 // before it. For example 100.00 with 10% gives 10.00, leaving 90.00, and a further
                 // 5% must then be 4.50.
-                decimal gv = this.BaseGrossValue;
+                decimal totalSum = this.BaseGrossValue;
                 for (int i = 0; i < this.Discounts.Count; i++)
                 {
                     // DiscountOrder must equal the list index, starting at 0, so the list order
@@ -259,7 +259,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         case DiscountType.Discount:
                             // Both sides are rounded to 4 decimals before comparing, so
                             // differences beyond the fourth decimal are ignored.
-                            if (Math.Round(this.Discounts[i].DiscountValue, 4) != Math.Round((gv * this.Discounts[i].TypeValue / 100), 4))
+                            if (Math.Round(this.Discounts[i].DiscountValue, 4) != Math.Round((totalSum * this.Discounts[i].TypeValue / 100), 4))
                                 errors.Add(new DocumentValidationError(Common.Validation.ErrorLevel.Error, DocumentLevel.Position, "Discount value does not equal calculated value by type.", VALIDATION_ERROR_SOURCE));
                             break;
                         default:
@@ -270,7 +270,7 @@ namespace NorleZo.Fiscalisation.Model.Document
 
                     // The running value drops by the delivered discount value, not the calculated
                     // one, so one wrong discount shifts the base for every later percent discount.
-                    gv = gv - this.Discounts[i].DiscountValue;
+                    totalSum = totalSum - this.Discounts[i].DiscountValue;
                 }
             }
 

@@ -42,8 +42,8 @@ namespace NorleZo.Fiscalisation.Model.Document
 
         public override String ToString()
         {
-            var c = String.IsNullOrEmpty(this.Caption) ? String.Empty : " (" + this.Caption + ")";
-            return base.ToString() + " SubTotal" + c + ":" + this.Value.ToString("0.00");
+            var captionText = String.IsNullOrEmpty(this.Caption) ? String.Empty : " (" + this.Caption + ")";
+            return base.ToString() + " SubTotal" + captionText + ":" + this.Value.ToString("0.00");
         }
 
         public override bool ValidateScale(uint scale)
@@ -56,13 +56,13 @@ namespace NorleZo.Fiscalisation.Model.Document
 
         protected override List<DocumentValidationError> ValidateElement()
         {
-            var l = new List<DocumentValidationError>();
+            var result = new List<DocumentValidationError>();
 
             // A difference between Value and BaseValue has to be explained by at least one
             // discount; a null list counts the same as an empty one.
             if (this.Value != this.BaseValue && (this.Discounts == null || this.Discounts.Count == 0))
             {
-                l.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "When having Value not equal to BaseValue you have to set up discount collection with discount values (at least one).", VALIDATION_ERROR_SOURCE));
+                result.Add(new DocumentValidationError(ErrorLevel.Error, DocumentLevel.Position, "When having Value not equal to BaseValue you have to set up discount collection with discount values (at least one).", VALIDATION_ERROR_SOURCE));
             }
 
             // Each discount's own errors are added to this position's list.
@@ -70,11 +70,11 @@ namespace NorleZo.Fiscalisation.Model.Document
             {
                 foreach (var d in this.Discounts)
                 {
-                    l.AddRange(d.Validate());
+                    result.AddRange(d.Validate());
                 }
             }
 
-            return l;
+            return result;
         }
     }
 }

@@ -24,11 +24,11 @@ namespace NorleZo.Fiscalisation.Model.Document
 
         public override string ToString()
         {
-            var b = string.Empty;
+            var barcode = string.Empty;
             // The barcode is printed only when both its type and its value are present.
             if (BarcodeType.HasValue && !String.IsNullOrEmpty(this.Barcode))
-                b = String.Format(" {0}:{1}", this.BarcodeType.Value, this.Barcode);
-            return base.ToString() + " " + this.Text + b;
+                barcode = String.Format(" {0}:{1}", this.BarcodeType.Value, this.Barcode);
+            return base.ToString() + " " + this.Text + barcode;
         }
 
 
@@ -50,10 +50,10 @@ namespace NorleZo.Fiscalisation.Model.Document
         /// </summary>
         protected override List<DocumentValidationError> ValidateElement()
         {
-            var l = new List<DocumentValidationError>();
+            var result = new List<DocumentValidationError>();
             if (string.IsNullOrEmpty(Text) && BarcodeType == null && string.IsNullOrEmpty(Barcode))
-                l.Add(new DocumentValidationError(ErrorLevel.Information, DocumentLevel.Position, "Text of text position empty.", VALIDATION_ERROR_SOURCE));
-            return l;
+                result.Add(new DocumentValidationError(ErrorLevel.Information, DocumentLevel.Position, "Text of text position empty.", VALIDATION_ERROR_SOURCE));
+            return result;
         }
     }
 }

@@ -51,22 +51,22 @@ namespace NorleZo.Fiscalisation.Model.Document
 
         public override string ToString()
         {
-            var s = new List<string>();
+            var keyParts = new List<string>();
             if (DocumentType.HasValue)
             {
-                s.Add(String.Format("DT:{0}", DocumentType.Value));
+                keyParts.Add(String.Format("DT:{0}", DocumentType.Value));
             }
             if (!string.IsNullOrEmpty(StoreNumber))
             {
-                s.Add("SNR:" + StoreNumber);
+                keyParts.Add("SNR:" + StoreNumber);
             }
             if (!string.IsNullOrEmpty(TerminalNumber))
             {
-                s.Add("TNR:" + TerminalNumber);
+                keyParts.Add("TNR:" + TerminalNumber);
             }
             if (!string.IsNullOrEmpty(DocumentNumber))
             {
-                s.Add("DNR:" + DocumentNumber);
+                keyParts.Add("DNR:" + DocumentNumber);
             }
             // Zero passes validation but is not shown here; the fiscal number is printed only when
             // there is no DocumentNumber.
@@ -74,14 +74,14 @@ namespace NorleZo.Fiscalisation.Model.Document
             {
                 if (string.IsNullOrEmpty(DocumentNumber))
                 {
-                    s.Add(String.Format("FNR:{0}", this.FiscalDocumentNumber));
+                    keyParts.Add(String.Format("FNR:{0}", this.FiscalDocumentNumber));
                 }
             }
             // Falls back to the GUID when no key field is set.
-            if (s.Count == 0)
-                s.Add(String.Format("Guid:{0}", this.DocumentGuid));
+            if (keyParts.Count == 0)
+                keyParts.Add(String.Format("Guid:{0}", this.DocumentGuid));
 
-            return String.Join(";", s.ToArray());
+            return String.Join(";", keyParts.ToArray());
         }
 
         /// <summary>
