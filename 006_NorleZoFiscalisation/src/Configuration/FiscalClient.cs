@@ -271,24 +271,22 @@ namespace NorleZo.Fiscalisation.Configuration
                 return defaultValue ?? string.Empty;
             }
 
-            var sp = StoreParameter.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue;
+            var parameterValue = StoreParameter.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue;
 
-            if (sp == null)
+            if (parameterValue == null)
             {
-                sp = defaultValue ?? string.Empty;
+                parameterValue = defaultValue ?? string.Empty;
             }
 
-            var ret = sp;
-
-            if (!String.IsNullOrEmpty(ret))
+            if (!String.IsNullOrEmpty(parameterValue))
             {
-                if(PasswordEncryption.IsEncryptedPasswordString(ret))
+                if(PasswordEncryption.IsEncryptedPasswordString(parameterValue))
                 {
-                    ret = PasswordEncryption.DecryptPasswordString(ret, ParameterSecret);
+                    parameterValue = PasswordEncryption.DecryptPasswordString(parameterValue, ParameterSecret);
                 }
             }
             
-            return ret;
+            return parameterValue;
         }
 
         public string GetTerminalParameter(string parameterName, string defaultValue = null)
@@ -304,24 +302,22 @@ namespace NorleZo.Fiscalisation.Configuration
                 return defaultValue ?? string.Empty;
             }
 
-            var tp = TerminalParameter.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue;
+            var parameterValue = TerminalParameter.FirstOrDefault(f => f.ParameterName.ToUpper() == parameterName.ToUpper())?.ParameterValue;
 
-            if (tp == null)
+            if (parameterValue == null)
             {
-                tp = defaultValue ?? string.Empty;
+                parameterValue = defaultValue ?? string.Empty;
             }
 
-            var ret = tp;
-
-            if (!String.IsNullOrEmpty(ret))
+            if (!String.IsNullOrEmpty(parameterValue))
             {
-                if (PasswordEncryption.IsEncryptedPasswordString(ret))
+                if (PasswordEncryption.IsEncryptedPasswordString(parameterValue))
                 {
-                    ret = PasswordEncryption.DecryptPasswordString(ret, ParameterSecret);
+                    parameterValue = PasswordEncryption.DecryptPasswordString(parameterValue, ParameterSecret);
                 }
             }
             
-            return ret;
+            return parameterValue;
         }
 
         public string GetParameter(string parameterName, string defaultValue = null)
