@@ -221,13 +221,13 @@ public abstract class FiscalCountryPropertiesBase<TRequiredAttribute> : IFiscalC
 
         // Both number checks use a whole-string pattern, so an empty store or terminal number
         // fails with the default pattern.
-        var tmp = new System.Text.RegularExpressions.Regex(StoreNumberValidCharsRegex);
-        if (client.StoreNumber != null && !tmp.IsMatch(client.StoreNumber))
+        var validCharsRegex = new System.Text.RegularExpressions.Regex(StoreNumberValidCharsRegex);
+        if (client.StoreNumber != null && !validCharsRegex.IsMatch(client.StoreNumber))
         {
             errorList.Add(new ValidationError(errorLevel, $"Store number has invalid characters.", nameof(client.StoreNumber)));
         }
-        tmp = new System.Text.RegularExpressions.Regex(TerminalNumberValidCharsRegex);
-        if (client.TerminalNumber != null && !tmp.IsMatch(client.TerminalNumber))
+        validCharsRegex = new System.Text.RegularExpressions.Regex(TerminalNumberValidCharsRegex);
+        if (client.TerminalNumber != null && !validCharsRegex.IsMatch(client.TerminalNumber))
         {
             errorList.Add(new ValidationError(errorLevel, $"Terminal number has invalid characters.", nameof(client.TerminalNumber)));
         }

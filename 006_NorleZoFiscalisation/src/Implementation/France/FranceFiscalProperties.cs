@@ -227,8 +227,8 @@ namespace NorleZo.Fiscalisation.Implementation.France
             // case, so "TRUE" counts; a missing, null or unparsable value, or a null client, gives
             // false.
             string parameterValue = client?.CompanyParameter?.FirstOrDefault(f => string.Equals(f.ParameterName, ASSOCIATION_LAW1901_PARAMETER_NAME, StringComparison.OrdinalIgnoreCase))?.ParameterValue;
-            bool val;
-            return bool.TryParse(parameterValue, out val) && val;
+            bool isAssociation;
+            return bool.TryParse(parameterValue, out isAssociation) && isAssociation;
         }
 
         private List<ValidationError> _ValidateCompanyIdentification(FiscalClient client)
@@ -259,7 +259,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
             string storeParameterValue = client.StoreParameter?.FirstOrDefault(f => f.ParameterName == SIRET_STOREPARAMETER_NAME)?.ParameterValue;
 
             // Only the success of the parse matters; the parsed number is discarded.
-            int tmp;
+            int parsedNumber;
 
             // When set, the store parameter replaces the store number as the value that must be 5
             // digits; otherwise the store number itself is checked.
@@ -272,7 +272,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
 
                 // int.TryParse accepts a leading sign, so a value such as "-1234" passes both this
                 // and the length check.
-                if (!int.TryParse(storeParameterValue, out tmp))
+                if (!int.TryParse(storeParameterValue, out parsedNumber))
                 {
                     errors.Add(new ValidationError(ErrorLevel.Error, "Store parameter for siret must only contain numbers."));
                 }
@@ -286,7 +286,7 @@ namespace NorleZo.Fiscalisation.Implementation.France
                     errors.Add(new ValidationError(ErrorLevel.Error, "Store number must be 5 digits long."));
                 }
 
-                if (!int.TryParse(client.StoreNumber, out tmp))
+                if (!int.TryParse(client.StoreNumber, out parsedNumber))
                 {
                     errors.Add(new ValidationError(ErrorLevel.Error, "Store number must only contain numbers."));
                 }

@@ -35,8 +35,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
             {
                 // In the object form, each property becomes one parameter. The value is stored as
                 // its string form and the flag is always false.
-                var obj = JObject.Load(reader);
-                foreach (dynamic child in obj.Children())
+                var parameterObject = JObject.Load(reader);
+                foreach (dynamic child in parameterObject.Children())
                 {
                     result.Add(new ConfigurationParameter(child.Name, child.Value.ToString(), false));
                 }
