@@ -962,9 +962,9 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
             else if (externalCert.NotAfter < DateTime.UtcNow.AddDays(60))
             {
                 // The remaining days are truncated, so 59.9 days prints as 59.
-                var remaningDays = (externalCert.NotAfter - DateTime.UtcNow).TotalDays;
+                var remainingDays = (externalCert.NotAfter - DateTime.UtcNow).TotalDays;
                 userMessages.Add(
-                    $"Upozornenie e-kasa / Autentifikačné údaje čoskoro exspirujú. Obnovte ich, aby bolo možné naďalej odosielať doklady. Zostávajúce dni: {(int)remaningDays} / e-kasa warning / Authentication data will expire soon. Renew them to keep sending receipts. Remaining days: {(int)remaningDays}");
+                    $"Upozornenie e-kasa / Autentifikačné údaje čoskoro exspirujú. Obnovte ich, aby bolo možné naďalej odosielať doklady. Zostávajúce dni: {(int)remainingDays} / e-kasa warning / Authentication data will expire soon. Renew them to keep sending receipts. Remaining days: {(int)remainingDays}");
             }
 
             // Here a full stick is only a warning. For fiscal documents it throws above.

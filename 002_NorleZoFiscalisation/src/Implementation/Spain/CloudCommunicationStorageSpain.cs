@@ -145,11 +145,11 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
         {
             using (StreamReader sr = new StreamReader(_storageServer.CreateDownloadStream(ticketBaiFile, _uniqueClientId.ToString())))
             {
-                string get = sr.ReadToEnd();
+                string content = sr.ReadToEnd();
                 // This is the length in characters, not in bytes, unlike the local storage, which
                 // reports the file size.
-                contentLength = get.Length;
-                return get;
+                contentLength = content.Length;
+                return content;
             }
         }
 

@@ -29,22 +29,22 @@ public class VerifactuSearchViewModel
     /// </summary>
     public TipoPeriodoType? FiscalPeriodToEnum()
     {
-        if(!Enum.TryParse<TipoPeriodoType>(this.FiscalPeriod, out var rez))
+        if(!Enum.TryParse<TipoPeriodoType>(this.FiscalPeriod, out var period))
         {
             return null;
         }
 
-        return rez;
+        return period;
     }
     
     public ClaveTipoFacturaType? FacturaTypeToEnum()
     {
-        if(!Enum.TryParse<ClaveTipoFacturaType>(this.FacturaType, out var rez))
+        if(!Enum.TryParse<ClaveTipoFacturaType>(this.FacturaType, out var facturaType))
         {
             return null;
         }
 
-        return rez;
+        return facturaType;
     }
 
     /// <summary>

@@ -820,7 +820,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
     {
         var result = new List<SourceDocumentsWorkingDocumentsWorkDocumentLine>();
 
-        int _positionNumer = positionNumber;
+        int currentPositionNumber = positionNumber;
         foreach (var transactionLine in lines.Where(filter))
         {
             // A missing or non-positive VAT id is recorded as 99. That id still goes into
@@ -835,10 +835,10 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
             // Incremented before use and then written plus one, so the numbering starts two above
             // the base passed in.
-            _positionNumer++;
+            currentPositionNumber++;
             var stockMovementLine = new SourceDocumentsWorkingDocumentsWorkDocumentLine
             {
-                LineNumber                = (_positionNumer + 1).ToString(),
+                LineNumber                = (currentPositionNumber + 1).ToString(),
                 OrderReferences             = null,
                 ProductCode                 = transactionLine.ItemId,
                 ProductDescription          = transactionLine.ItemCaption,
@@ -1193,7 +1193,7 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
 
     private static void MapBookingTransactionLines(List<SaftCashTransactionLine> lines, HashSet<int> vatIdentifiers, DateTime taxDate, string region, bool isPurchase, bool isReturn, int amountDecimalPlaces, int positionNumber, List<SourceDocumentsSalesInvoicesInvoiceLine> result)
     {
-        int _positionNumer = positionNumber;
+        int currentPositionNumber = positionNumber;
         foreach (var transactionLine in lines.Where(l => l.Type.In(DocumentPositionType.Booking)))
         {
             // Booking lines on invoices, unlike those on working documents, require Vat to be
@@ -1201,10 +1201,10 @@ public class PortugalSaftMapper : ISaftMapper<AuditFile>
             vatIdentifiers.Add(transactionLine.Vat.VatIdentification);
 
             var defaultUnit = "UN";
-            _positionNumer++;
+            currentPositionNumber++;
             var invoiceLine = new SourceDocumentsSalesInvoicesInvoiceLine
             {
-                LineNumber                  = _positionNumer.ToString(),
+                LineNumber                  = currentPositionNumber.ToString(),
                 OrderReferences             = null, // we do have some order references, but they are different
                 ProductCode                 = transactionLine.ItemId,
                 ProductDescription          = transactionLine.ItemCaption,

@@ -279,9 +279,9 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.Verifactu
                             {
                                 try
                                 {
-                                    var dic = new Dictionary<string, string> { { document.Partner.TaxNumber, document.Partner.Caption } };
+                                    var companyNifAndName = new Dictionary<string, string> { { document.Partner.TaxNumber, document.Partner.Caption } };
 #pragma warning disable CS8604 // Possible null reference argument.
-                                    var result = this.ValidateNif(dic).Where(x => x.Nif == document.Partner.TaxNumber);
+                                    var result = this.ValidateNif(companyNifAndName).Where(x => x.Nif == document.Partner.TaxNumber);
 #pragma warning restore CS8604 // Possible null reference argument.
                                     // If the authority returns no entry for this NIF, no error is
                                     // added. Only an explicit non-identified answer fails
