@@ -1008,12 +1008,10 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
     /// </summary>
     private bool HasStickRemainingBlocks(int remainingBlocks)
     {
-        bool retVal = false;
         _wormDocumentStore.WormHardware.RefreshStatus();
         // The difference is cast to int and would wrap if it did not fit.
         int remaining = (int)(_wormDocumentStore.WormHardware.WormSize - _wormDocumentStore.WormHardware.CurrentSize);
-        retVal = remaining < remainingBlocks;
-        return retVal;
+        return remaining < remainingBlocks;
     }
 
     /// <summary>

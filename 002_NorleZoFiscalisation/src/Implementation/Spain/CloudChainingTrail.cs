@@ -98,8 +98,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain
             using (var stream = _storageServer.CreateUploadStream(blobFileName, _uniqueClientId.ToString()))
             using (var sw = new StreamWriter(stream))
             {
-                var chainTrialFileData = sb.ToString();
-                sw.WriteLine(chainTrialFileData);
+                sw.WriteLine(sb.ToString());
 
                 sw.Flush();
             }
