@@ -302,7 +302,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
             }
         }
 
-        public override CommunicationsResponse SendData(DocumentIdentifiersToSend documentIdentifires, Guid currentDocumentIdentifier, Guid requestIdentifier)
+        public override CommunicationsResponse SendData(DocumentIdentifiersToSend documentIdentifiers, Guid currentDocumentIdentifier, Guid requestIdentifier)
         {
             CommunicationsErrorResponse errorResponse = null;
 
@@ -330,7 +330,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
             long contentLength;
 
             request.AddParameter("text/xml",
-                _GetFiscalRegionTransferContent(documentIdentifires.DocumentIdentifiers.First(),
+                _GetFiscalRegionTransferContent(documentIdentifiers.DocumentIdentifiers.First(),
                 out contentLength),
                 ParameterType.RequestBody);
 
@@ -345,7 +345,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                 request.AddParameter("eus-bizkaia-n3-version", "1.0", RestSharp.ParameterType.HttpHeader);
                 request.AddParameter("eus-bizkaia-n3-content-type", "application/xml", RestSharp.ParameterType.HttpHeader);
                 int ejercicio;
-                if (!int.TryParse(TicketBaiHelpers.ExtractFechaExpedicionFactura(_GetTicketBaiFromIdentifier(AuthorityCommunicationStorage.GetDocumentContent(documentIdentifires.DocumentIdentifiers.First()).RawData), "yyyy"), out ejercicio))
+                if (!int.TryParse(TicketBaiHelpers.ExtractFechaExpedicionFactura(_GetTicketBaiFromIdentifier(AuthorityCommunicationStorage.GetDocumentContent(documentIdentifiers.DocumentIdentifiers.First()).RawData), "yyyy"), out ejercicio))
                 {
                     ejercicio = DateTimeOffset.Now.Year;
                 }
@@ -387,7 +387,7 @@ namespace NorleZo.Fiscalisation.Implementation.Spain.TicketBai
                 // ERROR", which sets it apart from an HTTP error answered by the server.
                 if (restResponse.ResponseStatus == ResponseStatus.Error && restResponse.ContentLength == 0)
                 {
-                    string errorMessage = $"Error transmitting file '{documentIdentifires}' failed with error message '{restResponse.ErrorMessage}' and http status code '{restResponse.StatusCode}'.";
+                    string errorMessage = $"Error transmitting file '{documentIdentifiers}' failed with error message '{restResponse.ErrorMessage}' and http status code '{restResponse.StatusCode}'.";
                     if (restResponse.ErrorException != null)
                     {
                         Logger.LogError(restResponse.ErrorException, errorMessage);
