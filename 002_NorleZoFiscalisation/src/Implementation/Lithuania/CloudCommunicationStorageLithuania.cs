@@ -106,24 +106,24 @@ class CloudCommunicationStorageLithuania : ICountryStorage
 
         List<FiscalFileMetadataModel> metaDataByDocumentNumber = _dataProvider.GetMetaDataByDocumentNumber(_uniqueClientId, documentNumber).Select(x => (FiscalFileMetadataModel)x).ToList();
 
-        int num = 0;
+        int fileCount = 0;
         foreach (FiscalFileMetadataModel fiscalFileMetadataModel in metaDataByDocumentNumber)
         {
             _AddFileToZip(fiscalFileMetadataModel.BlobFileName, zipOutputStream);
-            num++;
+            fileCount++;
             // Sent files add a second entry, so three files with two sent give a count of five.
             if (fiscalFileMetadataModel.SentDate.HasValue)
             {
                 string blobResultFileName = CloudCommunicationStorage.GetBlobResultFileName(fiscalFileMetadataModel.BlobFileName, BlobFolder, fiscalFileMetadataModel.HasError.Value ? CommunicationStorage.FileMoveReason.Error : CommunicationStorage.FileMoveReason.Done, fiscalFileMetadataModel.SentAsync.Value);
                 _AddFileToZip(blobResultFileName, zipOutputStream);
-                num++;
+                fileCount++;
             }
         }
 
         ((Stream)zipOutputStream).Flush();
         ((Stream)zipOutputStream).Close();
 
-        return num;
+        return fileCount;
     }
 
     public Stream OpenRead(string ticketBaiFile)

@@ -458,10 +458,10 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         public static byte[] GetHashForDocument(Document document)
         {
             var documentString = JsonConvert.SerializeObject(document, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore });
-            var jc = new JsonCanonicalizer(documentString);
+            var canonicalizer = new JsonCanonicalizer(documentString);
             using (SHA256 sha256 = SHA256.Create())
             {
-                var hash = sha256.ComputeHash(jc.GetEncodedUTF8());
+                var hash = sha256.ComputeHash(canonicalizer.GetEncodedUTF8());
                 return hash;
             }
         }

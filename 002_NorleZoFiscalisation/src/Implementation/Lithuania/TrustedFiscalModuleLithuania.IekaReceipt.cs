@@ -99,60 +99,60 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                                                }).ToArray();
       // BookV2 positions are summed into a single type "1" entry. It is added only when the sum is
       // non-zero, so positions that cancel out add nothing.
-      decimal num = (from p in document.GetItemAndBookingPositions()
+      decimal bookV2Sum = (from p in document.GetItemAndBookingPositions()
                      where p.BusinessTransactionType == BusinessTransactionType.BookV2
                      select p).Sum(delegate (IBusinessTransactionTypePosition p)
                      {
                        return p.GrossValue;
                      });
-      if (num != 0m)
+      if (bookV2Sum != 0m)
       {
         receipt.otherCashCollectionOperations =
           receipt.otherCashCollectionOperations.Append(new OtherCashCollectionOperation
           {
-            collectionDirection = ((num >= 0m) ? Direction.IN : Direction.OUT),
+            collectionDirection = ((bookV2Sum >= 0m) ? Direction.IN : Direction.OUT),
             collectionType = "1",
-            collectionAmount = _RoundIeka(Math.Abs(num))
+            collectionAmount = _RoundIeka(Math.Abs(bookV2Sum))
           }).ToArray();
       }
 
       // PaymentAccount6 payments are turned into a type "1" cash collection instead of a receipt
       // payment.
-      decimal num2 = (from payment in document.Payments
+      decimal paymentAccount6Sum = (from payment in document.Payments
                       where payment.PaymentType == PaymentType.PaymentAccount6
                       select payment).Sum(delegate (DocumentPayment p)
                       {
                         return p.Amount;
                       });
-      if (num2 != 0m)
+      if (paymentAccount6Sum != 0m)
       {
         receipt.otherCashCollectionOperations =
           receipt.otherCashCollectionOperations.Append(new OtherCashCollectionOperation
           {
-            collectionDirection = ((num2 >= 0m) ? Direction.OUT : Direction.IN),
+            collectionDirection = ((paymentAccount6Sum >= 0m) ? Direction.OUT : Direction.IN),
             collectionType = "1",
-            collectionAmount = _RoundIeka(Math.Abs(num2))
+            collectionAmount = _RoundIeka(Math.Abs(paymentAccount6Sum))
           }).ToArray();
       }
 
       // Booking positions and negative BookV1 positions go into one collection of type "2",
       // separate from the type "1" entries. The direction follows the sign of the summed gross
       // value, e.g. -30 becomes an OUT of 30.
-      decimal num3 = (from p in document.GetItemAndBookingPositions()
+      decimal bookingSum = (from p in document.GetItemAndBookingPositions()
                       where p.BusinessTransactionType == BusinessTransactionType.Booking || p.BusinessTransactionType == BusinessTransactionType.BookV1 && p.GrossValue < decimal.Zero
                       select p).Sum(delegate (IBusinessTransactionTypePosition p)
                       {
                         return p.GrossValue;
                       });
-      if (num3 != 0m)
+      if (bookingSum != 0m)
       {
         receipt.otherCashCollectionOperations =
           (receipt.otherCashCollectionOperations ?? Array.Empty<OtherCashCollectionOperation>())
             .Append(new OtherCashCollectionOperation
             {
-              collectionDirection = ((num3 >= 0m) ? Direction.IN : Direction.OUT),
+              collectionDirection = ((bookingSum >= 0m) ? Direction.IN : Direction.OUT),
               collectionType = 2.ToString(),
-              collectionAmount = _RoundIeka(Math.Abs(num3))
+              collectionAmount = _RoundIeka(Math.Abs(bookingSum))
             }).ToArray();
       }
 
@@ -163,8 +163,8 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         receipt.otherCashCollectionOperations = null;
       }
 
-      decimal num4 = 0m;
-      decimal num5 = 0m;
+      decimal discountSum = 0m;
+      decimal additionSum = 0m;
       foreach (DocumentPositionItem item in (from w in document.Positions
                                              where w.Type == DocumentPositionType.Item
                                              select w).Cast<DocumentPositionItem>())
@@ -177,33 +177,33 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         foreach (Discount discount in item.Discounts)
         {
           // On a cancellation document or cancellation position, each discount is counted in both
-          // totals. For example, a value of 2 adds 2 to num4 and -2 to num5.
-          bool flag = document.CancellationDocument || item.CancellationPosition;
-          // Outside cancellations, a positive DiscountValue is a discount and goes into num4.
-          if (discount.DiscountValue > decimal.Zero || (flag && discount.DiscountValue < decimal.Zero))
+          // totals. For example, a value of 2 adds 2 to discountSum and -2 to additionSum.
+          bool isCancellation = document.CancellationDocument || item.CancellationPosition;
+          // Outside cancellations, a positive DiscountValue is a discount and goes into discountSum.
+          if (discount.DiscountValue > decimal.Zero || (isCancellation && discount.DiscountValue < decimal.Zero))
           {
-            num4 += discount.DiscountValue;
+            discountSum += discount.DiscountValue;
           }
 
-          // Outside cancellations, a negative DiscountValue is an addition and goes into num5 with
+          // Outside cancellations, a negative DiscountValue is an addition and goes into additionSum with
           // its sign flipped. For example, -3 adds 3.
-          if (discount.DiscountValue < decimal.Zero || (flag && discount.DiscountValue > decimal.Zero))
+          if (discount.DiscountValue < decimal.Zero || (isCancellation && discount.DiscountValue > decimal.Zero))
           {
-            num5 += discount.DiscountValue * decimal.MinusOne;
+            additionSum += discount.DiscountValue * decimal.MinusOne;
           }
         }
       }
 
       // The discountsAdditions block is written only when at least one of the two totals is
       // non-zero.
-      if (num4 != decimal.Zero || num5 != decimal.Zero)
+      if (discountSum != decimal.Zero || additionSum != decimal.Zero)
       {
         receipt.documentFiscalAmounts.discountsAdditions = new DiscountsAdditions
         {
-          totalSalesAmountWithoutDiscountAddition = _RoundIeka(receipt.documentFiscalAmounts.salesOperationData.totalSalesAmount + num4 - num5),
-          totalSalesDiscountAmount = _RoundIeka(num4),
+          totalSalesAmountWithoutDiscountAddition = _RoundIeka(receipt.documentFiscalAmounts.salesOperationData.totalSalesAmount + discountSum - additionSum),
+          totalSalesDiscountAmount = _RoundIeka(discountSum),
           totalSalesDiscountAmountSpecified = true,
-          totalSalesAdditionAmount = _RoundIeka(num5),
+          totalSalesAdditionAmount = _RoundIeka(additionSum),
           totalSalesAdditionAmountSpecified = true
         };
       }
@@ -285,23 +285,23 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         {
           // The arrays are copied to lists so the rounding entry can be appended even when there
           // were no payments or payouts of that sign.
-          List<PaymentDetail> value = receipt.receiptPayments.paymentDetails?.ToList() ?? new List<PaymentDetail>();
-          value.Add(new PaymentDetail
+          List<PaymentDetail> paymentDetails = receipt.receiptPayments.paymentDetails?.ToList() ?? new List<PaymentDetail>();
+          paymentDetails.Add(new PaymentDetail
           {
             paidAmountNatCur = _RoundIeka(Math.Abs(rounding.Rounding.Value)),
             paymentType = 10.ToString()
           });
-          receipt.receiptPayments.paymentDetails = value.ToArray();
+          receipt.receiptPayments.paymentDetails = paymentDetails.ToArray();
         }
         else
         {
-          List<PayoutDetail> value2 = receipt.receiptPayments.payoutDetails?.ToList() ?? new List<PayoutDetail>();
-          value2.Add(new PayoutDetail
+          List<PayoutDetail> payoutDetails = receipt.receiptPayments.payoutDetails?.ToList() ?? new List<PayoutDetail>();
+          payoutDetails.Add(new PayoutDetail
           {
             payoutAmountNatCur = _RoundIeka(Math.Abs(rounding.Rounding.Value)),
             payoutType = 10.ToString()
           });
-          receipt.receiptPayments.payoutDetails = value2.ToArray();
+          receipt.receiptPayments.payoutDetails = payoutDetails.ToArray();
         }
       }
 
@@ -314,9 +314,9 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
     /// </summary>
     public (Model.Document Item, IEkaItemType? itemType) GetNonFiscalDocument(NorleZo.Fiscalisation.Model.Document.Document document, SmDocumentInfoBase smInfos, string locationId, ClientConfigurationLithuania clientConfig, bool cancelDocument = false)
     {
-      Model.Document document2 = new Model.Document();
+      Model.Document iekaDocument = new Model.Document();
       IEkaItemType? iekaItemType = null;
-      document2.documentHeader = GetNextDocumentHeader(document, smInfos, locationId, clientConfig, _logger);
+      iekaDocument.documentHeader = GetNextDocumentHeader(document, smInfos, locationId, clientConfig, _logger);
       switch (document.DocumentType)
       {
         case DocumentType.Payment:
@@ -324,12 +324,12 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
           // return or cancellation. Otherwise it becomes a non-fiscal financial document.
           if ((document.CancellationDocument || cancelDocument))
           {
-            document2.Item = _getIekaNonFiscalForReceipt(document, cancelDocument);
+            iekaDocument.Item = _getIekaNonFiscalForReceipt(document, cancelDocument);
             iekaItemType = (cancelDocument ? IEkaItemType.NonFiscalReceiptCancellation : IEkaItemType.NonFiscalReceipt);
           }
           else
           {
-            document2.Item = _getIekaNonFiscalFinancialDocument(document);
+            iekaDocument.Item = _getIekaNonFiscalFinancialDocument(document);
             iekaItemType = IEkaItemType.NonFiscalFinancialDocument;
           }
           break;
@@ -337,7 +337,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         // NonCashPosting always goes through _getIekaNonFiscalForReceipt. If it is neither a
         // cancellation nor being cancelled, that method throws.
         case DocumentType.NonCashPosting:
-          document2.Item = _getIekaNonFiscalForReceipt(document, cancelDocument);
+          iekaDocument.Item = _getIekaNonFiscalForReceipt(document, cancelDocument);
           iekaItemType = (cancelDocument ? IEkaItemType.NonFiscalReceiptCancellation : IEkaItemType.NonFiscalReceipt);
           break;
 
@@ -346,22 +346,22 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         case DocumentType.SubsequentBill:
         case DocumentType.PayIn:
         case DocumentType.PayOut:
-          document2.Item = _getIekaNonFiscalCollectionDocument(document);
+          iekaDocument.Item = _getIekaNonFiscalCollectionDocument(document);
           iekaItemType = IEkaItemType.NonFiscalCollectionDocument;
           break;
 
         case DocumentType.BuildingOrder:
-          document2.Item = _getIekaPreOrderDocument(document);
+          iekaDocument.Item = _getIekaPreOrderDocument(document);
           iekaItemType = IEkaItemType.PreOrderDocument;
           break;
 
         case DocumentType.NonFiscalDocument:
-          document2.Item = _getIekaNonFiscalDocument(document);
+          iekaDocument.Item = _getIekaNonFiscalDocument(document);
           iekaItemType = IEkaItemType.NonFiscalDocument;
           break;
 
         case DocumentType.Purchase:
-          document2.Item = _getIekaNonFiscalFinancialDocument(document);
+          iekaDocument.Item = _getIekaNonFiscalFinancialDocument(document);
           iekaItemType = IEkaItemType.NonFiscalFinancialDocument;
           break;
 
@@ -369,11 +369,11 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
           throw new NotSupportedException($"DocumentType not supported: '{document.DocumentType}'");
       }
 
-      return (Item: document2, itemType: iekaItemType);
+      return (Item: iekaDocument, itemType: iekaItemType);
     }
 
     /// <summary>
-    /// An explicit cancellation takes precedence over a cancellation document. If neither flag is
+    /// An explicit cancellation takes precedence over a cancellation document. If neither isCancellation is
     /// set, this throws.
     /// </summary>
     private object _getIekaNonFiscalForReceipt(NorleZo.Fiscalisation.Model.Document.Document document, bool cancelDocument = false)

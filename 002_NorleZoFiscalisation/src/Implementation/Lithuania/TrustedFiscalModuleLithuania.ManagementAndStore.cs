@@ -545,7 +545,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 printToStream = true
             });
             string receipt = _v8ScriptEngine.Script.receiptBridge.generateSync(json, ecjJson);
-            var jsonSettings2 = new JsonSerializerSettings
+            var receiptResultJsonSettings = new JsonSerializerSettings
             {
                 ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver()
             };
@@ -558,7 +558,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             {
                 {
                     var receiptResult =
-                        JsonConvert.DeserializeObject<ReceiptResult>(receipt, jsonSettings2);
+                        JsonConvert.DeserializeObject<ReceiptResult>(receipt, receiptResultJsonSettings);
                     WriteEcjFile(receiptResult.Text);
                 }
             }

@@ -292,7 +292,7 @@ public sealed partial class TrustedFiscalModuleLithuania
             var strippedSecurityModuleRegistrationNo = (uint)(uint.TryParse(ClientConfiguration.SecurityModuleRegistrationNo
                 .ToLowerInvariant()
                 .Replace("sm-", ""),
-                out var tmpRegNr) ? tmpRegNr : 0);
+                out var parsedRegNr) ? parsedRegNr : 0);
             if (securityModuleRegistrationNo != strippedSecurityModuleRegistrationNo)
             {
                 _logger.LogInformation($"Setting SecurityModuleRegistraionNo to security module ({strippedSecurityModuleRegistrationNo})");
@@ -300,14 +300,14 @@ public sealed partial class TrustedFiscalModuleLithuania
                 _iEkaUtilityService.CheckAndLogStickError(setSmRegNrAns.AnswerData.Error, $"Setting SecurityModuleRegistrationNo to security module failed");
             }
 
-            var setOwnerIdentificationNr = securityModuleProxy.GetParamValue<long>(
+            var ownerIdentificationNr = securityModuleProxy.GetParamValue<long>(
                 SecurityModule.Communication.RequestParams.ParamIdCode.OwnerCode);
             // An unparseable business identification number becomes 0, and that 0 is then written
             // to the module as the owner code.
-            var strippedOwnerIdentificationNr = long.TryParse(FiscalClient.CompanyBusinessIdenticationNumber, out var tmpOwnerId)
-                ? tmpOwnerId
+            var strippedOwnerIdentificationNr = long.TryParse(FiscalClient.CompanyBusinessIdenticationNumber, out var parsedOwnerId)
+                ? parsedOwnerId
                 : 0;
-            if (setOwnerIdentificationNr != strippedOwnerIdentificationNr)
+            if (ownerIdentificationNr != strippedOwnerIdentificationNr)
             {
                 _logger.LogInformation($"Setting SetOwnerCode to security module ({FiscalClient.CompanyBusinessIdenticationNumber})");
                 var setOwnerCodeAns = securityModuleProxy.SetOwnerCode((ulong)strippedOwnerIdentificationNr);
@@ -318,8 +318,8 @@ public sealed partial class TrustedFiscalModuleLithuania
                 SecurityModule.Communication.RequestParams.ParamIdCode.OwnerVatId);
             // The VAT number is lowercased and every "lt" is removed before parsing, so
             // "LT123456789" becomes 123456789; unparseable input falls back to 0.
-            var strippedTaxPayerIdentificationNr = long.TryParse(FiscalClient.CompanyVatNumber.ToLowerInvariant().Replace("lt", ""), out var tmpTaxPayerId)
-                ? tmpTaxPayerId
+            var strippedTaxPayerIdentificationNr = long.TryParse(FiscalClient.CompanyVatNumber.ToLowerInvariant().Replace("lt", ""), out var parsedTaxPayerId)
+                ? parsedTaxPayerId
                 : 0;
             if (taxPayerIdentificationNr != strippedTaxPayerIdentificationNr)
             {

@@ -304,14 +304,14 @@ namespace  NorleZo.Fiscalisation.Implementation.Lithuania
 
             Dictionary<string, string> confDict = new Dictionary<string, string>();
 
-            foreach (var str in conf)
+            foreach (var line in conf)
             {
-                var str2 = str.Split(new[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
+                var keyValue = line.Split(new[] { "=" }, StringSplitOptions.RemoveEmptyEntries);
                 // Lines without exactly one key and value are ignored, including lines whose value
                 // contains "=". A repeated key makes Add throw.
-                if (str2.Length == 2)
+                if (keyValue.Length == 2)
                 {
-                    confDict.Add(str2[0], str2[1]);
+                    confDict.Add(keyValue[0], keyValue[1]);
                 }
             }
 
