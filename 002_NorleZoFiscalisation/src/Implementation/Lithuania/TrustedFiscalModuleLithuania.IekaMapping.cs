@@ -461,8 +461,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             var canonicalizer = new JsonCanonicalizer(documentString);
             using (SHA256 sha256 = SHA256.Create())
             {
-                var hash = sha256.ComputeHash(canonicalizer.GetEncodedUTF8());
-                return hash;
+                return sha256.ComputeHash(canonicalizer.GetEncodedUTF8());
             }
         }
 

@@ -88,7 +88,7 @@ public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleIm
         SmDocumentInfoBase smInfos, string locationId, ClientConfigurationLithuania clientConfig,
         ILogger logger)
     {
-        var res = new Document
+        return new Document
         {
             documentHeader = GetNextDocumentHeader(document, smInfos, locationId, clientConfig, logger),
             Item = document.DocumentType switch
@@ -97,7 +97,5 @@ public sealed partial class TrustedFiscalModuleLithuania : TrustedFiscalModuleIm
                 _ => throw new NotSupportedException($"DocumentType '{document.DocumentType}' not supported.")
             }
         };
-
-        return res;
     }
 }

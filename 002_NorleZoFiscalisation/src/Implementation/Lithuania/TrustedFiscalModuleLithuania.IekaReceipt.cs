@@ -151,7 +151,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
             .Append(new OtherCashCollectionOperation
             {
               collectionDirection = ((bookingSum >= 0m) ? Direction.IN : Direction.OUT),
-              collectionType = 2.ToString(),
+              collectionType = "2",
               collectionAmount = _RoundIeka(Math.Abs(bookingSum))
             }).ToArray();
       }
@@ -289,7 +289,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
           paymentDetails.Add(new PaymentDetail
           {
             paidAmountNatCur = _RoundIeka(Math.Abs(rounding.Rounding.Value)),
-            paymentType = 10.ToString()
+            paymentType = "10"
           });
           receipt.receiptPayments.paymentDetails = paymentDetails.ToArray();
         }
@@ -299,7 +299,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
           payoutDetails.Add(new PayoutDetail
           {
             payoutAmountNatCur = _RoundIeka(Math.Abs(rounding.Rounding.Value)),
-            payoutType = 10.ToString()
+            payoutType = "10"
           });
           receipt.receiptPayments.payoutDetails = payoutDetails.ToArray();
         }

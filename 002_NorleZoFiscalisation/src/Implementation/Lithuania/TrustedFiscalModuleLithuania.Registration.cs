@@ -289,10 +289,10 @@ public sealed partial class TrustedFiscalModuleLithuania
             // A missing "sm-" prefix or a value that does not parse as an unsigned number yields
             // 0, so the module is compared against and set to 0 rather than failing here. For
             // example "SM-1234" lowercases to "sm-1234" and strips to 1234.
-            var strippedSecurityModuleRegistrationNo = (uint)(uint.TryParse(ClientConfiguration.SecurityModuleRegistrationNo
+            var strippedSecurityModuleRegistrationNo = uint.TryParse(ClientConfiguration.SecurityModuleRegistrationNo
                 .ToLowerInvariant()
                 .Replace("sm-", ""),
-                out var parsedRegNr) ? parsedRegNr : 0);
+                out var parsedRegNr) ? parsedRegNr : 0;
             if (securityModuleRegistrationNo != strippedSecurityModuleRegistrationNo)
             {
                 _logger.LogInformation($"Setting SecurityModuleRegistraionNo to security module ({strippedSecurityModuleRegistrationNo})");
