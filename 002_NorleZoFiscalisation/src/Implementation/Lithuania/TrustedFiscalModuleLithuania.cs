@@ -459,9 +459,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                 return null;
             }
 
-            ResponseProcessResult result = JsonConvert.DeserializeObject<ResponseProcessResult>(response);
-
-            return result;
+            return JsonConvert.DeserializeObject<ResponseProcessResult>(response);
         }
 
         public DocumentStatus CheckDocumentStatusByIekaDocumentNumber(int iekaDocumentNumber)
@@ -531,7 +529,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                     (documentStatus.documentState == DocumentState.PROCESSING) ||
                     (documentStatus.documentState == DocumentState.ACCEPTED_WITH_WARNINGS))
                 {
-                    DocumentStatus retveral = new DocumentStatus
+                    return new DocumentStatus
                     {
                         documentState = result.State == State.REJECTED
                             ? DocumentState.DECLINED
@@ -539,7 +537,6 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
                         ,
                         errors = new[] { new Error { detail = result.ErrorText } }
                     };
-                    return retveral;
                 }
             }
 

@@ -76,9 +76,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
                 _port.WriteTimeout = (int)TimeSpan.FromMilliseconds(responseTimeoutMs).TotalMilliseconds;
                 _port.Write(dataBytes, 0, dataBytes.Length);
 
-                var response = ReadResponse<TAnswerData>(conditionalParsing, TimeSpan.FromMilliseconds(responseTimeoutMs));
-
-                return response;
+                return ReadResponse<TAnswerData>(conditionalParsing, TimeSpan.FromMilliseconds(responseTimeoutMs));
             }
         }
 
@@ -162,9 +160,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
                 Console.WriteLine("Hex Dump Response:");
                 Console.WriteLine(ByteArrayToString(responseBytes));
 
-                var response = SmResponse<TAnswerData>.Parse(responseBytes, conditionalParsing);
-
-                return response;
+                return SmResponse<TAnswerData>.Parse(responseBytes, conditionalParsing);
             }
         }
         #endregion

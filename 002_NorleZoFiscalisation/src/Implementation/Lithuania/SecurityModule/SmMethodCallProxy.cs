@@ -162,9 +162,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             UshortRequestParams requestParams = new UshortRequestParams { Value = 0 };
             SmRequest<UshortRequestParams> request = this._PrepareRequest(CommandCode.GetStatus, cmdIndex, requestParams);
 
-            SmResponse<GetStatusAnswerData> result = this._CallSmMethod<UshortRequestParams, GetStatusAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UshortRequestParams, GetStatusAnswerData>(request);
         }
 
         /// <summary>
@@ -195,9 +193,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             NoneRequestParams requestParams = new NoneRequestParams();
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetCounters, cmdIndex, requestParams);
 
-            SmResponse<GetCountersAnswerData> result = this._CallSmMethod<NoneRequestParams, GetCountersAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, GetCountersAnswerData>(request);
         }
 
         /// <summary>
@@ -212,8 +208,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             StringRequestParams requestParams = new StringRequestParams { Value = csrParamString };
             SmRequest<StringRequestParams> request = this._PrepareRequest(CommandCode.GenerateSmrsaKeyPair, cmdIndex, requestParams);
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<StringRequestParams, ByteArrayAnswerData>(request, null, 30000);
-            return result;
+            return this._CallSmMethod<StringRequestParams, ByteArrayAnswerData>(request, null, 30000);
         }
 
         public SmResponse<EncryptedValueAndSignatureAnswerData> GenerateSymmetricKey(bool isOrder, byte cmdIndex = 0)
@@ -222,8 +217,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             ByteRequestParams requestParams = new ByteRequestParams { Value = (byte)(isOrder ? 1 : 0) };
             SmRequest<ByteRequestParams> request = this._PrepareRequest(CommandCode.GenerateSymmetricKey, cmdIndex, requestParams);
 
-            SmResponse<EncryptedValueAndSignatureAnswerData> result = this._CallSmMethod<ByteRequestParams, EncryptedValueAndSignatureAnswerData>(request);
-            return result;
+            return this._CallSmMethod<ByteRequestParams, EncryptedValueAndSignatureAnswerData>(request);
         }
 
         /// <summary>
@@ -237,9 +231,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             SetCertificateRequestParams requestParams = new SetCertificateRequestParams { CertificateType = (byte)certificateType, Certificate = certificate };
             SmRequest<SetCertificateRequestParams> request = this._PrepareRequest(CommandCode.SetCertificate, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<SetCertificateRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<SetCertificateRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> ActivateSmCertificate(byte cmdIndex = 0)
@@ -248,9 +240,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<ByteRequestParams> request = this._PrepareRequest(CommandCode.ActivateSMCertificate, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<ByteRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<ByteRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<GetSettingsAnswerData> GetSettings(byte cmdIndex = 0)
@@ -259,9 +249,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<ByteRequestParams> request = this._PrepareRequest(CommandCode.GetSettings, cmdIndex, requestParams);
 
-            SmResponse<GetSettingsAnswerData> result = this._CallSmMethod<ByteRequestParams, GetSettingsAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<ByteRequestParams, GetSettingsAnswerData>(request);
         }
 
         /// <summary>
@@ -272,8 +260,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             ByteRequestParams requestParams = new ByteRequestParams { Value = (byte)(isOrder ? 1 : 0) };
             SmRequest<ByteRequestParams> request = this._PrepareRequest(CommandCode.GetSymmetricKey, cmdIndex, requestParams);
 
-            SmResponse<EncryptedValueAndSignatureAnswerData> result = this._CallSmMethod<ByteRequestParams, EncryptedValueAndSignatureAnswerData>(request);
-            return result;
+            return this._CallSmMethod<ByteRequestParams, EncryptedValueAndSignatureAnswerData>(request);
         }
 
         /// <summary>
@@ -333,9 +320,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<SetParamRequestParams> request = this._PrepareRequest(CommandCode.SetParam, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<SetParamRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<SetParamRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<T> GetParam<T>(ParamIdCode paramId, byte cmdIndex = 0) where T : IAnswerData, new()
@@ -343,9 +328,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             UintRequestParams requestParams = new UintRequestParams { Value = (uint)paramId };
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.GetParam, cmdIndex, requestParams);
 
-            SmResponse<T> result = this._CallSmMethod<UintRequestParams, T>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, T>(request);
         }
 
         public SmResponse<StringAnswerData> GetCertificate(CertificateTypeCode certificateType, byte cmdIndex = 0)
@@ -354,9 +337,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<ByteRequestParams> request = this._PrepareRequest(CommandCode.GetCertificate, cmdIndex, requestParams);
 
-            SmResponse<StringAnswerData> result = this._CallSmMethod<ByteRequestParams, StringAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<ByteRequestParams, StringAnswerData>(request);
         }
 
         public SmResponse<EncryptedValueAndSignatureAnswerData> GetSettingsCrypto(EncodingFormatCode encodingFormat, byte cmdIndex = 0)
@@ -364,9 +345,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             UintRequestParams requestParams = new UintRequestParams { Value = (uint)encodingFormat };
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.GetSettingsCrypto, cmdIndex, requestParams);
 
-            SmResponse<EncryptedValueAndSignatureAnswerData> result = this._CallSmMethod<UintRequestParams, EncryptedValueAndSignatureAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, EncryptedValueAndSignatureAnswerData>(request);
         }
 
         /// <summary>
@@ -381,9 +360,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             ConditionalParsing conditionalParsing = new ConditionalParsing();
             conditionalParsing[ConditionalParsingCode.DocumentType] = documentType;
 
-            SmResponse<GetLastDocumentAnswerData> result = this._CallSmMethod<UintUintRequestParams, GetLastDocumentAnswerData>(request, conditionalParsing);
-
-            return result;
+            return this._CallSmMethod<UintUintRequestParams, GetLastDocumentAnswerData>(request, conditionalParsing);
         }
 
         /// <summary>
@@ -402,8 +379,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             };
             SmRequest<SetSettingsCryptoRequestParams> request = this._PrepareRequest(CommandCode.SetSettingsCrypto, cmdIndex, requestParams);
 
-            SmResponse<ByteAnswerData> result = this._CallSmMethod<SetSettingsCryptoRequestParams, ByteAnswerData>(request);
-            return result;
+            return this._CallSmMethod<SetSettingsCryptoRequestParams, ByteAnswerData>(request);
         }
 
         public SmResponse<ByteArrayAnswerData> test(TestTypeCode testType, byte cmdIndex = 0)
@@ -411,18 +387,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             ByteRequestParams requestParams = new ByteRequestParams { Value = (byte)testType };
             SmRequest<ByteRequestParams> request = this._PrepareRequest(CommandCode.Test, cmdIndex, requestParams);
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<ByteRequestParams, ByteArrayAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<ByteRequestParams, ByteArrayAnswerData>(request);
         }
 
         public SmResponse<StringAnswerData> GetSerialNr(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetSerialNo, cmdIndex, new NoneRequestParams());
 
-            SmResponse<StringAnswerData> result = this._CallSmMethod<NoneRequestParams, StringAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, StringAnswerData>(request);
         }
 
         public SmResponse<ByteArrayAnswerData> SetCommunicationPort(CommandChannelCode cmdChannel, CommandChannelCode cmdPrompt, byte cmdIndex = 0)
@@ -431,9 +403,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintUintRequestParams> request = this._PrepareRequest(CommandCode.SetCommunicationPort, cmdIndex, requestParams);
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<UintUintRequestParams, ByteArrayAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintUintRequestParams, ByteArrayAnswerData>(request);
         }
 
         public SmResponse<ByteArrayAnswerData> GetAllParams(ParamsGroupCode paramsGroup, byte cmdIndex = 0)
@@ -442,18 +412,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.GetAllParams, cmdIndex, requestParams);
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<UintRequestParams, ByteArrayAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, ByteArrayAnswerData>(request);
         }
 
         public SmResponse<StringAnswerData> GetCertificateSerialNr(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetCertificateSerialNo, cmdIndex, new NoneRequestParams());
 
-            SmResponse<StringAnswerData> result = this._CallSmMethod<NoneRequestParams, StringAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, StringAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetSecurityModuleRegistrationNo(uint smRegistrationNr, byte cmdIndex = 0)
@@ -462,9 +428,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintRequestParams> request = this._PrepareRequest<UintRequestParams>(CommandCode.SetSecurityModuleRegistrationNo, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
         }
 
         /// <summary>
@@ -479,9 +443,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             StringRequestParams requestParams = new StringRequestParams { Value = smIdentificationNr };
             SmRequest<StringRequestParams> request = this._PrepareRequest<StringRequestParams>(CommandCode.SetSecurityModuleIdentificationNo, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<StringRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<StringRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetOwnerCode(ulong ownerCode, byte cmdIndex = 0)
@@ -490,9 +452,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UlongRequestParams> request = this._PrepareRequest(CommandCode.SetOwnerCode, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<UlongRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UlongRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetTaxPayersId(ulong ownerVatId, byte cmdIndex = 0)
@@ -501,9 +461,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UlongRequestParams> request = this._PrepareRequest(CommandCode.SetTaxPayersId, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<UlongRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UlongRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetCashRegisterRegistrationNo(string cashRegisterRgistrationNo, byte cmdIndex = 0)
@@ -514,9 +472,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             StringRequestParams requestParams = new StringRequestParams { Value = cashRegisterRgistrationNo };
             SmRequest<StringRequestParams> request = this._PrepareRequest<StringRequestParams>(CommandCode.SetCashRegisterRegistrationNo, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<StringRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<StringRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetCashRegisterRegistrationId(string cashRegisterRgistrationId, byte cmdIndex = 0)
@@ -527,18 +483,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             StringRequestParams requestParams = new StringRequestParams { Value = cashRegisterRgistrationId };
             SmRequest<StringRequestParams> request = this._PrepareRequest<StringRequestParams>(CommandCode.SetCashRegisterRegistrationId, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<StringRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<StringRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<UintAnswerData> GetCRC(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetCrc, cmdIndex, new NoneRequestParams());
 
-            SmResponse<UintAnswerData> result = this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetSecurityModuleIekaFirmwareVersionId(uint smIekaFirmwareVersionId, byte cmdIndex = 0)
@@ -547,27 +499,21 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.SetSecurityModuleIekaFirmwareVersionId, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<UintAnswerData> GetSecurityModuleIekaFirmwareVersionID(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetSecurityModuleIekaFirmwareVersionId, cmdIndex, new NoneRequestParams());
 
-            SmResponse<UintAnswerData> result = this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
         }
 
         public SmResponse<GetSecurityModuleVersionAnswerData> GetSecurityModuleVersion(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetSecurityModuleVersion, cmdIndex, new NoneRequestParams());
 
-            SmResponse<GetSecurityModuleVersionAnswerData> result = this._CallSmMethod<NoneRequestParams, GetSecurityModuleVersionAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, GetSecurityModuleVersionAnswerData>(request);
         }
 
         /// <summary>
@@ -585,9 +531,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             };
             SmRequest<SelectModeRequestParams> request = this._PrepareRequest(CommandCode.SelectMode, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<SelectModeRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<SelectModeRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetSecurityModuleIekaHardwareVersionId(uint hardwareVersionFromIeka, byte cmdIndex = 0)
@@ -596,27 +540,21 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.SetSecurityModuleIekaHardwareVersionId, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
         }
 
         public SmResponse<UintAnswerData> GetSecurityModuleIekaHardwareVersionId(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetSecurityModuleIekaHardwareVersionId, cmdIndex, new NoneRequestParams());
 
-            SmResponse<UintAnswerData> result = this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
         }
 
         public SmResponse<UintAnswerData> GetLastDocumentType(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetLastDocumentType, cmdIndex, new NoneRequestParams());
 
-            SmResponse<UintAnswerData> result = this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, UintAnswerData>(request);
         }
 
         /// <summary>
@@ -635,9 +573,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<MemoryDumpRequestParams> request = this._PrepareRequest(CommandCode.MemoryDump, cmdIndex, requestParams);
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<MemoryDumpRequestParams, ByteArrayAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<MemoryDumpRequestParams, ByteArrayAnswerData>(request);
         }
 
         /// <summary>
@@ -657,9 +593,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<SetCustomMemoryRequestParams> request = this._PrepareRequest(CommandCode.SetCustomMemory, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<SetCustomMemoryRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<SetCustomMemoryRequestParams, SimpleAnswerData>(request);
         }
 
         /// <summary>
@@ -671,18 +605,14 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.GetCustomMemory, cmdIndex, requestParams);
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<UintRequestParams, ByteArrayAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, ByteArrayAnswerData>(request);
         }
 
         public SmResponse<ByteArrayAnswerData> GetLog(byte cmdIndex = 0)
         {
             SmRequest<NoneRequestParams> request = this._PrepareRequest(CommandCode.GetLog, cmdIndex, new NoneRequestParams());
 
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<NoneRequestParams, ByteArrayAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<NoneRequestParams, ByteArrayAnswerData>(request);
         }
 
         public SmResponse<SimpleAnswerData> SetInitParam(InitParamCode paramCode, byte cmdIndex = 0)
@@ -691,9 +621,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             SmRequest<UintRequestParams> request = this._PrepareRequest(CommandCode.SetInitParam, cmdIndex, requestParams);
 
-            SmResponse<SimpleAnswerData> result = this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
-
-            return result;
+            return this._CallSmMethod<UintRequestParams, SimpleAnswerData>(request);
         }
 
         /// <summary>
@@ -707,9 +635,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             SmRequest<UshortRequestParams> request = this._PrepareRequest(CommandCode.GetLastAnswer, cmdIndex, requestParams);
 
             ConditionalParsing conditionalParsing = new ConditionalParsing(ConditionalParsingCode.DoNotParseErrorCode);
-            SmResponse<ByteArrayAnswerData> result = this._CallSmMethod<UshortRequestParams, ByteArrayAnswerData>(request, conditionalParsing);
-
-            return result;
+            return this._CallSmMethod<UshortRequestParams, ByteArrayAnswerData>(request, conditionalParsing);
         }
 
         /// <summary>
@@ -806,9 +732,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
 
             string minor = version64bitString.Substring(version64bitString.Length - 16, 16);
 
-            Version res = new Version(Convert.ToInt32(major, 2), Convert.ToInt32(minor, 2));
-
-            return res;
+            return new Version(Convert.ToInt32(major, 2), Convert.ToInt32(minor, 2));
         }
 
         /// <summary>
@@ -899,9 +823,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule
             where TRequestParams : IRequestParamsBase
             where TAnswerData : IAnswerData, new()
         {
-            SmResponse<TAnswerData> result = this._smHwCommunication.Send<TRequestParams, TAnswerData>(request, conditionalParsing, responseTimeout ?? _responseTimeoutMs);
-
-            return result;
+            return this._smHwCommunication.Send<TRequestParams, TAnswerData>(request, conditionalParsing, responseTimeout ?? _responseTimeoutMs);
         }
     }
 }

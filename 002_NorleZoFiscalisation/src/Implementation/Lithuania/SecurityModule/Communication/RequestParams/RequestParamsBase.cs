@@ -33,9 +33,7 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania.SecurityModule.Communic
 
             ToBytes(bytes, ref offset, calculateSizeOnly: false);
 
-            var paramsLength = offset - startOffset;
-
-            return paramsLength;
+            return offset - startOffset;
         }
     }
 }
