@@ -221,13 +221,13 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
         private static auditfileCompanyArticle[] MapArticles(SaftDocument saftDocument)
         {
             List<auditfileCompanyArticle> articles = new List<auditfileCompanyArticle>();
-            foreach (var a in saftDocument.Articles.Values)
+            foreach (var article in saftDocument.Articles.Values)
             {
                 articles.Add(new auditfileCompanyArticle()
                 {
-                    artDesc = a.ItemCaption,
-                    artGroupID = a.ItemGroupId,
-                    artID = a.ItemId
+                    artDesc = article.ItemCaption,
+                    artGroupID = article.ItemGroupId,
+                    artID = article.ItemId
                 });
             }
 
@@ -290,9 +290,9 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
             // AddOnlyNew keeps the first caption seen for each item group ID, so a group that
             // appears under several closings is listed once.
             Dictionary<string, string> avaliableItemGroups = new Dictionary<string, string>();
-            foreach (var a in saftDocument.ItemGroups.Values.SelectMany(igl => igl.Select(ig => ig)))
+            foreach (var itemGroup in saftDocument.ItemGroups.Values.SelectMany(igl => igl.Select(ig => ig)))
             {
-                avaliableItemGroups.AddOnlyNew(a.ItemGroupId, a.ItemCaption);
+                avaliableItemGroups.AddOnlyNew(itemGroup.ItemGroupId, itemGroup.ItemCaption);
             }
 
             // At least one type-04 entry is always written. When there are no item groups, a

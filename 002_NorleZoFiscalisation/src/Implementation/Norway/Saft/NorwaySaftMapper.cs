@@ -84,13 +84,13 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
 
         private auditfileHeader MapHeader(SaftDocument doc)
         {
-            SaftGeneralInfo gi = doc.GeneralInfo;
+            SaftGeneralInfo generalInfo = doc.GeneralInfo;
 
             // The creation stamp uses the same zone as the transactions, so dateCreated and
             // timeCreated are consistent with transDate and transTime.
             DateTime generatedLocal = TimeZoneInfo.ConvertTime(_generatedAt, _timeZoneInfo).DateTime;
-            DateTime startDate = gi.FromDate;
-            DateTime endDate = gi.ToDate;
+            DateTime startDate = generalInfo.FromDate;
+            DateTime endDate = generalInfo.ToDate;
 
             // When the caller leaves either period bound unset, the bound is taken from the
             // earliest or latest transaction book date in local time. With no transactions, the
@@ -112,14 +112,14 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
                 fiscalYear = startDate.Year.ToString(CultureInfo.InvariantCulture),
                 startDate = startDate.Date,
                 endDate = endDate.Date,
-                curCode = ParseCurrency(gi.CashRegisterCurrencyIsoCode),
+                curCode = ParseCurrency(generalInfo.CashRegisterCurrencyIsoCode),
                 dateCreated = generatedLocal.Date,
                 timeCreated = SaftTime(generatedLocal),
-                softwareDesc = gi.CashRegisterSoftwareBrand,
-                softwareVersion = Truncate(gi.CashRegisterSoftwareVersion, 20),
-                softwareCompanyName = gi.CashRegisterSoftwareSoftwareCompany,
-                userID = Truncate(gi.CurrentUserId, IdentificationStringLength),
-                headerComment = $"[FM{gi.AssemblyVersion}]",
+                softwareDesc = generalInfo.CashRegisterSoftwareBrand,
+                softwareVersion = Truncate(generalInfo.CashRegisterSoftwareVersion, 20),
+                softwareCompanyName = generalInfo.CashRegisterSoftwareSoftwareCompany,
+                userID = Truncate(generalInfo.CurrentUserId, IdentificationStringLength),
+                headerComment = $"[FM{generalInfo.AssemblyVersion}]",
                 auditfileVersion = "1.0",
             };
         }
@@ -130,35 +130,35 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
 
         private auditfileCompany MapCompany(SaftDocument doc)
         {
-            SaftGeneralInfo gi = doc.GeneralInfo;
+            SaftGeneralInfo generalInfo = doc.GeneralInfo;
 
             auditfileCompanyLocationCashregister cashRegister = new auditfileCompanyLocationCashregister
             {
-                registerID = TrustedFiscalModuleBase.GetUniqueCashRegisterId(gi.StoreNumber, gi.TerminalNumber, '/'),
-                regDesc = gi.UniqueClientId.ToString(),
+                registerID = TrustedFiscalModuleBase.GetUniqueCashRegisterId(generalInfo.StoreNumber, generalInfo.TerminalNumber, '/'),
+                regDesc = generalInfo.UniqueClientId.ToString(),
                 cashtransaction = MapCashTransactions(doc),
                 @event = MapEvents(doc),
             };
 
             auditfileCompanyLocation location = new auditfileCompanyLocation
             {
-                name = gi.CompanyName,
-                streetAddress = MapStoreAddress(gi.StoreAddress),
+                name = generalInfo.CompanyName,
+                streetAddress = MapStoreAddress(generalInfo.StoreAddress),
                 cashregister = new[] { cashRegister },
             };
 
             return new auditfileCompany
             {
-                companyName = gi.CompanyName,
-                companyIdent = gi.CompanyBusinessIdenticationNumber,
+                companyName = generalInfo.CompanyName,
+                companyIdent = generalInfo.CompanyBusinessIdenticationNumber,
                 vatCodeDetails = MapVatCodeDetails(doc),
                 employees = MapEmployees(doc),
                 articles = MapArticles(doc),
                 basics = MapBasics(doc),
                 location = new[] { location },
-                streetAddress = MapCompanyAddress(gi.CompanyAddress),
-                postalAddress = MapCompanyPostalAddress(gi.CompanyAddress),
-                taxRegIdent = string.IsNullOrWhiteSpace(gi.CompanyTaxNumber) ? null : Truncate(gi.CompanyTaxNumber, 50),
+                streetAddress = MapCompanyAddress(generalInfo.CompanyAddress),
+                postalAddress = MapCompanyPostalAddress(generalInfo.CompanyAddress),
+                taxRegIdent = string.IsNullOrWhiteSpace(generalInfo.CompanyTaxNumber) ? null : Truncate(generalInfo.CompanyTaxNumber, 50),
                 taxRegistrationCountry = Countrycode.NO,
                 taxRegistrationCountrySpecified = true,
             };
@@ -669,10 +669,10 @@ namespace NorleZo.Fiscalisation.Implementation.Norway.Saft
 
             // A null result from the closing-event mapper is treated as no events, so Concat
             // cannot receive null.
-            auditfileCompanyLocationCashregisterEvent[] fm10 = NorwayEventReportMapper.MapClosingEvents(doc, _timeZoneInfo)
+            auditfileCompanyLocationCashregisterEvent[] closingEvents = NorwayEventReportMapper.MapClosingEvents(doc, _timeZoneInfo)
                                                             ?? Array.Empty<auditfileCompanyLocationCashregisterEvent>();
 
-            auditfileCompanyLocationCashregisterEvent[] combined = audit.Concat(fm10).ToArray();
+            auditfileCompanyLocationCashregisterEvent[] combined = audit.Concat(closingEvents).ToArray();
 
             // Pair non-sales transactions with events
             combined = combined.Concat(PairNonSalesTransactions(doc, combined, transIdByGuid)).ToArray();

@@ -42,11 +42,11 @@ public static class NorwaySaftValidator
 
         var errors = new List<string>();
 
-        using var doc = new MemoryStream();
-        new XmlSerializer(typeof(auditfile)).Serialize(doc, file);
+        using var xmlStream = new MemoryStream();
+        new XmlSerializer(typeof(auditfile)).Serialize(xmlStream, file);
         // Rewind after serialising, or the reader would start at the end of the stream and see no
         // content.
-        doc.Position = 0;
+        xmlStream.Position = 0;
 
         var settings = new XmlReaderSettings
         {
@@ -62,7 +62,7 @@ public static class NorwaySaftValidator
             }
         };
 
-        using (XmlReader reader = XmlReader.Create(doc, settings))
+        using (XmlReader reader = XmlReader.Create(xmlStream, settings))
         {
             // Validation happens only while reading, so the whole document has to be consumed.
             while (reader.Read())
