@@ -1110,11 +1110,9 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
 
         private static int GetReportReceiptNum(SaftDocument saftDocument, string closingIdentifier)
         {
-            var count = saftDocument.CashTransactions.Values.Where(ct => ct.ClosingIdentifier == closingIdentifier
+            return saftDocument.CashTransactions.Values.Where(ct => ct.ClosingIdentifier == closingIdentifier
                              && _cashDocumentTypes.Contains(ct.DocumentType) && (MapCashTransactionType(ct) == DenmarkSaftCashTransactionTypesEnum.CashSale
                              || MapCashTransactionType(ct) == DenmarkSaftCashTransactionTypesEnum.CashSaleAndReturn)).Count();
-
-            return count;
         }
 
         private static int GetReportElementCount(SaftDocument saftDocument, string closingIdentifier, SaftReportElementTypesEnum reportElementType)
@@ -1124,9 +1122,7 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
                 return 0;
             }
 
-            var count = saftDocument.ReportElements[closingIdentifier].Where(re => re.ElementType == reportElementType).Count();
-
-            return count;
+            return saftDocument.ReportElements[closingIdentifier].Where(re => re.ElementType == reportElementType).Count();
         }
 
         private static decimal GetReportElementAmount(SaftDocument saftDocument, string closingIdentifier, SaftReportElementTypesEnum reportElementType)
@@ -1136,23 +1132,17 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark.Saft
                 return 0;
             }
 
-            var amount = saftDocument.ReportElements[closingIdentifier].Where(re => re.ElementType == reportElementType).Sum(re => re.Value.GetValueOrDefault());
-
-            return amount;
+            return saftDocument.ReportElements[closingIdentifier].Where(re => re.ElementType == reportElementType).Sum(re => re.Value.GetValueOrDefault());
         }
 
         private static int GetAuditLogCount(SaftDocument saftDocument, LogEntryType logEntryType)
         {
-            var count = saftDocument.AuditLogEntries.Where(ale => ale.LogEntryType == logEntryType).Count();
-
-            return count;
+            return saftDocument.AuditLogEntries.Where(ale => ale.LogEntryType == logEntryType).Count();
         }
 
         private static decimal GetAuditLogAmount(SaftDocument saftDocument, LogEntryType logEntryType)
         {
-            var amount = saftDocument.AuditLogEntries.Where(ale => ale.LogEntryType == logEntryType).Sum(ale => ale.Amount.GetValueOrDefault());
-
-            return amount;
+            return saftDocument.AuditLogEntries.Where(ale => ale.LogEntryType == logEntryType).Sum(ale => ale.Amount.GetValueOrDefault());
         }
 
         private static auditfileCompanyLocationCashregisterEventEventReportReportPriceInquiry[] MapReportPriceInquiries(SaftDocument saftDocument)
