@@ -437,8 +437,7 @@ namespace NorleZo.Fiscalisation
             var clientLicenses = ClientLicensing.GetClientLicenseAccessLicenses(Client.UniqueClientId, Client.LicenseConsumerId, FiscalClient.LicenseKey);
             // Returns null when no license starts with "CloudArchive" or none are found; the first
             // match wins.
-            var defaultStorageLicense = clientLicenses?.FirstOrDefault(w => w.StartsWith("CloudArchive"));
-            return defaultStorageLicense;
+            return clientLicenses?.FirstOrDefault(w => w.StartsWith("CloudArchive"));
         }
     }
 }

@@ -66,8 +66,7 @@ public abstract class TrustedFiscalModuleBase : LoggingBase
 
     public List<DebugInfoModel> GetDebugInfoModels()
     {
-        var debugInfos = DebugInfoWriter.GetDebugInfos();
-        return debugInfos;
+        return DebugInfoWriter.GetDebugInfos();
     }
 
     /// <summary>

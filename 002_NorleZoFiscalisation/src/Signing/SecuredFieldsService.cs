@@ -86,8 +86,7 @@ public static class SecuredFieldsService
         {
             // Array order is kept because it carries meaning; only the objects inside each element
             // are sorted.
-            var sortedArray = new JArray(array.Select(_SortToken));
-            return sortedArray;
+            return new JArray(array.Select(_SortToken));
         }
         return token;
     }

@@ -103,8 +103,7 @@ namespace NorleZo.Fiscalisation.Model.Document
         /// </summary>
         protected override List<DocumentValidationError> ValidateElement()
         {
-            List<DocumentValidationError> errorMessages = new List<DocumentValidationError>();
-            return errorMessages;
+            return new List<DocumentValidationError>();
         }
 
     }

@@ -663,8 +663,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
             {
                 try
                 {
-                    var fr = JsonConvert.DeserializeObject<FiscalResponse>(data);
-                    return fr;
+                    return JsonConvert.DeserializeObject<FiscalResponse>(data);
                 }
                 catch (Exception ex)
                 {
@@ -1089,8 +1088,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
             // name.
             var uniqueZipNumber = _GetNextDocumentZipNumber();
             var closingNumber = _GetNextClosingNumber(dateString);
-            var islandString = $"{uniqueZipNumber}_{dateString}_{closingNumber}";
-            return islandString;
+            return $"{uniqueZipNumber}_{dateString}_{closingNumber}";
         }
 
         /// <summary>

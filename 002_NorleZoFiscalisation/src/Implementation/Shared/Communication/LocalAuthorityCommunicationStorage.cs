@@ -174,8 +174,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
             {
                 // The intermediate response is stored as the "response.raw" entry inside the sent
                 // zip. It stays inside the zip after the zip is moved to done.
-                var content = _ReadFileOrEntryContent("response.raw", responseFile);
-                return content;
+                return _ReadFileOrEntryContent("response.raw", responseFile);
             }
             throw new KeyNotFoundException($"No document found for identifier {requestIdentifier}.");
         }

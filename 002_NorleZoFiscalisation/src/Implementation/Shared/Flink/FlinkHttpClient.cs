@@ -33,8 +33,7 @@ public class FlinkHttpClient : GenericServiceClient
         string flinkCommand = command.ToString();
 
         // Guid.Empty makes the debug output use "NoDoc" as the serial id.
-        var response = _PostCommandString(flinkCommand, Guid.Empty, encoding, removeJEntries);
-        return response;
+        return _PostCommandString(flinkCommand, Guid.Empty, encoding, removeJEntries);
     }
 
     public string PostCommandList(List<HttpFlinkCommand> commands, Guid documentGuid, int? encoding)

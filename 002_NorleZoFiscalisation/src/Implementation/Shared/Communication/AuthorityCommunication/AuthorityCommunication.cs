@@ -84,8 +84,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.AuthorityCom
             AddDocumentToQueue(documentIdentifier, documentTransferData);
             // SendData sends every queued document, not only the new one, so older backlog goes
             // out in the same call.
-            var result = SendData(documentIdentifier, wasOfflineBefore, out error);
-            return result;
+            return SendData(documentIdentifier, wasOfflineBefore, out error);
         }
 
         #endregion Public Methods

@@ -177,8 +177,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
                 throw new KeyNotFoundException($"No final response found for request {requestIdentifier} and client {_uniqueClientId}.");
             }
 
-            var result = _cloudServer.GetJsonObject<AuthorityFinalResponse>(groupMetaData.GroupResultBlobFileName, _uniqueClientId.ToString());
-            return result;
+            return _cloudServer.GetJsonObject<AuthorityFinalResponse>(groupMetaData.GroupResultBlobFileName, _uniqueClientId.ToString());
         }
 
         public string GetAuthorityIntermediateResponse(Guid requestIdentifier)
