@@ -79,13 +79,13 @@ public abstract class TrustedFiscalModuleBase : LoggingBase
         var filePayloadTuples = DebugInfoWriter.ExportDebugInfo(identifier);
         foreach (var filePayload in filePayloadTuples)
         {
-            var (filePayload1, filepath) = filePayload;
+            var (payloadStream, filepath) = filePayload;
             var zipEntry = new ZipEntry(filepath) { DateTime = DateTime.Now };
             zipStream.PutNextEntry(zipEntry);
 
-            StreamUtils.Copy(filePayload1, zipStream, new byte[4096]);
+            StreamUtils.Copy(payloadStream, zipStream, new byte[4096]);
             zipStream.CloseEntry();
-            filePayload1.Close();
+            payloadStream.Close();
         }
 
         // Close still writes the zip directory, but the caller's stream stays open for the caller

@@ -89,10 +89,10 @@ namespace NorleZo.Fiscalisation
 			_timeChecker.CheckTime();
 			
 			_logger.LogDebug("[Storing document] GetClientPerformanceCounter {UniqueClientId}", Client.UniqueClientId);
-			var performanceCounationName = FiscalModulePerformanceInfo.GetClientPerformanceCounter(Client.UniqueClientId, nameof(StoreDocument));
+			var performanceCounterName = FiscalModulePerformanceInfo.GetClientPerformanceCounter(Client.UniqueClientId, nameof(StoreDocument));
 			
 			_logger.LogDebug("[Storing document] StartPerformanceCounter");
-			PerformanceCounter.StartPerformanceCounter(performanceCounationName, document.DocumentGuid.ToString());
+			PerformanceCounter.StartPerformanceCounter(performanceCounterName, document.DocumentGuid.ToString());
 
 			_logger.LogDebug("[Storing document] GetUniqueCashRegisterId");
 			// The cash register id is set before validation so that the validation sees it.
@@ -127,7 +127,7 @@ namespace NorleZo.Fiscalisation
 			}
 
 			_logger.LogDebug("[Storing document] SetPerformanceCount, validate");
-			PerformanceCounter.SetPerformanceCount(performanceCounationName, "validate");
+			PerformanceCounter.SetPerformanceCount(performanceCounterName, "validate");
 
 			// Module versions and the software name are stamped after validation, just before
 			// storage, so stored documents carry them.
@@ -159,7 +159,7 @@ namespace NorleZo.Fiscalisation
 				fiscalResponse = _fiscalModule.StoreDocument(document);
 
 				_logger.LogDebug("[Storing document] SetPerformanceCount, countryModule");
-				PerformanceCounter.SetPerformanceCount(performanceCounationName, "countryModule");
+				PerformanceCounter.SetPerformanceCount(performanceCounterName, "countryModule");
 
 				_logger.LogDebug("[Storing document] _AddCountryAgnosticData");
 				// Country-agnostic data is added before storage, so the stored response includes
@@ -170,7 +170,7 @@ namespace NorleZo.Fiscalisation
 				FiscalStorageProvider.DocumentStorageProvider.StoreDocumentDocumentStore(_fiscalModule, Client, document, fiscalResponse, _cloudApiKey, _cloudApiSecret);
 
 				_logger.LogDebug("[Storing document] SetPerformanceCount, documentStore");
-				PerformanceCounter.SetPerformanceCount(performanceCounationName, "documentStore");
+				PerformanceCounter.SetPerformanceCount(performanceCounterName, "documentStore");
 
 				// Store document in others storage provider
 				_logger.LogDebug("[Storing document] _storageProviders.StoreDocument");
@@ -235,15 +235,15 @@ namespace NorleZo.Fiscalisation
 				}
 
 				_logger.LogDebug("[Storing document] SetPerformanceCount, storageProviders");
-				PerformanceCounter.SetPerformanceCount(performanceCounationName, "storageProviders");
+				PerformanceCounter.SetPerformanceCount(performanceCounterName, "storageProviders");
 
 				_logger.LogDebug("[Storing document] WritePerformanceTrace");
-				ModulImplementation.WritePerformanceTrace(performanceCounationName);
+				ModulImplementation.WritePerformanceTrace(performanceCounterName);
 
 				_logger.LogDebug("[Storing document] ClearPerformanceCounter");
-				PerformanceCounter.ClearPerformanceCounter(performanceCounationName, false);
+				PerformanceCounter.ClearPerformanceCounter(performanceCounterName, false);
 			}
-			catch (Exception x)
+			catch (Exception ex)
 			{
 				_logger.LogDebug("[Storing document] _storageProviders.RollbackTransaction");
 				_storageProviders.ForEach(provider =>
@@ -251,10 +251,10 @@ namespace NorleZo.Fiscalisation
 					provider.RollbackTransaction(document.DocumentGuid);
 				});
 
-				LogError(x, $"Error storing document with id '{document.DocumentGuid}' to all providers. All Providers are rolled back.");
+				LogError(ex, $"Error storing document with id '{document.DocumentGuid}' to all providers. All Providers are rolled back.");
 				
 				_logger.LogDebug("[Storing document] FiscalStorageProvider.DocumentStorageProvider.StoreDocumentErrorInformation");
-				FiscalStorageProvider.DocumentStorageProvider.StoreDocumentErrorInformation(new DocumentErrorInformation(document, new string[] { x.ToString() }));
+				FiscalStorageProvider.DocumentStorageProvider.StoreDocumentErrorInformation(new DocumentErrorInformation(document, new string[] { ex.ToString() }));
 
 				throw;
 			}
@@ -269,9 +269,9 @@ namespace NorleZo.Fiscalisation
 					provider.CommitTransaction(document.DocumentGuid);
 				});
 			}
-			catch (Exception x)
+			catch (Exception ex)
 			{
-				LogCritical(x, $"Critical error committing to storage provider.");
+				LogCritical(ex, $"Critical error committing to storage provider.");
 				throw;
 			}
 

@@ -68,9 +68,9 @@ namespace NorleZo.Fiscalisation
                 // with a null owner and produce no error.
                 if (propertyInfo != null && objectToCheck != null)
                 {
-                    var v = propertyInfo.GetValue(objectToCheck);
+                    var value = propertyInfo.GetValue(objectToCheck);
                     // A null value is always an error, whatever the property type.
-                    if (v == null)
+                    if (value == null)
                     {
                         errors.Add(
                             this.AddPropertyError(
@@ -86,8 +86,8 @@ namespace NorleZo.Fiscalisation
                         {
                             // A Guid property is never null, so Guid.Empty is the only missing
                             // value that can be detected for it.
-                            var g = (Guid) v;
-                            if (g == Guid.Empty)
+                            var guid = (Guid) value;
+                            if (guid == Guid.Empty)
                             {
                                 errors.Add(
                                     this.AddPropertyError(
@@ -99,7 +99,7 @@ namespace NorleZo.Fiscalisation
                         }
                         else if (propertyInfo.PropertyType == typeof(string))
                         {
-                            var str = (string)v;
+                            var str = (string)value;
                             // Only empty text counts as missing here; whitespace passes.
                             if (string.IsNullOrEmpty(str))
                             {

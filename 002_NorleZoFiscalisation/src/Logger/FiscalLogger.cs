@@ -59,13 +59,13 @@ namespace NorleZo.Fiscalisation.Logger
 
             if (!_isService)
             {
-                var tmp = Console.ForegroundColor;
+                var previousColor = Console.ForegroundColor;
                 // Every LogLevel value has an entry in the mapping, so this lookup never throws
                 // for a defined level.
                 Console.ForegroundColor = _colorMapping[logLevel];
                 Console.WriteLine(formatter(state, exception) ?? "");
                 // Restores the previous colour so later console output is unaffected.
-                Console.ForegroundColor = tmp;
+                Console.ForegroundColor = previousColor;
             }
 
             // The stored text is the raw state, not the formatter output; only Error keeps the

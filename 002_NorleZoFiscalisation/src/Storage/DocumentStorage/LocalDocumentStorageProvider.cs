@@ -389,16 +389,16 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
                     // which the "last" lookups depend on.
                     _fileStorage.CreateZip(zipFilename, additionalJsonEntries, (attributes, objectType) =>
                     {
-                        var fdno = "";
+                        var fiscalisationDocumentNumber = "";
                         if (attributes.ContainsKey("FiscalisationDocumentNumber"))
-                            fdno = attributes["FiscalisationDocumentNumber"];
+                            fiscalisationDocumentNumber = attributes["FiscalisationDocumentNumber"];
 
                         // This is the fallback for entries that have no stored time; it uses the
                         // current time instead.
                         var dateTime = DateTime.Now.ToString("yyyyMMddHHmmssfffff", CultureInfo.InvariantCulture);
                         if (attributes.ContainsKey(FileDateTimeAttribute))
                             dateTime = attributes[FileDateTimeAttribute];
-                        return $"{nextUniqueZipNumber}_{{date}}{dateTime}_{{Guid}}{attributes["DocumentGuid"]}_{{FDocNr}}{fdno}_{{Id}}{attributes["DocumentId"]}.{objectType}.json";
+                        return $"{nextUniqueZipNumber}_{{date}}{dateTime}_{{Guid}}{attributes["DocumentGuid"]}_{{FDocNr}}{fiscalisationDocumentNumber}_{{Id}}{attributes["DocumentId"]}.{objectType}.json";
                     });
                     // The actual store is erased only after the archive has been created, so a
                     // failure while creating the zip leaves the open documents in place.
@@ -796,18 +796,18 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
                 var fileList = zip.GetEntries();
                 foreach (var jsonFilename in fileList.Where(w => w.EndsWith("." + documentType + ".json")))
                 {
-                    var obj = zip.GetJsonEntry<TResponse>(jsonFilename);
-                    if (obj != null)
+                    var storedObject = zip.GetJsonEntry<TResponse>(jsonFilename);
+                    if (storedObject != null)
                     {
                         // The attribute is looked up by property name on the type. A name the type
                         // lacks just finds nothing and does not throw.
                         var propertyInfo = typeof(TResponse).GetProperty(attribute);
                         if (propertyInfo != null)
                         {
-                            var value = propertyInfo.GetValue(obj);
+                            var value = propertyInfo.GetValue(storedObject);
                             if (value != null && value.ToString() == attributeValue)
                             {
-                                return obj;
+                                return storedObject;
                             }
                         }
                     }
@@ -1430,8 +1430,8 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
             if (Directory.Exists(_GetDocumentPath()) && File.Exists(storageZip))
             {
                 var basePath = _GetActualPath();
-                var z = new FastZip();
-                z.ExtractZip(storageZip, _GetActualPath(), string.Empty);
+                var fastZip = new FastZip();
+                fastZip.ExtractZip(storageZip, _GetActualPath(), string.Empty);
                 File.Delete(storageZip);
                 if (File.Exists(storageZip + ".backup"))
                 {

@@ -1003,9 +1003,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
                     var yearFolders = Directory.GetDirectories(doneFolder, "*", SearchOption.TopDirectoryOnly);
 
                     // Newer first
-                    var orderedSentFiles2 = yearFolders.OrderByDescending(d => Path.GetFileName(d));
+                    var orderedYearFolders = yearFolders.OrderByDescending(d => Path.GetFileName(d));
 
-                    foreach (var yearFolder in orderedSentFiles2)
+                    foreach (var yearFolder in orderedYearFolders)
                     {
                         var jsonFiles = Directory.GetFiles(yearFolder, $"*{FiscalStatusFileExtension.DoneJson}", SearchOption.TopDirectoryOnly);
                         foreach (var jsonFile in jsonFiles)

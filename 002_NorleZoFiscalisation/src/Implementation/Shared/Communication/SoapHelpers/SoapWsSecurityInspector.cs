@@ -45,10 +45,10 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.SoapHelpers
             MemoryStream memstr = new MemoryStream();
             xmlDoc.Save(memstr);
             memstr.Position = 0;
-            XmlReader r = XmlReader.Create(memstr);
+            XmlReader reader = XmlReader.Create(memstr);
             // The signed XML is rebuilt into a message of the same version. Otherwise WCF would
             // send the unsigned original.
-            Message newMessage = Message.CreateMessage(r, int.MaxValue, request.Version);
+            Message newMessage = Message.CreateMessage(reader, int.MaxValue, request.Version);
             // Headers from the original request are copied onto the rebuilt message.
             newMessage.Headers.CopyHeadersFrom(request);
 

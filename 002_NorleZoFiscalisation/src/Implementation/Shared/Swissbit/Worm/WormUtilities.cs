@@ -59,13 +59,13 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm
         {
             // Non-ASCII characters each become one substitute byte, so the 16-byte check counts
             // characters.
-            var k = System.Text.Encoding.ASCII.GetBytes(aesKey);
-            if (k.Length != 16)
+            var keyBytes = System.Text.Encoding.ASCII.GetBytes(aesKey);
+            if (keyBytes.Length != 16)
             {
                 throw new ArgumentException("Key must be 16 bytes long.");
             }
 
-            return k;
+            return keyBytes;
         }
 
 
