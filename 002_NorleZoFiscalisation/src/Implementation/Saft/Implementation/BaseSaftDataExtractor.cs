@@ -195,17 +195,17 @@ public class BaseSaftDataExtractor : ISaftDataExtractor
 
         if (!string.IsNullOrWhiteSpace(grandTotalSales))
         {
-            item.Sales = (decimal)(item.Sales ?? 0)! + JsonConvert.DeserializeObject<decimal>(grandTotalSales);
+            item.Sales = (item.Sales ?? 0) + JsonConvert.DeserializeObject<decimal>(grandTotalSales);
         }
 
         if (!string.IsNullOrWhiteSpace(grandTotalSalesNet))
         {
-            item.SalesNet = (decimal)(item.SalesNet ?? 0)! + JsonConvert.DeserializeObject<decimal>(grandTotalSalesNet);
+            item.SalesNet = (item.SalesNet ?? 0) + JsonConvert.DeserializeObject<decimal>(grandTotalSalesNet);
         }
 
         if (!string.IsNullOrWhiteSpace(grandTotalSalesReturn))
         {
-            item.Returns = (decimal)(item.Returns ?? 0)! + JsonConvert.DeserializeObject<decimal>(grandTotalSalesReturn);
+            item.Returns = (item.Returns ?? 0) + JsonConvert.DeserializeObject<decimal>(grandTotalSalesReturn);
         }
 
         _saftDocument.ClosingsEvents.Add(
