@@ -93,9 +93,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.Types
             // Checks run in this order, so 0 and -1 are matched before the HTTP ranges and 900 is
             // reached only because it lies outside 400 to 599. For example 404 gives ClientError,
             // 503 gives ServerError, and 200 with a non-empty Error gives ValidationError.
-            if (StatusCode == 0)
+            if (StatusCode == NO_ERROR_STATUS_CODE)
                 return AuthorityCommunicationError.NoError;
-            else if (StatusCode == -1)
+            else if (StatusCode == CONNECTION_ERROR_STATUS_CODE)
                 return AuthorityCommunicationError.ConnectionError;
             else if (StatusCode >= 400 && StatusCode < 500)
                 return AuthorityCommunicationError.ClientError;

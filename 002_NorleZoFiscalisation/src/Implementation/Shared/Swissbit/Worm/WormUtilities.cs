@@ -162,13 +162,13 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm
             int lenFieldSize = payloadLengthFieldSize;
             // E.g. with a 4-byte length field and a MAC, one block holds at most 512 - 4 - 16 =
             // 492 payload bytes.
-            int firstBlockCapacity = 512 - lenFieldSize - (isProtected ? 16 : 0);
+            int firstBlockCapacity = WormConstants.DataBlockSize - lenFieldSize - (isProtected ? 16 : 0);
 
             var blocks = new List<byte[]>();
 
             if (payload.Length <= firstBlockCapacity)
             {
-                var singleBlock = new byte[512];
+                var singleBlock = new byte[WormConstants.DataBlockSize];
                 // A 2-byte field keeps only the low 16 bits of the length, so payloads of 65536
                 // bytes or more lose their length.
                 byte[] lengthBytes = payloadLengthFieldSize == 2
@@ -188,8 +188,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm
             int offset = 0;
             // The first block of a multi-block payload is filled to its end; the MAC goes only
             // into the last block.
-            int available = 512 - lenFieldSize;
-            var firstBlock = new byte[512];
+            int available = WormConstants.DataBlockSize - lenFieldSize;
+            var firstBlock = new byte[WormConstants.DataBlockSize];
             byte[] lenBytes = payloadLengthFieldSize == 2
                 ? BitConverter.GetBytes((ushort)payload.Length)
                 : BitConverter.GetBytes((uint)payload.Length);
@@ -202,15 +202,15 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm
             remainingData -= chunk;
             // The last block must hold the remaining data and the MAC, so with a MAC it can take
             // at most 496 bytes.
-            int availablePerBlock = 512 - (isProtected ? 16 : 0);
+            int availablePerBlock = WormConstants.DataBlockSize - (isProtected ? 16 : 0);
             // Full continuation blocks are written while more remains than fits into the last
             // block.
             while (remainingData > availablePerBlock)
             {
-                var continuationBlock = new byte[512];
+                var continuationBlock = new byte[WormConstants.DataBlockSize];
                 // Within this loop remainingData is always greater than 512 minus the MAC room, so
                 // this chunk is 512 except when 497 to 512 bytes remain with a MAC.
-                chunk = Math.Min(512, remainingData);
+                chunk = Math.Min(WormConstants.DataBlockSize, remainingData);
                 Array.Copy(payload, offset, continuationBlock, 0, chunk);
                 blocks.Add(continuationBlock);
                 offset += chunk;
@@ -219,7 +219,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm
 
             // A last block is always added, even when it gets no payload bytes and holds only the
             // MAC or zeros.
-            var lastBlock = new byte[512];
+            var lastBlock = new byte[WormConstants.DataBlockSize];
             chunk = Math.Min(availablePerBlock, remainingData);
             Array.Copy(payload, offset, lastBlock, 0, chunk);
             if (isProtected)

@@ -171,7 +171,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.Status
         public uint RemainingSpaceInBytes
         {
             // Also unsigned; more than 8388607 remaining blocks overflow 32 bits and wrap.
-            get { return RemainingBlocks * 512; }
+            get { return RemainingBlocks * DataBlockSize; }
         }
 
         /// <summary>
