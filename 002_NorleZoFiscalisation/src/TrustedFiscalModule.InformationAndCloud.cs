@@ -282,12 +282,12 @@ namespace NorleZo.Fiscalisation
                 var trustedFiscalModuleItaly = _fiscalModule.CountryProperties.FiscalCountry == FiscalCountry.Italy ? _fiscalModule : null;
                 if (trustedFiscalModuleItaly != null)
                 {
-                    Action<string, int> action2 = null;
-                    action2 = (directory, imgIndex) =>
+                    Action<string, int> onImageUpdated = null;
+                    onImageUpdated = (directory, imgIndex) =>
                     {
                         trustedFiscalModuleItaly.UploadPrinterGraphics(directory, imgIndex);
                     };
-                    _fiscalModule.IotService.AddImageUpdatedClientListener(Client.UniqueClientId, FiscalClient.IotAccessKey, cloudApiKey, cloudApiSecret, action2);
+                    _fiscalModule.IotService.AddImageUpdatedClientListener(Client.UniqueClientId, FiscalClient.IotAccessKey, cloudApiKey, cloudApiSecret, onImageUpdated);
 
                 }
             }

@@ -152,10 +152,10 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
 
         public override AuthorityCommunicationTransferData? GetDocumentContent(Guid documentIdentifier, Guid? requestIdentifier)
         {
-            var retval = _FindDocument(documentIdentifier, requestIdentifier, false);
-            if (!string.IsNullOrWhiteSpace(retval.Item2))
+            var foundDocument = _FindDocument(documentIdentifier, requestIdentifier, false);
+            if (!string.IsNullOrWhiteSpace(foundDocument.Item2))
             {
-                var content = _ReadFileOrEntryContent(retval.Item2, retval.Item1);
+                var content = _ReadFileOrEntryContent(foundDocument.Item2, foundDocument.Item1);
                 return JsonConvert.DeserializeObject<AuthorityCommunicationTransferData>(content!);
             }
             throw new KeyNotFoundException($"No document found for identifier {documentIdentifier}.");
@@ -306,10 +306,10 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
 
         protected override DateTimeOffset? GetDocumentDate(Guid documentIdentifier, Guid? requestIdentifier, bool onlySearchInQueued)
         {
-            var retval = _FindDocument(documentIdentifier, requestIdentifier, onlySearchInQueued);
-            if (!string.IsNullOrWhiteSpace(retval.Item2))
+            var foundDocument = _FindDocument(documentIdentifier, requestIdentifier, onlySearchInQueued);
+            if (!string.IsNullOrWhiteSpace(foundDocument.Item2))
             {
-                var fileToExtractDateTime = string.IsNullOrWhiteSpace(retval.Item1) ? retval.Item2 : retval.Item1;
+                var fileToExtractDateTime = string.IsNullOrWhiteSpace(foundDocument.Item1) ? foundDocument.Item2 : foundDocument.Item1;
                 return _ExtractDateTimeAndGuidFromFileName(fileToExtractDateTime).Item1;
             }
             return null;
