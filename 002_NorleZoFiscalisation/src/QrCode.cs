@@ -19,9 +19,7 @@ namespace NorleZo.Fiscalisation
             QRCodeData qrCodeData = qrGenerator.CreateQrCode(qrCode, QRCodeGenerator.ECCLevel.M);
             QRCode qrCodeOut = new QRCode(qrCodeData);
             // The size argument sets pixels per module, so the image width grows linearly with it.
-            Bitmap qrCodeImage = qrCodeOut.GetGraphic(size);
-               
-            return qrCodeImage;
+            return qrCodeOut.GetGraphic(size);
         }
 
         public static void GenerateQrCodeFile(string qrCode, string filename, int size = 3, ImageFormat? imageFormat = null)

@@ -509,9 +509,7 @@ namespace NorleZo.Fiscalisation
             // The public id is the URL-safe Base64 of the licence consumer GUID's bytes, a dot,
             // and the cloud receipt id. It is built only after the upload call returns.
             var generatedReceiptId = Base64UrlEncode.ToBase64UrlString(Client.LicenseConsumerId.ToByteArray()) + "." + cloudReceiptMetaData.ReceiptId;                        
-            var generatedUrl = string.Format(urlFormat, generatedReceiptId);
-
-            return generatedUrl;
+            return string.Format(urlFormat, generatedReceiptId);
         }
 
 

@@ -228,9 +228,7 @@ namespace NorleZo.Fiscalisation.Configuration
         /// </summary>
         public override List<ValidationError> Validate(bool recursive = false)
         {
-            List<ValidationError> errors = base.Validate(false);
-
-            return errors;
+            return base.Validate(false);
         }
 
         #region Parameter handling

@@ -89,9 +89,7 @@ namespace NorleZo.Fiscalisation.Storage.DebugInfoWriter
       // For example, base "/data" and client id g give "/data/g/debug", so each client gets its
       // own debug folder.
       string debugPath = Path.Combine(storageBasePath, clientId.ToString(), DEBUG_PATH);
-      IDebugInfoWriter debugWriter = new FileDebugInfoWriter(debugPath);
-
-      return debugWriter;
+      return new FileDebugInfoWriter(debugPath);
     }
 
     public IDebugInfoWriter CreateBlobWriter(Guid clientId, ICloudServer cloudServer)
@@ -108,9 +106,7 @@ namespace NorleZo.Fiscalisation.Storage.DebugInfoWriter
 
       // The container name is the Guid in its default lowercase hyphenated form followed by
       // "-debug".
-      IDebugInfoWriter debugWriter = new BlobDebugInfoWriter(cloudServer, $"{clientId}-{DEBUG_PATH}");
-
-      return debugWriter;
+      return new BlobDebugInfoWriter(cloudServer, $"{clientId}-{DEBUG_PATH}");
     }
 
     #region members

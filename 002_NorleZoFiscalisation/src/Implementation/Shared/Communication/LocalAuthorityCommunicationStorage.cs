@@ -828,9 +828,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
             }
 
             timestampFileNamePart = $"{timestampFileNamePart}_{identifier:D}{extension}";
-            string destinationFilePath = Path.Combine(parentFolder, timestampFileNamePart);
-
-            return destinationFilePath;
+            return Path.Combine(parentFolder, timestampFileNamePart);
         }
 
         private string? _ReturnZipEntryIfExists(string zipFilePath, Guid documentIdentifier)

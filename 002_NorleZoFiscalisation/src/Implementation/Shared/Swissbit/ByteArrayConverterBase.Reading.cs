@@ -31,9 +31,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit
             }
 
             // Convert to ulong
-            ulong convertedValue = BitConverter.ToUInt64(valueArray, 0);
-
-            return convertedValue;
+            return BitConverter.ToUInt64(valueArray, 0);
         }
         
         protected uint GetIntFromByteArray(int offset, bool isLittleEndian = true)
@@ -52,9 +50,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit
             }
 
             // Convert to uint
-            uint convertedValue = BitConverter.ToUInt32(valueArray, 0);
-
-            return convertedValue;
+            return BitConverter.ToUInt32(valueArray, 0);
         }
         
         protected ushort GetShortFromByteArray(int offset, bool isLittleEndian = true)
@@ -73,9 +69,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit
             }
 
             // Convert to ushort
-            ushort convertedValue = BitConverter.ToUInt16(valueArray, 0);
-
-            return convertedValue;
+            return BitConverter.ToUInt16(valueArray, 0);
         }
 
         protected byte[] GetBytesUntilZero(byte[] byteArray)
