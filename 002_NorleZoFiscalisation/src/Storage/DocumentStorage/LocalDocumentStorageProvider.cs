@@ -736,9 +736,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
         {
             // The age in days of the oldest archive date caps the days scanned, so a huge daysBack
             // never loops past what could exist.
-            var oldestClosingDate = Directory.GetFiles(_GetDocumentPath(), "*.zip")
-                .SelectMany(f => Path.GetFileNameWithoutExtension(f).Split('_'))
-                .Select(p => DateTime.TryParseExact(p, "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var d) ? d : DateTime.Now.Date)
+            var oldestClosingDate = Directory.GetFiles(_GetDocumentPath(), "*.zip").Select(f => _GetClosingDate(Path.GetFileName(f)))
                 .DefaultIfEmpty(DateTime.Now.Date).Min();
             var directoryDocuments = (DateTime.Now.Date - oldestClosingDate).Days;  //to prevent endless loop
             for (int daysLoop = 0; daysLoop <= Math.Min(daysBack, directoryDocuments); daysLoop++)
