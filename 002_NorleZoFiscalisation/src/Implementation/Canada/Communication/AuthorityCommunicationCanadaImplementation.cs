@@ -135,10 +135,11 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Communication
                     // Return codes ending in 0, 1 or 5 mean the transaction was not transmitted.
                     // The status keeps the document queued, so it is resent with the next
                     // Transaction-type request.
+                    var returnCode = error.CodRetour ?? "0";
                     if (
-                        (error.CodRetour ?? "0").EndsWith("0")
-                        || (error.CodRetour ?? "0").EndsWith("1")
-                        || (error.CodRetour ?? "0").EndsWith("5")
+                        returnCode.EndsWith("0")
+                        || returnCode.EndsWith("1")
+                        || returnCode.EndsWith("5")
                     )
                     {
                         // see QuebecDocumentation section "1.7.3 Transaction processing logic" for more details
