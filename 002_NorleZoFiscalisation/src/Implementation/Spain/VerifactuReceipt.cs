@@ -346,6 +346,14 @@ public class VerifactuReceipt
             out DateTime _);
     }
 
+    /// <summary>
+    /// Turns a checked yyyy-MM-dd date into the dd-MM-yyyy form the records carry.
+    /// </summary>
+    private static string ToRecordDate(string date)
+    {
+        return DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
+    }
+
 
     /// <summary>
     /// This is static: the suffix applies to every later record and query in the process.
@@ -542,7 +550,7 @@ public class VerifactuReceipt
             clavePaginacion = new IRCompliance.IDFacturaExpedidaBCType()
             {
                 IDEmisorFactura = client.CompanyTaxNumber, // required for every invoice
-                FechaExpedicionFactura = DateTime.ParseExact(lastCreateDate, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture),
+                FechaExpedicionFactura = ToRecordDate(lastCreateDate),
                 NumSerieFactura = lastNumSeries
             };
         }
@@ -596,8 +604,8 @@ public class VerifactuReceipt
                 {
                     Item = new IRCompliance.RangoFechaExpedicionType()
                     {
-                        Desde = DateTime.ParseExact(IssueDateStart, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture),
-                        Hasta = DateTime.ParseExact(issueDateEnd, "yyyy-MM-dd", CultureInfo.InvariantCulture).ToString("dd-MM-yyyy", CultureInfo.InvariantCulture)
+                        Desde = ToRecordDate(IssueDateStart),
+                        Hasta = ToRecordDate(issueDateEnd)
                     }
                 },
                 NumSerieFactura = invoiceNumber, // not enough documentation on this
