@@ -433,14 +433,14 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.DLLUsage
 
         private static bool IsWindows64Bit()
         {
-            return IsWindows() && (RuntimeInformation.OSArchitecture == Architecture.X64 ||
-                                   RuntimeInformation.OSArchitecture == Architecture.Arm64);
+            return IsWindows() && (RuntimeInformation.ProcessArchitecture == Architecture.X64 ||
+                                   RuntimeInformation.ProcessArchitecture == Architecture.Arm64);
         }
 
         private static bool IsWindows32Bit()
         {
-            return IsWindows() && (RuntimeInformation.OSArchitecture == Architecture.X86 ||
-                                   RuntimeInformation.OSArchitecture == Architecture.Arm);
+            return IsWindows() && (RuntimeInformation.ProcessArchitecture == Architecture.X86 ||
+                                   RuntimeInformation.ProcessArchitecture == Architecture.Arm);
         }
 
         public static WormError DataTransact(IntPtr context, byte[] inBuffer, out byte[] outBuffer, byte[] cbcMacDataBuffer = null)
@@ -460,8 +460,8 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.DLLUsage
             {
                 // 32-bit Windows is tested before 64-bit and Linux comes last. A Windows host
                 // always takes one of the Windows branches, so Linux is reached only on
-                // non-Windows systems. The choice goes by OS architecture: X86 and Arm map to the
-                // 32-bit library, X64 and Arm64 to the 64-bit one.
+                // non-Windows systems. The choice goes by process architecture: X86 and Arm map to
+                // the 32-bit library, X64 and Arm64 to the 64-bit one.
                 if (IsWindows32Bit())
                 {
                     result = worm_DataTransact_win32(
