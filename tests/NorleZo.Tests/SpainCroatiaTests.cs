@@ -132,6 +132,18 @@ public class SpainCroatiaTests : IClassFixture<SpainCroatiaStandIn>, IDisposable
     }
 
     [Fact]
+    public void Spain_Verifactu_records_built_in_one_batch_chain_to_each_other()
+    {
+        var module = NewVerifactu();
+        var first = _clients.Receipt(module, 12.10m, 1, 21);
+        var batch = VerifactuReceipt.FromDocument(new[] { first, _clients.Receipt(module, 5m, 2, 10) }, module.FiscalClient, null, out _);
+
+        var records = batch.RegistroFactura.Select(r => (global::Verifactu.RegistroFacturacionAltaType)r.Item).ToArray();
+        var previous = Assert.IsType<global::Verifactu.EncadenamientoFacturaAnteriorType>(records[1].Encadenamiento.Item);
+        Assert.Equal(("A-" + first.DocumentNumber, records[0].Huella), (previous.NumSerieFactura, previous.Huella));
+    }
+
+    [Fact]
     public void Spain_Verifactu_refusing_a_duplicate_record_fails_the_store()
     {
         var module = NewVerifactu();

@@ -138,8 +138,17 @@ public class VerifactuReceipt
             }
 
 
-            return _CreateBodyForOneDocument(document, now, isSimplifiedInvoice, false, null, lastRecord);
-        });
+            var record = _CreateBodyForOneDocument(document, now, isSimplifiedInvoice, false, null, lastRecord);
+            // The next document in the batch chains to the record just built, not to the one before the batch.
+            lastRecord = new ChainingTrailRecord()
+            {
+                BookDate = document.BookDate.DateTime,
+                DocumentNumber = document.DocumentNumber,
+                DocumentNumberSeries = document.DocumentNumberSeries,
+                Signature = ((IRCompliance.RegistroFacturacionAltaType)record.Item).Huella
+            };
+            return record;
+        }).ToArray();
     }
 
 
@@ -426,8 +435,8 @@ public class VerifactuReceipt
         // The header's issuer comes from the first document only. All documents in one call are
         // sent under that issuer.
         var cabecera = _createHeader(documents.First(), now);
-        // This is a lazy sequence. ToArray below and the QR selection each enumerate it and
-        // rebuild the records, always with the same now and lastRecord.
+        // The records are built once, each chained to the one before it; ToArray below and the QR
+        // selection read the same records.
         var registroFacturaArray = _CreateBody(documents, now, lastRecord);
 
 
