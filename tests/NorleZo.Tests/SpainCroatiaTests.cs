@@ -144,6 +144,22 @@ public class SpainCroatiaTests : IClassFixture<SpainCroatiaStandIn>, IDisposable
     }
 
     [Fact]
+    public void Spain_Verifactu_receipt_stored_under_a_danish_culture_is_accepted()
+    {
+        var module = NewVerifactu();
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("da-DK");
+        try
+        {
+            TestClients.Store(module, _clients.Receipt(module, 12.10m, 1, 21));
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
     public void Spain_Verifactu_refusing_a_duplicate_record_fails_the_store()
     {
         var module = NewVerifactu();

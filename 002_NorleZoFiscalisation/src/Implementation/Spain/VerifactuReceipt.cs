@@ -169,7 +169,7 @@ public class VerifactuReceipt
             ("ImporteTotal",
                 document.GetTotalGrossAmount().ToString("0.00", CultureInfo.InvariantCulture)),
             ("Huella", lastRecord == null ? "" : lastRecord.Signature),
-            ("FechaHoraHusoGenRegistro", now.ToString("yyyy-MM-ddTHH:mm:ssK")),
+            ("FechaHoraHusoGenRegistro", now.ToString("yyyy-MM-ddTHH:mm:ssK", CultureInfo.InvariantCulture)),
         };
 
         // The default marks the record as the first in the chain (S). It is replaced only when a
