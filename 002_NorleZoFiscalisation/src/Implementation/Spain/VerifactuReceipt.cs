@@ -316,8 +316,8 @@ public class VerifactuReceipt
             [
                 new IRCompliance.IDFacturaARType()
                 {
-                    // The corrected invoice is identified by its CreateDate, not its BookDate.
-                    FechaExpedicionFactura = documentToCorrect.CreateDate.ToString("dd-MM-yyyy"),
+                    // The corrected invoice is identified by its BookDate, the date its own record was issued under.
+                    FechaExpedicionFactura = documentToCorrect.BookDate.ToString("dd-MM-yyyy"),
                     IDEmisorFactura = documentToCorrect.FiscalClient.CompanyTaxNumber,
                     NumSerieFactura = GenerateNumSeriesFactura(documentToCorrect),
                 }
