@@ -331,7 +331,7 @@ public sealed class SwissbitHardware : TseBase, IDisposable
         var communication = _Communication();
         lock (communication.Lockobject)
         {
-            return communication.FirmwareUpdate(UniqueCashRegisterId, updateFile, targetVersion);
+            return communication.FirmwareUpdate(UniqueCashRegisterId, updateFile, targetVersion, _adminPin);
         }
     }
 

@@ -174,7 +174,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.Swissbit
         //
         // Summary:
         //     Updates firmware of the TSE.
-        bool FirmwareUpdate(string clientId, string updateFile, Version newVersion);
+        bool FirmwareUpdate(string clientId, string updateFile, Version newVersion, string adminPin = null);
 
         //
         // Summary:

@@ -546,7 +546,8 @@ public class SwissbitFileCommunication : ISwissbitCommunication
     /// <param name="clientId"></param>
     /// <param name="updateFile"></param>
     /// <param name="newVersion"></param>
-    public bool FirmwareUpdate(string clientId, string updateFile, Version newVersion)
+    /// <param name="adminPin">The configured admin PIN; without it the factory default is tried.</param>
+    public bool FirmwareUpdate(string clientId, string updateFile, Version newVersion, string adminPin = null)
     {
         if (string.IsNullOrEmpty(updateFile))
         {
@@ -592,7 +593,7 @@ public class SwissbitFileCommunication : ISwissbitCommunication
 
         _logger.LogDebug("Firmware update - login as admin");
         // Logging in counts a PIN attempt on the device.
-        var commandResponse = Command(new TseCmdLogin(1, "12345"));
+        var commandResponse = Command(new TseCmdLogin(1, adminPin ?? "12345"));
         if (commandResponse.CommandResponse == TseCommandStatusResponse.ExecutionSuccessful)
         {
             var fileLength = new FileInfo(updateFile).Length;
