@@ -53,7 +53,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model
         /// <param name="logTimeFormat">Current log time format: UTC or LOCAL. (required).</param>
         /// <param name="signatureAlgorithm">Current signature algorithm of the device. (required).</param>
         /// <param name="productTypeUsage">productTypeUsage (required).</param>
-        public InfoVendorResponse(object transactionSignaturesPerMonth = default(object), string productType = default(string), string creditClientId = default(string), int createdAt = default(int), int? deactivatedAt = default(int?), string certificationId = default(string), string publicKey = default(string), TseHealthState healthState = default(TseHealthState), int storageCapacity = default(int), int storageUsed = 0, TseInitializationState initializationState = default(TseInitializationState), int timeUntilNextSelfTest = default(int), int numStartedTransactions = 0, int maxStartedTransactions = default(int), int createdSignatures = 0, int numRegisteredClients = 0, int maxRegisteredClients = default(int), int certificateExpirationDate = default(int), int maxUpdateDelay = default(int), string softwareVersion = default(string), string certificateChain = default(string), string serialNumber = default(string), string logTimeFormat = default(string), string signatureAlgorithm = default(string), ProductTypeUsage productTypeUsage = default(ProductTypeUsage))
+        public InfoVendorResponse(object transactionSignaturesPerMonth = default(object), string productType = default(string), string creditClientId = default(string), long createdAt = default(long), long? deactivatedAt = default(long?), string certificationId = default(string), string publicKey = default(string), TseHealthState healthState = default(TseHealthState), int storageCapacity = default(int), int storageUsed = 0, TseInitializationState initializationState = default(TseInitializationState), int timeUntilNextSelfTest = default(int), int numStartedTransactions = 0, int maxStartedTransactions = default(int), int createdSignatures = 0, int numRegisteredClients = 0, int maxRegisteredClients = default(int), int certificateExpirationDate = default(int), int maxUpdateDelay = default(int), string softwareVersion = default(string), string certificateChain = default(string), string serialNumber = default(string), string logTimeFormat = default(string), string signatureAlgorithm = default(string), ProductTypeUsage productTypeUsage = default(ProductTypeUsage))
         {
             // to ensure "transactionSignaturesPerMonth" is required (not null)
             this.TransactionSignaturesPerMonth = transactionSignaturesPerMonth ?? throw new ArgumentNullException("transactionSignaturesPerMonth is a required property for InfoVendorResponse and cannot be null");
@@ -61,9 +61,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model
             this.ProductType = productType ?? throw new ArgumentNullException("productType is a required property for InfoVendorResponse and cannot be null");
             // to ensure "creditClientId" is required (not null)
             this.CreditClientId = creditClientId ?? throw new ArgumentNullException("creditClientId is a required property for InfoVendorResponse and cannot be null");
-            // CreatedAt is an int without a null check, so an omitted argument stores 0 rather
-            // than failing. A YYYYMMDDHHmmss value has fourteen digits, which is more than int can
-            // hold, so this field cannot carry the full documented format as it stands.
+            // CreatedAt is a long without a null check, so an omitted argument stores 0 rather
+            // than failing. A YYYYMMDDHHmmss value has fourteen digits, more than int can hold.
             this.CreatedAt = createdAt;
             // to ensure "deactivatedAt" is required (not null)
             this.DeactivatedAt = deactivatedAt ?? throw new ArgumentNullException("deactivatedAt is a required property for InfoVendorResponse and cannot be null");
@@ -134,14 +133,14 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model
         /// </summary>
         /// <value>Timestamp of the creation of the tse in format YYYYMMDDHHmmss.</value>
         [DataMember(Name = "createdAt", IsRequired = true, EmitDefaultValue = true)]
-        public int CreatedAt { get; set; }
+        public long CreatedAt { get; set; }
 
         /// <summary>
         /// Timestamp of when the tse has been deactivated in FMC in format YYYYMMDDHHmmss. Null if tse is active. 
         /// </summary>
         /// <value>Timestamp of when the tse has been deactivated in FMC in format YYYYMMDDHHmmss. Null if tse is active. </value>
         [DataMember(Name = "deactivatedAt", IsRequired = true, EmitDefaultValue = true)]
-        public int? DeactivatedAt { get; set; }
+        public long? DeactivatedAt { get; set; }
 
         /// <summary>
         /// Gets or Sets CertificationId
