@@ -127,6 +127,18 @@ public class GermanyTests : IDisposable
     }
 
     [Fact]
+    public void NullReceiptMarkedWithoutAStartedTransactionIsStored()
+    {
+        // -99 marks a document whose transaction is started while storing; a null receipt starts none.
+        var module = CreateModule(new TseConfiguration { TseDriver = TseDriver.TestTse });
+        var nullReceipt = module.GetStartDocument(DateTimeOffset.Now, _user);
+        nullReceipt.FiscalDocumentNumber = -99;
+        nullReceipt.FiscalDocumentRevision = -99;
+
+        Assert.Null(Record.Exception(() => module.StoreDocument(nullReceipt)));
+    }
+
+    [Fact]
     public void SwissbitCloudVendorInfoKeepsItsFourteenDigitCreationTimestamp()
     {
         const string json = "{\"transactionSignaturesPerMonth\":{},\"productType\":\"basic\",\"creditClientId\":\"c1\",\"createdAt\":20240131235959,"

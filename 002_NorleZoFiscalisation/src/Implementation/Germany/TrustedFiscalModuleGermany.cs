@@ -1474,7 +1474,16 @@ public sealed class TrustedFiscalModuleGermany
         {
             var createResponse = CreateDocument(document.DocumentType);
 
-            if (createResponse.FiscalisationDocumentNumber == -99)
+            // Null receipts and closings start no transaction (null). For other types null means the
+            // TSE replacement could not run, which returns null as the check above does.
+            if (createResponse == null)
+            {
+                if (!document.DocumentType.In(DocumentType.NullReceipt, DocumentType.EndOfDay))
+                {
+                    return null;
+                }
+            }
+            else if (createResponse.FiscalisationDocumentNumber == -99)
             {
                 // createResponse is then also used as fiscalResponse, so the sign function is
                 // skipped by the ??= below.
