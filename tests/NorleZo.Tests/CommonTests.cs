@@ -1,6 +1,7 @@
 using System.Security;
 using System.Security.Cryptography;
 using System.Text;
+using NorleZo.Common.Cryptography.X509Certificates;
 using NorleZo.Common.Licensing;
 using NorleZo.Common.Security;
 using Xunit;
@@ -52,6 +53,19 @@ public class CommonTests
 
         Assert.False(PasswordEncryption.IsEncryptedPasswordString("tse-pin-1234"));
         Assert.False(PasswordEncryption.IsEncryptedPasswordString(""));
+    }
+
+    [Fact]
+    public void CertificateSignedByAChainCertificateIsNoCa()
+    {
+        var (rootKey, terminalKey) = (X509CertificateGenerator.GenerateRsaKeyPair(1024), X509CertificateGenerator.GenerateRsaKeyPair(1024));
+        var (from, to) = (DateTime.UtcNow.AddDays(-1), DateTime.UtcNow.AddYears(1));
+        var root = X509CertificateGenerator.CreateCertificateEntry(rootKey.Public, rootKey.Private, "Root", "AT", "Wien", "Wien", "Org", from, to, "Root").Certificate;
+        var terminal = X509CertificateGenerator.CreateCertificateEntry(terminalKey.Public, rootKey.Private, "Terminal", "AT", "Wien", "Wien", "Org", from, to, "TerminalCert", root).Certificate;
+
+        Assert.True(root.GetBasicConstraints() >= 0);
+        Assert.Equal(-1, terminal.GetBasicConstraints());
+        Assert.False(terminal.GetKeyUsage()[5]); // keyCertSign
     }
 
     private static string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');

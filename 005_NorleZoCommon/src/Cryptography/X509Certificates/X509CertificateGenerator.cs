@@ -147,8 +147,9 @@ namespace NorleZo.Common.Cryptography.X509Certificates
 
 			#region Extensions
 
-			// Every generated certificate is marked critical CA=true, including leaves.
-			certificateGenerator.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(true));
+			// Only a self-signed certificate is marked critical CA=true; one signed by a chain
+			// certificate is an end-entity certificate.
+			certificateGenerator.AddExtension(X509Extensions.BasicConstraints, true, new BasicConstraints(chainCertificate == null));
 
 			KeyPurposeID[] usages = [
 					KeyPurposeID.IdKPServerAuth,
@@ -161,10 +162,11 @@ namespace NorleZo.Common.Cryptography.X509Certificates
 					KeyPurposeID.IdKPTimeStamping
 				];
 
-			// DigitalSignature(128) | KeyCertSign(4) | CrlSign(2) = 134.
+			// DigitalSignature(128) | KeyCertSign(4) | CrlSign(2) = 134; an end-entity certificate
+			// signs no certificates or CRLs and gets DigitalSignature only.
 			const int basicKeyUsage = KeyUsage.DigitalSignature | KeyUsage.KeyCertSign | KeyUsage.CrlSign; //134
 
-			certificateGenerator.AddExtension(X509Extensions.KeyUsage, true, new KeyUsage(basicKeyUsage));
+			certificateGenerator.AddExtension(X509Extensions.KeyUsage, true, new KeyUsage(chainCertificate == null ? basicKeyUsage : KeyUsage.DigitalSignature));
 			certificateGenerator.AddExtension(X509Extensions.ExtendedKeyUsage, false, new ExtendedKeyUsage(usages));
 
 			if (chainCertificate != null)
