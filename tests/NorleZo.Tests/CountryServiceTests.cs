@@ -208,6 +208,17 @@ public class PortugalServiceTests
         client.CompanyIdentification.Single(c => c.Type == IdentificationType.TaxNumber).Identification = "5019648431";
         Assert.Contains(TrustedFiscalModule.GetFiscalCountryProperties(FiscalCountry.Portugal).ValidateClient(client), e => e.ErrorText.Contains("exact 9 digits"));
     }
+
+    [Fact]
+    public void Portugal_wse_password_is_stored_encrypted()
+    {
+        var (clientId, configuration) = (Guid.NewGuid(), new ClientConfigurationPortugal { WsePassword = "wse-secret" });
+        configuration.Encrypt(clientId);
+        configuration.Encrypt(clientId);
+
+        Assert.True(PasswordEncryption.IsEncryptedPasswordString(configuration.WsePassword));
+        Assert.Equal("wse-secret", ConfigurationProviderBase.DecryptString(clientId, configuration.WsePassword));
+    }
 }
 
 /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using NorleZo.Common;
+using NorleZo.Common.Security;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Model.Document;
 
@@ -41,11 +42,15 @@ namespace NorleZo.Fiscalisation.Implementation.Portugal
 		public bool SupportOnlySafTExport { get; set; } = false;
 
 		/// <summary>
-		/// Encryption and cloud update do nothing for this configuration,
-		/// so WsePassword is kept exactly as it was set.
+		/// Encrypts WsePassword for storage; a value already encrypted is kept. Cloud update does
+		/// nothing for this configuration.
 		/// </summary>
 		public void Encrypt(Guid uniqueClientId)
 		{
+			if (!String.IsNullOrEmpty(WsePassword) && !PasswordEncryption.IsEncryptedPasswordString(WsePassword))
+			{
+				WsePassword = ConfigurationProviderBase.EncryptString(uniqueClientId, WsePassword);
+			}
 		}
 
 		public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
