@@ -1,4 +1,5 @@
 using NorleZo.Common;
+using NorleZo.Common.Security;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Greece;
@@ -214,6 +215,17 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
         Assert.Matches("^[0-9A-F]{40}$", response.InvoiceUid());
         Assert.False(string.IsNullOrEmpty(response.AuthenticationCode()));
         Assert.Equal("https://www.primer.gr/mydatasearch/" + response.InvoiceUid(), response.QrCode);
+    }
+
+    [Fact]
+    public void Greece_service_password_is_stored_encrypted_and_a_receipt_still_gets_its_MARK()
+    {
+        var module = NewGreece(MyDataProviderType.Primer);
+        var password = ((ClientConfigurationGreece)module.FiscalClient.FiscalModulImplementationConfiguration).Password;
+
+        Assert.True(PasswordEncryption.IsEncryptedPasswordString(password));
+        Assert.Equal("pw", ConfigurationProviderBase.DecryptString(module.FiscalClient.UniqueClientId, password));
+        Assert.Matches(@"^\d+$", TestClients.Store(module, _clients.Receipt(module, 12.40m, 1, 24)).Signature);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using NorleZo.Common;
+using NorleZo.Common.Security;
 using NorleZo.Fiscalisation.Configuration;
 
 namespace NorleZo.Fiscalisation.Implementation.Greece;
@@ -25,6 +26,10 @@ public class ClientConfigurationGreece : ConfigurationValidationBase, IFiscalImp
 
 	public void Encrypt(Guid uniqueClientId)
 	{
+		if (!String.IsNullOrEmpty(Password) && !PasswordEncryption.IsEncryptedPasswordString(Password))
+		{
+			Password = ConfigurationProviderBase.EncryptString(uniqueClientId, Password);
+		}
 	}
 
 	public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)

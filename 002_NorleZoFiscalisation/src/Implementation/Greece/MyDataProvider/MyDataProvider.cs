@@ -225,7 +225,7 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider
         protected virtual RestClient _GetRestClient(string baseUrl)
         {
             RestClient restClient = new RestClient(baseUrl);
-            restClient.Authenticator = new HttpBasicAuthenticator(this.ClientConfiguration.Username, this.ClientConfiguration.Password);
+            restClient.Authenticator = new HttpBasicAuthenticator(this.ClientConfiguration.Username, ConfigurationProviderBase.DecryptString(Client.UniqueClientId, this.ClientConfiguration.Password));
             // Camel case names and indented output apply to every request body this client sends.
             restClient.UseNewtonsoftJson(new JsonSerializerSettings() { ContractResolver = new DefaultContractResolver() { NamingStrategy = new CamelCaseNamingStrategy() }, Formatting = Formatting.Indented });
             return restClient;
