@@ -2,6 +2,7 @@ using Newtonsoft.Json.Linq;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Canada;
+using NorleZo.Fiscalisation.Implementation.Canada.Model;
 using NorleZo.Fiscalisation.Model;
 using NorleZo.Fiscalisation.Model.AuditLog;
 using NorleZo.Fiscalisation.Model.Document;
@@ -81,6 +82,17 @@ public class CanadaTests : IClassFixture<WebSrmCanadaStandIn>, IClassFixture<Fis
     {
         using var http = new HttpClient();
         return JObject.Parse(http.GetStringAsync(qrCode).GetAwaiter().GetResult());
+    }
+
+    [Fact]
+    public void Utc_indicator_marks_daylight_saving_by_the_book_date_not_the_server_zone()
+    {
+        var configuration = new ClientConfigurationCanada { LocationTimeZone = "-5:00" };
+        var summer = new Document { BookDate = new DateTimeOffset(2024, 7, 1, 12, 0, 0, TimeSpan.FromHours(-4)) };
+        var winter = new Document { BookDate = new DateTimeOffset(2024, 1, 15, 12, 0, 0, TimeSpan.FromHours(-5)) };
+
+        Assert.Equal("-05:00A", summer.ToUtcIndicator(configuration));
+        Assert.Equal("-05:00N", winter.ToUtcIndicator(configuration));
     }
 
     [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using NorleZo.Fiscalisation.Configuration;
@@ -103,9 +104,10 @@ namespace NorleZo.Fiscalisation.Implementation.Canada.Model
         public static string ToUtcIndicator(this Document document, ClientConfigurationCanada clientConfigurationCanada)
         {
             // Single-digit hour offsets are padded to two digits; "A" is appended when the book
-            // date falls in daylight saving time by this machine's local zone rule, otherwise "N".
+            // date's offset is ahead of the location's standard offset (daylight saving time at the
+            // location), otherwise "N".
             return clientConfigurationCanada.LocationTimeZone.Replace("-4:00", "-04:00").Replace("-5:00", "-05:00")
-                + (TimeZoneInfo.Local.IsDaylightSavingTime(document.BookDate.DateTime) ? "A" : "N");
+                + (document.BookDate.Offset > TimeSpan.Parse(clientConfigurationCanada.LocationTimeZone, CultureInfo.InvariantCulture) ? "A" : "N");
         }
 
         public static string ToQuebecDocumentType(this Document document)
