@@ -44,7 +44,7 @@ public class NorwaySaftTests : IDisposable
         var client = TestClients.Client(FiscalCountry.Norway, new ClientConfigurationNorway(), "NOK", null, "NO987654321MVA");
         client.CompanyIdentification = client.CompanyIdentification
             .Append(new CompanyIdentification { Type = CompanyIdentification.IdentificationType.BusinessIdenticationNumber, Identification = "987654321" })
-            .Append(new CompanyIdentification { Type = CompanyIdentification.IdentificationType.NL_OIN, Identification = "987654321" }).ToArray();
+            .Append(new CompanyIdentification { Type = CompanyIdentification.IdentificationType.OrganizationIdentificationNumber, Identification = "987654321" }).ToArray();
         client.CompanyAddress = address;
         client.StoreAddress = address;
         client.PlatformType = PlatformType.DotNET;

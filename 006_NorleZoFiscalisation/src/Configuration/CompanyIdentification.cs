@@ -43,7 +43,7 @@ namespace NorleZo.Fiscalisation.Configuration
             [System.Runtime.Serialization.EnumMember(Value = "[14] = ID")]
             ID, // used by Norway
             [System.Runtime.Serialization.EnumMember(Value = "[15] = NL_OIN")]
-            NL_OIN, // used by Norway
+            NL_OIN,
             [System.Runtime.Serialization.EnumMember(Value = "[16] = FID")]
             FID, // used by SAF-T (Saft)
             [System.Runtime.Serialization.EnumMember(Value = "[17] = Saftpt")]
@@ -51,7 +51,7 @@ namespace NorleZo.Fiscalisation.Configuration
             [System.Runtime.Serialization.EnumMember(Value = "[18] = CPR")]
             CPR, // used by Denmark (001 ManagementController_Denmark)
             [System.Runtime.Serialization.EnumMember(Value = "[19] = OrganizationIdentificationNumber")]
-            OrganizationIdentificationNumber, // used by Norway (001 ManagementController_Norway)
+            OrganizationIdentificationNumber, // used by Norway (001 ManagementController_Norway, SAF-T export)
         }
 
         public virtual IdentificationType Type { get; set; }

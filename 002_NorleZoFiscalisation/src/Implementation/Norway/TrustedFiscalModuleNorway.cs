@@ -420,7 +420,7 @@ namespace NorleZo.Fiscalisation.Implementation.Norway
 
         private string GetCompanyIdentificationString()
         {
-            return Client.CompanyIdentification?.FirstOrDefault(f => f.Type == CompanyIdentification.IdentificationType.NL_OIN)
+            return Client.CompanyIdentification?.FirstOrDefault(f => f.Type == CompanyIdentification.IdentificationType.OrganizationIdentificationNumber)
                 ?.Identification;
         }
 
