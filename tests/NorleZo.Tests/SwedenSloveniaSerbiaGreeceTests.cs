@@ -139,6 +139,19 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
     }
 
     [Fact]
+    public void Slovenia_invoice_without_a_payments_list_gets_its_EOR()
+    {
+        var module = NewSlovenia(_clients);
+        var invoice = _clients.Receipt(module, 12.20m, 1, 22);
+        invoice.DocumentType = DocumentType.Invoice;
+        invoice.Payments = null;
+
+        var response = TestClients.Store(module, invoice);
+
+        Assert.True(Guid.TryParse(response.Signature, out _), response.Signature);
+    }
+
+    [Fact]
     public void Slovenia_FURS_unreachable_fails_the_store()
     {
         using var clients = Unreachable();

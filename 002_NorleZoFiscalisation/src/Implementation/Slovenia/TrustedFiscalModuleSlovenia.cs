@@ -115,7 +115,7 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
         };
 
         // Tax hack for payments with different VAT than currently used
-        foreach (var taxPosition in document.Payments.Where(w => w.PaymentType == PaymentType.Deposit)
+        foreach (var taxPosition in (document.Payments ?? new List<DocumentPayment>()).Where(w => w.PaymentType == PaymentType.Deposit)
                      .OrderByDescending(o => o.VatPercent)
                      .Select(s => new TaxPosition
                      {
