@@ -152,6 +152,25 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
     }
 
     [Fact]
+    public void Slovenia_invoice_with_one_of_two_positions_referenced_gets_its_EOR()
+    {
+        var module = NewSlovenia(_clients);
+        var earlier = _clients.Receipt(module, 12.20m, 1, 22);
+        TestClients.Store(module, earlier);
+        var receipt = _clients.Receipt(module, 12.20m, 1, 22);
+        var referenced = _clients.Receipt(module, 12.20m, 1, 22).Positions[0];
+        referenced.PositionNumber = 1;
+        referenced.PositionReference = new DocumentPositionReference { ReferenceType = ReferenceType.Predecessor, DocumentType = DocumentType.Receipt, StoreNumber = "1",
+            TerminalNumber = "1", DocumentNumber = earlier.DocumentNumber, DocumentBookDate = earlier.BookDate, PositionNumber = 0 };
+        receipt.Positions.Add(referenced);
+        receipt.Payments[0].Amount = 24.40m;
+
+        var response = TestClients.Store(module, receipt);
+
+        Assert.True(Guid.TryParse(response.Signature, out _), response.Signature);
+    }
+
+    [Fact]
     public void Slovenia_FURS_unreachable_fails_the_store()
     {
         using var clients = Unreachable();

@@ -153,9 +153,9 @@ public sealed class TrustedFiscalModuleSlovenia : TrustedFiscalModuleAdriaBase<C
             }
             if (document.Positions.Any(a => a.PositionReference != null))
             {
-                // Every position is mapped here, so this line relies on each position in the
-                // document carrying a PositionReference whenever any one of them does.
-                request.Invoice.ReferenceInvoice.AddRange(document.Positions.Select(s => s.PositionReference.GetReferenceInvoice()));
+                // Only the positions that carry a PositionReference are mapped; positions without
+                // one add no reference invoice.
+                request.Invoice.ReferenceInvoice.AddRange(document.Positions.Where(w => w.PositionReference != null).Select(s => s.PositionReference.GetReferenceInvoice()));
             }
         }
         
