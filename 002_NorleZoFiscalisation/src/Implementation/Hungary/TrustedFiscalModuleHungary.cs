@@ -446,7 +446,7 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
         }
 
         /// <summary>
-        /// Hungarian method to enable USB mode.
+        /// Hungarian method to disable USB mode.
         /// </summary>
         public void DisableUsbMode()
         {
