@@ -121,8 +121,8 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider
         }
 
         /// <summary>
-        /// Response with no signature, tax positions, QR code or uid; used wherever nothing is
-        /// reported to the provider.
+        /// Response with the "," placeholder signature (as the other countries' empty responses)
+        /// and no tax positions, QR code or uid; used wherever nothing is reported to the provider.
         /// </summary>
         internal FiscalResponse _getFiscalResponse()
         {
