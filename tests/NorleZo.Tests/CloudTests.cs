@@ -464,6 +464,22 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
         Assert.Empty(containers.Blobs);
     }
 
+    [Fact]
+    public void FailedUploadOfAQueuedDocumentLeavesNoMetadataRow()
+    {
+        const string ns = "NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage.";
+        var assembly = typeof(NorleZo.Fiscalisation.Implementation.Shared.Communication.SharedCommuncation).Assembly;
+        var rows = (MetaDataRows)System.Reflection.DispatchProxy.Create(assembly.GetType(ns + "IAuthorityCommunicationStoreDataProvider")!, typeof(MetaDataRows));
+        var server = System.Reflection.DispatchProxy.Create<NorleZo.Cloud.AzureBlob.ICloudServer, BlobContainers>();
+        var storage = Activator.CreateInstance(assembly.GetType(ns + "CloudAuthorityCommunicationStorage")!, NullLogger.Instance, Guid.NewGuid(), rows, server)!;
+
+        var e = Assert.Throws<System.Reflection.TargetInvocationException>(() => storage.GetType().GetMethod("AddDocumentToQueue")!
+            .Invoke(storage, new object[] { Guid.NewGuid(), new NorleZo.Fiscalisation.Implementation.Shared.Communication.Model.AuthorityCommunicationTransferData("receipt") }));
+
+        Assert.IsType<NotSupportedException>(e.InnerException);
+        Assert.Empty(rows.Created);
+    }
+
     private static StringContent Json(object value) => new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
 }
 
@@ -480,4 +496,24 @@ public class BlobContainers : System.Reflection.DispatchProxy
         "DeleteBlob" => Blobs.Remove(args[1] + "|" + args[0]) ? null : null,
         _ => throw new NotSupportedException(method.Name)
     };
+}
+
+/// <summary>The metadata rows of the document store: queue dates are free, created rows are kept.</summary>
+public class MetaDataRows : System.Reflection.DispatchProxy
+{
+    public List<object> Created { get; } = new();
+
+    protected override object Invoke(System.Reflection.MethodInfo method, object[] args) => method.Name switch
+    {
+        "GetMetaData" => Created.FirstOrDefault(),
+        "IsUniqueQueueDate" => true,
+        "CreateMetaData" => Add(args[0]),
+        _ => throw new NotSupportedException(method.Name)
+    };
+
+    private object Add(object row)
+    {
+        Created.Add(row);
+        return row;
+    }
 }

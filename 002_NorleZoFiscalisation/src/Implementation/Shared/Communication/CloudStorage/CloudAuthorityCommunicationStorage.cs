@@ -81,11 +81,10 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication.CloudStorage
                 DocumentDate = documentDate,
                 TempBlobFileName = blobName,
             };
-            // The metadata row is written before the upload. If the upload fails, a row remains
-            // that points to a blob that does not exist.
-            _dataProvider.CreateMetaData(metaData);
-
+            // Upload comes first, so the row is written only once its blob exists.
             _cloudServer.UploadJsonObject(documentTransferData, blobName, _uniqueClientId.ToString());
+
+            _dataProvider.CreateMetaData(metaData);
         }
 
         public void AddJournalEntry(Guid? documentIdentifier, Guid? requestIdentifier, string content)
