@@ -123,6 +123,17 @@ public class FlinkTests : IClassFixture<FlinkPrinterStandIn>, IDisposable
         Assert.Contains("Connection refused", e.Message);
     }
 
+    [Fact]
+    public void Failed_non_fiscal_print_leaves_no_commands_for_the_next_receipt()
+    {
+        var flink = DispatchProxy.Create<IFlinkInterface, QueuedCommands>();
+        var adapter = new FlinkPrinterAdapter(flink, new FlinkPrinterAdapterConfiguration());
+        var document = new Document { Positions = new List<DocumentPositionBase> { new DocumentPositionItem { ItemCaption = "Coffee", Quantity = 0, GrossValue = 12m } } };
+
+        Assert.Throws<DivideByZeroException>(() => adapter.PrintNonFiscal(document));
+        Assert.Empty(((QueuedCommands)(object)flink).Queue);
+    }
+
     [Theory]
     [InlineData(FiscalCountry.Bulgaria, 20)]
     [InlineData(FiscalCountry.Romania, 21)]
@@ -134,5 +145,23 @@ public class FlinkTests : IClassFixture<FlinkPrinterStandIn>, IDisposable
         ((DocumentPositionItem)receipt.Positions[0]).QuantityUnit = new QuantityUnit("-");
 
         Assert.Contains(module.ValidateDocument(receipt), e => e.ToString().Contains("QuantityUnit '-' is not allowed."));
+    }
+}
+
+/// <summary>The Flink commands queued until sent or cleared.</summary>
+public class QueuedCommands : DispatchProxy
+{
+    public List<string> Queue { get; } = new();
+
+    protected override object Invoke(MethodInfo method, object[] args)
+    {
+        if (method.Name == nameof(IFlinkInterface.ClearCommands))
+        {
+            Queue.Clear();
+            return null;
+        }
+
+        Queue.Add(method.Name);
+        return method.ReturnType == typeof(string) ? string.Empty : null;
     }
 }

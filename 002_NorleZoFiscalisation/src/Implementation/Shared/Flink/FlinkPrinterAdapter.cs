@@ -112,47 +112,47 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
                 throw new ArgumentNullException(nameof(document));
             }
 
-            // Opens the receipt with empty header fields so that only plain text lines follow.
-            _flinkInterface.OpenOfficialReceipt(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
-
-            foreach (var position in document.Positions)
-            {
-                if (position is DocumentPositionItem documentItemPosition)
-                {
-                    string positionCaption = _buildItemCaption(documentItemPosition);
-
-                    _flinkInterface.PrintText(positionCaption);
-                    // Divides by Quantity, so an item with zero quantity throws
-                    // DivideByZeroException.
-                    _flinkInterface.PrintText($"  {documentItemPosition.Quantity:0} x {documentItemPosition.GrossValue / documentItemPosition.Quantity:C}        {documentItemPosition.GrossValue:C}");
-                }
-
-                if (position is DocumentPositionText documentTextPosition)
-                {
-                    _printTextPosition(documentTextPosition);
-                }
-
-                if (position.Type == DocumentPositionType.Booking)
-                {
-                    // This cast relies on every position of type Booking being a
-                    // DocumentPositionBooking.
-                    var documentBookingPosition = (DocumentPositionBooking)position;
-                    _flinkInterface.PrintText(documentBookingPosition.Caption);
-                    _flinkInterface.PrintText($"              {documentBookingPosition.GrossValue:C}");
-                }
-            }
-
-            // A null receipt has no amounts, so no total line is printed.
-            if (document.DocumentType != DocumentType.NullReceipt)
-            {
-                _flinkInterface.PrintText($"TOTAL         {document.GetTotalGrossAmount():C}");
-            }
-
-            // Nonfiscal receipt
-            _flinkInterface.TotalOrPayment(0, 0);
-
             try
             {
+                // Opens the receipt with empty header fields so that only plain text lines follow.
+                _flinkInterface.OpenOfficialReceipt(string.Empty, string.Empty, string.Empty, string.Empty, string.Empty);
+
+                foreach (var position in document.Positions)
+                {
+                    if (position is DocumentPositionItem documentItemPosition)
+                    {
+                        string positionCaption = _buildItemCaption(documentItemPosition);
+
+                        _flinkInterface.PrintText(positionCaption);
+                        // Divides by Quantity, so an item with zero quantity throws
+                        // DivideByZeroException.
+                        _flinkInterface.PrintText($"  {documentItemPosition.Quantity:0} x {documentItemPosition.GrossValue / documentItemPosition.Quantity:C}        {documentItemPosition.GrossValue:C}");
+                    }
+
+                    if (position is DocumentPositionText documentTextPosition)
+                    {
+                        _printTextPosition(documentTextPosition);
+                    }
+
+                    if (position.Type == DocumentPositionType.Booking)
+                    {
+                        // This cast relies on every position of type Booking being a
+                        // DocumentPositionBooking.
+                        var documentBookingPosition = (DocumentPositionBooking)position;
+                        _flinkInterface.PrintText(documentBookingPosition.Caption);
+                        _flinkInterface.PrintText($"              {documentBookingPosition.GrossValue:C}");
+                    }
+                }
+
+                // A null receipt has no amounts, so no total line is printed.
+                if (document.DocumentType != DocumentType.NullReceipt)
+                {
+                    _flinkInterface.PrintText($"TOTAL         {document.GetTotalGrossAmount():C}");
+                }
+
+                // Nonfiscal receipt
+                _flinkInterface.TotalOrPayment(0, 0);
+
                 return _sendAndGetResponse(document.DocumentGuid);
             }
             catch
