@@ -94,4 +94,54 @@ public class CoreTests : IDisposable
         var tax = new[] { item }.GetTaxPositions(true, AutomaticVatCalculation.NoCalculation, false).Single();
         Assert.Equal((12m, 2m), (tax.GrossAmount, tax.VatAmount));
     }
+
+    [Fact]
+    public void OlderRecordPushedAlongsideANewerOneIsRefusedInsteadOfAppendedAfterIt()
+    {
+        var trail = new GatedTrail();
+        var older = new GatedRecord { RecordDateTime = new DateTime(2024, 3, 5, 10, 0, 0), Gated = true };
+        var pushOlder = Task.Run(() => trail.Push(older));
+        older.Reached.Wait();
+
+        trail.Push(new GatedRecord { RecordDateTime = new DateTime(2024, 3, 5, 11, 0, 0) });
+        older.Release.Set();
+
+        Assert.Throws<System.ComponentModel.DataAnnotations.ValidationException>(() => pushOlder.GetAwaiter().GetResult());
+    }
+}
+
+/// <summary>A record whose push, when gated, waits while its data text is written until released.</summary>
+public class GatedRecord : NorleZo.Fiscalisation.Storage.StorageRecord
+{
+    private int _reads;
+
+    public bool Gated { get; init; }
+    public ManualResetEventSlim Reached { get; } = new();
+    public ManualResetEventSlim Release { get; } = new();
+
+    protected override string GetData()
+    {
+        if (Gated && ++_reads == 2)
+        {
+            Reached.Set();
+            Release.Wait();
+        }
+
+        return "data";
+    }
+
+    protected override void SetData(string data)
+    {
+    }
+}
+
+public class GatedTrail : NorleZo.Fiscalisation.Storage.DataStorage<GatedRecord>
+{
+    public GatedTrail() : base(new NorleZo.Fiscalisation.Storage.MemoryStreamProvider(), Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance)
+    {
+    }
+
+    public override bool AlgorithmMandatory => false;
+    public override bool SignatureMandatory => false;
+    public override bool UrlEncode => false;
 }

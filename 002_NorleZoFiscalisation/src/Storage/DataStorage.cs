@@ -91,11 +91,6 @@ namespace NorleZo.Fiscalisation.Storage
                 throw new MissingFieldException($"{nameof(StorageRecord.Algorithm)} must not be empty.");
             }
 
-            if (!ValidateRecord(record, out var exceptionMessage))
-            {
-                throw new ValidationException(exceptionMessage);
-            }
-
             var builder = new StringBuilder();
             // A fixed-width 17-digit timestamp, so comparing strings ordinally matches comparing
             // times. The fetch methods rely on exactly this width (8 characters for the date, 17
@@ -125,6 +120,13 @@ namespace NorleZo.Fiscalisation.Storage
 
             lock (_fileLock)
             {
+                // Checked under the write lock, so no other push can append between the check
+                // and the write.
+                if (!ValidateRecord(record, out var exceptionMessage))
+                {
+                    throw new ValidationException(exceptionMessage);
+                }
+
                 using (var writeStream = GetWriteStream())
                 {
                     writeStream.Seek(0, SeekOrigin.End); // sicherstellen dass wir am Ende der Datei schreiben
