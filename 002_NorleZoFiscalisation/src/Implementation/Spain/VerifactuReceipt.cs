@@ -124,7 +124,7 @@ public class VerifactuReceipt
     }
 
 
-    private static IEnumerable<IRCompliance.RegistroFacturaType> _CreateBody(IEnumerable<Model.Document.Document> documents,
+    private static IRCompliance.RegistroFacturaType[] _CreateBody(IEnumerable<Model.Document.Document> documents,
         DateTime now, ChainingTrailRecord? lastRecord)
     {
         return documents.Select(document =>
@@ -435,7 +435,7 @@ public class VerifactuReceipt
         // The header's issuer comes from the first document only. All documents in one call are
         // sent under that issuer.
         var cabecera = _createHeader(documents.First(), now);
-        // The records are built once, each chained to the one before it; ToArray below and the QR
+        // The records are built once, each chained to the one before it; the result and the QR
         // selection read the same records.
         var registroFacturaArray = _CreateBody(documents, now, lastRecord);
 
@@ -443,7 +443,7 @@ public class VerifactuReceipt
         var result = new IRCompliance.RegFactuSistemaFacturacion
         {
             Cabecera = cabecera,
-            RegistroFactura = registroFacturaArray.ToArray(),
+            RegistroFactura = registroFacturaArray,
         };
 
 
