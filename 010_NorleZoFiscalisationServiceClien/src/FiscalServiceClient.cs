@@ -572,7 +572,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             string response = DoRequest(
                 $"information/{countryCode}/getVatIdentification",
                 "GET", null,
-                new QueryParameter("vatPercent", vatPercent.ToString()),
+                new QueryParameter("vatPercent", vatPercent.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                 new QueryParameter("requestDate", requestDate));
 
             LastServiceResponseString = response;
@@ -654,7 +654,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
             string response = DoRequest(
                 $"information/client/{clientId}/getVatIdentification",
                 "GET", null,
-                new QueryParameter("vatPercent", vatPercent.ToString()),
+                new QueryParameter("vatPercent", vatPercent.ToString(System.Globalization.CultureInfo.InvariantCulture)),
                 new QueryParameter("requestDate", requestDate));
 
             LastServiceResponseString = response;

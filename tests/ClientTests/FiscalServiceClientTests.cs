@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Germany;
@@ -149,6 +151,21 @@ namespace NorleZo.ClientTests
             {
                 var expected = web.DownloadString(new Uri(_service.Url, "transactions/getQrCodeBase64?size=3&data=" + Uri.EscapeDataString(data)));
                 Assert.Equal(expected, _service.Client.GetQrCodeBase64(data));
+            }
+        }
+
+        [Fact]
+        public void AFractionalVatRateIsFoundUnderACultureWithADecimalComma()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(2, _service.Client.GetVatIdentification("SVN", 9.5m, DateTime.Today));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
             }
         }
 

@@ -460,10 +460,10 @@ namespace NorleZo.Fiscalisation.ServiceClient
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException("clientId");
 
-            // decimal.ToString uses the current culture, so for example 20.5 is sent as "20,5"
-            // under a culture whose decimal separator is a comma.
+            // The rate is written with the invariant culture, so 20.5 is sent as "20.5" under any
+            // culture.
             string resultString = DoRequest("information/client/" + clientId + "/getVatIdentification"
-                , "GET", null, new QueryParameter("vatPercent", vatPercent.ToString())
+                , "GET", null, new QueryParameter("vatPercent", vatPercent.ToString(System.Globalization.CultureInfo.InvariantCulture))
                 , new QueryParameter("requestDate", requestDate));
             LastServiceResponseString = resultString;
 
@@ -488,7 +488,7 @@ namespace NorleZo.Fiscalisation.ServiceClient
 
             // The country code becomes a path segment as given.
             string resultString = DoRequest("information/" + countryCode + "/getVatIdentification"
-                , "GET", null, new QueryParameter("vatPercent", vatPercent.ToString())
+                , "GET", null, new QueryParameter("vatPercent", vatPercent.ToString(System.Globalization.CultureInfo.InvariantCulture))
                 , new QueryParameter("requestDate", requestDate));
             LastServiceResponseString = resultString;
 
