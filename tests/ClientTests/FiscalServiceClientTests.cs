@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Threading;
+using NorleZo.Common;
 using NorleZo.Fiscalisation;
 using NorleZo.Fiscalisation.Configuration;
 using NorleZo.Fiscalisation.Implementation.Germany;
@@ -167,6 +168,19 @@ namespace NorleZo.ClientTests
             {
                 Thread.CurrentThread.CurrentCulture = culture;
             }
+        }
+
+        private sealed class QueryClient : GenericServiceClient
+        {
+            public QueryClient(string baseUrl) : base(baseUrl) { }
+            public string Get(string url, params QueryParameter[] parameter) => DoRequest(url, "GET", null, parameter);
+        }
+
+        [Fact]
+        public void QueryParametersAreAddedToAUrlThatHasAQuery()
+        {
+            var client = new QueryClient(_service.Url.ToString());
+            Assert.Equal(_service.Client.GetQrCodeBase64("abc", 4), client.Get("transactions/getQrCodeBase64?data=abc", new QueryParameter("size", "4")));
         }
 
         [Fact]

@@ -273,9 +273,9 @@ namespace NorleZo.Common
 
             string result = string.Join("&", parameters.ToArray());
 
-            // If the url already has a query, the result is returned without a "?" or "&" prefix.
+            // If the url already has a query, the result is appended with an "&" prefix.
             if (url.Contains("?"))
-                return result;
+                return "&" + result;
 
             return "?" + result;
         }
