@@ -1216,12 +1216,13 @@ namespace NorleZo.Fiscalisation.ServiceClient
         /// </summary> 
         public bool Austria_UnRegisterSecurityCertificate(Guid clientId, int reason, string certificateSerial = null)
         {
-            // The unregister request sends only the certificate serial in its query.
+            // The unregister request sends the reason and the certificate serial in its query.
             if (clientId == Guid.Empty)
                 throw new ArgumentNullException("clientId");
 
             string resultString = DoRequest("management/austria/" + clientId + "/fon/certificate",
                 "DELETE", null
+                , new QueryParameter("reason", reason.ToString())
                 , new QueryParameter("certificateSerial", certificateSerial));
             LastServiceResponseString = resultString;
             return JsonConvert.DeserializeObject<bool>(resultString);
