@@ -2145,9 +2145,9 @@ namespace NorleZo.Fiscalisation.ServiceClient
         /// </summary>
         public string GetQrCodeBase64(string data, int size = 3)
         {
-            // data is joined into the URL unescaped, so characters such as '&', '#' or '+' change
-            // what the service receives. Size 3 asks for 3 x 3 px modules.
-            string resultString = DoRequest("transactions/getQrCodeBase64?data=" + data
+            // data is escaped into the URL, so characters such as '&', '#' or '+' reach the service
+            // as given. Size 3 asks for 3 x 3 px modules.
+            string resultString = DoRequest("transactions/getQrCodeBase64?data=" + Uri.EscapeDataString(data)
                 + "&size=" + size, "GET", null);
             LastServiceResponseString = resultString;
             
