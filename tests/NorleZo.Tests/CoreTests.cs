@@ -96,6 +96,15 @@ public class CoreTests : IDisposable
     }
 
     [Fact]
+    public void ReceiptIdIsNotHandedOutWhenItsCounterCannotBeWritten()
+    {
+        var counterFile = Path.Combine(_clients.Folder, _client.UniqueClientId.ToString(), "Receipt.id");
+        using var locked = new FileStream(counterFile, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
+
+        Assert.Null(_module.FiscalStorageProvider.UniqueReceiptIdProvider.GetNextUniqueReceiptIdFromLastId("AB", 5, out _));
+    }
+
+    [Fact]
     public void OlderRecordPushedAlongsideANewerOneIsRefusedInsteadOfAppendedAfterIt()
     {
         var trail = new GatedTrail();

@@ -47,6 +47,7 @@ namespace NorleZo.Fiscalisation.Storage.UniqueReceiptIdStorage
             {
                 // Errors are logged and swallowed; callers get null and must check for it.
                 _logger?.LogError(ex, "Error while generating receipt id.");
+                receiptIdStringRaw = receiptIdBase62 = null;
             }
 
             return receiptIdStringRaw;
