@@ -105,6 +105,23 @@ public class CoreTests : IDisposable
     }
 
     [Fact]
+    public void LocalStorageWithoutABasePathUsesTheStandardLocalStore()
+    {
+        var clientId = Guid.NewGuid();
+        var clientFolder = Path.Combine(TrustedFiscalModule.GetStaticStandardLocalStorePath(), clientId.ToString());
+        try
+        {
+            _ = new NorleZo.Fiscalisation.Storage.LocalFiscalDataStorageProvider(Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance, clientId,
+                new NorleZo.Fiscalisation.Implementation.Monitoring.LocalMonitoringClient(_clients.CloudService));
+            Assert.True(Directory.Exists(Path.Combine(clientFolder, "documents")));
+        }
+        finally
+        {
+            if (Directory.Exists(clientFolder)) Directory.Delete(clientFolder, true);
+        }
+    }
+
+    [Fact]
     public void OlderRecordPushedAlongsideANewerOneIsRefusedInsteadOfAppendedAfterIt()
     {
         var trail = new GatedTrail();

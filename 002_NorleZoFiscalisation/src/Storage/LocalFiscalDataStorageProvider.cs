@@ -13,13 +13,14 @@ namespace NorleZo.Fiscalisation.Storage
     {
         /// <summary>
         /// Certificates go to "&lt;base&gt;/&lt;clientId&gt;/certificates"; documents and receipt
-        /// ids use the same base path.
+        /// ids use the same base path. An empty base path means the standard local store.
         /// </summary>
         public LocalFiscalDataStorageProvider(ILogger logger, Guid clientId,
             IMonitoringClient monitoringClient, string storageBasePath = "")
             : base(new CertificateFileSystemStore(
                 GetCertificatesPath(storageBasePath, clientId), clientId), monitoringClient)
         {
+            storageBasePath = string.IsNullOrEmpty(storageBasePath) ? TrustedFiscalModule.GetStaticStandardLocalStorePath() : storageBasePath;
             StorageBasePath = storageBasePath;
             DocumentStorageProvider = new LocalDocumentStorageProvider(logger, clientId, storageBasePath);
             UniqueReceiptIdProvider = new LocalUniqueReceiptIdProvider(logger, clientId, storageBasePath);
@@ -29,7 +30,7 @@ namespace NorleZo.Fiscalisation.Storage
 
         private static string GetCertificatesPath(string storageBasePath, Guid clientId)
         {
-            string path = Path.Combine(storageBasePath, clientId.ToString());
+            string path = Path.Combine(string.IsNullOrEmpty(storageBasePath) ? TrustedFiscalModule.GetStaticStandardLocalStorePath() : storageBasePath, clientId.ToString());
             path = Path.Combine(path, "certificates");
             return path;
         }
