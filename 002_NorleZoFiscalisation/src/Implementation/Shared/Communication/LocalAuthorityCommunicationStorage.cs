@@ -527,9 +527,9 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
         }
 
         /// <summary>
-        /// Throws when the cloud service is not initialized, so every write method that calls this
-        /// fails after its local file has been written. A missing key or secret only logs a
-        /// warning. The null-forgiving arguments below then pass null values on to AddNewFile.
+        /// When the cloud service is not initialized, only a warning is logged and nothing is
+        /// uploaded, so the local file written by the caller stands. A missing key or secret only
+        /// logs a warning. The null-forgiving arguments below then pass null values on to AddNewFile.
         /// </summary>
         internal void UploadFileToCloud(string filePath, bool journalDocumentIsInQueue = false)
         {
@@ -588,7 +588,7 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Communication
             }
             else
             {
-                throw new InvalidOperationException("Cloud service is not initialized. Cloud upload cannot be performed.");
+                _logger?.LogWarning("Cloud service is not initialized. Cloud upload cannot be performed.");
             }
         }
 
