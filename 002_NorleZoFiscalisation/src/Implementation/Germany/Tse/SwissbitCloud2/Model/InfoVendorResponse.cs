@@ -53,7 +53,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model
         /// <param name="logTimeFormat">Current log time format: UTC or LOCAL. (required).</param>
         /// <param name="signatureAlgorithm">Current signature algorithm of the device. (required).</param>
         /// <param name="productTypeUsage">productTypeUsage (required).</param>
-        public InfoVendorResponse(object transactionSignaturesPerMonth = default(object), string productType = default(string), string creditClientId = default(string), long createdAt = default(long), long? deactivatedAt = default(long?), string certificationId = default(string), string publicKey = default(string), TseHealthState healthState = default(TseHealthState), int storageCapacity = default(int), int storageUsed = 0, TseInitializationState initializationState = default(TseInitializationState), int timeUntilNextSelfTest = default(int), int numStartedTransactions = 0, int maxStartedTransactions = default(int), int createdSignatures = 0, int numRegisteredClients = 0, int maxRegisteredClients = default(int), int certificateExpirationDate = default(int), int maxUpdateDelay = default(int), string softwareVersion = default(string), string certificateChain = default(string), string serialNumber = default(string), string logTimeFormat = default(string), string signatureAlgorithm = default(string), ProductTypeUsage productTypeUsage = default(ProductTypeUsage))
+        public InfoVendorResponse(object transactionSignaturesPerMonth = default(object), string productType = default(string), string creditClientId = default(string), long createdAt = default(long), long? deactivatedAt = default(long?), string certificationId = default(string), string publicKey = default(string), TseHealthState healthState = default(TseHealthState), int storageCapacity = default(int), int storageUsed = 0, TseInitializationState initializationState = default(TseInitializationState), int timeUntilNextSelfTest = default(int), int numStartedTransactions = 0, int maxStartedTransactions = default(int), int createdSignatures = 0, int numRegisteredClients = 0, int maxRegisteredClients = default(int), int certificateExpirationDate = default(int), int? maxUpdateDelay = default(int?), string softwareVersion = default(string), string certificateChain = default(string), string serialNumber = default(string), string logTimeFormat = default(string), string signatureAlgorithm = default(string), ProductTypeUsage productTypeUsage = default(ProductTypeUsage))
         {
             // to ensure "transactionSignaturesPerMonth" is required (not null)
             this.TransactionSignaturesPerMonth = transactionSignaturesPerMonth ?? throw new ArgumentNullException("transactionSignaturesPerMonth is a required property for InfoVendorResponse and cannot be null");
@@ -92,8 +92,8 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model
             this.NumRegisteredClients = numRegisteredClients;
             this.MaxRegisteredClients = maxRegisteredClients;
             this.CertificateExpirationDate = certificateExpirationDate;
-            // MaxUpdateDelay is a plain int, so an absent value in the not-test-mode case is
-            // stored as 0, and 0 here cannot be told apart from zero seconds remaining.
+            // MaxUpdateDelay is nullable, so the null sent outside test mode stays null and is not
+            // mistaken for zero seconds remaining.
             this.MaxUpdateDelay = maxUpdateDelay;
             // to ensure "softwareVersion" is required (not null)
             this.SoftwareVersion = softwareVersion ?? throw new ArgumentNullException("softwareVersion is a required property for InfoVendorResponse and cannot be null");
@@ -221,7 +221,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model
         /// </summary>
         /// <value>Remaining seconds until emergency mode starts or null if not in test mode. Depends on the configured max update delay of the group.</value>
         [DataMember(Name = "maxUpdateDelay", IsRequired = true, EmitDefaultValue = true)]
-        public int MaxUpdateDelay { get; set; }
+        public int? MaxUpdateDelay { get; set; }
 
         /// <summary>
         /// Current software version of the secure element.
