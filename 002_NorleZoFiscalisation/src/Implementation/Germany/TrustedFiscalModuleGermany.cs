@@ -2048,15 +2048,15 @@ public sealed class TrustedFiscalModuleGermany
         // run after the certificate check, which would otherwise overwrite it.
         var forceReplace = _DetermineIfIsForceReplace();
 
-        //Force replace should be resettet once the flag is changed - next replacement may be desired
-        //(Otherwise the force replace should be on all documents until we change the flag)
-        ClientConfiguration.ShouldForceReplaceTse = false;
-
         if (forceReplace && previousEodStatus)
         {
             _LogTseEvent(LogLevels.Warning, LogTypes.TseReplacementPostponed, "EoD is needed to proceed with Tse replace");
             return true;
         }
+
+        //Force replace should be resettet once the flag is changed - next replacement may be desired
+        //(Otherwise the force replace should be on all documents until we change the flag)
+        ClientConfiguration.ShouldForceReplaceTse = false;
 
         //If our replacementState probes to be None - there also is no need to explicitely set
         //ReplaceTseAfterClosing to false. This will ensure, that we always are in a state not to replace
