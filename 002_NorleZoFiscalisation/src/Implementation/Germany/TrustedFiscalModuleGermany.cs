@@ -2878,9 +2878,9 @@ public sealed class TrustedFiscalModuleGermany
             this._LogTseEvent(LogLevels.Warning, LogTypes.WarningMessage, $"{openTansactionsToBeCancelled.Count} open transaction exists for {ClientConfiguration.PrimaryTse.TseDriver}");
         }
 
-        // CertificateExpirationDate is read with .Value, so a device without an expiry date throws
-        // here once open transactions exist.
-        var numberOfDaysUntilTseDeactivation = (int)(this._tse.CertificateExpirationDate.Value - DateTimeOffset.Now).TotalDays;
+        // A device without an expiry date gives null days, so its deactivation is not known to be
+        // more than a week away and the replacement is not postponed.
+        var numberOfDaysUntilTseDeactivation = (int?)(this._tse.CertificateExpirationDate - DateTimeOffset.Now)?.TotalDays;
 
         // TSE deactivation is more than a week away
         if (numberOfDaysUntilTseDeactivation > 7 && _tseReplacementRequired == TseReplacementState.PendingReplacement)
