@@ -466,9 +466,9 @@ namespace NorleZo.Cloud.AzureBlob
 
             var containerClient = this._GetContainerClient(containerName);
 
-            // Unlike the file overloads, no fallback name exists here; a null blob name goes
-            // straight to the client.
-            BlobClient blobClient = containerClient.GetBlobClient(blobName);
+            // Like the file overloads, an empty blob name falls back to the file name of a file
+            // stream.
+            BlobClient blobClient = containerClient.GetBlobClient(string.IsNullOrEmpty(blobName) ? Path.GetFileName((stream as FileStream)?.Name) : blobName);
 
             await blobClient.UploadAsync(stream, overWrite);
 

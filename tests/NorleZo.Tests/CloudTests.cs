@@ -480,6 +480,24 @@ public class CloudTests : IClassFixture<FiscalCloudStandIn>, IClassFixture<Signa
         Assert.Empty(rows.Created);
     }
 
+    [Fact]
+    public async Task StreamUploadWithoutBlobNameTakesTheFileName()
+    {
+        var requests = new List<string>();
+        var key = new Azure.Storage.StorageSharedKeyCredential("acct", Convert.ToBase64String(new byte[32]));
+        var options = new Azure.Storage.Blobs.BlobClientOptions { Transport = new Azure.Core.Pipeline.HttpClientTransport(new BlobRequests(requests)) };
+        var client = new NorleZo.Cloud.AzureBlob.AzureStorageClient(new Azure.Storage.Blobs.BlobServiceClient(new Uri("http://127.0.0.1/acct"), key, options), key);
+        var server = new NorleZo.Cloud.AzureBlob.AzureServer(NullLogger.Instance, client, new NorleZo.Cloud.AzureBlob.Server.BlobConfiguration { DefaultContainerName = "cont" });
+        var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".raw");
+        File.WriteAllText(path, "receipt");
+
+        using (var stream = File.OpenRead(path))
+            await server.UploadAsync(stream);
+
+        File.Delete(path);
+        Assert.Contains("PUT /acct/cont/" + Path.GetFileName(path), requests);
+    }
+
     private static StringContent Json(object value) => new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json");
 }
 
@@ -515,5 +533,17 @@ public class MetaDataRows : System.Reflection.DispatchProxy
     {
         Created.Add(row);
         return row;
+    }
+}
+
+/// <summary>The blob service's side of the requests: each is noted as "METHOD path" and answered as done.</summary>
+public class BlobRequests(List<string> requests) : HttpMessageHandler
+{
+    protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken) => Task.FromResult(Send(request, cancellationToken));
+
+    protected override HttpResponseMessage Send(HttpRequestMessage request, CancellationToken cancellationToken)
+    {
+        requests.Add(request.Method + " " + request.RequestUri!.AbsolutePath);
+        return new HttpResponseMessage(request.Method == HttpMethod.Put ? HttpStatusCode.Created : HttpStatusCode.OK) { Content = new ByteArrayContent(Array.Empty<byte>()) };
     }
 }
