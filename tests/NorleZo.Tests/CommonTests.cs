@@ -68,5 +68,15 @@ public class CommonTests
         Assert.False(terminal.GetKeyUsage()[5]); // keyCertSign
     }
 
+    [Fact]
+    public void WormStatusReportsMoreThan4GiBOfRemainingSpace()
+    {
+        var info = new byte[512];
+        info[20] = 0x01; // WormSize 0x01000000 blocks (8 GiB), none used
+        var status = new NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.Status.WormStatus(info);
+
+        Assert.Equal(8UL * 1024 * 1024 * 1024, status.RemainingSpaceInBytes);
+    }
+
     private static string B64(string s) => Convert.ToBase64String(Encoding.UTF8.GetBytes(s)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
 }

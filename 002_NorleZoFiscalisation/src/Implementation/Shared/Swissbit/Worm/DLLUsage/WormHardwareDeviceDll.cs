@@ -63,9 +63,9 @@ public class WormHardwareDeviceDll : WormStatus, IWormHardware, IWormStatus
         return (int)(WormSize - CurrentSize);
     }
 
-    public int GetRemainingSpace()
+    public long GetRemainingSpace()
     {
-        return (int)Math.Min((long)GetRemainingBlocks() * DataBlockSize, int.MaxValue);
+        return (long)GetRemainingBlocks() * DataBlockSize;
     }
 
     public string GetVersion()

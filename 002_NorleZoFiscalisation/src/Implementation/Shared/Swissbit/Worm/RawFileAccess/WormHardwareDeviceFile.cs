@@ -155,11 +155,11 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.RawFileAcces
         /// <summary>
         /// Returns the remaining WORM space in bytes (512 bytes per block).
         /// </summary>
-        public int GetRemainingSpace()
+        public long GetRemainingSpace()
         {
             int blocks = this.GetRemainingBlocks();
-            // Computed in long and capped at int.MaxValue when more than 4194303 blocks remain.
-            return (int)Math.Min((long)blocks * DataBlockSize, int.MaxValue);
+            // Computed in long, so more than 4194303 remaining blocks do not overflow.
+            return (long)blocks * DataBlockSize;
         }
 
         public string GetVersion()

@@ -168,10 +168,10 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Swissbit.Worm.Status
         /// <summary>
         /// Calculates the remaining space in bytes (512 bytes per block).
         /// </summary>
-        public uint RemainingSpaceInBytes
+        public ulong RemainingSpaceInBytes
         {
-            // Also unsigned; more than 8388607 remaining blocks overflow 32 bits and wrap.
-            get { return RemainingBlocks * DataBlockSize; }
+            // Computed in 64 bits, so every 32-bit block count fits.
+            get { return (ulong)RemainingBlocks * DataBlockSize; }
         }
 
         /// <summary>
