@@ -12,7 +12,7 @@ namespace Microsoft.CodeAnalysis
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     [EditorBrowsable(EditorBrowsableState.Never)]
     [Browsable(false)]
-    internal sealed class EmbeddedAttribute : Attribute
+    internal sealed partial class EmbeddedAttribute : Attribute
     {
     }
 
@@ -31,6 +31,8 @@ namespace System.Runtime.CompilerServices
     [Microsoft.CodeAnalysis.Embedded()]
     internal sealed partial class NullableAttribute : Attribute
     {
+        public readonly byte[] NullableFlags;
+
         /// <summary>
         /// A single byte states the nullability for the whole annotated type.
         /// </summary>
@@ -57,6 +59,8 @@ namespace System.Runtime.CompilerServices
     [Microsoft.CodeAnalysis.Embedded()]
     internal sealed partial class NullableContextAttribute : Attribute
     {
+        public readonly byte Flag;
+
         /// <summary>
         /// Sets the default nullability for members inside the annotated scope.
         /// </summary>

@@ -3,7 +3,7 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Marks types that are built into this assembly for local use.
     /// </summary>
-    internal sealed class EmbeddedAttribute : System.Attribute
+    internal sealed partial class EmbeddedAttribute : System.Attribute
     {
         public EmbeddedAttribute() { }
     }

@@ -3,5 +3,5 @@ namespace Microsoft.CodeAnalysis
     /// <summary>
     /// Indicated that referenced PE is embedded in the current assembly.
     /// </summary>
-    internal sealed class EmbeddedAttribute : System.Attribute { }
+    internal sealed partial class EmbeddedAttribute : System.Attribute { }
 }
