@@ -190,6 +190,14 @@ public class ServiceTests
     }
 
     [Fact]
+    public void InvertedCashPaymentStaysCash()
+    {
+        var reversal = new Payment { Amount = 20m, IsCash = true, PaymentType = PaymentType.Cash, CurrencyIsoCode = "EUR", UniqueReadablePaymentIdentifier = "CASH" }.Invert();
+        Assert.Equal(-20m, reversal.Amount);
+        Assert.True(reversal.IsCash);
+    }
+
+    [Fact]
     public async Task InformationTellsVersionCountryVatAndStatus()
     {
         var clientId = await _host.CreateClient();

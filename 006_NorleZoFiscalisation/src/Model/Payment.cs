@@ -74,7 +74,7 @@ namespace NorleZo.Fiscalisation.Model
 
     /// <summary>
     /// Builds the reversal: Amount and ForeignAmount change sign, while the exchange rate, tax
-    /// value and VAT percent keep their sign. IsCash is not copied and stays false.
+    /// value and VAT percent keep their sign; IsCash is copied.
     /// </summary>
     public Payment Invert()
     {
@@ -85,6 +85,7 @@ namespace NorleZo.Fiscalisation.Model
         UniqueReadablePaymentIdentifier = this.UniqueReadablePaymentIdentifier,
         ForeignAmount = -this.ForeignAmount,
         ForeignAmountExchangeRate = this.ForeignAmountExchangeRate,
+        IsCash = this.IsCash,
         PaymentType = this.PaymentType,
         VatIdentification = this.VatIdentification,
         TaxValue = this.TaxValue,
