@@ -198,6 +198,19 @@ public class ServiceTests
     }
 
     [Fact]
+    public async Task TaxPositionOffByOneCentIsStoredAndOffByOneEuroIsRefused()
+    {
+        var clientId = await _host.CreateClient();
+        var receipt = ServiceHost.NewReceipt(clientId);
+        receipt.TaxPositions = new List<DocumentTaxPosition> { new DocumentTaxPosition { VatIdentification = 0, GrossAmount = 3.51m, NetAmount = 3.5m } };
+        await _host.Get<FiscalResponse>(HttpMethod.Post, "transactions/storeDocument", receipt);
+
+        receipt = ServiceHost.NewReceipt(clientId);
+        receipt.TaxPositions = new List<DocumentTaxPosition> { new DocumentTaxPosition { VatIdentification = 0, GrossAmount = 4.5m, NetAmount = 3.5m } };
+        Assert.Equal(HttpStatusCode.UnprocessableEntity, (await _host.Send(HttpMethod.Post, "transactions/storeDocument", receipt)).StatusCode);
+    }
+
+    [Fact]
     public async Task InformationTellsVersionCountryVatAndStatus()
     {
         var clientId = await _host.CreateClient();

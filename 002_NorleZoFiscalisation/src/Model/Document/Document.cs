@@ -659,25 +659,25 @@ namespace NorleZo.Fiscalisation.Model.Document
                     {
                         if (setPosition.GrossAmount != calculatedPosition.GrossAmount)
                         {
-                            // Deviations strictly below 0.05 are logged as Error and larger ones
+                            // Deviations of 0.05 or more are logged as Error and smaller ones
                             // as Conformity. Example: a set gross of 10.00 against a calculated
-                            // 10.03 differs by 0.03 and is an Error; a difference of exactly 0.05
-                            // is a Conformity entry.
-                            if (Math.Abs(setPosition.GrossAmount - calculatedPosition.GrossAmount) < 0.05m)
+                            // 10.03 differs by 0.03 and is a Conformity entry; a difference of
+                            // exactly 0.05 is an Error.
+                            if (Math.Abs(setPosition.GrossAmount - calculatedPosition.GrossAmount) >= 0.05m)
                                 errorCollection.Add(new DocumentValidationError(ErrorLevel.Error, this.DocumentLevel, $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(DocumentTaxPosition.GrossAmount)}: {setPosition.GrossAmount - calculatedPosition.GrossAmount}.", ""));
                             else
                                 errorCollection.Add(new DocumentValidationError(ErrorLevel.Conformity, this.DocumentLevel, $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(DocumentTaxPosition.GrossAmount)}: {setPosition.GrossAmount - calculatedPosition.GrossAmount}.", ""));
                         }
                         if (setPosition.NetAmount != calculatedPosition.NetAmount)
                         {
-                            if (Math.Abs(setPosition.NetAmount - calculatedPosition.NetAmount) < 0.05m)
+                            if (Math.Abs(setPosition.NetAmount - calculatedPosition.NetAmount) >= 0.05m)
                                 errorCollection.Add(new DocumentValidationError(ErrorLevel.Error, this.DocumentLevel, $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(DocumentTaxPosition.NetAmount)}: {setPosition.NetAmount - calculatedPosition.NetAmount}.", ""));
                             else
                                 errorCollection.Add(new DocumentValidationError(ErrorLevel.Conformity, this.DocumentLevel, $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(DocumentTaxPosition.NetAmount)}: {setPosition.NetAmount - calculatedPosition.NetAmount}.", ""));
                         }
                         if (setPosition.VatAmount != calculatedPosition.VatAmount)
                         {
-                            if (Math.Abs(setPosition.VatAmount - calculatedPosition.VatAmount) < 0.05m)
+                            if (Math.Abs(setPosition.VatAmount - calculatedPosition.VatAmount) >= 0.05m)
                                 errorCollection.Add(new DocumentValidationError(ErrorLevel.Error, this.DocumentLevel, $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(DocumentTaxPosition.VatAmount)}: {setPosition.VatAmount - calculatedPosition.VatAmount}.", ""));
                             else
                                 errorCollection.Add(new DocumentValidationError(ErrorLevel.Conformity, this.DocumentLevel, $"Tax position with vat identification {calculatedPosition.VatIdentification} difference at {nameof(DocumentTaxPosition.VatAmount)}: {setPosition.VatAmount - calculatedPosition.VatAmount}.", ""));

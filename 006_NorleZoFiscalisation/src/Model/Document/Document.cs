@@ -1184,10 +1184,10 @@ namespace NorleZo.Fiscalisation.Model.Document
                     if (AutomaticVatCalculation != AutomaticVatCalculation.GrossValueCalculation
                         && position.GrossAmount != calculatedPosition.GrossAmount)
                     {
-                        // The severity looks inverted. A difference under 0.05 (for example 0.01)
-                        // is an Error, and a larger one (for example 0.10) is only a Warning. The
-                        // same pattern repeats for net, VAT and VatAmount2.
-                        if (Math.Abs(position.GrossAmount - calculatedPosition.GrossAmount) < 0.05m)
+                        // A difference of 0.05 or more (for example 0.10) is an Error, and a
+                        // smaller one (for example 0.01, a rounding difference) is only a Warning.
+                        // The same pattern repeats for net, VAT and VatAmount2.
+                        if (Math.Abs(position.GrossAmount - calculatedPosition.GrossAmount) >= 0.05m)
                         {
                             errorList.Add(
                                 new DocumentValidationError(
@@ -1210,7 +1210,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                     if (AutomaticVatCalculation != AutomaticVatCalculation.NetValueCalculation
                         && position.NetAmount != calculatedPosition.NetAmount)
                     {
-                        if (Math.Abs(position.NetAmount - calculatedPosition.NetAmount) < 0.05m)
+                        if (Math.Abs(position.NetAmount - calculatedPosition.NetAmount) >= 0.05m)
                         {
                             errorList.Add(
                                 new DocumentValidationError(
@@ -1234,7 +1234,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                     {
                         if (position.VatAmount != calculatedPosition.VatAmount)
                         {
-                            if (Math.Abs(position.VatAmount - calculatedPosition.VatAmount) < 0.05m)
+                            if (Math.Abs(position.VatAmount - calculatedPosition.VatAmount) >= 0.05m)
                             {
                                 errorList.Add(
                                     new DocumentValidationError(
@@ -1258,7 +1258,7 @@ namespace NorleZo.Fiscalisation.Model.Document
                         // not a difference.
                         if ((position.VatAmount2 ?? 0.0m) != (calculatedPosition.VatAmount2 ?? 0.0m))
                         {
-                            if (Math.Abs((position.VatAmount2 ?? 0.0m) - (calculatedPosition.VatAmount2 ?? 0.0m)) < 0.05m)
+                            if (Math.Abs((position.VatAmount2 ?? 0.0m) - (calculatedPosition.VatAmount2 ?? 0.0m)) >= 0.05m)
                             {
                                 errorList.Add(
                                     new DocumentValidationError(
