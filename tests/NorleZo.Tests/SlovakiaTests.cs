@@ -157,4 +157,18 @@ public class SlovakiaTests : IClassFixture<EKasaStandIn>, IClassFixture<Swissbit
         Assert.Equal("O-" + after.AssignedFiscalUniqueId, after.QrCode);
         Assert.NotEqual(after.AssignedFiscalUniqueId, next.AssignedFiscalUniqueId);
     }
+
+    [Fact]
+    public void Copy_of_a_registered_receipt_keeps_its_number_and_is_not_registered_at_eKasa_again()
+    {
+        var module = NewSlovakia();
+        var receipt = _clients.Receipt(module, 12.30m, 1, 23);
+        var original = TestClients.Store(module, receipt);
+
+        var copy = module.ReprintDocument(receipt.DocumentGuid, _clients.User, "copy", -1, ReprintType.Copy);
+
+        Assert.Equal("KÓPIA", copy.PrintingFields["Np_Duplicate"]);
+        Assert.Equal(original.FiscalDocumentNumber, copy.FiscalDocumentNumber);
+        Assert.Null(copy.AdditionalFields.GetValueOrDefault("Uuid"));
+    }
 }

@@ -176,7 +176,7 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
     /// <returns></returns>
     public override FiscalResponse ReprintDocument(Document document, string reason, ReprintType? reprintType = null)
     {
-        return DoStoreDocument(document, reprintType);
+        return DoStoreDocument(document, reprintType ?? ReprintType.Copy);
     }
 
 
@@ -879,6 +879,17 @@ public sealed class TrustedFiscalModuleSlovakia : TrustedFiscalModuleImplementat
             { //if void this is a non fiscal document -> return
                 _logger.LogDebug("Document with guid '{DocumentGuid}' and type '{DocumentType}' not signed, because it is a void document.", document.DocumentGuid, document.DocumentType);
                 return _getFiscalResponse(PopulatePrintingFieldsForVoid(document, reprintType));
+            }
+
+            // A copy reprints a receipt eKasa has already registered: it keeps the stored receipt's number and is
+            // neither numbered nor sent again.
+            if (IsCopy(reprintType))
+            {
+                string copyNumber = FiscalStorageProvider.DocumentStorageProvider.GetDocumentResponse(document.DocumentGuid)?.FiscalDocumentNumber;
+                var (copyReceipt, copyRounding) = NorleZo.Fiscalisation.Implementation.Slovakia.eKasa.Mapping.Receipt.GenerateEKasaReceiptXML(document, FiscalClient, ClientConfiguration, 1, uint.TryParse(copyNumber, out uint number) ? number : 0, GetExternalCertificate(null));
+                FiscalResponse copy = _getFiscalResponse(PopulatePrintingFields(document, reprintType, new ControlCodes { DkpCode = copyReceipt.RegisterReceiptRequest.ReceiptData.CashRegisterCode }, null, null, copyRounding), new Dictionary<string, object> { { "ReprintType", reprintType } });
+                copy.FiscalDocumentNumber = copyNumber;
+                return copy;
             }
 
             if (IsStickFull())
