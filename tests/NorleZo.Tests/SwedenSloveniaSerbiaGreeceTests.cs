@@ -274,6 +274,20 @@ public class SwedenSloveniaSerbiaGreeceTests : IClassFixture<SwedenSloveniaSerbi
     }
 
     [Fact]
+    public void Greece_service_item_is_reported_to_myDATA_as_income_from_services()
+    {
+        var module = NewGreece(MyDataProviderType.Primer);
+        var receipt = _clients.Receipt(module, 12.40m, 1, 24);
+        ((DocumentPositionItem)receipt.Positions[0]).ItemType = ItemType.Service;
+
+        TestClients.Store(module, receipt);
+
+        var request = File.ReadAllText(Directory.GetFiles(module.FiscalStorageProvider.StorageBasePath, "*" + receipt.DocumentGuid + "*request*", SearchOption.AllDirectories).Single());
+        Assert.Contains("\"classificationCategory\": \"category1_3\"", request);
+        Assert.DoesNotContain("category1_2", request);
+    }
+
+    [Fact]
     public void Greece_card_payment_without_card_data_is_refused()
     {
         var module = NewGreece(MyDataProviderType.Primer);

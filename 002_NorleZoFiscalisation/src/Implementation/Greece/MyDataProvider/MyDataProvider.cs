@@ -175,11 +175,11 @@ namespace NorleZo.Fiscalisation.Implementation.Greece.MyDataProvider
                             // Services and goods share the classification type and differ only in
                             // category.
                             return new List<IncomeClassification> {
-                                new IncomeClassification { ClassificationCategory = "category1_2", ClassificationType = "E3_561_003", Amount = Math.Round(positionItem.NetValue, 2) * valueMultiplier }
+                                new IncomeClassification { ClassificationCategory = "category1_3", ClassificationType = "E3_561_003", Amount = Math.Round(positionItem.NetValue, 2) * valueMultiplier }
                             };
                         case ItemType.Article:
                             return new List<IncomeClassification> {
-                                new IncomeClassification { ClassificationCategory = "category1_3", ClassificationType = "E3_561_003", Amount = Math.Round(positionItem.NetValue, 2) * valueMultiplier }
+                                new IncomeClassification { ClassificationCategory = "category1_2", ClassificationType = "E3_561_003", Amount = Math.Round(positionItem.NetValue, 2) * valueMultiplier }
                             };
                         default:
                             throw new NotImplementedException($"ItemTaxType with value '{positionItem.ItemType.Value}' not implemented.");
