@@ -20,7 +20,7 @@ namespace NorleZo.Fiscalisation.Implementation.Serbia
         /// </summary>
         public static readonly ReadOnlyCollection<Vat> SupportedVatDefinitions = new ReadOnlyCollection<Vat>(new List<Vat> {
             new Vat() {VatIdentification = 1, VatPercents = new List<decimal> {20}, Caption = "општа 20%", Caption_EN = "20% Standard"},
-            new Vat() {VatIdentification = 2, VatPercents = new List<decimal> {9}, Caption = "посебна 8%", Caption_EN = "10% Reduced"},
+            new Vat() {VatIdentification = 2, VatPercents = new List<decimal> {10}, Caption = "посебна 10%", Caption_EN = "10% Reduced"},
             new Vat() {VatIdentification = 5, VatPercents = new List<decimal> {0}, Caption = "0%", Caption_EN = "0% Zero"}});
 
         /// <summary>
