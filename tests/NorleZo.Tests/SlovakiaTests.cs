@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using NorleZo.Fiscalisation;
@@ -138,6 +139,28 @@ public class SlovakiaTests : IClassFixture<EKasaStandIn>, IClassFixture<Swissbit
         Assert.Equal(Okp(response.Signature), response.AdditionalFields["Okp"]);
         Assert.Equal($"{Okp(response.Signature)}:{module.FiscalClient.GetParameter("DkpCode")}:{receipt.CreateDate:yyMMddHHmmss}:1:7.50", response.QrCode);
         Assert.True(string.IsNullOrEmpty(response.AssignedFiscalUniqueId));
+    }
+
+    [Fact]
+    public void Offline_QR_code_amount_keeps_its_decimal_point_and_two_decimals_under_the_Slovak_culture()
+    {
+        var module = NewSlovakia();
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("sk-SK");
+        FiscalResponse response;
+        try
+        {
+            using (HostRouting.Unreachable(EKasaHost))
+            {
+                response = TestClients.Store(module, _clients.Receipt(module, 7.5m, 1, 23));
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+
+        Assert.EndsWith(":1:7.50", response.QrCode);
     }
 
     [Fact]

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -284,8 +285,8 @@ internal class AuthorityCommunicationSlovakiaImplementation : AuthorityCommunica
         // Retrieve Receipt's "ReceiptNumber"
         var receiptNumber = eKasaRequestObject.RegisterReceiptRequest.ReceiptData.ReceiptNumber;
 
-        // Retrieve Receipt's "Amount"
-        var amount = eKasaRequestObject.RegisterReceiptRequest.ReceiptData.Amount;
+        // Retrieve Receipt's "Amount", with a decimal point and two decimals whatever the server's culture
+        var amount = eKasaRequestObject.RegisterReceiptRequest.ReceiptData.Amount.ToString("0.00", CultureInfo.InvariantCulture);
 
         // Format the string: [OKP code]:[DKP code]:[create date & time]:[receipt number]:[amount]
         var formattedString = $"{okpCode}:{dkpCode}:{createDateTime}:{receiptNumber}:{amount}";
