@@ -18,7 +18,7 @@ public enum DiscountType
     [EnumMember(Value = "[1] = Discount")]
     Discount = 1,
 
-    // Named by the code but declared in no copy of this enum; numbered after the existing members.
+    // Named by the code; numbered after the existing members, as in the client model's copy.
     [EnumMember(Value = "[2] = BarAmount")]
     BarAmount = 2,
 }
