@@ -139,21 +139,7 @@ public class GermanyTests : IDisposable
     }
 
     [Fact]
-    public void SwissbitCloudVendorInfoKeepsItsFourteenDigitCreationTimestamp()
-    {
-        const string json = "{\"transactionSignaturesPerMonth\":{},\"productType\":\"basic\",\"creditClientId\":\"c1\",\"createdAt\":20240131235959,"
-            + "\"deactivatedAt\":null,\"certificationId\":\"BSI-K-TR-0000-2024\",\"publicKey\":\"key\",\"healthState\":\"started\",\"storageCapacity\":0,"
-            + "\"storageUsed\":0,\"initializationState\":\"uninitialized\",\"timeUntilNextSelfTest\":0,\"numStartedTransactions\":0,\"maxStartedTransactions\":0,"
-            + "\"createdSignatures\":0,\"numRegisteredClients\":0,\"maxRegisteredClients\":0,\"certificateExpirationDate\":0,\"maxUpdateDelay\":0,"
-            + "\"softwareVersion\":\"1.0\",\"certificateChain\":\"pem\",\"serialNumber\":\"s1\",\"logTimeFormat\":\"UTC\",\"signatureAlgorithm\":\"ecdsa\",\"productTypeUsage\":null}";
-
-        var info = Newtonsoft.Json.JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model.InfoVendorResponse>(json)!;
-
-        Assert.Equal(20240131235959, info.CreatedAt);
-    }
-
-    [Fact]
-    public void SwissbitCloudVendorInfoOutsideTestModeHasNoUpdateDelay()
+    public void SwissbitCloudVendorInfoKeepsItsFourteenDigitCreationTimestampAndTheNullUpdateDelayOutsideTestMode()
     {
         const string json = "{\"transactionSignaturesPerMonth\":{},\"productType\":\"basic\",\"creditClientId\":\"c1\",\"createdAt\":20240131235959,"
             + "\"deactivatedAt\":null,\"certificationId\":\"BSI-K-TR-0000-2024\",\"publicKey\":\"key\",\"healthState\":\"started\",\"storageCapacity\":0,"
@@ -163,6 +149,7 @@ public class GermanyTests : IDisposable
 
         var info = Newtonsoft.Json.JsonConvert.DeserializeObject<NorleZo.Fiscalisation.Implementation.Germany.Tse.SwissbitCloud2.Model.InfoVendorResponse>(json)!;
 
+        Assert.Equal(20240131235959, info.CreatedAt);
         Assert.Null(info.MaxUpdateDelay);
     }
 
