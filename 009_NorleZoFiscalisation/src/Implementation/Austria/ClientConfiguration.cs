@@ -76,7 +76,7 @@ namespace NorleZo.Fiscalisation.Implementation.Austria
            /// <summary>
            /// Throws ArgumentNullException when no earlier configuration is given.
            /// </summary>
-           public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+           public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
         {
             // Additional preservation only if we are already registered
             if (oldConfiguration == null) throw new ArgumentNullException("oldConfiguration");
@@ -93,6 +93,12 @@ namespace NorleZo.Fiscalisation.Implementation.Austria
                 // earlier stay in effect after reconfiguration.
                 SignDeviceActivated = austrianConfiguration.SignDeviceActivated;
             }
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
+        {
+            // Intentionaly empty
         }
     }
 }

@@ -25,7 +25,13 @@ namespace NorleZo.Fiscalisation.Implementation.Denmark
         /// <summary>
         /// Nothing from an earlier Danish setup is kept.
         /// </summary>
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

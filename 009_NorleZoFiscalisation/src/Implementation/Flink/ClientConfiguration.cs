@@ -76,8 +76,14 @@ namespace NorleZo.Fiscalisation.Implementation.Flink
         /// when decryption of the sensitive data cannot be performed.
         /// </summary>
         /// <param name="oldConfiguration">Old configuration which was used to decrypt the configuration properties.</param>
-        public virtual void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public virtual bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
         {
+            return false;
+        }
+
+        public virtual void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
+        {
+            // Intentionaly empty
         }
 
         /// <summary>

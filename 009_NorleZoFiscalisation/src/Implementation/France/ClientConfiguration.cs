@@ -31,7 +31,13 @@ namespace NorleZo.Fiscalisation.Implementation.France
         /// <summary>
         /// Nothing from an earlier French setup is kept.
         /// </summary>
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

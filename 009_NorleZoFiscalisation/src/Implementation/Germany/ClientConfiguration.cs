@@ -58,7 +58,7 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
         /// <summary>
         /// Throws ArgumentNullException on null even though nothing would be copied.
         /// </summary>
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
         {
             // Additional preservation only if we are already registered
             if (oldConfiguration == null) throw new ArgumentNullException("oldConfiguration");
@@ -77,6 +77,12 @@ namespace NorleZo.Fiscalisation.Implementation.Germany
                         PrimaryTse.TseId = germanConfiguration.PrimaryTse.TseId;
                 }
             }
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector cloudConnector)
+        {
+            cloudConnector.Post<bool>(string.Format("configuration/de/clientConfiguration/{0}", uniqueClientId), this);
         }
 
         public void RemoveSensitiveData()

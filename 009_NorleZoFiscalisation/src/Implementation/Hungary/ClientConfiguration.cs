@@ -35,7 +35,13 @@ namespace NorleZo.Fiscalisation.Implementation.Hungary
            /// Ignores the earlier configuration, so a new Hungarian setup starts only from its own
            /// values.
            /// </summary>
-           public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+           public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

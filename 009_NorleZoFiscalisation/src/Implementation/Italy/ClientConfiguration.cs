@@ -33,7 +33,13 @@ namespace NorleZo.Fiscalisation.Implementation.Italy
         /// <summary>
         /// Nothing from an earlier Italian setup is kept, including printer settings.
         /// </summary>
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

@@ -37,7 +37,13 @@ namespace NorleZo.Fiscalisation.Implementation.Lithuania
         /// <summary>
         /// Unlike Germany and Austria, this accepts null and keeps nothing from the earlier setup.
         /// </summary>
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

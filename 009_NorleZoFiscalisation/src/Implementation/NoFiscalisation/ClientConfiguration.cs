@@ -31,7 +31,13 @@ namespace NorleZo.Fiscalisation.Implementation.NoFiscalisation
         /// <summary>
         /// The earlier configuration is ignored whatever its type, and null is not rejected.
         /// </summary>
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

@@ -23,7 +23,13 @@ namespace NorleZo.Fiscalisation.Implementation.Serbia
             // Intentionaly empty
         }
 
-        public void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }

@@ -62,7 +62,13 @@ namespace NorleZo.Fiscalisation.Implementation.Shared.Flink
         /// <summary>
         /// Virtual so that a country can carry values over from its earlier setup; none does here.
         /// </summary>
-        public virtual void PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        public virtual bool PreserveValues(IFiscalImplementationConfiguration oldConfiguration)
+        {
+            // no values to preserve
+            return false;
+        }
+
+        public virtual void UpdateCloudConfiguration(System.Guid uniqueClientId, Common.ICloudConnector connector)
         {
             // Intentionaly empty
         }
