@@ -1295,7 +1295,7 @@ namespace NorleZo.Fiscalisation.Storage.DocumentStorage
         private IEnumerable<string> _ClosingList(DateTime fromDate, DateTime tillDate)
         {
             return Directory.GetFiles(_GetDocumentPath(), "*.zip").Where(w =>
-                _GetClosingDate(Path.GetFileName(w)).Between(fromDate.Date, tillDate.Date));
+                _GetClosingDate(Path.GetFileName(w)).Between(fromDate.Date, tillDate.Date)).OrderBy(w => _GetFileNumber(Path.GetFileName(w)));
         }
 
         private void _CreateDocumentCleanup(IFiscalModulImplementation fiscalModule, FiscalClient client, String accessLicense, Int32 uniqueZipNumber, String cloudApiKey, String cloudApiSecret)
